@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class EasyTouchPanelTuner : MonoBehaviour 
+{
+	public EasyTouchPanelTuner () 
+	{
+	}
+	
+	void Start () 
+	{
+	
+	}
+	
+	void Update () 
+	{
+		
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using Athena.TestHarness;
+
+/// <summary>
+/// Confirmation screen whose button quits the application.
+/// </summary>
+public class ExitGamePopup : UIScreen
+{
+	public void ExitButtonClicked()
+	{
+		Application.Quit();
+	}
+
+}

@@ -1,0 +1,8 @@
+using TalviNia;
+
+/// <summary>
+/// Popup with no behaviour beyond the base Popup.
+/// </summary>
+public class GenericPopup : Popup
+{
+}

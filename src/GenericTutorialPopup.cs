@@ -1,0 +1,9 @@
+using UnityEngine;
+using TalviNia;
+
+/// <summary>
+/// Popup with no behaviour beyond the base Popup.
+/// </summary>
+public class GenericTutorialPopup : Popup
+{
+}

@@ -1,0 +1,14 @@
+public enum InviteEntryState
+{
+	InconmingInviteEntry,
+	OutgoingInviteEntry,
+	
+	IncomingInviteAccepting,
+	IncomingInviteDeclining,
+	OutgoingInviteCancelling,
+
+	/// <summary>
+	/// None is last at 5, so the enum's default value is the first incoming state.
+	/// </summary>
+	None,
+};

@@ -1,0 +1,5 @@
+using TalviNia;
+
+public class InviteFriendsPopup : Popup
+{
+}

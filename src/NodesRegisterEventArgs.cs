@@ -1,0 +1,13 @@
+using System;
+using TalviNia;
+using TalviNia.IDs;
+using UnityEngine;
+using Rules;
+
+/// <summary>
+/// Carries the incoming node count for node registration listeners.
+/// </summary>
+public class NodesRegisterEventArgs : EventArgs
+{
+    public int NewNodeComing;
+}

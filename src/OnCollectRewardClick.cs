@@ -1,0 +1,6 @@
+/// <summary>
+/// Event raised when a reward collect button is clicked.
+/// </summary>
+public class OnCollectRewardClick : System.EventArgs
+{
+}

@@ -1,0 +1,7 @@
+using System;
+using TalviNia;
+
+public class OnTimedQuestUpdate : System.EventArgs
+{
+
+}

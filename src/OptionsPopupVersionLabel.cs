@@ -1,0 +1,20 @@
+using System;
+using UnityEngine;
+
+public class OptionsPopupVersionLabel : MonoBehaviour
+{
+    public UILabel m_versionLabel;
+
+    private void Start()
+    {
+        // The build's own client version is the fallback. A version file that is present and not a
+        // developer build overrides it.
+        int num = (int) DataObjectVersions.MasterLocalClientVersion;
+        string versionFromFile = PlatformInfo.GetVersionFromFile();
+        if (!string.IsNullOrEmpty(versionFromFile) && !versionFromFile.Contains(PlatformInfo.DEVELOPER_BUILD))
+        {
+            num = (int) Convert.ToDouble(versionFromFile);
+        }
+        m_versionLabel.text = num.ToString() + " - " + CarnageOnlineManager.Instance.ServerLoginTimeVersion.ToString() + "_" + online.client.bootstrap.EnvironmentTypes.ForThisBuild.ToString();
+    }
+}

@@ -1,0 +1,12 @@
+public enum QuestType
+{
+	NONE,
+	KILL,
+	DAMAGE,
+	OBTAIN,
+	SCRAP,
+	UPGRADE,
+	SPEND,
+	MISSION,
+	SUBQUEST
+}
