@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Carnage;
 using carnage.client;
-using carnage.common.services.storeservice;
-using carnage.common.util;
 using online.common.services;
 using carnage.common.services.fireteam;
 using GARLETOR;

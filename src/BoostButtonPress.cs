@@ -1,5 +1,4 @@
 using UnityEngine;
-using carnage.common.client.network.services.platform;
 
 /*
  * Triggers the configured in-game boost when the button is clicked

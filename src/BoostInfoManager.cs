@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using carnage.common.client.network.services.platform;
 
 /*
  * Syncs our in-game boosts (temp fix), and displays that are being used as we activate them 

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 
 using Rules;
 
-using GARLETOREditor;
 
-using GARLETORGameplaySystem.GameplayEventSystem;
-using GARLETORGameplaySystem.Player;
 
 /// <summary>
 /// Drives the scene camera. It keeps a current camera policy, a stack of earlier policies to return

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using Rules;
 
 /// <summary>
 /// Region that switches the gameplay camera policy when the main player enters or leaves it.

@@ -5,7 +5,6 @@ using TalviNia;
 using carnage.client;
 using Rules;
 using GARLETOR;
-using online.common.services.fireteam;
 
 /// <summary>
 /// condition means "unlocked" for LockState and "show badge" for Badging; Unlocking ignores it.

@@ -3,11 +3,8 @@ using carnage.common;
 using Rules;
 using common.x;
 using carnage.common.services.players;
-using carnage.common.services.players.codex;
-using carnage.common.services.states;
 using online.client.bootstrap;
 using online.common.services.itemtx;
-using online.common.util;
 
 /// <summary>
 /// Conversions between item cache, store and item-instance types, plus helpers for per-level

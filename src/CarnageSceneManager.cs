@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GARLETORDebugNameSpace;
 using UnityEngine;
 
 [ExecuteInEditMode]

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Rules;
-using CarnageGame.Constants;
 using Utilities;
 
 /// <summary>

@@ -1,7 +1,5 @@
 using UnityEngine;
 using Rules;
-using GARLETORTools;
-using RHClient;
 using TalviNia;
 using System;
 using System.Collections;

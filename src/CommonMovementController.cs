@@ -1,7 +1,4 @@
-using CommonDefinitions;
-using EventSystems;
 using TalviNia;
-using GARLETORSimulation;
 using Rules;
 using System;
 using System.Collections;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Column;
 using TalviNia;
 
 public class CompanionPopup : MonoBehaviour

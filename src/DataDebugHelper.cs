@@ -1,5 +1,4 @@
 using UnityEngine;
-using TalviNia.PersistenceManager;
 using System.Collections.Generic;
 using System;
 

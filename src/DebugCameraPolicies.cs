@@ -1,6 +1,5 @@
 using UnityEngine;
 using Rules;
-using GARLETOREditor;
 
 /// <summary>
 /// An empty component with no fields or behavior.

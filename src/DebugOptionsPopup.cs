@@ -1,19 +1,10 @@
 using System;
 using System.IO;
 using UnityEngine;
-using online.common.services.server.utils;
-using carnage.server.domain;
-using carnage.common.services.profiles;
-using carnage.common.services.athenarep;
 using Rules;
-using Athena.TestHarness;
 using online.common.services.accounts;
 using System.Collections.Generic;
 using TalviNia;
-using carnage.server.netty;
-using carnage.common.services.characters;
-using carnage.common.services.debug;
-using carnage.common.services.leaderboard;
 using carnage.common.services.players;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Gameplay.UI.Elements;
 using Rules;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Athena.TestHarness;
 
 /// <summary>
 /// Confirmation screen whose button quits the application.

@@ -2,7 +2,6 @@ using UnityEngine;
 using carnage.common.services.fireteam;
 using TalviNia;
 using Rules;
-using online.common.consts;
 
 /// <summary>
 /// Menu button for a feature that stays locked until an OnButtonStateChange unlocks it; clicking

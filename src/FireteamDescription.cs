@@ -1,11 +1,9 @@
 using System.Collections.Generic;
-using Carnage;
-using carnage.common.consts;
 using carnage.common.services.fireteam;
 using TalviNia;
 using Rules;
 using UnityEngine;
-using online.common.consts;
+using carnage.client;
 
 /// <summary>
 /// Mission detail panel: rewards, action costs and buttons for play, cancel, abort and skip.

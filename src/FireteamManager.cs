@@ -223,7 +223,7 @@ public class FireteamManager : Singleton<FireteamManager>
 	/// Each star reward adds one slot; already received rewards unlock it, others queue their star
 	/// cost in call order.
 	/// </summary>
-	public void GenerateStarRequirementForSlots(StarRewards.StarReward starReward)
+	public void GenerateStarRequirementForSlots(StarReward starReward)
 	{
 		if (RulesSystemCallbacks.HasReceivedStarReward(starReward.id))
 		{
@@ -259,7 +259,7 @@ public class FireteamManager : Singleton<FireteamManager>
 		else
 		{
 			waitingForResponse = true;
-			carnage.common.services.fireteam.FireteamGetAllRequest request = CarnageOnlineManager.Instance.Client.FireteamClient.GetFireteamMissions(GetFriendIds().ToArray());
+			var request = CarnageOnlineManager.Instance.Client.FireteamClient.GetFireteamMissions(GetFriendIds().ToArray());
 			Singleton<LucyRequestDispatcher>.Instance.Call(request.WithSuccessHandler(OnFireteamGetAllSuccess));
 		}
 	}
@@ -270,7 +270,7 @@ public class FireteamManager : Singleton<FireteamManager>
 		if (!waitingForResponse)
 		{
 			waitingForResponse = true;
-			carnage.common.services.fireteam.FireteamLeaveRequest fireteamLeaveRequest = CarnageOnlineManager.Instance.Client.FireteamClient.LeaveFireteamMission(key);
+			var fireteamLeaveRequest = CarnageOnlineManager.Instance.Client.FireteamClient.LeaveFireteamMission(key);
 			Singleton<LucyRequestDispatcher>.Instance.Call(fireteamLeaveRequest.WithSuccessHandler(delegate(carnage.common.services.fireteam.FireteamLeaveResponse resp)
 			{
 				FireteamData fireteamData = GameTuningData.Get().fireteamData;

@@ -238,7 +238,7 @@ public class GameModeManager : Singleton<GameModeManager>
     /// </summary>
     private void OnStartMatchCallSuccess(CarnStartMatchResponse resp)
     {
-        if (resp.status == CarnMatchResponseStatus.AllClear)
+        if (resp.status == CarnMatchResponseStatus.Success)
         {
             ScreenManager.Instance.PushScreen("MapBlockerPopup");
 			GameManager.Instance.TransitionWipe.GetComponent<TransitionMonitor>().shouldShowLoadingScreen = true;

@@ -1,6 +1,5 @@
 using System;
 using Rules;
-using online.common.consts;
 using common.x;
 
 /// <summary>

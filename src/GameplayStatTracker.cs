@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Utilities;
+using Rules;
 
 /// <summary>
 /// Holds all the stats for player kills, has methods for Report logic

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Rules;
-using Tethra.Asset;
 using Utilities;
 
 public class GameplayTuningManager : Singleton<GameplayTuningManager>

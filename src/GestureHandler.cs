@@ -1,8 +1,6 @@
 using UnityEngine;
 using TalviNia;
 using TalviNia.Tags;
-using online.common.services.statistic;
-using common.http;
 using ES2Types;
 
 public class GestureHandler

@@ -6,7 +6,6 @@ using TalviNia;
 using TalviNia.Tags;
 using Rules;
 using UnityEngine;
-using RulesObject = Rules.Object;
 
 /// <summary>
 /// Fields tagged with RagTag are filled by RagTagAssembler from child objects by tag name, so the
@@ -304,7 +303,7 @@ public class InfoPanel : MonoBehaviour
 
         _sellButton.SetActive(false);
         var name = CarnageOnlineManager.Instance.Client.ActiveCharacterName;
-        var character = RulesManager.instance.GetByName<RulesObject>(name);
+        var character = RulesManager.instance.GetByName<Rules.Object>(name);
         AddAttributesToGrid(_characterAttributesGrid, character.GetRulesLocDescriptions(_accessor.go));
     }
     #endregion

@@ -1,12 +1,10 @@
 using GARLETOR;
 using UnityEngine;
-using UnityEngine.UI;
 using System.Collections;
 using System.Linq;
 using System.Collections.Generic;
 using common.x;
 using TalviNia;
-using TalviNia.Popup;
 using TalviNia.Store;
 using TalviNia.Tags;
 using Rules;

@@ -54,7 +54,7 @@ public class InvitationsTicker : MonoBehaviour
 		foreach(InvitationDTO dto in response.invites)
 		{
 			// Only pending invites addressed to the current user count.
-			if(dto.status == InvitationStatus.PENDING && dto.dest_user.id == CarnageOnlineManager.Instance.Client.UserId)
+			if(dto.status == InvitationStatus.Pending && dto.dest_user.id == CarnageOnlineManager.Instance.Client.UserId)
 			{
 				invitationsToMe.Add(dto.id);
 			}

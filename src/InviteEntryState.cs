@@ -1,6 +1,6 @@
 public enum InviteEntryState
 {
-	InconmingInviteEntry,
+	IncomingInviteEntry,
 	OutgoingInviteEntry,
 	
 	IncomingInviteAccepting,

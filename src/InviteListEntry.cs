@@ -9,7 +9,6 @@ using System.Xml.Serialization;
 using online.common.services;
 using online.common.services.invitation;
 using GameCommon;
-using TalviNia.PersistenceManager;
 
 /// <summary>
 /// One row of the invite list; which buttons and labels show depends on the entry's display state,

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using TalviNia;
-using TalviNia.Patterns.Events;
 using online.common.services.invitation;
 using online.common.services;
 

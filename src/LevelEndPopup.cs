@@ -1,7 +1,6 @@
 using UnityEngine;
 using StringUtils = TalviNia.StringUtils;
 using Rules;
-using carnage.common.services.accounts;
 using System.Linq;
 using carnage.common.services.players;
 using Utilities;

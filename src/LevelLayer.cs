@@ -1,5 +1,4 @@
 using UnityEngine;
-using ControllerMegaScript.MegaScript;
 
 /// <summary>
 /// Unity component marking a level layer for level-building rules.

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Rules;
-using carnage.common.services.matches;
 using carnage.common.services.carnmatch;
 using Utilities;
 using online.common.services.matches;

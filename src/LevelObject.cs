@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using TalviNia;
-using TalviNia.WSSF2;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using TalviNia;
-using TalviNia.IDs;
 using UnityEngine;
 using Rules;
 

@@ -1,5 +1,3 @@
-using TalviNia.Patterns.Events;
-using TalviNia.PersistenceManager;
 using Rules;
 
 /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using TalviNia.PersistenceManager;
+using static TalviNia.PersistenceManager;
 
 /// <summary>
 /// Persisted companion-friend choices for each level, keyed by level name.

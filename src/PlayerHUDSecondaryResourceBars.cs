@@ -1,20 +1,6 @@
 using UnityEngine;
-using carnage.messages;
 using carnage.common.services.carnmatch;
-using carnage.common.services.core.utils;
-using carnage.ui;
-using gk.network;
-using gk.unity;
-using gk.core;
-using gk.modular_enums;
-using gk.garletor.events.types;
-using gk.net;
-using gk.garletor.availablecontent;
-using RHIUI;
-using gk.garletor.analytics.types;
-using TalviNia.Events.Payloads;
 using EasyMobile;
-using GameConst = carnage.common.client.onlinemanagers.GameConst;
 using TalviNia;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using carnage.messages;
 
 /// <summary>
 /// Mirrors the main player's secondary attack charge as a whole number on the UILabel on this same

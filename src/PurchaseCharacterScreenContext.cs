@@ -7,7 +7,6 @@ using online.common.services.itemtx;
 using TalviNia;
 using Rules;
 using UnityEngine;
-using CarnageLeanplum = Analytics.CarnageLeanplum;
 
 /// <summary>
 /// Store screen that shows each playable hero as a live 3D model rendered into a texture, lets the

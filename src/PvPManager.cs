@@ -4,20 +4,12 @@ using System.Collections.Generic;
 using System.Linq;
 using GARLETOR;
 using TalviNia;
-using Rules.ObjectiveLib;
 using Rules;
 using carnage.common.services.pvp;
 using carnage.client;
 using online.client.bootstrap;
-using carnage.common.services.boot;
 using online.common.services.itemtx;
-using carnage.common.services.leaderboard;
 using online.common.services.matches;
-using carnage.common.services.matches;
-using carnage.common.services.realtime;
-using online.common.services.realtime.pvp;
-using carnage.common.services.artilleries;
-using online.common.services.artilleries;
 
 /// <summary>
 /// Keeps the PvP state for the client: cached stats per character, the opponent list and the
@@ -228,7 +220,7 @@ public class PvPManager : Singleton<PvPManager>
 		// until something sets the flag back to true.
 		refreshOpponentList = false;
 
-		if (response.serverFailure == PvPServerFailure.NoError)
+		if (response.serverFailure == PvPServerFailure.None)
 		{
 			CarnageOnlineManager.Instance.Client.ItemTxClient.UpdateUserCache(response.txOutput);
 			EventBus.Instance.Send(new RefreshPlayerBarEventArgs());

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using TalviNia;
 using carnage.common.services.carnquest;
 using carnage.client;
+using Rules;
 
 /// <summary>
 /// This class uses the singleton pattern to share attributes required for timed 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using carnage.common.client.network.services.platform;
 using carnage.common.services.carnmatch;
-using GameConst = carnage.common.client.onlinemanagers.GameConst;
 
 /*
  * Respawns the main player, using a free respawn or paying premium currency 

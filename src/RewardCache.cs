@@ -2,14 +2,6 @@ using UnityEngine;
 using Utilities;
 using System.Collections.Generic;
 
-public enum RewardSource
-{
-    DontCare = 0,
-    BattleLootMechanism,
-    OutpostBuild,
-    OutpostPickup,
-    Challenge
-}
 
 public class RewardCache
 {

@@ -4,19 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using TalviNia;
-using TalviNia.Patterns.Events;
-
-public delegate void SelectionEventDelegate(GameObject selectedObject);
-
-public interface ISelectableObjectEntry
-{
-    event SelectionEventDelegate SelectionEvent;
-
-    void SetSelected();
-    void SetDeselected();
-
-    GameObject GetGameObject();
-}
 
 
 /// <summary>

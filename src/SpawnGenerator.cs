@@ -2,6 +2,7 @@ using Rules;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Utilities;
 
 public class SpawnGenerator : SpawnManager
 {

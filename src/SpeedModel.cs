@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using EventSystems;
-using CommonDefinitions;
 
 /// <summary>
 /// This is a codified system that represents the progression of the player character's speed 

@@ -3,8 +3,6 @@ using System;
 using Rules;
 using TalviNia;
 using TalviNia.Tags;
-using Text.Core;
-using carnage.common.signals;
 using online.client.bootstrap;
 
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using Rules;
 using TalviNia;
 using TalviNia.Tags;
-using Text.Core;
 using carnage.common.services.players;
 
 

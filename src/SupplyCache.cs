@@ -6,12 +6,8 @@ using System.Linq;
 using Rules;
 using common;
 using System;
-using KeyNamesTx;
 using carnage.common.services.players;
-using carnage.common.services.community;
-using carnage.common.services.shops;
 using online.common.services.itemtx;
-using online.common.client;
 
 /// <summary>
 /// Type, the character level when the cache was obtained, and the wargear description of one cache

@@ -1,10 +1,7 @@
 using System;
-using Platform;
 using TalviNia;
-using Console.Cheat;
 using Random = System.Random;
 using UI;
-using UI.Animation;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

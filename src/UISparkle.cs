@@ -1,5 +1,4 @@
 using UnityEngine;
-using GARLETORPersistence.v1;
 
 /*
  * This script should be attached to the object you want to sparkle (meaning whatever should have a

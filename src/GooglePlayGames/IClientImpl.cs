@@ -1,6 +1,5 @@
 using System;
 using GooglePlayGames.BasicApi;
-using GooglePlayGames.Native.PInvoke;
 
 namespace GooglePlayGames {
 	/// <summary>

@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using common.x;
 using online.common.services.itemtx;
-using online.common.services.character;
 using TalviNia.Tags;
 using Rules;
 using TalviNia;

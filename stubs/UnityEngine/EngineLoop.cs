@@ -28,6 +28,8 @@ namespace UnityEngine
         private static bool s_quitSent;
         /// <summary>While above zero, added components wait to be woken (scene building, field filling).</summary>
         internal static int s_suspend;
+        /// <summary>Whether the end-of-frame coroutines are running.</summary>
+        internal static bool s_endOfFrame;
 
         internal static float s_time;
         internal static float s_unscaledTime;
@@ -169,6 +171,7 @@ namespace UnityEngine
 
         private static void RunCoroutines(bool endOfFrame)
         {
+            s_endOfFrame = endOfFrame;
             foreach (Coroutine c in s_coroutines.ToArray())
             {
                 if (!c.m_done && !c.m_stopped && c.Ready(endOfFrame))
@@ -177,6 +180,7 @@ namespace UnityEngine
                 }
             }
             s_coroutines.RemoveAll(c => c.m_done || c.m_stopped);
+            s_endOfFrame = false;
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)

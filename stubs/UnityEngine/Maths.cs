@@ -180,17 +180,6 @@ namespace UnityEngine
             }
         }
 
-        public float this[int index]
-        {
-            get { return index == 0 ? x : (index == 1 ? y : z); }
-            set
-            {
-                if (index == 0) { x = value; }
-                else if (index == 1) { y = value; }
-                else { z = value; }
-            }
-        }
-
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
         public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
@@ -482,11 +471,6 @@ namespace UnityEngine
                 }
             }
             return r;
-        }
-
-        public Vector3 MultiplyPoint3x4(Vector3 p)
-        {
-            return new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
         }
     }
 

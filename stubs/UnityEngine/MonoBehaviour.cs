@@ -31,30 +31,6 @@ namespace UnityEngine
             return EngineLoop.StartCoroutine(this, routine);
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine(methodName, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo m = Messages.Find(GetType(), methodName);
-            if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-            return StartCoroutine((IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new object[] { value }));
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.m_stopped = true;
-            }
-        }
-
         public void StopAllCoroutines()
         {
             EngineLoop.StopCoroutines(this);
@@ -174,6 +150,10 @@ namespace UnityEngine
         internal float m_resumeTime;
         internal bool m_done;
         internal bool m_stopped;
+        /// <summary>The frame, and part of it, of the last yield: a wait lasts at least until
+        /// the next frame (WaitForEndOfFrame until the next end of a frame).</summary>
+        internal int m_yieldFrame;
+        internal bool m_yieldedAtEnd;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -184,11 +164,12 @@ namespace UnityEngine
         /// <summary>Whether what it waits on is over, in the given part of the frame.</summary>
         internal bool Ready(bool endOfFrame)
         {
+            bool sameFrame = m_yieldFrame == Time.frameCount;
             if (m_wait is WaitForEndOfFrame)
             {
-                return endOfFrame;
+                return endOfFrame && !(sameFrame && m_yieldedAtEnd);
             }
-            if (endOfFrame)
+            if (endOfFrame || sameFrame)
             {
                 return false;
             }
@@ -239,6 +220,8 @@ namespace UnityEngine
                     continue;
                 }
                 m_wait = current;
+                m_yieldFrame = Time.frameCount;
+                m_yieldedAtEnd = EngineLoop.s_endOfFrame;
                 WaitForSeconds seconds = current as WaitForSeconds;
                 if (seconds != null)
                 {
@@ -312,12 +295,5 @@ namespace UnityEngine
         {
             get { return m_isDone; }
         }
-
-        public float progress
-        {
-            get { return m_isDone ? 1f : 0f; }
-        }
-
-        public bool allowSceneActivation { get; set; }
     }
 }

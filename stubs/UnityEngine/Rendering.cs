@@ -655,6 +655,10 @@ namespace UnityEngine
             m_playing = false;
         }
 
+        public void Clear()
+        {
+        }
+
         public void Clear(bool withChildren)
         {
         }

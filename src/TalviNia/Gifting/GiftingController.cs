@@ -216,7 +216,7 @@ namespace TalviNia.Gifting
 				// service keeping the order and count of the request.
 				for (int i = 0; i < results.Length; i++)
 				{
-					if (results[i] == GiftResult.SUCCESS)
+					if (results[i] == GiftResult.Success)
 					{
 						AllGiftInfo.GiftItems.Remove(giftInstanceIdsToIgnore[i]);
 					}

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using carnage.common.services.pvp;
 using online.common.services.invitation;
-using online.common.Headers;
+using static online.common.Headers;
 
 using common.x;
 
@@ -65,7 +65,7 @@ namespace carnage.client
 		/// </summary>
 		public CarnageClient(RequestFactory requestFactory)
 		{    
-			var utcTimeProvider = new common.x.systemex.UtcDateTimeProvider();
+			var utcTimeProvider = new global::common.x.systemex.UtcDateTimeProvider();
 			
 			AccountsClient = new online.client.services.accounts.AccountsClient(requestFactory);
 			

@@ -12,8 +12,6 @@ using online.common.services.itemtx;
 using online.common.services.matches;
 using online.common.services.relation;
 using Rules;
-using Scoring;
-using UCS;
 using UnityEngine;
 
 namespace carnage.client
