@@ -83,8 +83,15 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>
+    /// A sound. The stand-in's clips are blank placeholders with no samples.
+    /// </summary>
     public class AudioClip : Object
     {
+        public float length
+        {
+            get { return 0f; }
+        }
     }
 
     public class AudioBehaviour : Behaviour
@@ -93,6 +100,9 @@ namespace UnityEngine
 
     public class AudioSource : AudioBehaviour
     {
+        public AudioClip clip { get; set; }
+        public bool loop { get; set; }
+        public float volume { get; set; }
         public float spatialBlend { get; set; }
     }
 

@@ -28,6 +28,8 @@ namespace UnityEngine
         public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
         public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
         public static float Ceil(float f) { return (float)Math.Ceiling(f); }
+        public static float Floor(float f) { return (float)Math.Floor(f); }
+        public static float Exp(float power) { return (float)Math.Exp(power); }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 
@@ -217,6 +219,8 @@ namespace UnityEngine
             this.z = z;
             this.w = w;
         }
+
+        public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
 
         public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
     }
@@ -507,6 +511,12 @@ namespace UnityEngine
         public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
         public static Color operator *(Color a, float f) { return new Color(a.r * f, a.g * f, a.b * f, a.a * f); }
 
+        public static Color Lerp(Color a, Color b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+        }
+
         public static implicit operator Color(Color32 c)
         {
             return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
@@ -595,6 +605,12 @@ namespace UnityEngine
             hi = new Vector3(Math.Max(hi.x, point.x), Math.Max(hi.y, point.y), Math.Max(hi.z, point.z));
             m_center = (lo + hi) * 0.5f;
             m_extents = (hi - lo) * 0.5f;
+        }
+
+        public void Encapsulate(Bounds bounds)
+        {
+            Encapsulate(bounds.min);
+            Encapsulate(bounds.max);
         }
     }
 

@@ -487,10 +487,12 @@ namespace UnityEngine
             SendMessage(methodName, null, options);
         }
 
+        /// <summary>Calls the method on every script of the object, disabled ones too; an
+        /// inactive object gets no messages.</summary>
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
-            foreach (Component c in m_components.ToArray())
+            foreach (Component c in activeInHierarchy ? m_components.ToArray() : new Component[0])
             {
                 MonoBehaviour mb = c as MonoBehaviour;
                 if (mb != null && !mb.m_destroyed)

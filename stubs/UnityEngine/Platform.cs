@@ -250,6 +250,7 @@ namespace UnityEngine
         Alpha2 = 50,
         Alpha3 = 51,
         Alpha4 = 52,
+        KeypadEnter = 271,
         UpArrow = 273,
         DownArrow = 274,
         RightArrow = 275,
