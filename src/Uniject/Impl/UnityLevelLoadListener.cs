@@ -27,6 +27,7 @@ namespace Uniject.Impl
 		{
 			if(!levelLoadCallbackRegistered)
 			{
+				SceneManager.sceneLoaded += OnLevelLoaded;
 				levelLoadCallbackRegistered = true;
 			}
 		}
@@ -35,6 +36,7 @@ namespace Uniject.Impl
 		{
 			if(levelLoadCallbackRegistered)
 			{
+				SceneManager.sceneLoaded -= OnLevelLoaded;
 				levelLoadCallbackRegistered = false;
 			}
 		}
