@@ -7,7 +7,6 @@ using online.common.services.invitation;
 using online.common.services.itemtx;
 using online.common.services.itemtx.inventory;
 using online.common.services.relation;
-using online.common.ConstraintEngine;
 using carnage.common.services.carnquest;
 using online.common.services.eventschedule;
 
