@@ -5,6 +5,7 @@ using Rules;
 using System;
 using System.Linq;
 using common.x;
+using common.x.tinyjson;
 using online.client.bootstrap;
 using online.client.services.itemtx;
 using online.common.services;

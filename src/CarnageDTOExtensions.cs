@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using carnage.common;
 using Rules;
 using common.x;
+using common.x.tinyjson;
 using carnage.common.services.players;
 using online.client.bootstrap;
 using online.common.services.itemtx;

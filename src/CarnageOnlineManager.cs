@@ -5,22 +5,16 @@ using System.Linq;
 using online.common;
 using online.client.bootstrap;
 using online.common.services.accounts;
-using online.common.services.notification;
-using online.common.services.item;
 using online.client.services.itemtx;
 using online.common.services.healthcheck;
 using online.client.services.accounts;
-using online.client.services.notification;
-using online.client.services.item;
 using online.client.services.healthcheck;
 using carnage.client;
 using GARLETOR;
 using System.Collections.Concurrent;
 using System;
 using carnage.common.services.players;
-using carnage.client.services.players;
 using online.common.services.social;
-using online.common.services.images;
 using online.client.services.gifting;
 using online.client.services.leaderboards;
 using TalviNia.Gifting;
@@ -223,6 +217,11 @@ public class CarnageOnlineManager : GameAccountManager
     public override string GetServerUrl()
     {
         Debug.Log("GetServerUrl =" + EnvironmentTypes.ForThisBuild);
+        string serverUrl = System.Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+        if (!string.IsNullOrEmpty(serverUrl))
+        {
+            return serverUrl;
+        }
         if (EnvironmentTypes.ForThisBuild == EnvironmentType.Prod)
         {
             return "http://prodchamps.gameserver.example/";

@@ -119,7 +119,7 @@ public class FriendsList : Singleton<FriendsList>
         if (m_TimeSinceLastFriendsRefresh + FriendsList.m_TimeBetweenFriendsRefresh <= Time.time)
         {
             m_TimeSinceLastFriendsRefresh = Time.time;
-            var request = CarnageOnlineManager.Instance.Client.RelationClient.GetAllType((long)online.common.services.relation.RelationType.FRIEND);
+            var request = CarnageOnlineManager.Instance.Client.RelationClient.GetAllType((long)online.common.services.relation.RelationBuiltinTypes.Friend);
             request.WithFailureHandler(HandleServerCallGenericFailure);
             request.WithSuccessHandler(HandleFriendsGetSuccessDispatch);
             request.Execute();

@@ -734,6 +734,20 @@ namespace UnityEngine
         {
             m_fields[fieldName] = value;
         }
+
+        /// <summary>The fields, url-encoded, as a form post sends them.</summary>
+        public byte[] data
+        {
+            get
+            {
+                StringBuilder sb = new StringBuilder();
+                foreach (KeyValuePair<string, string> field in m_fields)
+                {
+                    sb.Append(sb.Length == 0 ? "" : "&").Append(Uri.EscapeDataString(field.Key)).Append('=').Append(Uri.EscapeDataString(field.Value ?? ""));
+                }
+                return Encoding.UTF8.GetBytes(sb.ToString());
+            }
+        }
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using carnage.common.services.casual;
 using Rules;
 using online.common.services.itemtx;
 using carnage.common.services.players;
@@ -24,9 +23,6 @@ using online.client.services.productkey;
 using online.client.services.relation;
 using online.client.services.social;
 
-using Service.Facebook;
-using Service.GameCenter;
-using Service.ItemTx;
 
 using common.x.systemex;
 
@@ -114,6 +110,7 @@ namespace carnage.client
 		public void SetPerCallAuthenticator(ExternalAuthProvider provider, string uid, string token)
 		{
 			CallAuthenticator = new Authenticator(provider, uid, token);
+			AccountsClient.SetPerCallAuthenticator(provider, uid, token);
 		}
 		
 		/// <summary>

@@ -284,7 +284,7 @@ namespace carnage.client
                 .WithPostBody(new ClaimDailyRewardRequest() { characterType = this.activeCharacter.characterType })
                 .WithSuccessHandler(resp =>
                 {
-                    if (resp.result == ClaimDailyRewardResponse.Result.SUCCESS)
+                    if (resp.result == ClaimDailyRewardResult.Success)
                     {
                         // UpdateCharacter copies into the cached instance, keeping activeCharacter
                         // in step without a new lookup.
@@ -302,7 +302,7 @@ namespace carnage.client
                 .WithPostBody(new RerollDailyRewardRequest() { characterType = this.activeCharacter.characterType })
                 .WithSuccessHandler(resp =>
                 {
-                    if (resp.result == RerollDailyRewardResponse.Result.SUCCESS)
+                    if (resp.result == RerollDailyRewardResult.Success)
                     {                        
                         this._itemTxClient.UpdateUserCache(resp.txOutput);
                         this.UpdateCharacter(resp.character);

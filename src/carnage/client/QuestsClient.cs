@@ -6,7 +6,6 @@ using online.common;
 
 using carnage.common.services.carnquest;
 using online.client.services.itemtx;
-using online.client.services.item;
 
 namespace carnage.client {
     public class QuestsClient : AbstractServiceClient {

@@ -1,5 +1,4 @@
 using online.client.bootstrap;
-using common.x.debugging;
 
 namespace carnage.client
 {

@@ -1,4 +1,3 @@
-using common.x.debugging;
 using System.Collections.Generic;
 
 namespace online.client.bootstrap

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Net;
 using System.Collections.Specialized;
 using online.common;
-using common.x.debugging;
 
 namespace online.client.bootstrap {
     /// <summary>

@@ -1,8 +1,5 @@
 using online.common;
-using common.x.debugging;
-using common.x.typeconversion;
 using common.x.tinyjson;
-using common.x.linq;
 
 using online.client.bootstrap;
 using online.common.services.accounts;

@@ -3,10 +3,7 @@ using System.Runtime.CompilerServices;
 
 using online.client.bootstrap;
 using online.common.services.dailyrewards;
-using common.x.types;
-using common.x.debugging;
 using common.x.systemex;
-using common.x.linq;
 
 using NL1 = common.x.tinyjson.NameLookup;
 using NM1 = common.x.tinyjson.NameMap;

@@ -6,11 +6,7 @@ using online.common.services.datastore2;
 using NVC = System.Collections.Specialized.NameValueCollection;
 using NL0 = common.x.tinyjson.NameLookup;
 
-using common.x.typeconversion;
-using common.x.types;
-using common.x.linq;
 using common.x.tinyjson;
-using common.x.debugging;
 
 using NM1 = common.x.tinyjson.NameMap;
 

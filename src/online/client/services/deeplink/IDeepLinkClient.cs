@@ -1,11 +1,7 @@
 using carnage.common;
 using online.client.bootstrap;
 
-using common.x.typeconversion;
-using common.x.debugging;
-using common.x.types;
 using common.x.tinyjson;
-using common.x.linq;
 
 using online.common.services.deeplink;
 

@@ -1,9 +1,6 @@
 using System;
 
-using common.x.debugging;
-using common.x.typeconversion;
 using common.x.tinyjson;
-using common.x.linq;
 
 using carnage.common;
 using online.client.bootstrap;
