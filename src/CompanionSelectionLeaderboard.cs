@@ -131,7 +131,7 @@ public class CompanionSelectionLeaderboard : MonoBehaviour
                     topNEntries.Add(new Pair<LeaderboardEntry, CompanionLeaderboardEntryState>() 
                     {
                         First = entry,
-                        Second = (CompanionLeaderboardEntryState.LocalPlayerEntry | missionModeState)
+                        Second = (CompanionLeaderboardEntryState.MeEntry | missionModeState)
                     });
                     localUserData = entry;
                 }
@@ -148,7 +148,7 @@ public class CompanionSelectionLeaderboard : MonoBehaviour
                     topNEntries.Add(new Pair<LeaderboardEntry, CompanionLeaderboardEntryState>() 
                     {
                         First = entry,
-                        Second = (CompanionLeaderboardEntryState.BasicPlayerEntry | missionModeState | companionUsedState)
+                        Second = (CompanionLeaderboardEntryState.TopNLeaderboardEntry | missionModeState | companionUsedState)
                     });
                 }
             }
@@ -178,7 +178,7 @@ public class CompanionSelectionLeaderboard : MonoBehaviour
                             id = filler.Next(Int32.MaxValue).ToString()
                         }
                     },
-                    Second = CompanionLeaderboardEntryState.EmptyPlayerEntry
+                    Second = CompanionLeaderboardEntryState.PlaceholderEntry
                 });
             }
             topNEntries[0].Second |= CompanionLeaderboardEntryState.GoldEntry;
@@ -251,7 +251,7 @@ public class CompanionSelectionLeaderboard : MonoBehaviour
                             id = filler.Next(Int32.MaxValue).ToString()
                         }
                     },
-                    Second = CompanionLeaderboardEntryState.EmptyPlayerEntry
+                    Second = CompanionLeaderboardEntryState.PlaceholderEntry
                 });
             }
             topNEntries[0].Second |= CompanionLeaderboardEntryState.GoldEntry;

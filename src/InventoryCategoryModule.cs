@@ -7,7 +7,7 @@ public class InventoryCategoryModule : ModuleContext
 {
     public void SetCategoryName(string nameID)
     {
-        LocaliseLabel label = GetLocaliseLabel("label_category");
+        LocaliseLabelNGUIHelpers label = GetLocaliseLabel("label_category");
 
         if (label != null)
         {

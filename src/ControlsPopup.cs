@@ -1,0 +1,6 @@
+/// <summary>
+/// Shows the control layout, from the options menu.
+/// </summary>
+public class ControlsPopup : UIScreen
+{
+}

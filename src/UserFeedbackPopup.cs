@@ -1,0 +1,6 @@
+/// <summary>
+/// Asks the player for feedback, from the options menu.
+/// </summary>
+public class UserFeedbackPopup : UIScreen
+{
+}

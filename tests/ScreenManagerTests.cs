@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+using TalviNia.Tags;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The screen stack: the scene's screen at the bottom, pushes and pops in order with their events,
+/// pops of screens below the top, overlays, dialogs, and parts bound by tag.
+/// </summary>
+public class ScreenManagerTests
+{
+    /// <summary>
+    /// A UI root as a scene builds it, with the scene's own screen under it, after its first frame.
+    /// </summary>
+    private static ScreenManager UIRoot<T>() where T : UIScreen
+    {
+        EngineLoop.Reset();
+        ScreenManager manager = new GameObject("UI Root").AddComponent<ScreenManager>();
+        GameObject sceneScreen = new GameObject(typeof(T).Name);
+        sceneScreen.transform.parent = manager.transform;
+        sceneScreen.AddComponent<T>();
+        EngineLoop.Frame();
+        return manager;
+    }
+
+    [Fact]
+    public void OptionsSubPopupIsPushedOverOptionsAndPoppingReturnsToIt()
+    {
+        ScreenManager manager = UIRoot<OptionsPopup>();
+        OptionsPopup options = (OptionsPopup)manager.GetTopScreen();
+        List<string> events = new List<string>();
+        manager.ScreenPushed += () => events.Add("pushed " + manager.GetTopScreen().name);
+        manager.ScreenPopped += screen => events.Add("popped " + screen.name);
+        EventDelegate.Add(options.OnLeft, () => events.Add("options left"));
+        EventDelegate.Add(options.OnReturned, () => events.Add("options returned"));
+
+        options.ControlsLayoutButtonClicked();
+        UIScreen controls = manager.GetTopScreen();
+        Assert.IsType<ControlsPopup>(controls);
+        Assert.Equal(new UIScreen[] { controls, options }, manager.GetScreenStack());
+
+        controls.PopMe();
+        EngineLoop.Frame();
+        Assert.Same(options, manager.GetTopScreen());
+        Assert.Equal(1, manager.ScreenCount());
+        Assert.True(controls == null);
+        Assert.Equal(new[] { "options left", "pushed ControlsPopup", "options returned", "popped ControlsPopup" }, events);
+    }
+
+    [Fact]
+    public void PoppingByTypeTakesThatScreenFromUnderTheTopAndIgnoresAbsentTypes()
+    {
+        ScreenManager manager = UIRoot<OptionsPopup>();
+        OptionsPopup options = (OptionsPopup)manager.GetTopScreen();
+        options.ControlsLayoutButtonClicked();
+        options.ScreenSizeButtonClicked();
+        UIScreen screenSize = manager.GetTopScreen();
+        bool returned = false;
+        EventDelegate.Add(screenSize.OnReturned, () => returned = true);
+
+        manager.PopScreen<UserFeedbackPopup>();
+        manager.PopScreen<ControlsPopup>();
+        Assert.Equal(new UIScreen[] { screenSize, options }, manager.GetScreenStack());
+        Assert.False(returned);
+
+        manager.PopAllScreens(false);
+        Assert.Equal(new UIScreen[] { options }, manager.GetScreenStack());
+    }
+
+    [Fact]
+    public void AnOverlayIsShownOnceAboveTheStackUntilHidden()
+    {
+        ScreenManager manager = UIRoot<OptionsPopup>();
+        UIScreen overlay = manager.ShowScreenOverlay<ServerCallInProgressOverlay>();
+        Assert.Same(overlay, manager.ShowScreenOverlay<ServerCallInProgressOverlay>());
+        Assert.Same(overlay, manager.GetScreenOverlay("ServerCallInProgressOverlay"));
+        Assert.Equal(1, manager.OverlayCount);
+        Assert.IsType<OptionsPopup>(manager.GetTopScreen());
+
+        manager.HideScreenOverlay<ServerCallInProgressOverlay>();
+        EngineLoop.Frame();
+        Assert.Equal(0, manager.OverlayCount);
+        Assert.True(overlay == null);
+    }
+
+    [Fact]
+    public void ADialogButtonRunsItsCallbackWhichPopsTheDialog()
+    {
+        ScreenManager manager = UIRoot<OptionsPopup>();
+        UIDialogScreen dialog = manager.PushScreen<UIDialogScreen>();
+        List<string> pressed = new List<string>();
+        dialog.Setup("Connection error", "Try again later", new UIDialogScreen.ButtonParams("OK", UIDialogScreen.OK_COLOR, () =>
+        {
+            pressed.Add("OK");
+            ScreenManager.Instance.PopScreen();
+        }));
+        Assert.Equal("Connection error", dialog.m_titleLabel.text);
+
+        UICamera.Notify(dialog.m_buttonGrid.transform.GetChild(0).gameObject, "OnClick", null);
+        Assert.Equal(new[] { "OK" }, pressed);
+        Assert.IsType<OptionsPopup>(manager.GetTopScreen());
+    }
+
+    [Fact]
+    public void TaggedFieldsAreFilledFromTheTaggedChild()
+    {
+        EngineLoop.Reset();
+        GameObject tile = new GameObject("tile");
+        GameObject description = new GameObject("text");
+        description.transform.parent = tile.transform;
+        description.AddComponent<RagTag>().tagID = "Description";
+        description.AddComponent<UILabel>().text = "A rusty blade";
+        tile.AddComponent<StoreItemWithDescription>();
+        tile.AddComponent<RagTagAssembler>();
+        string shown = null;
+        StoreItemWithDescription.onSelect += text => shown = text;
+
+        tile.GetComponent<StoreItemWithDescription>().ChangeDescription();
+        Assert.Equal("A rusty blade", shown);
+    }
+}
