@@ -13,7 +13,6 @@ using LucyResp;
 using GARLETORNet.Fabric;
 using GARLETORNet.Fabric.Room;
 using GARLETORNet.Lucy;
-    using Flurry;
 using Audio;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using TalviNia;
 using TalviNia.Tags;
-using ES2Types;
 
 public class GestureHandler
 {

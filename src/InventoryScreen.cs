@@ -9,7 +9,6 @@ using TalviNia.Store;
 using TalviNia.Tags;
 using Rules;
 using Audio;
-using Chronos;
 
 public class InventoryScreen : RagTagScreen {
 

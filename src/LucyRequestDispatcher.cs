@@ -110,7 +110,7 @@ public class LucyRequestDispatcher : Singleton<LucyRequestDispatcher>
                         eventMetaData.Add("Query String",(object)failedRequest.QueryString);
                     if (!string.IsNullOrEmpty(failedRequest.ServerResponse))
                         eventMetaData.Add("Server Response",(object)failedRequest.ServerResponse);
-                    LeanplumSDK.Leanplum.TrackEvent(eventName, 0.0, eventValue, eventMetaData);
+                    TalviNia.Analytics.LeanplumManager.Instance.TrackEvent(eventName, 0.0, eventValue, eventMetaData);
                     Utilities.GameLogicHelpers.LaunchResetAppScreen();
                 }
                 return false;

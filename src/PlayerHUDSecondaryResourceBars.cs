@@ -1,6 +1,5 @@
 using UnityEngine;
 using carnage.common.services.carnmatch;
-using EasyMobile;
 using TalviNia;
 
 /// <summary>

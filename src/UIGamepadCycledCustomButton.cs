@@ -1,7 +1,6 @@
 using System;
 using TalviNia;
 using Random = System.Random;
-using UI;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -34,10 +34,7 @@ namespace GooglePlayGames
     public interface TokenClient
     {
     }
-}
 
-namespace GooglePlayGames.Native.PInvoke
-{
     /// <summary>
     /// The native client's platform settings.
     /// </summary>

@@ -100,7 +100,7 @@ public abstract class UITweener : MonoBehaviour
         OnUpdate(animationCurve != null ? animationCurve.Evaluate(factor) : factor, isFinished);
     }
 
-    public void Play(bool forward)
+    public void Play(bool forward = true)
     {
         mDirection = forward ? 1f : -1f;
         enabled = true;
