@@ -197,8 +197,7 @@ public class CarnageOnlineManager : GameAccountManager
     void LoadFriendImages()
     {
 
-        // Collects ids of friends whose photo is not cached yet; the list is built but not passed
-        // on from here.
+        // Collects ids of friends whose photo is not cached yet and asks for their pictures.
         List<string> photosToLoad = new List<string>();
         for(int i = 0; i < FriendsList.Count; i++)
         {
@@ -207,6 +206,7 @@ public class CarnageOnlineManager : GameAccountManager
                 photosToLoad.Add(FriendsList[i].userInfo.id);
             }
         }
+        AccountsClient.DownloadImage(photosToLoad.ToArray()).WithSuccessHandler(SetUserImages).Execute();
     }
 
 
@@ -262,6 +262,7 @@ public class CarnageOnlineManager : GameAccountManager
         string[] neededUserProfileIds = { AccountsClient.loginResponse.user.id };
 
         localUserProfileloading = true;
+        AccountsClient.DownloadImage(neededUserProfileIds).WithSuccessHandler(SetUserImages).Execute();
 
         // A null meta gets the full set of defaults; UpdateLocalUserMetaData below needs these
         // level keys, since its indexer throws when a key is missing.
