@@ -188,7 +188,7 @@ public class UIToggle : UIWidgetContainer
             for (int i = 0; i < mList.Count; ++i)
             {
                 UIToggle other = mList[i];
-                if (other != this && other.group == group && other.value)
+                if (other != null && other != this && other.group == group && other.value)
                 {
                     other.Set(false);
                 }
