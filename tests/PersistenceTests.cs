@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using TalviNia;
+using UnityEngine;
+using Xunit;
+
+public class PersistenceTests
+{
+    [Fact]
+    public void SettingsDataSavedThroughPersistenceManagerLoadsBack()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "core-tests-" + Guid.NewGuid().ToString("N")));
+        EngineLoop.Reset();
+        PersistenceManager persistence = PersistenceManager.Create();
+        string path = persistence.GetPath() + "SettingsData.dat";
+
+        SettingsData saved = new SettingsData();
+        saved.firstSocialPrompted = true;
+        saved.SetAudioSetting("Music", false, 0.25f);
+        persistence.SaveObject(path, saved);
+
+        SettingsData loaded = new SettingsData();
+        Assert.True(persistence.LoadObject(path, loaded));
+        Assert.True(loaded.firstSocialPrompted);
+        SettingsData.AudioSettingData music = loaded.GetAudioSetting("Music", 1f);
+        Assert.False(music.enabled);
+        Assert.Equal(0.25f, music.volumePercent);
+    }
+}
