@@ -263,7 +263,7 @@ public class InfoPanel : MonoBehaviour
         // Below max level costs soft currency; at max level the button offers a max-power increase
         // paid in PvP currency.
         bool normalLevel = _currentItem.level != maxLevel;
-        var upgradeType = normalLevel ? GameConst.Currency.Soft : GameConst.Currency.PvPCurrency;
+        var upgradeType = normalLevel ? GameConst.Currency.Soft : GameConst.Currency.Social;
 
         if (normalLevel)
         {

@@ -568,9 +568,9 @@ public class InventoryScreen : RagTagScreen {
 
 	private void CompleteUpgrade(online.common.services.itemtx.ItemInstanceDTO itemInstance, GameConst.Price price, carnage.common.services.carnitemtx.UpgradeType upgradeType) {
 
-		// UPGRADE raises the level and re-equips the item so stats refresh. Any other type raises
+		// Level raises the level and re-equips the item so stats refresh. Any other type raises
 		// only the max level.
-		if(upgradeType == carnage.common.services.carnitemtx.UpgradeType.UPGRADE) {
+		if(upgradeType == carnage.common.services.carnitemtx.UpgradeType.Level) {
 			itemInstance.level++;
 			_aggregator.OnUpgradedWargear(itemInstance, price, upgradeType);
 			_inventoryPlayer.wargearManager.EquipWargear(itemInstance.GetWargear().name, itemInstance.level, itemInstance.GetMaxLevel(), itemInstance.GetAugmentors());

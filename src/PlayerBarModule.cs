@@ -198,12 +198,11 @@ public class PlayerBarModule : MonoBehaviour
 	}
 
 	/// <summary>
-	/// With no campaign focus, settings shows; when focused on the map, back shows. Other focus
-	/// values leave the buttons as they are.
+	/// With the focus on the HUD, settings shows; when focused on the map, back shows.
 	/// </summary>
 	private void HandleCampaignFocusChanged(object sender, OnCampaignMapFocusChanged args)
 	{
-		if (args.NewCampaignFocus == CampaignScreenContext.CampaignComponentFocus.None)
+		if (args.NewCampaignFocus == CampaignScreenContext.CampaignComponentFocus.CampaignFocusOnHUD)
 		{
 			m_backButton.gameObject.SetActive(false);
 			m_settingsButton.gameObject.SetActive(true);
