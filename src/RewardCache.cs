@@ -2,7 +2,6 @@ using UnityEngine;
 using Utilities;
 using System.Collections.Generic;
 
-
 public class RewardCache
 {
     Dictionary<RewardSource, System.Collections.Generic.List<Reward>> rewardCache
