@@ -3,12 +3,10 @@ using System;
 
 using TalviNia;
 using TalviNia.Patterns.Events;
-using TalviNia.Utilities;
 using Rules;
 using System.Xml.Serialization;
 using online.common.services;
 using online.common.services.invitation;
-using GameCommon;
 
 /// <summary>
 /// One row of the invite list; which buttons and labels show depends on the entry's display state,

@@ -4,12 +4,13 @@ using TalviNia.Store;
 namespace online.common.services.iap
 {
     /// <summary>
-    /// Starts the store: the catalogs to load.
+    /// Starts the store: the user on the platform's store, and the catalogs to load.
     /// </summary>
     [RhRoute("/iap/start", "POST")]
     [RhAuthenticated]
     public class StartIapSystemRequest
     {
+        public string platformUserId { get; set; }
         public string[] catalogNames { get; set; }
     }
 

@@ -1,0 +1,59 @@
+using System;
+using System.Linq;
+using online.common.services.accounts;
+using online.common.services.social;
+using PlatformSignIn;
+
+namespace BribeVo.Bento
+{
+    /// <summary>
+    /// One social platform the player can log in with. Login signs the player in on the platform
+    /// and links that identity to the game account on the server; onLoggedIn then tells its
+    /// listeners, with the wrapper and the platform's account id.
+    /// </summary>
+    public class BentoSocialWrapper
+    {
+        public static event Action<BentoSocialWrapper, string> onLoggedIn;
+
+        private readonly ExternalIdentityProvider m_provider;
+
+        public BentoSocialWrapper(ExternalIdentityProvider provider)
+        {
+            m_provider = provider;
+        }
+
+        public bool IsLoggedIn
+        {
+            get { return SignInService.IsSignedIn(m_provider.ToString()); }
+        }
+
+        /// <summary>
+        /// The player's friends on the platform.
+        /// </summary>
+        public ExternalIdentityLookup[] GetFriends()
+        {
+            return SignInService.GetFriendIds(m_provider.ToString()).Select(id => new ExternalIdentityLookup { provider = m_provider, id = id }).ToArray();
+        }
+
+        public void Login()
+        {
+            SignInService.SignIn(m_provider.ToString(), (signedIn, accountId, authToken) =>
+            {
+                if (!signedIn)
+                {
+                    return;
+                }
+                ExternalAuthentication[] externalAuthentications = { new ExternalAuthentication { provider = m_provider, externalUserId = accountId, authToken = authToken } };
+                GameAccountManager.Instance.AccountsClient.LinkExternalIdentity(null, externalAuthentications)
+                    .WithSuccessHandler(resp =>
+                    {
+                        if (onLoggedIn != null)
+                        {
+                            onLoggedIn(this, accountId);
+                        }
+                    })
+                    .Execute();
+            });
+        }
+    }
+}

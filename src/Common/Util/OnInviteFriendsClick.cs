@@ -1,0 +1,8 @@
+using System;
+
+namespace Common.Util
+{
+    public class OnInviteFriendsClick : EventArgs
+    {
+    }
+}
