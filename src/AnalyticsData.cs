@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using TalviNia;
 
 /// <summary>
@@ -26,9 +27,8 @@ public class AnalyticsData
             {
                 if (values.ContainsKey("levelAttemptCount"))
                 {
-                    // Each section assumes that key type; a mismatched type makes the cast return
-                    // null and the loop then throws.
-                    Dictionary<int, object> attempts = values["levelAttemptCount"] as Dictionary<int, object>;
+                    // Keys are saved as text, and each section reads them back as its key type.
+                    Dictionary<int, object> attempts = (values["levelAttemptCount"] as Dictionary<string, object>).ToDictionary(kvp => int.Parse(kvp.Key), kvp => kvp.Value);
                     foreach (KeyValuePair<int, object> kvp in attempts)
                     {
                         // Keys already in memory are kept, so loading merges into existing counts
@@ -43,7 +43,7 @@ public class AnalyticsData
                 }
                 if (values.ContainsKey("levelSuccessCount"))
                 {
-                    Dictionary<int, object> successes = values["levelSuccessCount"] as Dictionary<int, object>;
+                    Dictionary<int, object> successes = (values["levelSuccessCount"] as Dictionary<string, object>).ToDictionary(kvp => int.Parse(kvp.Key), kvp => kvp.Value);
                     foreach (KeyValuePair<int, object> kvp in successes)
                     {
                         if (!levelSuccessCount.ContainsKey(kvp.Key))
@@ -54,7 +54,7 @@ public class AnalyticsData
                 }
                 if (values.ContainsKey("fireteamPlayed"))
                 {
-                    Dictionary<long, object> played = values["fireteamPlayed"] as Dictionary<long, object>;
+                    Dictionary<long, object> played = (values["fireteamPlayed"] as Dictionary<string, object>).ToDictionary(kvp => long.Parse(kvp.Key), kvp => kvp.Value);
                     foreach (KeyValuePair<long, object> kvp in played)
                     {
                         if (!fireteamPlayed.ContainsKey(kvp.Key))
@@ -65,7 +65,7 @@ public class AnalyticsData
                 }
                 if (values.ContainsKey("fireteamCreated"))
                 {
-                    Dictionary<long, object> created = values["fireteamCreated"] as Dictionary<long, object>;
+                    Dictionary<long, object> created = (values["fireteamCreated"] as Dictionary<string, object>).ToDictionary(kvp => long.Parse(kvp.Key), kvp => kvp.Value);
                     foreach (KeyValuePair<long, object> kvp in created)
                     {
                         if (!fireteamCreated.ContainsKey(kvp.Key))
@@ -76,7 +76,7 @@ public class AnalyticsData
                 }
                 if (values.ContainsKey("fireteamSucceeded"))
                 {
-                    Dictionary<long, object> succeeded = values["fireteamSucceeded"] as Dictionary<long, object>;
+                    Dictionary<long, object> succeeded = (values["fireteamSucceeded"] as Dictionary<string, object>).ToDictionary(kvp => long.Parse(kvp.Key), kvp => kvp.Value);
                     foreach (KeyValuePair<long, object> kvp in succeeded)
                     {
                         if (!fireteamSucceeded.ContainsKey(kvp.Key))

@@ -1264,7 +1264,7 @@ public class LevelManager : Singleton<LevelManager>
 			countdownCappingChasingEnemies = delaybetweenCappingChasingEnemies;
 		}
 		else 
-			countdownCappingChasingEnemies -= Time.deltaTime;
+			countdownCappingChasingEnemies -= UnityEngine.Time.deltaTime;
 	}
 	#endregion
 
