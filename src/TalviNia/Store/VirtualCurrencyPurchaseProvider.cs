@@ -1,18 +1,13 @@
 using online.common;
-using online.common.services.common;
 using online.common.services.iap;
 using online.common.services.itemtx;
-using online.common.services.storeitemcatalog;
 using online.client;
 using online.client.bootstrap;
-using CalsafenUnity.Service;
 
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-
-using GARLETOREditor;
 
 namespace TalviNia.Store
 {
