@@ -1,18 +1,11 @@
 using TalviNia;
-using TalviNia.TrackingSystem;
 using GARLETOR;
-using GARLETORLobbies;
-using GARLETORNet;
 using Rules;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using carnage.common.services.carnmatch;
-using LucyResp;
-using GARLETORNet.Fabric;
-using GARLETORNet.Fabric.Room;
-using GARLETORNet.Lucy;
 using Audio;
 
 /// <summary>

@@ -6,7 +6,6 @@ using Random = UnityEngine.Random;
 using GARLETOR;
 using UnityEngine;
 using Rules;
-using RulesManagerExtensions;
 using Utilities;
 
 public class LevelManager : Singleton<LevelManager>

@@ -6,11 +6,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Utilities;
-using GARLETORModation;
-using PFR.Mods;
 using Rules;
 using GARLETOR;
-using StoreManagement;
 using online;
 using TalviNia;
 

@@ -75,10 +75,11 @@ namespace UnityEngine
         }
 
         /// <summary>Whether Unity serializes the field: public or [SerializeField], an instance
-        /// field, not [NonSerialized], not readonly or const.</summary>
+        /// field, not [NonSerialized], not readonly or const, not a delegate.</summary>
         public static bool IsSerialized(FieldInfo f)
         {
             return !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized
+                && !typeof(Delegate).IsAssignableFrom(f.FieldType)
                 && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
         }
 
