@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using online.client.bootstrap;
 using TalviNia;
-using GARLETORDebugging;
 
 public class LucyRequestDispatcher : Singleton<LucyRequestDispatcher>
 {
