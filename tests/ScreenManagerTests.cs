@@ -118,4 +118,23 @@ public class ScreenManagerTests
         tile.GetComponent<StoreItemWithDescription>().ChangeDescription();
         Assert.Equal("A rusty blade", shown);
     }
+
+    [Fact]
+    public void AModuleFindsItsHiddenPartsByName()
+    {
+        EngineLoop.Reset();
+        GameObject medals = new GameObject("medals");
+        GameObject row = new GameObject("row");
+        row.transform.parent = medals.transform;
+        GameObject silver = new GameObject("MEDAL_1");
+        silver.transform.parent = row.transform;
+        silver.AddComponent<UISprite>();
+        silver.SetActive(false);
+        MedalContainerModule module = medals.AddComponent<MedalContainerModule>();
+
+        module.SetMedalCompleted(1);
+        Assert.True(silver.activeSelf);
+        Assert.Same(silver, module.GetMedal(1));
+        Assert.Null(module.GetMedal(0));
+    }
 }
