@@ -1242,7 +1242,7 @@ public class CombatData : EntityComponent
 	/// base 1 with no modifier survives the first hit and dies on the second, credited to itself as
 	/// killer.
 	/// </summary>
-	public void InvokePenetration(GameObject target)
+	public void InvokePenetration()
 	{
 		int penetration = m_penetration + (int)rulesMixin.GetModifier(ModifierType.ProjectilePenetration);
 		

@@ -21,7 +21,7 @@ public class GameModeManager : Singleton<GameModeManager>
 		public List<WargearManager.WargearData> m_wargear;
 		public List<Type> m_components;
 
-        public PlayerSetting(string characterName, int level, List<WargearManager.WargearData> wargear, List<Type> components)
+        public PlayerSetting(string characterName, int level, List<WargearManager.WargearData> wargear, List<Type> components = null)
         {
             m_characterName = characterName;
             m_level = level;
