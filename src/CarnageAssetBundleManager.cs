@@ -1,5 +1,3 @@
-using GARLETORDebugNameSpace;
-using GARLETORWebRequestNameSpace;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -569,7 +567,12 @@ public class CarnageAssetBundleManager : Singleton<CarnageAssetBundleManager>
 
     private void SetRemoteBundlePath()
     {
-        if (online.client.bootstrap.EnvironmentTypes.ForThisBuild != online.client.bootstrap.EnvironmentType.Prod)
+        string cdnUrl = System.Environment.GetEnvironmentVariable("GAME_CDN_URL");
+        if (!string.IsNullOrEmpty(cdnUrl))
+        {
+            mAssetBundlePath = cdnUrl;
+        }
+        else if (online.client.bootstrap.EnvironmentTypes.ForThisBuild != online.client.bootstrap.EnvironmentType.Prod)
         {
             // dev url
             mAssetBundlePath = "https://cdn-dev.example/assetbundles/15/";
