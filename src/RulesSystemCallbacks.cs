@@ -21,7 +21,7 @@ You should be able to use the asset classes in Rules_Definition (Conditions, Sea
 All this stuff here is safe to ignore unless you are changing some major engine functionality. Or just curiosity really.
 
 */
-public class RulesSystemCallbacks : IGameCallbacks
+public partial class RulesSystemCallbacks : IGameCallbacks
 {
 
     public class ConditionCallbacks

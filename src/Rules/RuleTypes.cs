@@ -211,7 +211,7 @@ namespace Rules
       /// <summary>
       /// first flags the initial evaluation of a search. found is the ObjectList being built.
       /// </summary>
-      void Evaluate(Search search, object searchTarget, ObjectList found, bool first);
+      void Evaluate(Search search, object searchTarget, RulesSystemCallbacks.ObjectList found, bool first);
    }   
    
    /// <summary>
