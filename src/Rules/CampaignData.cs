@@ -77,8 +77,8 @@ namespace Rules
     }
 
     /// <summary>
-    /// A difficulty of a mission: a level offset, the gameplay modifiers it rolls, the rewards it
-    /// gives and the chances of elite enemies.
+    /// A difficulty of a mission: a level offset, its gameplay modifiers, the rewards it gives and
+    /// the chances of elite enemies.
     /// </summary>
     public class Challenge
     {
@@ -93,14 +93,21 @@ namespace Rules
         [XmlElement("data")]
         public KeyValueData data = new KeyValueData("challenge", "data");
 
+        [XmlElement("challengeGameplay")]
+        public List<ChallengeGameplay> gameplayList = new List<ChallengeGameplay>();
+
         /// <summary>
-        /// The gameplay modifiers rolled for a run of this challenge.
+        /// The gameplay modifiers of a run of this challenge: all of its own, or those rolled from
+        /// its gameplay loot (modifier names) when it has one.
         /// </summary>
         public List<ChallengeGameplay> GenerateGameplay(object target)
         {
             List<ChallengeGameplay> result = new List<ChallengeGameplay>();
             if (gameplay == null)
+            {
+                result.AddRange(gameplayList);
                 return result;
+            }
             List<string> names = gameplay.Execute(RulesManager.instance.callbacks.GetCurrentMissionLevel(), target);
             for (int i = 0; i < names.Count; i++)
             {
