@@ -47,7 +47,7 @@ public class BuySellModule : ModuleContext
 
         {
             // Turning the collider off stops clicks from reaching the button at all.
-            BoxCollider label = sellButton.GetComponent<BoxCollider>();
+            UnityEngine.BoxCollider label = sellButton.GetComponent<UnityEngine.BoxCollider>();
             if( label != null )
             {
                 if (canSell)

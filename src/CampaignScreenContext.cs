@@ -1439,7 +1439,7 @@ public class CampaignScreenContext :
         
         // The collider on the transition sprite catches taps while the fade runs;
         // SwapFloorsCompleted turns it off again.
-        BoxCollider mapCollider = m_MapTransitionSprite.gameObject.GetComponent<BoxCollider>();
+        UnityEngine.BoxCollider mapCollider = m_MapTransitionSprite.gameObject.GetComponent<UnityEngine.BoxCollider>();
         if (mapCollider != null)
         {
             mapCollider.enabled = true;
@@ -1540,7 +1540,7 @@ public class CampaignScreenContext :
         // stays behind the black overlay until it is fully covered.
         CampaignFloorManager.Instance.DestroyPrevious();
 
-        BoxCollider mapCollider = m_MapTransitionSprite.gameObject.GetComponent<BoxCollider>();
+        UnityEngine.BoxCollider mapCollider = m_MapTransitionSprite.gameObject.GetComponent<UnityEngine.BoxCollider>();
         if (mapCollider != null)
         {
             mapCollider.enabled = false;

@@ -489,13 +489,13 @@ public class CharacterManager : EntityComponent, TransitionListener
                 // not the full radius.
                 centerpoint += (transform.up * (m_collider as CharacterController).height * .5f);
             }
-            if (m_collider is CapsuleCollider)
+            if (m_collider is UnityEngine.CapsuleCollider)
             {
-                centerpoint += (transform.up * (m_collider as CapsuleCollider).height * .5f);
+                centerpoint += (transform.up * (m_collider as UnityEngine.CapsuleCollider).height * .5f);
             }
-            if (m_collider is SphereCollider)
+            if (m_collider is UnityEngine.SphereCollider)
             {
-                centerpoint += (transform.up * (m_collider as SphereCollider).radius * .5f);
+                centerpoint += (transform.up * (m_collider as UnityEngine.SphereCollider).radius * .5f);
             }
         }
 

@@ -8,7 +8,6 @@ using common.attrib;
 using online.common.services;
 using GARLETOR.Sharedify;
 using Rules;
-using Rules.GameModeRules;
 using Rules.StarRewards;
 using UnityEngine;
 

@@ -8,7 +8,6 @@ using Rules.StarRewards;
 
 using Audio;
 using TalviNia;
-using Rules.Stats.Modification;
 using Utilities;
 using carnage.common.services.players;
 

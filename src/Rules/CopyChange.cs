@@ -69,8 +69,7 @@ namespace Rules
 
             IList list = listField.GetValue(data) as IList;
             Type recordType = list.GetType().GetGenericArguments()[0];
-            MethodInfo getByName = typeof(RulesManager).GetMethod("GetByName").MakeGenericMethod(recordType);
-            NamedResource original = getByName.Invoke(RulesManager.instance, new object[] { source, true }) as NamedResource;
+            NamedResource original = RulesManager.instance.GetByName(source, recordType) as NamedResource;
             if (original == null)
                 return;
 
@@ -147,8 +146,7 @@ namespace Rules
         {
             if (!typeof(NamedResource).IsAssignableFrom(itemType))
                 return Parse(itemType, text);
-            MethodInfo getByName = typeof(RulesManager).GetMethod("GetByName").MakeGenericMethod(itemType);
-            return getByName.Invoke(RulesManager.instance, new object[] { text, true });
+            return RulesManager.instance.GetByName(text, itemType);
         }
 
         private static object Parse(Type type, string text)

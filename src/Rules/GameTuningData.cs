@@ -25,7 +25,7 @@ namespace Rules
         public float KickerGlobalScaleMultiplier = 1.0f;
         public string defaultAttributeTextColor = "FFFFFF";
         public bool showCampaignScreenGARLETORLogin;
-        public float dailyRewardRerollCost;
+        public int dailyRewardRerollCost;
         public double dailyRewardSecondsBetweenClaims;
 
         [XmlElement("dailyRewardLoot")]
@@ -142,10 +142,16 @@ namespace Rules
         public List<PerformanceStage> PerformaceStrata = new List<PerformanceStage>();
     }
 
+    /// <summary>
+    /// A stage of the performance bar: from Points up, scores are multiplied by ScoreMultiplier,
+    /// the bar drains DrainMultiplier times as fast, and sfx plays on reaching it.
+    /// </summary>
     public class PerformanceStage
     {
         public float Points;
         public int ScoreMultiplier = 1;
+        public float DrainMultiplier = 1.0f;
+        public string sfx = string.Empty;
     }
 
     public class InputData

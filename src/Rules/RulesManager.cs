@@ -69,6 +69,14 @@ namespace Rules
             return result;
         }
 
+        public object GetByName(string name, Type type)
+        {
+            object result = Find(type, Jenkins96.GetHash(name));
+            if (result == null)
+                callbacks.Error(string.Format("no {0} named {1}", type.Name, name));
+            return result;
+        }
+
         public T GetByID<T>(long id, bool errorIfMissing = true) where T : class
         {
             T result = Find<T>((int)id);
@@ -91,12 +99,15 @@ namespace Rules
 
         private T Find<T>(int id) where T : class
         {
+            return Find(typeof(T), id) as T;
+        }
+
+        private object Find(Type type, int id)
+        {
             Registry registry;
-            if (!registries.TryGetValue(typeof(T), out registry))
-                return null;
             object record;
-            if (registry.byID.TryGetValue(id, out record) || registry.inheritedByID.TryGetValue(id, out record))
-                return record as T;
+            if (registries.TryGetValue(type, out registry) && (registry.byID.TryGetValue(id, out record) || registry.inheritedByID.TryGetValue(id, out record)))
+                return record;
             return null;
         }
 

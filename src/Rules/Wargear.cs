@@ -20,7 +20,7 @@ namespace Rules
         public List<ModelData> modelDataList = new List<ModelData>();
 
         public float cashprice;
-        public float premiumprice;
+        public int premiumprice;
         public float socialprice;
         public float lootprice;
 
