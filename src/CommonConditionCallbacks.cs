@@ -44,13 +44,13 @@ public static class CommonConditionCallbacks
     }
 
     /// <summary>
-    /// The target's modifier named by the condition's data entry "modifier".
+    /// The target's modifier named by value (a ModifierType name).
     /// </summary>
     public class Modifier : IConditionCallback
     {
         public float Evaluate(Condition condition, object conditionTarget, object self, ref List<StatusInstance> foundStatus, RuleContext context)
         {
-            ModifierType type = (ModifierType)System.Enum.Parse(typeof(ModifierType), condition.datas.Get("modifier"));
+            ModifierType type = (ModifierType)System.Enum.Parse(typeof(ModifierType), condition.value);
             return RulesManager.instance.callbacks.GetRulesMixin(conditionTarget).GetModifier(type);
         }
     }

@@ -100,6 +100,7 @@ public partial class RulesSystemCallbacks : IGameCallbacks
             new CurrentCampaignChallengeIndex(),
             new CurrentCampaignMissionDifficulty(),
             new CurrentMissionDeathCount(),
+            new CarnageStateLevel(),
             new Currency()
         };
 
@@ -820,7 +821,7 @@ public partial class RulesSystemCallbacks : IGameCallbacks
                 RaycastHit raycastHit;
                 // Casts forward from 2 units ahead and 3 units up. Any hit within 10 units returns
                 // 1.
-                if (!Physics.Raycast(targetPosition + offset, targetGameObject.transform.forward, out raycastHit, 10.0f))
+                if (!Physics.Raycast(targetPosition + offset, targetGameObject.transform.forward, out raycastHit, 10.0f, mask))
 				{
                     returnValue = 0.0f;
 				}

@@ -171,13 +171,12 @@ namespace Audio
         }
 
         /// <summary>
-        /// Only sfxName is used. target, si and localAlters aren't passed on, so the sound plays at
-        /// this manager's position with no status or alters.
+        /// Plays the sound trigger of that name.
         /// </summary>
-        public void PlaySFX(string sfxName, Transform target, Rules.StatusInstance si, List<Rules.SoundAlter> localAlters)
+        public void PlaySFX(string sfxName, Transform target = null, Rules.StatusInstance si = null, List<Rules.SoundAlter> localAlters = null)
         {
             var trigger = Rules.RulesManager.Instance().GetByName<Rules.SFXTrigger>(sfxName, true);
-            PlaySFX(trigger, null, null, null);
+            PlaySFX(trigger, target, si, localAlters);
         }
 
         public class SFXQueueEntry
@@ -206,7 +205,7 @@ namespace Audio
         /// <summary>
         /// Defers playback to Update, which runs it only once an AudioController instance exists.
         /// </summary>
-        public void QueueSFX(Rules.SFXTrigger sfxTrigger, Transform target, Rules.StatusInstance si, List<Rules.SoundAlter> localAlters)
+        public void QueueSFX(Rules.SFXTrigger sfxTrigger, Transform target = null, Rules.StatusInstance si = null, List<Rules.SoundAlter> localAlters = null)
         {
             SFXQueueEntry f_entry = new SFXQueueEntry(sfxTrigger, target, si, localAlters);
             m_sfxQueue.Add(f_entry);
@@ -217,7 +216,7 @@ namespace Audio
         /// alters, status and kill-on-death. Returns null when the trigger has no sfx or the play
         /// fails.
         /// </summary>
-        public AudioObject PlaySFX(Rules.SFXTrigger sfxTrigger, Transform target, Rules.StatusInstance si, List<Rules.SoundAlter> localAlters)
+        public AudioObject PlaySFX(Rules.SFXTrigger sfxTrigger, Transform target = null, Rules.StatusInstance si = null, List<Rules.SoundAlter> localAlters = null)
         {
             AudioObject obj = null;
 
@@ -443,9 +442,7 @@ namespace Audio
             m_activeSoundAltersCount--;
             m_activeSoundAlters.Remove(alterInstance);
 
-            // Removes by Definition.tags, while ApplyGlobalSoundAlter registered under
-            // affectedTags. The instance only leaves the tag lists where the two sets overlap.
-            foreach (var t in alterInstance.Definition.tags)
+            foreach (var t in alterInstance.Definition.affectedTags)
             {
                 if (m_soundAltersByTags.ContainsKey(t))
                     m_soundAltersByTags[t].Remove(alterInstance);

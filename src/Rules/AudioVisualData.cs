@@ -96,7 +96,6 @@ namespace Rules
         public float delay;
         public float duration = -1.0f;
         public bool restoreAudio = true;
-        public Tags tags = new Tags();
 
         [XmlElement("affectedTag")]
         public List<string> affectedTags = new List<string>();

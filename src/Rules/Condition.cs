@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Xml.Serialization;
 using common.x;
 using TalviNia;
@@ -82,16 +81,19 @@ namespace Rules
 
     /// <summary>
     /// One test: the condition callback named by type gives a number for the object picked by
-    /// target (the rule's target unless SELF or another type), which is compared with value by
-    /// comparison; with no comparison any non-zero result passes. Conditions inside it must pass
-    /// too.
+    /// target (the rule's target unless SELF or another type), which comparison compares with
+    /// compareTo (RNG: from compareTo to compareToMax); with no comparison any non-zero result
+    /// passes. value is the callback's own parameter (a tag, a status name...). Conditions inside
+    /// it must pass too.
     /// </summary>
     public class Condition : ConditionList
     {
         public string type = string.Empty;
         public TargetType target;
-        public Comparison comparison;
         public string value = string.Empty;
+        public Comparison comparison;
+        public float compareTo;
+        public float compareToMax;
 
         [XmlElement("data")]
         public KeyValueData datas = new KeyValueData("condition", "data");
@@ -117,28 +119,17 @@ namespace Rules
                 found = new List<StatusInstance>();
             object conditionTarget = Rule.Pick(this.target, self, target, context != null ? context.statusInstance : null);
             float result = callback.Evaluate(this, conditionTarget, self, ref found, context);
-            if (comparison == Comparison.NONE)
-                return result != 0.0f;
-            if (comparison == Comparison.RNG)
-            {
-                string[] range = value.Split(',');
-                return result >= Number(range[0]) && result <= Number(range[range.Length - 1]);
-            }
-            float compared = Number(value);
             switch (comparison)
             {
-                case Comparison.GT: return result > compared;
-                case Comparison.LT: return result < compared;
-                case Comparison.EQ: return result == compared;
-                case Comparison.NE: return result != compared;
-                case Comparison.GTE: return result >= compared;
-                default: return result <= compared;
+                case Comparison.GT: return result > compareTo;
+                case Comparison.LT: return result < compareTo;
+                case Comparison.EQ: return result == compareTo;
+                case Comparison.NE: return result != compareTo;
+                case Comparison.GTE: return result >= compareTo;
+                case Comparison.LTE: return result <= compareTo;
+                case Comparison.RNG: return result >= compareTo && result <= compareToMax;
+                default: return result != 0.0f;
             }
-        }
-
-        private static float Number(string text)
-        {
-            return float.Parse(text.Trim(), CultureInfo.InvariantCulture);
         }
 
         protected override void GetRulesLocDescriptions(List<string> descriptions)
