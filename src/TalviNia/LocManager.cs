@@ -156,7 +156,29 @@ namespace TalviNia
 
         private bool ReadGameDataRecords()
         {
-            return false;
+            if (Rules.RulesManager.instance == null)
+            {
+                return false;
+            }
+            List<LocString> records = Rules.RulesManager.instance.GetAllOfType<LocString>();
+            if (records.Count < m_recordsRead)
+            {
+                m_recordsRead = 0;
+            }
+            if (records.Count == m_recordsRead)
+            {
+                return false;
+            }
+            for (int i = m_recordsRead; i < records.Count; i++)
+            {
+                LocString record = records[i];
+                if (record.id != null && record.text != null)
+                {
+                    Table(record.language == LanguageCode.None ? LanguageCode.EN : record.language)[record.id] = record.text;
+                }
+            }
+            m_recordsRead = records.Count;
+            return true;
         }
 
         private static void NotifyUpdate()
