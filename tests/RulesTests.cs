@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Rules;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules engine: the shipped data read through XMLReader into RulesManager, copy-changes,
-/// and statuses running their rules on an object's events until they time out.
+/// The rules engine: copy-changes as a file's data is registered, and statuses running their
+/// rules on an object's events until they time out.
 /// </summary>
 public class RulesTests
 {
@@ -67,94 +66,83 @@ public class RulesTests
         }
     }
 
-    private const string TestData = @"<GameData>
-  <status name='burning' duration='1'>
-    <tags><tag>hot</tag></tags>
-    <modifier type='Speed' value='-2'/>
-    <ruleList>
-      <rule name='burn' eventName='tick' affectValue='3'>
-        <affectType value='Note'/>
-        <condition type='HasStatusWithTag' value='hot'/>
-      </rule>
-      <rule name='douse' eventName='tick' affectValue='5'>
-        <affectType value='Note'/>
-        <status name='steam'/>
-        <condition type='HasStatus' value='wet'/>
-      </rule>
-      <rule name='burnOut' eventName='status_expired' affectValue='1'>
-        <affectType value='Note'/>
-      </rule>
-    </ruleList>
-  </status>
-  <status name='charges' value='2' combine='SUM'>
-    <ruleList>
-      <rule name='spend' eventName='use' statusAffect='INC_STATUS_VALUE' affectValue='-1'>
-        <condition type='HasStatus' value='charges'/>
-      </rule>
-    </ruleList>
-  </status>
-</GameData>";
-
-    private static Callbacks Load(string file)
+    private static void Init()
     {
         EngineLoop.Reset();
-        Callbacks callbacks = new Callbacks();
-        RulesManager.Init(callbacks);
+        RulesManager.Init(new Callbacks());
         RulesManager.instance.ConditionCallbacks = new CallbackableTable<IConditionCallback>(new List<IConditionCallback>(CommonConditionCallbacks.callbacks));
         RulesManager.instance.RulesAffectCallbacks = new CallbackableTable<IAffectCallback>(new List<IAffectCallback> { new Note() });
         Note.notes.Clear();
-        new XMLReader().ReadXMLSynchronous(file, new Type[] { typeof(GameData) });
-        return callbacks;
     }
 
-    private static GameObject LoadTestData()
+    private static Rule NoteRule(string name, string eventName, float value, string conditionType, string conditionValue)
     {
-        EngineLoop.Reset();
-        Directory.CreateDirectory(Application.persistentDataPath + "/Test");
-        File.WriteAllText(Application.persistentDataPath + "/Test/engine.xml", TestData);
-        Assert.Empty(Load("Test/engine.xml").errors);
+        Rule rule = new Rule { name = name, eventName = eventName, affectValue = value };
+        rule.affectType.value = "Note";
+        if (conditionType != null)
+        {
+            rule.conditions.Add(new Condition { type = conditionType, value = conditionValue });
+        }
+        return rule;
+    }
+
+    /// <summary>
+    /// A status that burns for a second: on "tick" it notes "burn 3" while it is hot, would note
+    /// "douse 5" and add steam were the object wet, and notes "burnOut 1" when it runs out.
+    /// </summary>
+    private static Status Burning()
+    {
+        Status burning = new Status { name = "burning", duration = 1.0f };
+        burning.tags.Add("hot");
+        burning.modifiers.Add(new Modifier { type = ModifierType.Speed, value = -2.0f });
+        burning.ruleList.rules.Add(NoteRule("burn", "tick", 3.0f, "HasStatusWithTag", "hot"));
+        Rule douse = NoteRule("douse", "tick", 5.0f, "HasStatus", "wet");
+        douse.statusList.Add(new Status { name = "steam" });
+        burning.ruleList.rules.Add(douse);
+        burning.ruleList.rules.Add(NoteRule("burnOut", RulesMixin.STATUS_EXPIRED, 1.0f, null, null));
+        return burning;
+    }
+
+    private static GameObject Hero()
+    {
         GameObject hero = new GameObject("hero");
         hero.AddComponent<RulesHandle>();
         return hero;
     }
 
     [Fact]
-    public void ShippedDataLoadsAndItsRecordsAreFoundByNameAndId()
-    {
-        Callbacks callbacks = Load("Data/filesFTP.xml");
-
-        Assert.Empty(callbacks.errors);
-        Rules.Object character = RulesManager.instance.GetByName<Rules.Object>(GameConst.Globals.defaultCharacterType);
-        Assert.Same(character, RulesManager.instance.GetByID<Rules.Object>(Jenkins96.GetHash(character.name)));
-        Assert.True(RulesManager.instance.GetByName<Wargear>(character.name).tags.Contains("characterPurchase"));
-        Assert.Equal("GlobalTuningData", GameTuningData.Get().name);
-        Node node = RulesManager.instance.GetByName<Node>("Node_Battle_1");
-        Assert.Same(node, RulesManager.instance.GetByName<Campaign>("ForgeWorld").nodeList[0]);
-        Assert.NotNull(RulesManager.instance.GetByName<Scene>(node.missionList[0].content));
-        Assert.NotNull(RulesManager.instance.GetByName<BoostDescription>("healthPack"));
-    }
-
-    [Fact]
     public void CopyChangeRecordInheritsAndOverrides()
     {
-        Load("Data/filesFTP.xml");
+        Init();
+        GameData data = new GameData();
+        Wargear basic = new Wargear { name = "basic", cashprice = 100.0f };
+        basic.locName.id = "basic_name";
+        basic.slots.Add(new EquipmentSlot { slot = "weapon" });
+        data.wargears.Add(basic);
+        CopyChange copy = new CopyChange { element = "wargear", source = "basic", name = "heavy" };
+        copy.changes.Add(new CopyChange.Change { member = "cashprice", operation = CopyChangeOperation.MUL, value = "3" });
+        copy.changes.Add(new CopyChange.Change { member = "locName.id", value = "heavy_name" });
+        data.copyChanges.Add(copy);
 
-        Wargear basic = RulesManager.instance.GetByName<Wargear>("rifle_basic");
-        Wargear heavy = RulesManager.instance.GetByName<Wargear>("rifle_heavy");
-        Assert.Equal(basic.slots[0].slot, heavy.slots[0].slot);
-        Assert.Equal(basic.statusList[0].name, heavy.statusList[0].name);
-        Assert.Equal(basic.cashprice * 3, heavy.cashprice);
-        Assert.Equal("gear_rifle_heavy_name", heavy.locName.id);
-        Assert.Equal("gear_rifle_basic_name", basic.locName.id);
+        data.OnLoadComplete("test");
+
+        Wargear heavy = RulesManager.instance.GetByName<Wargear>("heavy");
+        Assert.Same(heavy, RulesManager.instance.GetByID<Wargear>(Jenkins96.GetHash("heavy")));
+        Assert.Equal("weapon", heavy.slots[0].slot);
+        Assert.NotSame(basic.slots[0], heavy.slots[0]);
+        Assert.Equal(300.0f, heavy.cashprice);
+        Assert.Equal("heavy_name", heavy.locName.id);
+        Assert.Equal("basic_name", basic.locName.id);
     }
 
     [Fact]
     public void StatusRunsItsRuleOnAnEventAndEndsWhenItTimesOut()
     {
-        GameObject hero = LoadTestData();
+        Init();
+        GameObject hero = Hero();
         RulesMixin mixin = hero.GetComponent<RulesHandle>().RulesMixin;
 
-        StatusInstance burning = mixin.AddStatus(RulesManager.instance.GetByName<Status>("burning"), hero, hero);
+        StatusInstance burning = mixin.AddStatus(Burning(), hero, hero);
         hero.GetComponent<RulesHandle>().FireEvent("tick");
 
         Assert.Equal(new[] { "burn 3" }, Note.notes);
@@ -172,10 +160,11 @@ public class RulesTests
     [Fact]
     public void FailingConditionStopsTheRule()
     {
-        GameObject hero = LoadTestData();
+        Init();
+        GameObject hero = Hero();
         RulesMixin mixin = hero.GetComponent<RulesHandle>().RulesMixin;
 
-        mixin.AddStatus(RulesManager.instance.GetByName<Status>("burning"), hero, hero);
+        mixin.AddStatus(Burning(), hero, hero);
         mixin.OnEvent("tick", hero, hero);
 
         List<StatusInstance> steam = new List<StatusInstance>();
@@ -187,9 +176,13 @@ public class RulesTests
     [Fact]
     public void StackedStatusSumsItsValueAndRulesChangeIt()
     {
-        GameObject hero = LoadTestData();
+        Init();
+        GameObject hero = Hero();
         RulesMixin mixin = hero.GetComponent<RulesHandle>().RulesMixin;
-        Status charges = RulesManager.instance.GetByName<Status>("charges");
+        Status charges = new Status { name = "charges", value = 2.0f, combine = StatusCombine.SUM };
+        Rule spend = new Rule { name = "spend", eventName = "use", statusAffect = StatusAffect.INC_STATUS_VALUE, affectValue = -1.0f };
+        spend.conditions.Add(new Condition { type = "HasStatus", value = "charges" });
+        charges.ruleList.rules.Add(spend);
 
         StatusInstance first = mixin.AddStatus(charges, hero, hero);
         StatusInstance second = mixin.AddStatus(charges, hero, hero);

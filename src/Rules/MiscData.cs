@@ -29,11 +29,12 @@ namespace Rules
     }
 
     /// <summary>
-    /// Binds a touch control event to a gameplay action (a GameplayAction name).
+    /// Binds a touch control event (its ControlEvents number) to a gameplay action (a
+    /// GameplayAction name).
     /// </summary>
     public class InputMapping : NamedResource
     {
-        public ControlEvents controlEvent;
+        public int controlEvent;
         public string gameplayAction = string.Empty;
         public string requiredInputObject = string.Empty;
     }
