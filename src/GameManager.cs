@@ -92,6 +92,20 @@ public class GameManager : Singleton<GameManager>
         GameSpeed = postSpeed;
     }
 
+    /// <summary>
+    /// The value scaled for the level by the game data's progression graph; unchanged when the
+    /// data has no such graph.
+    /// </summary>
+    public float ProgressionScale(float value, int level, GameObject target = null)
+    {
+        Graph graph = RulesManager.Instance().GetByName<Graph>(Globals.progressionGraphName, false);
+        if (graph == null)
+        {
+            return value;
+        }
+        return value * graph.Evaluate(level, target);
+    }
+
     public void RegisterInterface(string name, object implementation)
     {
         m_interfaces[name] = implementation;
