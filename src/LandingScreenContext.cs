@@ -1,6 +1,5 @@
 using TalviNia;
 using TalviNia.Analytics;
-using TalviNia.LitJson;
 using Rules;
 using System;
 using System.Collections;

@@ -1,6 +1,5 @@
 
 using TalviNia;
-using GARLETORDebugging;
 
 using System;
 using System.Collections;
@@ -9,7 +8,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Rules;
 using online.client.bootstrap;
-using ItemsAndVault;
 using Utilities;
 using common.x;
 

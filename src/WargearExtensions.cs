@@ -1,4 +1,3 @@
-using GARLETOR.Sharedify;
 using TalviNia;
 using Rules;
 using UnityEngine;

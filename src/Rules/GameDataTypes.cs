@@ -163,5 +163,8 @@ namespace Rules
         
 		[XmlElement("gameMode"), NoCopyChange]
         public List<GameMode> gameModeList = new List<GameMode>();
+
+		[XmlElement("eventData"), NoCopyChange]
+		public List<CarnageEventData> eventDataList = new List<CarnageEventData>();
     }
 }
