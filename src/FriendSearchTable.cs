@@ -9,7 +9,7 @@ public class FriendSearchTable : SingleSelectionContainer<UserInfo, FriendEntryS
     public UnityEngine.GameObject m_InertEntryPrefab;
     public UnityEngine.GameObject m_SearchProgressPrefab;
 
-    SearchTableState m_FriendSearchTableState = SearchTableState.NotSearching;
+    SearchTableState m_FriendSearchTableState = SearchTableState.ShowingDefaultResults;
     List<UnityEngine.GameObject> m_InertEntries = new List<UnityEngine.GameObject>();
 
     public SearchTableState FriendSearchTableState
@@ -51,7 +51,7 @@ public class FriendSearchTable : SingleSelectionContainer<UserInfo, FriendEntryS
     {
         base.UpdateDisplayFromData();
 
-        if (FriendSearchTableState == SearchTableState.NotSearching)
+        if (FriendSearchTableState == SearchTableState.ShowingDefaultResults)
         {
             // Don't Show Anything.
         }
