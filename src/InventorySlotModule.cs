@@ -1,4 +1,3 @@
-using carnage.client.unity;
 using carnage.common.services.players;
 using TalviNia;
 using TalviNia.Tags;

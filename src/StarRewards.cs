@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Rules.StarRewards;
 using UnityEngine;
 using Rules;
