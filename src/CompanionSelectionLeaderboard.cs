@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using online.common.services;
 using online.common.services.leaderboards;
-using Toolbox;
 
 /// <summary>
 /// Shows up to three friend leaderboard rows for the current mission, padded with empty rows, then

@@ -7,6 +7,10 @@ using UnityEngine;
 /// </summary>
 public class ModuleContext : MonoBehaviour
 {
+    public virtual void Awake()
+    {
+    }
+
     public GameObject GetElement(string elementName, bool recursive = false)
     {
         Transform element = recursive ? FindDescendant(transform, elementName) : transform.Find(elementName);

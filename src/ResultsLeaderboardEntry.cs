@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using TalviNia;
-using TalviNia.Utilities;
 using online.common.services;
 
 /// <summary>
