@@ -116,7 +116,7 @@ public class CarnageLeanplum : MonoBehaviour
         {
             foreach (FireteamMissionDTO fireteam in CarnageOnlineManager.Instance.Client.FireteamClient.activeFireteams)
             {
-                int fireteamTotalProgress = fireteam.GetTotalProgress();
+                long fireteamTotalProgress = fireteam.GetTotalProgress();
                 // The ContainsKey guard, backed by the saved data, makes "Fire Team Completed"
                 // fire once per fireteam ID, however often fireteam updates refresh attributes.
                 // The entry only outlives the session once AppClose exports the saved data.

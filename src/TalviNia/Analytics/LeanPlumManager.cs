@@ -359,7 +359,7 @@ public sealed class LeanplumManager : Singleton<LeanplumManager>, IAnalyticsProv
     /// <summary>
     /// Parameters here are passed without truncation, unlike TrackEvent.
     /// </summary>
-    public void AdvanceTo(string state, string info, IDictionary<string, object> parameters)
+    public void AdvanceTo(string state, string info = null, IDictionary<string, object> parameters = null)
     {
         if (initialized)
         {
