@@ -137,4 +137,34 @@ public class ScreenManagerTests
         Assert.Same(silver, module.GetMedal(1));
         Assert.Null(module.GetMedal(0));
     }
+
+    /// <summary>
+    /// A panel with a tagged button, as the inventory's panels have.
+    /// </summary>
+    private class SellPanel : MonoBehaviour
+    {
+        public int sold;
+
+        [RagTagButton("sell")]
+        public void OnSellButtonClicked()
+        {
+            sold++;
+        }
+    }
+
+    [Fact]
+    public void ATaggedButtonRunsItsMethodWhenClicked()
+    {
+        EngineLoop.Reset();
+        GameObject panel = new GameObject("panel");
+        GameObject button = new GameObject("SellButton");
+        button.transform.parent = panel.transform;
+        button.AddComponent<RagTag>().tagID = "sell";
+        SellPanel sellPanel = panel.AddComponent<SellPanel>();
+        panel.AddComponent<RagTagAssembler>();
+        EngineLoop.Frame();
+
+        UICamera.Notify(button, "OnClick", null);
+        Assert.Equal(1, sellPanel.sold);
+    }
 }
