@@ -102,8 +102,8 @@ public class ScreenManager : MonoBehaviour
 
     public T PushScreenIfNotOnTop<T>() where T : UIScreen
     {
-        T top = GetTopScreen() as T;
-        return top != null ? top : PushScreen<T>();
+        UIScreen top = GetTopScreen();
+        return top != null && top.GetType() == typeof(T) ? (T)top : PushScreen<T>();
     }
 
     /// <summary>
@@ -118,11 +118,12 @@ public class ScreenManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Pops the topmost screen of type T wherever it stands; does nothing when none is pushed.
+    /// Pops the topmost screen of type T (that very type) wherever it stands; does nothing when
+    /// none is pushed.
     /// </summary>
     public void PopScreen<T>() where T : UIScreen
     {
-        UIScreen screen = m_screenStack.Find(s => s is T);
+        UIScreen screen = m_screenStack.Find(s => s.GetType() == typeof(T));
         if (screen != null)
         {
             Pop(screen);
@@ -158,7 +159,7 @@ public class ScreenManager : MonoBehaviour
     /// </summary>
     public void PopAllScreensAbove<T>(bool inclusive) where T : UIScreen
     {
-        UIScreen screen = m_screenStack.Find(s => s is T);
+        UIScreen screen = m_screenStack.Find(s => s.GetType() == typeof(T));
         if (screen != null)
         {
             while (m_screenStack[0] != screen)
@@ -195,7 +196,7 @@ public class ScreenManager : MonoBehaviour
     /// </summary>
     public T ShowScreenOverlay<T>() where T : UIScreen
     {
-        T overlay = (T)m_overlays.Find(s => s is T);
+        T overlay = (T)m_overlays.Find(s => s.GetType() == typeof(T));
         return overlay != null ? overlay : (T)ShowOverlay(CreateScreen(typeof(T).Name, typeof(T), null));
     }
 
@@ -210,7 +211,7 @@ public class ScreenManager : MonoBehaviour
 
     public void HideScreenOverlay<T>() where T : UIScreen
     {
-        UIScreen overlay = m_overlays.Find(s => s is T);
+        UIScreen overlay = m_overlays.Find(s => s.GetType() == typeof(T));
         if (overlay != null)
         {
             m_overlays.Remove(overlay);
