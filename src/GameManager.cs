@@ -12,7 +12,7 @@ using UnityEngine;
 /// game speed, scales values by level with the progression graph, and keeps interfaces other
 /// systems register by name.
 /// </summary>
-public class GameManager : Singleton<GameManager>
+public partial class GameManager : Singleton<GameManager>
 {
     public DebugSettings m_debug = new DebugSettings();
 
@@ -33,7 +33,6 @@ public class GameManager : Singleton<GameManager>
     public event Action ClearSavedData;
 
     private string m_nextSceneName;
-    private Stack<string> m_sceneHistory = new Stack<string>();
     private float m_gameSpeed = 1f;
     private Dictionary<string, object> m_interfaces = new Dictionary<string, object>();
 
