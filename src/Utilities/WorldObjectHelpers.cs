@@ -6,7 +6,7 @@ namespace Utilities
     /// Places things between the world and the screen: where a world position shows on the UI,
     /// and whether it is at an edge of, or inside, the gameplay camera's view.
     /// </summary>
-    public static class WorldObjectHelpers
+    public static partial class WorldObjectHelpers
     {
         /// <summary>
         /// The position in the UI camera's space over which the world position shows.
