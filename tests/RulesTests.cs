@@ -5,54 +5,54 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
+/// The game's callbacks as far as these tests need them: a game object's rules state is its
+/// RulesHandle's, and errors are kept.
+/// </summary>
+internal class RulesTestCallbacks : IGameCallbacks
+{
+    public List<string> errors = new List<string>();
+    public string GetLocalizedStringByLocID(string locID) { return locID; }
+    public string GetDebugName(object target) { return string.Empty; }
+    public object GetGameObjectByName(object source, string name) { return null; }
+    public void Log(string s) { }
+    public void Error(string s) { errors.Add(s); }
+    public string GetDisplayNumber(float number) { return number.ToString(); }
+    public float GetPower(object target) { return 0.0f; }
+    public float GetCurrentHealth(object target) { return 0.0f; }
+    public float GetMaxHealth(object target) { return 0.0f; }
+    public int GetLevel(object target) { return 0; }
+    public int GetCurrentMissionLevel() { return 1; }
+    public int GetCurrentGuildLevel() { return 0; }
+    public int GetPremiumLevel() { return 0; }
+    public int GetNumberAquired(object target, string name) { return 0; }
+    public int GetAverageWargearLevel(object target) { return 0; }
+    public bool DoesContainerHaveSpace(object target, string containerName) { return true; }
+    public string GetObjectName(object target) { return string.Empty; }
+    public bool IsMissionComplete(object target, string name) { return false; }
+    public bool IsUnlocked(string targetName, object target) { return false; }
+    public object GetInstanceController(object target) { return null; }
+    public object FindChildWithName(object obj, string name) { return null; }
+    public object GetCreator(object target) { return null; }
+    public Rules.Object GetObjectDefinition(object target) { return null; }
+    public void ReuseCommonNode(CommonSceneNode node) { }
+    public int GetTickCount() { return 0; }
+    public void TriggerAffect(object source, object target, float value, RuleContext context, Rule rule) { }
+    public object SpawnObject(object source, object target, float value, RuleContext context, Rule rule, Rules.Object spawnObject) { return null; }
+    public void OnStartCall(int callID, object contextData) { }
+    public void OnEndCall(int callID, bool isTickEvent) { }
+    public RulesMixin GetRulesMixin(object gameObject) { return ((GameObject)gameObject).GetComponent<RulesHandle>().RulesMixin; }
+    public void OnStatusAdded(RulesMixin rm, StatusInstance si) { }
+    public void OnStatusRemoved(RulesMixin rm, StatusInstance si) { }
+    public void OnStatusUpdated(RulesMixin rm, StatusInstance si) { }
+    public void OnStatusRestored(RulesMixin rm, StatusInstance si) { }
+}
+
+/// <summary>
 /// The rules engine: copy-changes as a file's data is registered, and statuses running their
 /// rules on an object's events until they time out.
 /// </summary>
 public class RulesTests
 {
-    /// <summary>
-    /// The game's callbacks as far as these tests need them: a game object's rules state is its
-    /// RulesHandle's, and errors are kept.
-    /// </summary>
-    private class Callbacks : IGameCallbacks
-    {
-        public List<string> errors = new List<string>();
-        public string GetLocalizedStringByLocID(string locID) { return locID; }
-        public string GetDebugName(object target) { return string.Empty; }
-        public object GetGameObjectByName(object source, string name) { return null; }
-        public void Log(string s) { }
-        public void Error(string s) { errors.Add(s); }
-        public string GetDisplayNumber(float number) { return number.ToString(); }
-        public float GetPower(object target) { return 0.0f; }
-        public float GetCurrentHealth(object target) { return 0.0f; }
-        public float GetMaxHealth(object target) { return 0.0f; }
-        public int GetLevel(object target) { return 0; }
-        public int GetCurrentMissionLevel() { return 1; }
-        public int GetCurrentGuildLevel() { return 0; }
-        public int GetPremiumLevel() { return 0; }
-        public int GetNumberAquired(object target, string name) { return 0; }
-        public int GetAverageWargearLevel(object target) { return 0; }
-        public bool DoesContainerHaveSpace(object target, string containerName) { return true; }
-        public string GetObjectName(object target) { return string.Empty; }
-        public bool IsMissionComplete(object target, string name) { return false; }
-        public bool IsUnlocked(string targetName, object target) { return false; }
-        public object GetInstanceController(object target) { return null; }
-        public object FindChildWithName(object obj, string name) { return null; }
-        public object GetCreator(object target) { return null; }
-        public Rules.Object GetObjectDefinition(object target) { return null; }
-        public void ReuseCommonNode(CommonSceneNode node) { }
-        public int GetTickCount() { return 0; }
-        public void TriggerAffect(object source, object target, float value, RuleContext context, Rule rule) { }
-        public object SpawnObject(object source, object target, float value, RuleContext context, Rule rule, Rules.Object spawnObject) { return null; }
-        public void OnStartCall(int callID, object contextData) { }
-        public void OnEndCall(int callID, bool isTickEvent) { }
-        public RulesMixin GetRulesMixin(object gameObject) { return ((GameObject)gameObject).GetComponent<RulesHandle>().RulesMixin; }
-        public void OnStatusAdded(RulesMixin rm, StatusInstance si) { }
-        public void OnStatusRemoved(RulesMixin rm, StatusInstance si) { }
-        public void OnStatusUpdated(RulesMixin rm, StatusInstance si) { }
-        public void OnStatusRestored(RulesMixin rm, StatusInstance si) { }
-    }
-
     /// <summary>
     /// An affect that writes down the rules that ran it.
     /// </summary>
@@ -69,7 +69,7 @@ public class RulesTests
     private static void Init()
     {
         EngineLoop.Reset();
-        RulesManager.Init(new Callbacks());
+        RulesManager.Init(new RulesTestCallbacks());
         RulesManager.instance.ConditionCallbacks = new CallbackableTable<IConditionCallback>(new List<IConditionCallback>(CommonConditionCallbacks.callbacks));
         RulesManager.instance.RulesAffectCallbacks = new CallbackableTable<IAffectCallback>(new List<IAffectCallback> { new Note() });
         Note.notes.Clear();
