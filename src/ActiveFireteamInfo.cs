@@ -89,7 +89,7 @@ public class ActiveFireteamInfo : MonoBehaviour
 
         Quest missionQuest = dto.GetFireteamQuest(out questDescription,out minimumGoal,out progressResult);
 
-        int progress = missionQuest.GetProgress(Singleton<MatchEventRecorder>.Instance.GetEndOfMatchReport());
+        int progress = missionQuest.GetProgress(Singleton<MatchEventRecorder>.Instance.GetEndOfMatchReport(), GameManager.Instance.SessionData.InventoryPlayerObject.go);
         MissionObjective.text = questDescription;
         MissionResult.text = progress + " " + progressResult;
 

@@ -528,7 +528,7 @@ public class CampaignScreenContext :
                             if (obj == null)
                                 continue;
                             var nodeButton = obj.GetComponent<NodeButton>();
-                            nodeButton.SetComplete();
+                            nodeButton.SetComplete(null);
                         }
                     }
 

@@ -231,7 +231,7 @@ public class InfoPanel : MonoBehaviour
         _characterAttributes.SetActive(false);
         _itemAttributes.SetActive(true);
 
-        _itemIcon.Setup(rules: wargear.desc);
+        _itemIcon.Setup(wargear.desc);
         _itemName.color = RarityFrameColors.Instance.GetNameColor(wargear.desc.rarity);
         _itemName.text = LocManager.Instance.GetLocString(wargear.desc.locName.id);
         _itemSlotType.text = wargear.desc.GetRarityLevelText() + " - " + wargear.desc.GetSlotLocString() + " - " + wargear.desc.GetArchetypeLocString();

@@ -63,7 +63,7 @@ public class InventoryItemModule : MonoBehaviour
         Item = item;
         currentSlot = slot;
 
-        _itemIcon.Setup(rules: item.GetWargear());
+        _itemIcon.Setup(item.GetWargear());
     }
 
     public void ChangeSlot(InventorySlotModule slot)

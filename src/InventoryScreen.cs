@@ -576,7 +576,7 @@ public class InventoryScreen : RagTagScreen {
 			_inventoryPlayer.wargearManager.EquipWargear(itemInstance.GetWargear().name, itemInstance.level, itemInstance.GetMaxLevel(), itemInstance.GetAugmentors());
 			PopulateCharacterAttributes();
 		} else {
-			itemInstance.IncrementMaxLevel();
+			itemInstance.IncrementMaxLevel(1);
 			_aggregator.OnUpgradedMaxLevelItem(itemInstance, price, upgradeType);
 		}
 		

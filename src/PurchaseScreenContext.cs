@@ -203,7 +203,7 @@ public partial class PurchaseScreenContext : RagTagScreen, TransitionListener
 	private void PurchaseResultsPopup(string title, string description, string extrainfo, string icon)
 	{
 		// Popup is built with OK and Cancel buttons and uses the given icon.
-		PopupInfo popInfo = new PopupInfo("purchase_results", title, description, extrainfo, 100, 100, false, false, true, -1, -1, string.Empty, "loc_id", PopupInfo.ButtonsEnabled.OK_CANCEL, icon, null, null,null,null, null, -1);
+		PopupInfo popInfo = new PopupInfo("purchase_results", title, description, extrainfo, 100, 100, false, false, true, -1, -1, string.Empty, "loc_id", PopupInfo.ButtonsEnabled.OK_CANCEL, icon, null, null,null,null, -1);
 		Popup popup = ScreenManager.Instance.PushScreen("PurchaseResultsPopup") as Popup;
 		popup.SetPopupInfo(popInfo);
 	}

@@ -234,7 +234,7 @@ namespace Rules
     /// </summary>
     public class QuestData
     {
-        public float reRollCost;
+        public int reRollCost;
         public string reRollCurrency = "Soft";
     }
 
