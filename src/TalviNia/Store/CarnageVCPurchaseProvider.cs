@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using online.common;
 using online.common.services.itemtx;
 using UnityEngine;
 using Rules;
