@@ -72,7 +72,8 @@ public class SessionData
 	}
 
 	/// <summary>
-	/// Only loads the rarity frame colours; if the prefab is missing, rarityColors stays null.
+	/// Loads the rarity frame colours (if the prefab is missing, rarityColors stays null) and
+	/// sets up the inventory model of the active character.
 	/// </summary>
 	public void Initialize ()
 	{
@@ -80,6 +81,7 @@ public class SessionData
 		GameObject gameObject = (GameObject)Resources.Load("Prefabs/RarityFrameColors");
 		if (gameObject != (UnityEngine.Object)null)
 			this.rarityColors = gameObject.GetComponent<RarityFrameColors>();
+		this.SetInventoryPlayer(activeCharacterName);
 	}
 
 	/// <summary>
