@@ -12,9 +12,12 @@ using UnityEngine;
 /// game speed, scales values by level with the progression graph, and keeps interfaces other
 /// systems register by name.
 /// </summary>
-public partial class GameManager : Singleton<GameManager>
+public class GameManager : Singleton<GameManager>
 {
+    public SessionData SessionData = new SessionData();
+    public SavedData SavedData = new SavedData();
     public DebugSettings m_debug = new DebugSettings();
+    public RewardCache rewardCache = new RewardCache();
 
     /// <summary>
     /// The screen wipe shown while scenes change; it carries the TransitionMonitor.
@@ -33,6 +36,7 @@ public partial class GameManager : Singleton<GameManager>
     public event Action ClearSavedData;
 
     private string m_nextSceneName;
+    private Stack<string> m_sceneHistory = new Stack<string>();
     private float m_gameSpeed = 1f;
     private Dictionary<string, object> m_interfaces = new Dictionary<string, object>();
 
@@ -73,6 +77,46 @@ public partial class GameManager : Singleton<GameManager>
     }
 
     /// <summary>
+    /// Changes to the scene; ignored while another change is under way. The change is heavy (it
+    /// goes through the transition screen and reloads assets) when forceHeavy is set, when the
+    /// scene left or entered is a heavy one, or when a scene heavy into itself is entered again.
+    /// </summary>
+    public void TransitionScene(string sceneName, bool forceHeavy)
+    {
+        if (Transition(sceneName, forceHeavy))
+        {
+            m_sceneHistory.Push(lastSceneName);
+        }
+    }
+
+    public void TransitionToPreviousScene()
+    {
+        if (m_sceneHistory.Count > 0 && Transition(m_sceneHistory.Peek(), false))
+        {
+            m_sceneHistory.Pop();
+        }
+    }
+
+    private bool Transition(string sceneName, bool forceHeavy)
+    {
+        TransitionManager transitionManager = Singleton<TransitionManager>.Instance;
+        if (transitionManager.IsTransitioning)
+        {
+            return false;
+        }
+
+        string currentSceneName = GetNextSceneName();
+        bool heavy = forceHeavy
+            || SceneNames.HEAVY_SCENES.Contains(currentSceneName)
+            || SceneNames.HEAVY_SCENES.Contains(sceneName)
+            || (sceneName == currentSceneName && SceneNames.HEAVY_INTO_SELF_SCENES.Contains(sceneName));
+        lastSceneName = currentSceneName;
+        m_nextSceneName = sceneName;
+        transitionManager.Transition(currentSceneName, sceneName, heavy);
+        return true;
+    }
+
+    /// <summary>
     /// Sets the game speed for duration seconds of real time, then sets it to postSpeed.
     /// </summary>
     public void ExecuteGameSpeedEvent(float speed, float duration, float postSpeed = 1f)
@@ -103,6 +147,40 @@ public partial class GameManager : Singleton<GameManager>
             return value;
         }
         return value * graph.Evaluate(level, target);
+    }
+
+    /// <summary>
+    /// Takes in rewards the server has granted: reports each to analytics under the source, and
+    /// has the player bar show the new balances.
+    /// </summary>
+    public void UpdateClientRewards(IEnumerable<Reward> rewards, string source)
+    {
+        if (rewards == null)
+        {
+            return;
+        }
+        foreach (Reward reward in rewards)
+        {
+            NamedResource resource = reward.GetNamedResource();
+            CarnageLeanplum.RewardEvent(reward, reward.type.ToString(), resource != null ? resource.name : string.Empty, source);
+        }
+        Singleton<EventBus>.Instance.Send(new RefreshPlayerBarEventArgs() { AnimateChange = true });
+    }
+
+    public void UpdateClientRewards(Reward reward, string source)
+    {
+        UpdateClientRewards(new Reward[] { reward }, source);
+    }
+
+    /// <summary>
+    /// Writes the saved data that has changed.
+    /// </summary>
+    public void Save()
+    {
+        SavedData.SaveCampaignData();
+        SavedData.SaveSettingsData();
+        SavedData.SaveFireteamLocalData();
+        SavedData.StoredTransactionData.AttemptSave();
     }
 
     public void RegisterInterface(string name, object implementation)

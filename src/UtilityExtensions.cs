@@ -1,9 +1,12 @@
+using System.Linq;
 using carnage.common.services.players;
+using common.x;
 using online.common.services.itemtx;
 using Rules;
 
 /// <summary>
-/// Reads game records out of the player's item instances.
+/// Reads game records out of the player's item instances: a wargear item's augmentors and its
+/// wargear instance, and an item's tags.
 /// </summary>
 public static class UtilityExtensions
 {
@@ -24,10 +27,24 @@ public static class UtilityExtensions
             ItemInstanceDTO augmentorItem = augmentorItemId == null ? null : CarnageOnlineManager.Instance.Client.GetItemInstanceDTOFromId((long)augmentorItemId);
             if (augmentorItem != null)
             {
-                Augmentor desc = RulesManager.Instance().GetByID<Augmentor>(CarnTxUtil.GetAugmentorId(augmentorItem.itemDef_id));
-                augmentors[i] = new AugmentorInstance(desc, augmentorItem.level);
+                augmentors[i] = augmentorItem.CreateAugmentorInstance();
             }
         }
         return augmentors;
+    }
+
+    public static WargearInstance CreateWargearInstance(this ItemInstanceDTO item)
+    {
+        return new WargearInstance(item.GetWargear(), item.level, item.GetMaxLevel(), item.GetAugmentors());
+    }
+
+    /// <summary>
+    /// The item's tags as an item slot lists the tags it takes: the Jenkins96 hash of each tag of
+    /// the item's wargear (none for other items).
+    /// </summary>
+    public static XHashSet<long> GetTags(this ItemInstanceDTO item)
+    {
+        Wargear wargear = item.GetWargear();
+        return wargear == null ? new XHashSet<long>() : new XHashSet<long>(wargear.tags.Select(tag => (long)Jenkins96.GetHash(tag)));
     }
 }
