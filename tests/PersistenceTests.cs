@@ -11,18 +11,17 @@ public class PersistenceTests
     {
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "core-tests-" + Guid.NewGuid().ToString("N")));
         EngineLoop.Reset();
-        PersistenceManager persistence = PersistenceManager.Create();
-        string path = persistence.GetPath() + "SettingsData.dat";
+        PersistenceManager.Create();
+        SavedData saved = new SavedData();
+        saved.Initialize();
+        saved.settingsData.firstSocialPrompted = true;
+        saved.settingsData.SetAudioSetting("Music", false, 0.25f);
+        saved.SaveSettingsData();
 
-        SettingsData saved = new SettingsData();
-        saved.firstSocialPrompted = true;
-        saved.SetAudioSetting("Music", false, 0.25f);
-        persistence.SaveObject(path, saved);
-
-        SettingsData loaded = new SettingsData();
-        Assert.True(persistence.LoadObject(path, loaded));
-        Assert.True(loaded.firstSocialPrompted);
-        SettingsData.AudioSettingData music = loaded.GetAudioSetting("Music", 1f);
+        SavedData loaded = new SavedData();
+        loaded.Initialize();
+        Assert.True(loaded.settingsData.firstSocialPrompted);
+        SettingsData.AudioSettingData music = loaded.settingsData.GetAudioSetting("Music", 1f);
         Assert.False(music.enabled);
         Assert.Equal(0.25f, music.volumePercent);
     }
