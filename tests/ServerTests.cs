@@ -1,0 +1,189 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using carnage.client;
+using carnage.common.services.carnitemtx;
+using carnage.common.services.carnmatch;
+using carnage.common.services.players;
+using online.client.bootstrap;
+using online.common.services.itemtx;
+using online.common.services.matches;
+using online.common.services.productkey;
+using Rules;
+using Server;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The game's online client, made and logged in as the game makes it (CarnageOnlineManager with
+/// GAME_SERVER_URL), against the backend stand-in on loopback, with the shipped game data read.
+/// </summary>
+public class ServerTests : IDisposable
+{
+    readonly GameServer server;
+    readonly CarnageClient client;
+
+    public ServerTests()
+    {
+        EngineLoop.Reset();
+        PlayerPrefs.DeleteAll();
+        Singleton<AssetManager>.Create();
+        Singleton<CarnageAssetBundleManager>.Create();
+        RulesManager.Init(new RulesTestCallbacks());
+        new XMLReader().ReadXMLSynchronous("Data/filesFTP.xml", new Type[] { typeof(GameData) });
+        server = new GameServer(0).Start();
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
+        CarnageOnlineManager online = CarnageOnlineManager.Create();
+        online.Initialize();
+        bool healthy = false;
+        online.CheckServerHealth(() => healthy = true, reason => { });
+        RunUntil(() => healthy);
+        string userId = null;
+        online.onLogin += (id, switched) => userId = id;
+        online.Login(null, null);
+        RunUntil(() => userId != null);
+        client = online.Client;
+        Answer(client.PlayerClient.Start(TalviNia.Store.IAPManager.getStartIapSystemRequest(null, new[] { "supplyCaches" })));
+    }
+
+    public void Dispose()
+    {
+        server.Stop();
+    }
+
+    static void RunUntil(Func<bool> done)
+    {
+        Stopwatch watch = Stopwatch.StartNew();
+        while (!done())
+        {
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(20), "no answer from the server");
+            EngineLoop.Frame();
+            System.Threading.Thread.Sleep(1);
+        }
+    }
+
+    static T Answer<T>(IServiceRequest<T> request)
+    {
+        IRequestHandle<T> handle = request.Execute();
+        RunUntil(() => !handle.MoveNext());
+        Assert.True(handle.RequestInfo.Outcome == RequestOutcome.Success, handle.RequestInfo.ServerResponse);
+        return handle.Response;
+    }
+
+    int Silver
+    {
+        get { return client.GetCurrencyCount(GameConst.Currency.Soft); }
+    }
+
+    /// <summary>
+    /// Plays the first node's mission on its first challenge and wins it with a silver pickup.
+    /// </summary>
+    CarnReportMatchResponse WinMatch(int pickedUpSilver, int stars)
+    {
+        Node node = RulesManager.instance.GetByName<Campaign>("ForgeWorld").nodeList[0];
+        CarnStartMatchResponse start = Answer(client.MatchesClient.StartMatch(node.id, node.map, "campaign", 0, new System.Collections.Generic.Dictionary<string, string>()));
+        Assert.Equal(CarnMatchResponseStatus.Success, start.status);
+        LevelProgress progress = new LevelProgress { levelID = node.id };
+        progress.SetStarForIndex(0, stars);
+        CarnEndOfMatchReport report = new CarnEndOfMatchReport
+        {
+            nodeId = node.id,
+            missionCompleted = true,
+            levelPickups = new System.Collections.Generic.List<LevelPickup> { new LevelPickup { type = "Currency", value = pickedUpSilver, quantity = 1 } }
+        };
+        return Answer(client.MatchesClient.ReportMatchOutcome(client.UserId, progress, MatchOutcome.Win, 500, report, null, null, false, node.missionList[0].name));
+    }
+
+    [Fact]
+    public void LoginThenPlayerStartGivesANewPlayerItsCharacterAndItems()
+    {
+        Assert.True(client.IsNewPlayer);
+        Assert.Equal(GameConst.Globals.defaultCharacterType, client.ActiveCharacterName);
+        Assert.Equal(GameTuningData.Get().campaignStamina.initialStamina, client.GetActiveCharacterStaminaQuantity());
+        Assert.Equal(GameTuningData.Get().GetMaxInventorySize(), client.GetActiveCharacterInventorySize());
+        Assert.Equal(0, Silver);
+        Assert.All(client.ItemTxClient.userItemInstanceCache.Keys, id => Assert.True(id >= 10000));
+        Assert.NotEmpty(client.ActiveCharacter.storeItems);
+    }
+
+    [Fact]
+    public void AWonMatchKeepsTheLevelProgressAndPaysItsSilverAndRewards()
+    {
+        CarnReportMatchResponse report = WinMatch(40, 2);
+
+        Assert.Equal(2, client.ActiveCharacter.levelProgress.Single().GetStarsForChallengeIndex(0));
+        Assert.Equal(40 + report.rewards.Where(x => x.type == RewardType.SILVER).Sum(x => (int)x.CalculateValue()), Silver);
+        Assert.NotEmpty(report.rewards);
+        Answer(client.PlayerClient.Start(null));
+        Assert.Equal(2, client.ActiveCharacter.levelProgress.Single().GetStarsForChallengeIndex(0));
+    }
+
+    [Fact]
+    public void AnInventoryUpdateBuysAndMovesWargearAndASalePaysSilver()
+    {
+        WinMatch(1000, 1);
+        Character character = client.ActiveCharacter;
+        Wargear rifle = RulesManager.instance.GetByName<Wargear>("rifle_basic");
+        long rifleDef = CarnTxUtil.GetWargearTxId(rifle.id);
+        int level = character.storeItems.First(x => x.itemDefId == rifleDef).meta.startLvl;
+        long inventory = client.ActiveCharacterInventorySlotId;
+        int silver = Silver;
+
+        Answer(client.PlayerClient.UpdateInventoryState(new CarnUpdateInventoryStateRequest
+        {
+            commands = new System.Collections.Generic.List<InventoryCommandDTO>
+            {
+                new InventoryCommandDTO { commandType = InventoryCommandDTO.CommandType.buy, itemDefId = rifleDef, itemSlotId = inventory, itemSlotSequence = 0, currencyType = GameConst.Currency.Soft },
+                new InventoryCommandDTO { commandType = InventoryCommandDTO.CommandType.move, itemDefId = rifleDef, itemSlotId = inventory, itemSlotSequence = 0, moveToSlotId = client.GetItemSlotDTO("weapon").id }
+            }
+        }));
+        ItemInstanceDTO equipped = client.GetActiveCharacterEquippedItems().Single();
+        Assert.Equal(rifleDef, equipped.itemDef_id);
+        Assert.Empty(client.GetActiveCharacterInventoryItems());
+        Assert.Equal(silver - ItemLogic.GenerateItemPrice(level, rifle, GameConst.Currency.Soft).Amount, Silver);
+
+        silver = Silver;
+        Answer(client.PlayerClient.UpdateInventoryState(new CarnUpdateInventoryStateRequest
+        {
+            commands = new System.Collections.Generic.List<InventoryCommandDTO>
+            {
+                new InventoryCommandDTO { commandType = InventoryCommandDTO.CommandType.sell, itemDefId = rifleDef, itemSlotId = equipped.itemSlot_id.Value, itemPreviewInstanceId = equipped.id }
+            }
+        }));
+        Assert.Empty(client.GetActiveCharacterEquippedItems());
+        Assert.Equal(silver + ItemLogic.GenerateItemSellPrice(level, GameConst.Currency.Soft, rifle), Silver);
+    }
+
+    [Fact]
+    public void ARewardBoughtWithTooLittleCurrencyIsRefused()
+    {
+        int items = client.ItemTxClient.userItemInstanceCache.Count;
+
+        BuyRewardResponse resp = Answer(client.PlayerClient.BuyReward(RulesManager.instance.GetByName<Wargear>("rifle_basic").id));
+
+        Assert.False(string.IsNullOrEmpty(resp.errorMessage));
+        Assert.Empty(resp.rewards);
+        Assert.Equal(items, client.ItemTxClient.userItemInstanceCache.Count);
+    }
+
+    [Fact]
+    public void ADailyRewardClaimedTwiceInADayIsRefused()
+    {
+        Assert.Equal(ClaimDailyRewardResult.Success, Answer(client.PlayerClient.ClaimDailyReward()).result);
+        int silver = Silver;
+
+        ClaimDailyRewardResponse again = Answer(client.PlayerClient.ClaimDailyReward());
+
+        Assert.Equal(ClaimDailyRewardResult.Failure_CannotClaimDailyRewardYet, again.result);
+        Assert.Equal(1, client.ActiveCharacter.dailyRewardStreak);
+        Assert.Equal(silver, Silver);
+    }
+
+    [Fact]
+    public void AProductKeyIsRefused()
+    {
+        CarnRedeemProductKeyResponse resp = Answer(client.PlayerClient.CarnRedeemProductKey("ABCDE-FGHIJ-KLMNO-PQRST-UVWXY"));
+
+        Assert.Equal(RedeemProductKeyResponse.Result.Failure_KeyUnknown, resp.keyResp.result);
+    }
+}
