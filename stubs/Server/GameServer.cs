@@ -358,7 +358,7 @@ namespace Server
             {
                 return new LoginResponse { result = LoginResponse.Result.FailureInvalidAccountSecret };
             }
-            Account user = new Account { id = NextId(), secret = req.accountSecret, displayName = req.displayName, deviceId = call.request.Headers[Headers.XHttpDeviceUniqueIdentifier] };
+            Account user = new Account { id = NextId(), secret = req.accountSecret, displayName = req.displayName };
             accounts[user.id] = user;
             return LoggedIn(user);
         }

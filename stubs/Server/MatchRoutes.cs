@@ -91,18 +91,19 @@ namespace Server
                     return new CarnStartMatchResponse { status = CarnMatchResponseStatus.FireteamJoinFailure, txOuput = tx.Outputs() };
                 }
             }
-            CollectStamina(user, tx, c);
+            Tx regen = NewTx(user);
+            CollectStamina(user, regen, c);
             int cost = node.costs.Where(x => x.key == "Stamina").Sum(x => int.Parse(x.value));
             if (!tx.Add(CarnTxUtil.GetCharacterStaminaId(c.characterType), -cost, CarnTxUtil.GetCharacterResourceSlotId(c.characterType)))
             {
-                return new CarnStartMatchResponse { status = CarnMatchResponseStatus.StaminaFailure, txOuput = tx.Outputs() };
+                return new CarnStartMatchResponse { status = CarnMatchResponseStatus.StaminaFailure, txOuput = Tx.Output(new[] { regen, tx }) };
             }
             if (fireteam != null)
             {
                 JoinFireteam(fireteam, user, c);
             }
             user.match = new MatchState { id = NextId(), node = node, challengeIndex = req.challengeIndex, map = req.map, meta = meta };
-            return new CarnStartMatchResponse { matchId = user.match.id.ToString(), status = CarnMatchResponseStatus.Success, txOuput = tx.Outputs() };
+            return new CarnStartMatchResponse { matchId = user.match.id.ToString(), status = CarnMatchResponseStatus.Success, txOuput = Tx.Output(new[] { regen, tx }) };
         }
 
         /// <summary>

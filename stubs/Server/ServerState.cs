@@ -23,7 +23,6 @@ namespace Server
         public string secret;
         public string salt = string.Empty;
         public string displayName;
-        public string deviceId;
         public string imageData;
         public string achievements;
         public Dictionary<string, string> meta;

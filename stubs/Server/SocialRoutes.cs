@@ -41,7 +41,11 @@ namespace Server
             On<RelationGetAllTypeRequest>((call, req) => new RelationGetAllTypeResponse { relations = Relations(call.user, req.relationType_id) });
             On<InvitationGetRequest>((call, req) => new InvitationGetResponse { invites = Invitations(call.user) });
             On<InvitationSendRequest>(SendInvitation);
-            On<InvitationCancelRequest>((call, req) => SetInvitation(call.user, req.id, InvitationStatus.Cancelled));
+            On<InvitationCancelRequest>((call, req) =>
+            {
+                InvitationSetStatusResponse resp = SetInvitation(call.user, req.id, InvitationStatus.Cancelled);
+                return new InvitationCancelResponse { status = resp.status, invitation = resp.invitation };
+            });
             On<InvitationSetStatusRequest>((call, req) => SetInvitation(call.user, req.id, req.status));
             On<StartGiftingSystemRequest>((call, req) => Gifting(call.user));
             On<RefreshGiftingSystemRequest>((call, req) => Gifting(call.user));
@@ -178,7 +182,7 @@ namespace Server
         /// The sender cancels a pending invitation, the invited user accepts or rejects it; an
         /// accepted invitation makes the relation of its type both ways.
         /// </summary>
-        object SetInvitation(Account user, long id, InvitationStatus status)
+        InvitationSetStatusResponse SetInvitation(Account user, long id, InvitationStatus status)
         {
             InvitationDTO invitation = invitations.FirstOrDefault(x => x.id == id);
             bool allowed = invitation != null && (status == InvitationStatus.Cancelled ? invitation.src_user.id : invitation.dest_user.id) == user.id.ToString()
@@ -306,7 +310,7 @@ namespace Server
                     new LeaderboardDTO
                     {
                         matchType = req.matchType,
-                        entries = places.Skip(req.userIds == null ? start : 0).Take(limit).Select(i => new LeaderboardEntry
+                        entries = places.Skip(start).Take(limit).Select(i => new LeaderboardEntry
                         {
                             userInfo = Info(ranked[i].Key),
                             rank = i + 1,
@@ -367,7 +371,7 @@ namespace Server
             foreach (VCPurchaseRequest request in req.requests ?? new VCPurchaseRequest[0])
             {
                 Wargear wargear = RulesManager.instance.GetByName<Wargear>(request.productId, false);
-                PurchaseItem item = wargear == null ? null : StartIap(new StartIapSystemRequest { catalogNames = wargear.tags.ToArray() }).purchaseItems.FirstOrDefault();
+                PurchaseItem item = wargear == null ? null : StartIap(new StartIapSystemRequest { catalogNames = wargear.tags.ToArray() }).purchaseItems.FirstOrDefault(x => x.name == wargear.name);
                 Tx tx = item == null ? NewTx(call.user) : RunTx(call.user, item.itemTx_id);
                 tx.refused |= item == null;
                 results.Add(new VCVerifyPurchaseResult { result = tx.refused ? "ITEMTX_FAILED" : "SUCCESS", itemTxOutput = tx.Outputs(), PurchaseItemTxDTO = item });
