@@ -1,0 +1,71 @@
+using UnityEngine;
+
+/// <summary>
+/// The scenes start-up goes through, built as their scene files would hold them: each has a UI
+/// root with its screen manager and camera, and its own objects with the game's components.
+/// </summary>
+static class Scenes
+{
+    public static void Register()
+    {
+        EngineLoop.RegisterScene("0. gameloader", BuildGameLoader);
+        EngineLoop.RegisterScene("transition_screen", () => UIRoot().AddScreen<TransitionScreenContext>("TransitionScreen"));
+        EngineLoop.RegisterScene("LandingScreen", () => UIRoot().AddScreen<LandingScreenContext>("LandingScreen"));
+
+        // The prefabs start-up instantiates, as their assets would carry them: the front end's
+        // sounds (the landing screen's music), and the entity template, whose description adds
+        // the rest of an entity's components from its definition.
+        AudioItem landingMusic = new AudioItem { Name = "music_landing" };
+        ((GameObject)Resources.Load("Prefabs/AudioController_FE")).AddComponent<AudioController>().AudioCategories =
+            new[] { new AudioCategory { Name = "Music", AudioItems = new[] { landingMusic } } };
+        ((GameObject)Resources.Load("ObjectTemplate")).AddComponent<ObjectDescription>();
+    }
+
+    /// <summary>
+    /// The first scene: the game manager with its transition wipe (kept across scenes; the wipe
+    /// waits inactive for the game data), and the game loader with its loading screen and the
+    /// loading bar under the UI root. The wipe and the loading screen are the objects the engine
+    /// gave their fields, dressed as the scene has them.
+    /// </summary>
+    private static void BuildGameLoader()
+    {
+        GameManager gameManager = new GameObject("GameManager").AddComponent<GameManager>();
+        GameObject wipe = gameManager.TransitionWipe;
+        Child(wipe, "WipeCamera").AddComponent<Camera>();
+        Child(wipe, "WipeAnimation").AddComponent<Animation>();
+        TransitionMonitor monitor = wipe.AddComponent<TransitionMonitor>();
+        monitor.m_loadingScreen.SetActive(false);
+        monitor.m_lowMemoryWarningMessage.SetActive(false);
+        monitor.m_noConnectionWarningMessage.SetActive(false);
+        wipe.SetActive(false);
+
+        GameLoader loader = new GameObject("GameLoader").AddComponent<GameLoader>();
+        loader.loadingScreen.transform.parent = UIRoot().transform;
+        loader.loadingScreen.gameObject.AddComponent<GameLoadingProgressBar>();
+    }
+
+    /// <summary>
+    /// A UI root with its screen manager; the manager's camera is the object the engine gave
+    /// that field.
+    /// </summary>
+    private static ScreenManager UIRoot()
+    {
+        GameObject root = new GameObject("UI Root");
+        root.AddComponent<UIRoot>();
+        ScreenManager screenManager = root.AddComponent<ScreenManager>();
+        screenManager.MainUICamera.gameObject.AddComponent<Camera>();
+        return screenManager;
+    }
+
+    private static void AddScreen<T>(this ScreenManager screenManager, string name) where T : UIScreen
+    {
+        Child(screenManager.gameObject, name).AddComponent<T>();
+    }
+
+    private static GameObject Child(GameObject parent, string name)
+    {
+        GameObject child = new GameObject(name);
+        child.transform.parent = parent.transform;
+        return child;
+    }
+}
