@@ -169,7 +169,14 @@ namespace Server
                 {
                     return; // closed by Stop
                 }
-                Answer(context);
+                try
+                {
+                    Answer(context);
+                }
+                catch (Exception)
+                {
+                    // closed by Stop while answering
+                }
             }
         }
 
