@@ -10,7 +10,7 @@ static class Scenes
     {
         EngineLoop.RegisterScene("0. gameloader", BuildGameLoader);
         EngineLoop.RegisterScene("transition_screen", () => UIRoot().AddScreen<TransitionScreenContext>("TransitionScreen"));
-        EngineLoop.RegisterScene("LandingScreen", () => UIRoot().AddScreen<LandingScreenContext>("LandingScreen"));
+        EngineLoop.RegisterScene("LandingScreen", BuildLandingScreen);
 
         // The prefabs start-up instantiates, as their assets would carry them: the front end's
         // sounds (the landing screen's music), and the entity template, whose description adds
@@ -57,9 +57,18 @@ static class Scenes
         return screenManager;
     }
 
-    private static void AddScreen<T>(this ScreenManager screenManager, string name) where T : UIScreen
+    /// <summary>
+    /// The landing screen, whose Play button logs the player in to the game.
+    /// </summary>
+    private static void BuildLandingScreen()
     {
-        Child(screenManager.gameObject, name).AddComponent<T>();
+        LandingScreenContext landing = UIRoot().AddScreen<LandingScreenContext>("LandingScreen");
+        EventDelegate.Set(landing.PlayButton.AddComponent<UIButton>().onClick, landing.LocalLoginCallback);
+    }
+
+    private static T AddScreen<T>(this ScreenManager screenManager, string name) where T : UIScreen
+    {
+        return Child(screenManager.gameObject, name).AddComponent<T>();
     }
 
     private static GameObject Child(GameObject parent, string name)
