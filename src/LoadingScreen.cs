@@ -19,6 +19,7 @@ public class LoadingScreen : MonoBehaviour
     public float backgroundSeconds = 4f;
 
     private bool m_loading;
+    private int m_phase;
     private bool m_splashPushed;
     private float m_phaseProgress;
 
@@ -42,17 +43,21 @@ public class LoadingScreen : MonoBehaviour
     public void StartLoading(AsyncLoadingJob[] jobs, Action onComplete, GameLoader loader, bool cycleBackgrounds)
     {
         m_loading = true;
+        m_phase++;
         m_phaseProgress = 0f;
         if (cycleBackgrounds && loadingBackgrounds.Length > 0)
         {
-            loader.StartCoroutine(CycleBackgrounds());
+            loader.StartCoroutine(CycleBackgrounds(m_phase));
         }
         loader.StartCoroutine(RunJobs(jobs, onComplete, loader));
     }
 
-    private IEnumerator CycleBackgrounds()
+    /// <summary>
+    /// Cycles until the phase it was started for is over.
+    /// </summary>
+    private IEnumerator CycleBackgrounds(int phase)
     {
-        for (int shown = 0; m_loading; shown = (shown + 1) % loadingBackgrounds.Length)
+        for (int shown = 0; m_loading && m_phase == phase; shown = (shown + 1) % loadingBackgrounds.Length)
         {
             for (int i = 0; i < loadingBackgrounds.Length; i++)
             {
