@@ -272,9 +272,15 @@ namespace Rules
         public float restXPmultiplier = 1.0f;
     }
 
+    /// <summary>
+    /// PvP tuning, and the battle types the PvP screens find by name.
+    /// </summary>
     public class PvPData
     {
         public int defaultOpponentToShow;
+
+        [XmlElement("battleType")]
+        public List<PvPBattleType> battleTypes = new List<PvPBattleType>();
     }
 
     /// <summary>
