@@ -46,6 +46,15 @@ namespace TalviNia
             s_onUpdate -= onUpdate;
         }
 
+        /// <summary>
+        /// The labels registered with this manager go with it, so a later manager starts with none
+        /// (a label destroyed after the manager could not deregister).
+        /// </summary>
+        private void OnDestroy()
+        {
+            s_onUpdate = null;
+        }
+
         public void SelectLanguage(LanguageCode language)
         {
             m_language = language;
