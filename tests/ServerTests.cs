@@ -62,7 +62,7 @@ public class ServerTests : IDisposable
         }
     }
 
-    static T Answer<T>(IServiceRequest<T> request)
+    internal static T Answer<T>(IServiceRequest<T> request)
     {
         IRequestHandle<T> handle = request.Execute();
         RunUntil(() => !handle.MoveNext());
@@ -78,7 +78,7 @@ public class ServerTests : IDisposable
     /// <summary>
     /// Plays the first node's mission on its first challenge and wins it with a silver pickup.
     /// </summary>
-    CarnReportMatchResponse WinMatch(int pickedUpSilver, int stars)
+    internal static CarnReportMatchResponse WinMatch(CarnageClient client, int pickedUpSilver, int stars)
     {
         Node node = RulesManager.instance.GetByName<Campaign>("ForgeWorld").nodeList[0];
         CarnStartMatchResponse start = Answer(client.MatchesClient.StartMatch(node.id, node.map, "campaign", 0, new System.Collections.Generic.Dictionary<string, string>()));
@@ -109,7 +109,7 @@ public class ServerTests : IDisposable
     [Fact]
     public void AWonMatchKeepsTheLevelProgressAndPaysItsSilverAndRewards()
     {
-        CarnReportMatchResponse report = WinMatch(40, 2);
+        CarnReportMatchResponse report = WinMatch(client, 40, 2);
 
         Assert.Equal(2, client.ActiveCharacter.levelProgress.Single().GetStarsForChallengeIndex(0));
         Assert.Equal(40 + report.rewards.Where(x => x.type == RewardType.SILVER).Sum(x => (int)x.CalculateValue()), Silver);
@@ -121,7 +121,7 @@ public class ServerTests : IDisposable
     [Fact]
     public void AnInventoryUpdateBuysAndMovesWargearAndASalePaysSilver()
     {
-        WinMatch(1000, 1);
+        WinMatch(client, 1000, 1);
         Character character = client.ActiveCharacter;
         Wargear rifle = RulesManager.instance.GetByName<Wargear>("rifle_basic");
         long rifleDef = CarnTxUtil.GetWargearTxId(rifle.id);

@@ -65,7 +65,7 @@ public class StartupTests
     /// Points the settings at the server and a data folder of the test's own, builds the scenes
     /// start-up goes through and loads the first.
     /// </summary>
-    private static void LoadGameLoader(GameServer server)
+    internal static void LoadGameLoader(GameServer server)
     {
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
         Environment.SetEnvironmentVariable("GAME_CDN_URL", server.CdnUrl);
@@ -80,7 +80,7 @@ public class StartupTests
     /// Runs frames until the condition holds, giving the web calls (answered on other threads)
     /// time between frames; false if it doesn't within 30 seconds.
     /// </summary>
-    private static bool RunUntil(Func<bool> condition)
+    internal static bool RunUntil(Func<bool> condition)
     {
         Stopwatch watch = Stopwatch.StartNew();
         while (watch.Elapsed < TimeSpan.FromSeconds(30))

@@ -1,0 +1,145 @@
+using System;
+using System.Linq;
+using carnage.client;
+using carnage.common.services.players;
+using online.client.bootstrap;
+using online.common.services.invitation;
+using online.common.services.relation;
+using Rules;
+using Server;
+using TalviNia.Gifting;
+using TalviNia.Store;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The store, friends and gifts after start-up as the program runs it against the backend
+/// stand-in: the player start has set up the store (IAPManager) and the gifting system, and the
+/// landing screen is up. Other players are made with clients of their own.
+/// </summary>
+public class StoreTests
+{
+    [Fact]
+    public void AnItemBoughtInTheStoreWithTheGamesCurrencyTakesItsPriceAndJoinsTheItems()
+    {
+        using (StartUp())
+        {
+            CarnageClient client = CarnageOnlineManager.Instance.Client;
+            ServerTests.WinMatch(client, 1000, 1);
+            Wargear rifle = RulesManager.instance.GetByName<Wargear>("rifle_basic");
+            long rifleDef = CarnTxUtil.GetWargearTxId(rifle.id);
+            int silver = client.GetCurrencyCount(GameConst.Currency.Soft);
+
+            RealMoneyStoreScreen2 store = ScreenManager.Instance.PushScreen<RealMoneyStoreScreen2>();
+            store.Setup(Singleton<IAPManager>.Instance.getTabbedStoreCatalogs(), 0);
+            Click(store, "supplyCaches");
+            Click(store, rifle.name);
+
+            Assert.True(StartupTests.RunUntil(() => client.GetCurrencyCount(GameConst.Currency.Soft) != silver));
+            Assert.Equal(silver - ItemLogic.GenerateItemPrice(client.ActiveCharacterLevel, rifle, GameConst.Currency.Soft).Amount, client.GetCurrencyCount(GameConst.Currency.Soft));
+            Assert.Equal(1, client.ItemTxClient.userItemInstanceCache.Values.Count(x => x.itemDef_id == rifleDef));
+            Assert.Same(store, ScreenManager.Instance.GetTopScreen());
+        }
+    }
+
+    [Fact]
+    public void ARealMoneyPurchaseEndsUnpaidAtTheBillingStandIn()
+    {
+        using (StartUp())
+        {
+            CarnageClient client = CarnageOnlineManager.Instance.Client;
+            int gold = client.GetCurrencyCount(GameConst.Currency.Hard);
+            bool ended = false;
+            Singleton<EventBus>.Instance.AddListener<RefreshPlayerBarEventArgs>((sender, args) => ended = true);
+
+            Singleton<IAPManager>.Instance.Purchase(new PurchaseItem { name = "gold_pack", sku = "gold_pack", quantity = 1 });
+
+            Assert.True(ended);
+            Assert.False(ScreenManager.Instance.GetTopScreen() is WaitingScreen);
+            Assert.Equal(gold, client.GetCurrencyCount(GameConst.Currency.Hard));
+        }
+    }
+
+    [Fact]
+    public void TheFriendsListAndTheInvitationsToThePlayerLoadFromTheServer()
+    {
+        using (StartUp())
+        {
+            CarnageClient client = CarnageOnlineManager.Instance.Client;
+            long me = long.Parse(client.UserId);
+            RequestFactory factory;
+            CarnageClient friend = OtherPlayer(out factory);
+            CarnageClient stranger = OtherPlayer(out factory);
+            InvitationDTO invitation = ServerTests.Answer(friend.InvitationClient.Send(me, (long)RelationBuiltinTypes.Friend)).invitation;
+            ServerTests.Answer(client.InvitationClient.SetStatus(invitation.id, InvitationStatus.Accepted));
+            ServerTests.Answer(stranger.InvitationClient.Send(me, (long)RelationBuiltinTypes.Friend));
+
+            FriendsList.Create();
+            FriendsList.Instance.Initialize();
+            InvitationsTicker ticker = new GameObject("InvitationsTicker").AddComponent<InvitationsTicker>();
+            ticker.ActiveScreenName = GameManager.Instance.GetNextSceneName();
+            ticker.FirstInvitationsCheckDelay = 0;
+            ticker.StartTicker();
+
+            Assert.True(StartupTests.RunUntil(() => FriendsList.Instance.FriendsReceived && ticker.m_NewInvitationsNotificationObject.activeSelf));
+            Assert.Equal(new[] { friend.UserId }, FriendsList.Instance.Friends.Keys);
+        }
+    }
+
+    [Fact]
+    public void AGiftSentReachesTheReceiversGifts()
+    {
+        using (StartUp())
+        {
+            string me = CarnageOnlineManager.Instance.Client.UserId;
+            IGiftingController gifting = GameAccountManager.Instance.GiftingController;
+            RequestFactory friendFactory;
+            CarnageClient friend = OtherPlayer(out friendFactory);
+            GiftingController friendGifting = new GiftingController(friendFactory, friend.ItemTxClient);
+
+            gifting.QueueSendGift(gifting.AllGiftInfo.GiftDefs.Keys.Single(), long.Parse(friend.UserId), false, "for you", null);
+            gifting.ExecutePendingCommands();
+
+            bool asking = false;
+            Assert.True(StartupTests.RunUntil(() =>
+            {
+                if (!asking)
+                {
+                    asking = true;
+                    friendGifting.Start(info => asking = false, null);
+                }
+                return friendGifting.AllGiftInfo.GiftItems.Values.Any(gift => gift.Sender != null && gift.Sender.id == me);
+            }));
+            Assert.Equal("for you", friendGifting.AllGiftInfo.GiftItems.Values.Single().Gift.message);
+        }
+    }
+
+    /// <summary>
+    /// Starts the server and the game up to the landing screen, with the store set up.
+    /// </summary>
+    private static GameServer StartUp()
+    {
+        GameServer server = new GameServer(0).Start();
+        StartupTests.LoadGameLoader(server);
+        Assert.True(StartupTests.RunUntil(() => Application.loadedLevelName == "LandingScreen" && IAPManager.Exists && IAPManager.Instance.Initialized));
+        return server;
+    }
+
+    /// <summary>
+    /// Another player, new on the server, with a client (and its request factory) of its own made
+    /// as the game makes its.
+    /// </summary>
+    private static CarnageClient OtherPlayer(out RequestFactory factory)
+    {
+        RequestFactory game = CarnageOnlineManager.Instance.reqFactory;
+        factory = new RequestFactory(Guid.NewGuid().ToString(), game.ClientType, game.ClientVersion, game.ServerUrl, game.HttpProvider, game.Logger, game.UseHttps);
+        CarnageClient other = new CarnageClient(factory);
+        ServerTests.Answer(other.AccountsClient.CreateUser());
+        return other;
+    }
+
+    private static void Click(UIScreen screen, string buttonName)
+    {
+        UICamera.Notify(screen.GetComponentsInChildren<UIButton>().Single(x => x.name == buttonName).gameObject, "OnClick", null);
+    }
+}
