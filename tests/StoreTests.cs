@@ -20,24 +20,24 @@ using Xunit;
 public class StoreTests
 {
     [Fact]
-    public void AnItemBoughtInTheStoreWithTheGamesCurrencyTakesItsPriceAndJoinsTheItems()
+    public void ACacheBoughtInTheStoreWithTheGamesCurrencyTakesItsPriceAndJoinsTheItems()
     {
         using (StartUp())
         {
             CarnageClient client = CarnageOnlineManager.Instance.Client;
             ServerTests.WinMatch(client, 1000, 1);
-            Wargear rifle = RulesManager.instance.GetByName<Wargear>("rifle_basic");
-            long rifleDef = CarnTxUtil.GetWargearTxId(rifle.id);
+            Wargear cache = RulesManager.instance.GetByName<Wargear>("crudeCache");
+            long cacheDef = CarnTxUtil.GetWargearTxId(cache.id);
             int silver = client.GetCurrencyCount(GameConst.Currency.Soft);
 
             RealMoneyStoreScreen2 store = ScreenManager.Instance.PushScreen<RealMoneyStoreScreen2>();
             store.Setup(Singleton<IAPManager>.Instance.getTabbedStoreCatalogs(), 0);
             Click(store, "supplyCaches");
-            Click(store, rifle.name);
+            Click(store, cache.name);
 
             Assert.True(StartupTests.RunUntil(() => client.GetCurrencyCount(GameConst.Currency.Soft) != silver));
-            Assert.Equal(silver - ItemLogic.GenerateItemPrice(client.ActiveCharacterLevel, rifle, GameConst.Currency.Soft).Amount, client.GetCurrencyCount(GameConst.Currency.Soft));
-            Assert.Equal(1, client.ItemTxClient.userItemInstanceCache.Values.Count(x => x.itemDef_id == rifleDef));
+            Assert.Equal(silver - ItemLogic.GenerateItemPrice(client.ActiveCharacterLevel, cache, GameConst.Currency.Soft).Amount, client.GetCurrencyCount(GameConst.Currency.Soft));
+            Assert.Equal(1, client.ItemTxClient.userItemInstanceCache.Values.Count(x => x.itemDef_id == cacheDef));
             Assert.Same(store, ScreenManager.Instance.GetTopScreen());
         }
     }
