@@ -8,8 +8,8 @@ using UnityEngine;
 /// type unless a name is given), instantiated under this object and named after the prefab; a
 /// prefab that doesn't carry the screen component gets it added (a name alone stands for the
 /// screen class of that name, or a plain UIScreen). The screens the scene is built with, the
-/// active direct children of this object that carry a UIScreen, are pushed at Start in sibling
-/// order. A popped screen is destroyed once its transition has played. Overlays are screens shown
+/// active direct children of this object that carry a UIScreen (overlays shown before then
+/// aside), are pushed at Start in sibling order. A popped screen is destroyed once its transition has played. Overlays are screens shown
 /// above the stack without entering it.
 /// </summary>
 public class ScreenManager : MonoBehaviour
@@ -55,7 +55,7 @@ public class ScreenManager : MonoBehaviour
         foreach (Transform child in transform)
         {
             UIScreen screen = child.GetComponent<UIScreen>();
-            if (screen != null && child.gameObject.activeInHierarchy && !m_screenStack.Contains(screen))
+            if (screen != null && child.gameObject.activeInHierarchy && !m_screenStack.Contains(screen) && !m_overlays.Contains(screen))
             {
                 sceneScreens.Add(screen);
             }
