@@ -58,11 +58,14 @@ static class Scenes
     }
 
     /// <summary>
-    /// The landing screen, whose Play button logs the player in to the game.
+    /// The landing screen, whose Play button logs the player in to the game; its UI root reports
+    /// the screens shown and the end of the session to analytics.
     /// </summary>
     private static void BuildLandingScreen()
     {
-        LandingScreenContext landing = UIRoot().AddScreen<LandingScreenContext>("LandingScreen");
+        ScreenManager root = UIRoot();
+        root.gameObject.AddComponent<CarnageLeanplum>();
+        LandingScreenContext landing = root.AddScreen<LandingScreenContext>("LandingScreen");
         EventDelegate.Set(landing.PlayButton.AddComponent<UIButton>().onClick, landing.LocalLoginCallback);
     }
 

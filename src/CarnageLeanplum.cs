@@ -51,6 +51,11 @@ public class CarnageLeanplum : MonoBehaviour
         Singleton<EventBus>.Instance.RemoveListener<OnUpdateFireteam>(OnUpdateFireteam);
     }
 
+    void OnApplicationQuit()
+    {
+        AppClose();
+    }
+
     void OnUpdateFireteam(object sender, OnUpdateFireteam args)
     {
         SetUserAttributes();

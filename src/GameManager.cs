@@ -183,6 +183,17 @@ public class GameManager : Singleton<GameManager>
         SavedData.StoredTransactionData.AttemptSave();
     }
 
+    /// <summary>
+    /// Raises ClearSavedData: the player's saved data has been cleared.
+    /// </summary>
+    public void SavedDataCleared()
+    {
+        if (ClearSavedData != null)
+        {
+            ClearSavedData();
+        }
+    }
+
     public void RegisterInterface(string name, object implementation)
     {
         m_interfaces[name] = implementation;

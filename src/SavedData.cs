@@ -116,7 +116,8 @@ public class SavedData
 
     /// <summary>
     /// Static because it only touches disk. It deletes every .dat file in persistentDataPath, not
-    /// just the four named here, and the objects in memory keep their values.
+    /// just the four named here; the objects in memory keep their values, and the systems that
+    /// hold saved state of their own are told through GameManager.ClearSavedData.
     /// </summary>
     public static void ClearPlayerSavedData()
     {
@@ -126,6 +127,7 @@ public class SavedData
         {
             System.IO.File.Delete(file);
         }
+        Singleton<GameManager>.Instance.SavedDataCleared();
     }
 
     /// <summary>

@@ -1,7 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using Rules;
 using Server;
 using UnityEngine;
@@ -16,21 +12,12 @@ public class StartupTests
     [Fact]
     public void StartUpLogsInLoadsTheDataAndTheBundlesAndReachesTheLandingScreen()
     {
-        List<string> errors = new List<string>();
         using (GameServer server = new GameServer(0).Start())
         {
-            LoadGameLoader(server);
-            Application.logMessageReceived += (text, stack, type) =>
-            {
-                if (type == LogType.Error || type == LogType.Exception)
-                {
-                    errors.Add(text);
-                }
-            };
-
-            Assert.True(RunUntil(() => Application.loadedLevelName == "LandingScreen" && !TransitionManager.Instance.IsTransitioning));
+            StartupScenes.LoadGameLoader(server);
+            Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "LandingScreen" && !TransitionManager.Instance.IsTransitioning));
         }
-        Assert.Empty(errors);
+        Assert.Empty(StartupScenes.Errors);
         Assert.True(GameLoader.Ready);
         Assert.True(CarnageOnlineManager.Instance.IsLoggedIn());
         Assert.True(GameManager.Instance.SavedData.LucyCarnageStartInitialized);
@@ -45,53 +32,19 @@ public class StartupTests
     {
         using (GameServer server = new GameServer(0).Start())
         {
-            LoadGameLoader(server);
+            StartupScenes.LoadGameLoader(server);
             PlayerPrefs.SetString("GameAccountManager.UserId", "12345");
             PlayerPrefs.SetString(GameAccountManager.ACCOUNT_SECRET_KEY, "a secret the server never saw");
 
-            Assert.True(RunUntil(() => ScreenManager.Instance.GetTopScreen() is UIDialogScreen));
+            Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is UIDialogScreen));
             Assert.False(Singleton<CarnageLoginFlow>.Instance.Ready());
             Assert.False(PlayerPrefs.HasKey(GameAccountManager.ACCOUNT_SECRET_KEY));
 
             UIButton retry = ScreenManager.Instance.GetTopScreen().GetComponentInChildren<UIButton>();
             UICamera.Notify(retry.gameObject, "OnClick", null);
-            Assert.True(RunUntil(() => Singleton<CarnageLoginFlow>.Instance.Ready()));
+            Assert.True(StartupScenes.RunUntil(() => Singleton<CarnageLoginFlow>.Instance.Ready()));
             Assert.False(ScreenManager.Instance.GetTopScreen() is UIDialogScreen);
             Assert.NotEqual("12345", CarnageOnlineManager.Instance.LoginUserId);
         }
-    }
-
-    /// <summary>
-    /// Points the settings at the server and a data folder of the test's own, builds the scenes
-    /// start-up goes through and loads the first.
-    /// </summary>
-    internal static void LoadGameLoader(GameServer server)
-    {
-        Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
-        Environment.SetEnvironmentVariable("GAME_CDN_URL", server.CdnUrl);
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "startup-tests-" + Guid.NewGuid().ToString("N")));
-        EngineLoop.Reset();
-        GameLoader.Ready = false;
-        StartupScenes.Register();
-        Application.LoadLevel("0. gameloader");
-    }
-
-    /// <summary>
-    /// Runs frames until the condition holds, giving the web calls (answered on other threads)
-    /// time between frames; false if it doesn't within 30 seconds.
-    /// </summary>
-    internal static bool RunUntil(Func<bool> condition)
-    {
-        Stopwatch watch = Stopwatch.StartNew();
-        while (watch.Elapsed < TimeSpan.FromSeconds(30))
-        {
-            EngineLoop.Frame();
-            if (condition())
-            {
-                return true;
-            }
-            System.Threading.Thread.Sleep(1);
-        }
-        return false;
     }
 }

@@ -35,7 +35,7 @@ public class StoreTests
             Click(store, "supplyCaches");
             Click(store, cache.name);
 
-            Assert.True(StartupTests.RunUntil(() => client.GetCurrencyCount(GameConst.Currency.Soft) != silver));
+            Assert.True(StartupScenes.RunUntil(() => client.GetCurrencyCount(GameConst.Currency.Soft) != silver));
             Assert.Equal(silver - ItemLogic.GenerateItemPrice(client.ActiveCharacterLevel, cache, GameConst.Currency.Soft).Amount, client.GetCurrencyCount(GameConst.Currency.Soft));
             Assert.Equal(1, client.ItemTxClient.userItemInstanceCache.Values.Count(x => x.itemDef_id == cacheDef));
             Assert.Same(store, ScreenManager.Instance.GetTopScreen());
@@ -81,7 +81,7 @@ public class StoreTests
             ticker.FirstInvitationsCheckDelay = 0;
             ticker.StartTicker();
 
-            Assert.True(StartupTests.RunUntil(() => FriendsList.Instance.FriendsReceived && ticker.m_NewInvitationsNotificationObject.activeSelf));
+            Assert.True(StartupScenes.RunUntil(() => FriendsList.Instance.FriendsReceived && ticker.m_NewInvitationsNotificationObject.activeSelf));
             Assert.Equal(new[] { friend.UserId }, FriendsList.Instance.Friends.Keys);
         }
     }
@@ -101,7 +101,7 @@ public class StoreTests
             gifting.ExecutePendingCommands();
 
             bool asking = false;
-            Assert.True(StartupTests.RunUntil(() =>
+            Assert.True(StartupScenes.RunUntil(() =>
             {
                 if (!asking)
                 {
@@ -120,8 +120,8 @@ public class StoreTests
     private static GameServer StartUp()
     {
         GameServer server = new GameServer(0).Start();
-        StartupTests.LoadGameLoader(server);
-        Assert.True(StartupTests.RunUntil(() => Application.loadedLevelName == "LandingScreen" && IAPManager.Exists && IAPManager.Instance.Initialized));
+        StartupScenes.LoadGameLoader(server);
+        Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "LandingScreen" && IAPManager.Exists && IAPManager.Instance.Initialized));
         return server;
     }
 

@@ -112,7 +112,8 @@ namespace LeanplumSDK
     }
 
     /// <summary>
-    /// What the SDK keeps for the session: settings, user, variables and the events tracked.
+    /// What the SDK keeps for the session: settings, user, variables and the events tracked; the
+    /// state advanced to and the events are open to the host.
     /// </summary>
     public abstract class LeanplumSDKObject
     {
@@ -139,11 +140,11 @@ namespace LeanplumSDK
         internal string appVersion;
         internal string gcmSenderId;
         internal string userId;
-        internal string state;
+        public string state;
         internal bool started;
         internal readonly Dictionary<string, object> userAttributes = new Dictionary<string, object>();
         internal readonly Dictionary<string, Var> variables = new Dictionary<string, Var>();
-        internal readonly List<TrackedEvent> events = new List<TrackedEvent>();
+        public readonly List<TrackedEvent> events = new List<TrackedEvent>();
     }
 
     /// <summary>

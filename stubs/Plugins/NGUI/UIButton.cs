@@ -311,8 +311,9 @@ public class UIInput : MonoBehaviour
 }
 
 /// <summary>
-/// A drop-down list of items: a click opens or closes it; choosing a value closes it and runs
-/// onChange with current set to the list.
+/// A drop-down list of items: a click opens or closes it; choosing a value closes it, runs
+/// onChange with current set to the list, and sends functionName with the value to
+/// eventReceiver, when there is one.
 /// </summary>
 public class UIPopupList : UIWidgetContainer
 {
@@ -320,6 +321,8 @@ public class UIPopupList : UIWidgetContainer
 
     public List<string> items = new List<string>();
     public List<EventDelegate> onChange = new List<EventDelegate>();
+    public GameObject eventReceiver;
+    public string functionName = "OnSelectionChange";
 
     [SerializeField] private string mSelectedItem;
     private bool mOpen;
@@ -344,6 +347,10 @@ public class UIPopupList : UIWidgetContainer
             current = this;
             EventDelegate.Execute(onChange);
             current = previous;
+            if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
+            {
+                eventReceiver.SendMessage(functionName, value, SendMessageOptions.DontRequireReceiver);
+            }
         }
     }
 

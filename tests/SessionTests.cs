@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Linq;
+using Server;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// What outlives a screen: the analytics session, and the local progress saved on one run and
+/// loaded on the next.
+/// </summary>
+public class SessionTests
+{
+    [Fact]
+    public void AnalyticsTrackTheSessionStartAndEachScreenShown()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            Assert.True(StartupScenes.StartToLanding(server));
+            LeanplumSDK.LeanplumSDKObject sdk = LeanplumSDK.LeanplumFactory.SDK;
+            Assert.Contains(sdk.events, e => e.name == "Session Start");
+            string landingTop = ScreenManager.Instance.GetTopScreen().name;
+            Assert.Equal(landingTop, sdk.state);
+
+            UnityEngine.Object.FindObjectOfType<LandingScreenContext>().OptionsButtonClicked();
+            Assert.Equal("OptionsPopup", sdk.state);
+            ScreenManager.Instance.PopScreen();
+            Assert.Equal(landingTop, sdk.state);
+            Assert.Empty(StartupScenes.Errors);
+        }
+    }
+
+    [Fact]
+    public void TheNextRunLogsTheSamePlayerInAndLoadsWhatTheLastOneSaved()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            string dataDir = Path.Combine(Path.GetTempPath(), "session-tests-" + Guid.NewGuid().ToString("N"));
+            Assert.True(StartupScenes.StartToLanding(server, dataDir));
+            string userId = CarnageOnlineManager.Instance.Client.UserId;
+            GameManager.Instance.SavedData.settingsData.SetAudioSetting("Music", 0.5f);
+            GameManager.Instance.SavedData.SaveSettingsData();
+            OnboardingManager.Instance.oneTimeEvents.Add("seenMap");
+            Application.Quit();
+            EngineLoop.Frame();
+
+            Assert.True(StartupScenes.StartToLanding(server, dataDir));
+            Assert.Equal(userId, CarnageOnlineManager.Instance.Client.UserId);
+            Assert.Equal(0.5f, AudioController.GetCategory("Music").Volume);
+            Assert.Contains("seenMap", OnboardingManager.Instance.oneTimeEvents);
+            Assert.Empty(StartupScenes.Errors);
+        }
+    }
+}
