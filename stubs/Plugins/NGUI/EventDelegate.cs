@@ -7,8 +7,10 @@ using UnityEngine;
 /// <summary>
 /// A callback kept in NGUI's event lists (onClick, onChange, onFinished...): either a delegate or
 /// a target and the name of one of its parameterless methods. One-shot entries leave the list
-/// after they run.
+/// after they run. The target and method name are serialized, so a copied prefab's entry calls
+/// the copy's component.
 /// </summary>
+[Serializable]
 public class EventDelegate
 {
     public delegate void Callback();
@@ -16,12 +18,18 @@ public class EventDelegate
     public bool oneShot;
 
     private Callback mCallback;
-    private MonoBehaviour mTarget;
-    private string mMethodName;
+    [SerializeField] private MonoBehaviour mTarget;
+    [SerializeField] private string mMethodName;
+
+    public EventDelegate()
+    {
+    }
 
     public EventDelegate(Callback call)
     {
         mCallback = call;
+        mTarget = call != null ? call.Target as MonoBehaviour : null;
+        mMethodName = mTarget != null ? call.Method.Name : null;
     }
 
     public EventDelegate(MonoBehaviour target, string methodName)
