@@ -171,9 +171,15 @@ namespace UnityEngine
             return (T)FindObjectOfType(typeof(T));
         }
 
+        /// <summary>
+        /// The array is of the type asked for, as Unity's is, so callers may cast it to that type.
+        /// </summary>
         public static Object[] FindObjectsOfType(Type type)
         {
-            return EngineLoop.FindObjects(type, false).ToArray();
+            List<Object> found = EngineLoop.FindObjects(type, false);
+            Object[] array = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Count);
+            found.CopyTo(array);
+            return array;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object

@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using Rules;
+using Server;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Playing a campaign mission: the level scene builds the mission's stretches of level from the
+/// game data and spawns the player of its game mode; the combat rules hit and kill, and the kill
+/// goes into the level's match report; movement carries an entity along the level's paths.
+/// </summary>
+public class LevelTests : IDisposable
+{
+    private GameServer server;
+
+    public void Dispose()
+    {
+        if (server != null)
+        {
+            server.Stop();
+        }
+    }
+
+    /// <summary>
+    /// The game started as the program starts it (the game loader's scene, against the backend
+    /// stand-in), up to the landing screen.
+    /// </summary>
+    private void StartGame()
+    {
+        server = new GameServer(0).Start();
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
+        Environment.SetEnvironmentVariable("GAME_CDN_URL", server.CdnUrl);
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "level-tests-" + Guid.NewGuid().ToString("N")));
+        EngineLoop.Reset();
+        GameLoader.Ready = false;
+        // Start-up sets the rules engine up with the game's callbacks once per run; a test before
+        // this one may have put its own in.
+        RulesSystemCallbacks._instance = null;
+        StartupScenes.Register();
+        EngineLoop.RegisterScene("1. prototype_level", BuildLevelScene);
+        Application.LoadLevel("0. gameloader");
+        RunUntil(() => Application.loadedLevelName == "LandingScreen" && !TransitionManager.Instance.IsTransitioning);
+    }
+
+    private static void RunUntil(Func<bool> done)
+    {
+        Stopwatch watch = Stopwatch.StartNew();
+        while (!done())
+        {
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(20), "timed out");
+            EngineLoop.Frame();
+            System.Threading.Thread.Sleep(1);
+        }
+    }
+
+    /// <summary>
+    /// A scene's UI root: its screen manager, whose camera is the object the engine gave that field.
+    /// </summary>
+    private static GameObject UIRoot()
+    {
+        ScreenManager screens = new GameObject("UI Root").AddComponent<ScreenManager>();
+        screens.MainUICamera.gameObject.AddComponent<Camera>();
+        return screens.gameObject;
+    }
+
+    /// <summary>
+    /// A stretch of level whose main path runs along x through the given points.
+    /// </summary>
+    private static SceneNode Stretch(GameObject go, params float[] xs)
+    {
+        SceneNode node = go.AddComponent<SceneNode>();
+        Spline spline = new GameObject("path").AddComponent<Spline>();
+        spline.transform.parent = go.transform;
+        List<Transform> points = new List<Transform>();
+        foreach (float x in xs)
+        {
+            Transform point = new GameObject("point").transform;
+            point.parent = spline.transform;
+            point.localPosition = new Vector3(x, 0, 0);
+            points.Add(point);
+        }
+        spline.m_controlPoints = points.ToArray();
+        node.m_laneData.Add(new CommonSceneNode.LaneData { splinePath = spline });
+        return node;
+    }
+
+    /// <summary>
+    /// The level scene as its scene file holds it: the UI root with the level loader, the gameplay
+    /// camera, a place for each layer of stretches and the player's spawn point; and the prefabs
+    /// the mission's scene names, dressed as their assets are.
+    /// </summary>
+    private static void BuildLevelScene()
+    {
+        GameObject root = UIRoot();
+        GameObject loader = new GameObject("LevelLoader");
+        loader.transform.parent = root.transform;
+        loader.AddComponent<LevelLoader>();
+        new GameObject("Kickers").AddComponent<TextKickerGroup>();
+
+        GameObject camera = new GameObject("Main Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        camera.AddComponent<CameraController>();
+        foreach (PrefabGroupLayer layer in new[] { PrefabGroupLayer.GAMEPLAY, PrefabGroupLayer.BACKGROUND })
+        {
+            new GameObject(layer.ToString()).AddComponent<LevelLayer>().m_prefabGroupLayer = layer;
+        }
+        SpawnNode spawn = new GameObject("PlayerSpawn").AddComponent<SpawnNode>();
+        spawn.m_spawnTag = "PlayerSpawn";
+        spawn.transform.rotation = Quaternion.Euler(0, 90, 0);
+
+        GameObject hud = (GameObject)Resources.Load("Prefabs/Screens/GameplayScreenContext");
+        GameObject playerHud = new GameObject("PlayerHUD");
+        playerHud.AddComponent<PlayerHUD>().transform.parent = hud.transform;
+        GameObject grenade = new GameObject("GrenadeButton");
+        grenade.AddComponent<BoostButtonPress>().BoostButtonType = BoostButtonPress.BoostType.Grenade;
+        grenade.transform.parent = playerHud.transform;
+        foreach (string stretch in new[] { "stretch_start", "stretch_a", "stretch_b", "backdrop_ruins" })
+        {
+            Stretch((GameObject)Resources.Load("Level/" + stretch), 0, 20, 40);
+        }
+        ((GameObject)Resources.Load("SkyBox")).AddComponent<Skybox>().material = new Material("skybox");
+        ((GameObject)Resources.Load("LightingRigs/rig_ruins")).AddComponent<ShaderManager>();
+        ((GameObject)Resources.Load("Misc/StatusCollider")).AddComponent<RulesStatusCollider>();
+        ((GameObject)Resources.Load("Prefabs/TextKickerLabel")).AddComponent<UILabel>();
+        ((GameObject)Resources.Load("Prefabs/AudioController_Game")).AddComponent<AudioController>().AudioCategories =
+            new[] { new AudioCategory { Name = "Music", AudioItems = new AudioItem[0] } };
+    }
+
+    /// <summary>
+    /// Starts the campaign's first mission as the campaign screen does once it is picked: on the
+    /// server, then the transition into the level scene, which loads the level and spawns the
+    /// player.
+    /// </summary>
+    private ComponentAccessor PlayMission()
+    {
+        StartGame();
+        Node node = RulesManager.instance.GetByName<Campaign>("ForgeWorld").nodeList[0];
+        Singleton<GameModeManager>.Instance.SetCurrentModeByNode(node);
+        Singleton<GameModeManager>.Instance.StartGameSession(node);
+        RunUntil(() => Application.loadedLevelName == "1. prototype_level" && !TransitionManager.Instance.IsTransitioning);
+        // Play starts once the scene controller has the HUD, the player and the wipe.
+        RunUntil(() => Time.timeScale > 0);
+        return LevelManager.Instance.MainPlayer;
+    }
+
+    [Fact]
+    public void TheLevelSpawnsThePlayerFromTheMissionsDataAndRuns()
+    {
+        ComponentAccessor player = PlayMission();
+
+        Assert.Equal("host", player.go.name);
+        Assert.Equal(CarnageOnlineManager.Instance.Client.ActiveCharacterName, player.combatData.objectDescription.ObjectDefinitionReference.name);
+        Assert.InRange(Vector3.Distance(UnityEngine.Object.FindObjectOfType<SpawnNode>().transform.position, player.go.transform.position), 0f, 5f);
+        Assert.Equal("stretch_start", player.movementController.m_sceneNode.prefabGroupDef.prefabs[0].name);
+        Assert.True(player.combatData.IsAlive);
+
+        float distance = player.movementController.TotalDistanceTravelled;
+        for (int i = 0; i < 60; i++)
+        {
+            EngineLoop.Frame();
+        }
+        Assert.True(player.movementController.TotalDistanceTravelled > distance + 1);
+    }
+
+    [Fact]
+    public void AGrenadeHitKillsAnEnemyAndTheKillGoesIntoTheMatchReport()
+    {
+        ComponentAccessor player = PlayMission();
+        Rules.Object gruntDefinition = RulesManager.instance.GetByName<Rules.Object>("grunt");
+        GameObject place = new GameObject("place");
+        place.transform.position = player.go.transform.position + new Vector3(3, 0, 0);
+        GameObject grunt = Utilities.WorldObjectHelpers.SpawnCharacter(place, gruntDefinition, place, (uint)AllegianceTeam.Team2, 1, 1);
+        CombatData gruntCombat = ComponentAccessor.GetAccessor(grunt).combatData;
+        Assert.True(gruntCombat.m_healthPoints > 0);
+        // The search tables the rules look targets up in take the grunt in over the next frames.
+        for (int i = 0; i < 10; i++)
+        {
+            EngineLoop.Frame();
+        }
+
+        UICamera.Notify(UnityEngine.Object.FindObjectOfType<BoostButtonPress>().gameObject, "OnClick", null);
+
+        Assert.Equal(0f, gruntCombat.m_healthPoints);
+        Assert.False(gruntCombat.IsAlive);
+        MatchKillReport kill = Assert.Single(MatchEventRecorder.Instance.GetEndOfMatchReport().matchKills);
+        Assert.Equal("grunt", kill.name);
+        Assert.Equal(1, kill.quantity);
+    }
+
+    [Fact]
+    public void MovementCarriesThePlayerAlongTheLevelFromOneStretchToTheNext()
+    {
+        ComponentAccessor player = PlayMission();
+        CommonSceneNode first = player.movementController.m_sceneNode;
+        Assert.NotNull(first.m_next);
+
+        RunUntil(() => player.movementController.m_sceneNode != first);
+
+        // The player is on the next stretch's path, and the distance travelled runs on across the
+        // join: the first stretch's length plus the way along the second.
+        Assert.Same(first.m_next, player.movementController.m_sceneNode);
+        float along = player.go.transform.position.x - first.GetLastControlPoint().position.x;
+        Assert.InRange(player.movementController.TotalDistanceTravelled, first.m_laneData[0].splinePath.PathLength + along - 1, first.m_laneData[0].splinePath.PathLength + along + 1);
+    }
+}
