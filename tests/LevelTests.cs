@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using Rules;
 using Server;
 using UnityEngine;
@@ -24,35 +23,17 @@ public class LevelTests : IDisposable
     }
 
     /// <summary>
-    /// The game started as the program starts it (the game loader's scene, against the backend
-    /// stand-in), up to the landing screen.
+    /// The game started as the program starts it (against the backend stand-in), up to the
+    /// landing screen, with the level scene's builder registered.
     /// </summary>
     private void StartGame()
     {
         server = new GameServer(0).Start();
-        Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
-        Environment.SetEnvironmentVariable("GAME_CDN_URL", server.CdnUrl);
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "level-tests-" + Guid.NewGuid().ToString("N")));
-        EngineLoop.Reset();
-        GameLoader.Ready = false;
         // Start-up sets the rules engine up with the game's callbacks once per run; a test before
         // this one may have put its own in.
         RulesSystemCallbacks._instance = null;
-        StartupScenes.Register();
+        Assert.True(StartupScenes.StartToLanding(server));
         EngineLoop.RegisterScene("1. prototype_level", BuildLevelScene);
-        Application.LoadLevel("0. gameloader");
-        RunUntil(() => Application.loadedLevelName == "LandingScreen" && !TransitionManager.Instance.IsTransitioning);
-    }
-
-    private static void RunUntil(Func<bool> done)
-    {
-        Stopwatch watch = Stopwatch.StartNew();
-        while (!done())
-        {
-            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(20), "timed out");
-            EngineLoop.Frame();
-            System.Threading.Thread.Sleep(1);
-        }
     }
 
     /// <summary>
@@ -140,9 +121,9 @@ public class LevelTests : IDisposable
         Node node = RulesManager.instance.GetByName<Campaign>("ForgeWorld").nodeList[0];
         Singleton<GameModeManager>.Instance.SetCurrentModeByNode(node);
         Singleton<GameModeManager>.Instance.StartGameSession(node);
-        RunUntil(() => Application.loadedLevelName == "1. prototype_level" && !TransitionManager.Instance.IsTransitioning);
+        Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "1. prototype_level" && !TransitionManager.Instance.IsTransitioning));
         // Play starts once the scene controller has the HUD, the player and the wipe.
-        RunUntil(() => Time.timeScale > 0);
+        Assert.True(StartupScenes.RunUntil(() => Time.timeScale > 0));
         return LevelManager.Instance.MainPlayer;
     }
 
@@ -197,7 +178,7 @@ public class LevelTests : IDisposable
         CommonSceneNode first = player.movementController.m_sceneNode;
         Assert.NotNull(first.m_next);
 
-        RunUntil(() => player.movementController.m_sceneNode != first);
+        Assert.True(StartupScenes.RunUntil(() => player.movementController.m_sceneNode != first));
 
         // The player is on the next stretch's path, and the distance travelled runs on across the
         // join: the first stretch's length plus the way along the second.
