@@ -102,6 +102,13 @@ public class LevelTests : IDisposable
         {
             Stretch((GameObject)Resources.Load("Level/" + stretch), 0, 20, 40);
         }
+        // The first stretch starts the level's camera as the player enters it.
+        GameObject cameraStart = new GameObject("CameraTrigger");
+        cameraStart.transform.parent = ((GameObject)Resources.Load("Level/stretch_start")).transform;
+        CameraTrigger trigger = cameraStart.AddComponent<CameraTrigger>();
+        trigger.m_triggerMode = CameraTrigger.TriggerMode.StartPolicy;
+        trigger.m_cameraPolicyName = "levelFollow";
+        trigger.m_cubeSize = new Vector3(20, 20, 20);
         ((GameObject)Resources.Load("SkyBox")).AddComponent<Skybox>().material = new Material("skybox");
         ((GameObject)Resources.Load("LightingRigs/rig_ruins")).AddComponent<ShaderManager>();
         ((GameObject)Resources.Load("Misc/StatusCollider")).AddComponent<RulesStatusCollider>();
