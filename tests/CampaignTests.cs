@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using carnage.client;
+using carnage.common.services.carnquest;
+using carnage.common.services.players;
+using Rules;
+using Server;
+using TalviNia;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The campaign hub as the program runs it, for a player who has won a mission before: the
+/// landing screen's Play button takes the player there, the hub's entering call brings the star
+/// rewards, and the map's node, the feature buttons and the popups lead on.
+/// </summary>
+public class CampaignTests
+{
+    /// <summary>
+    /// A player who has won the first node's mission with the stars given comes back to the game
+    /// and presses Play: the campaign screen is up, its entering call answered.
+    /// </summary>
+    internal static CampaignScreenContext ReturningPlayerAtCampaign(GameServer server, int stars)
+    {
+        Assert.True(StartupScenes.StartToLanding(server));
+        ServerTests.WinMatch(CarnageOnlineManager.Instance.Client, 0, stars);
+        Assert.True(StartupScenes.StartToLanding(server, Environment.GetEnvironmentVariable("GAME_DATA_DIR")));
+        Object.FindObjectOfType<LandingScreenContext>().LocalLoginCallback();
+        Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning
+            && LucyRequestDispatcher.Instance.ClearOfAllRequests));
+        return Object.FindObjectOfType<CampaignScreenContext>();
+    }
+
+    /// <summary>
+    /// Collects the star rewards the hub shows, one popup after another.
+    /// </summary>
+    static List<string> CollectStarRewards()
+    {
+        List<string> shown = new List<string>();
+        StarRewardPopup popup;
+        while ((popup = ScreenManager.Instance.GetTopScreen() as StarRewardPopup) != null)
+        {
+            shown.Add(popup.transform.Find("m_nameLabel").GetComponent<UILabel>().text);
+            popup.CollectButtonClicked();
+            EngineLoop.Frame();
+        }
+        return shown;
+    }
+
+    /// <summary>
+    /// Runs frames while the daily reward slots spin, sending each spinning slot the events its
+    /// flip animation sends (the stand-in animator plays none), until the spin is over.
+    /// </summary>
+    static void SpinDailyRewards(DailyRewardContainer days)
+    {
+        EngineLoop.Frame();
+        Assert.True(StartupScenes.RunUntil(() =>
+        {
+            foreach (DailyReward day in days.dailyRewards.Where(x => x.isRolling))
+            {
+                day.RollFlipClosing();
+                day.RollFlipFinal();
+            }
+            return days.rerollButton.enabled;
+        }));
+    }
+
+    [Fact]
+    public void AMissionPickedOnTheMapWithItsDifficultyStartsAMatchOnThatChallenge()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            CampaignScreenContext campaign = ReturningPlayerAtCampaign(server, 3);
+            CollectStarRewards();
+            ScreenManager.Instance.PopScreen<DailyRewards_DaysPopup>();
+            Assert.Same(campaign, ScreenManager.Instance.GetTopScreen());
+            CarnageClient client = CarnageOnlineManager.Instance.Client;
+            Node node = RulesManager.instance.GetByName<Node>("Node_Ruins_1");
+            int stamina = client.GetActiveCharacterStaminaQuantity();
+
+            UICamera.Notify(Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);
+            MissionDetailsPopup details = ScreenManager.Instance.GetTopScreen() as MissionDetailsPopup;
+            Assert.NotNull(details);
+            Assert.Equal("mission_one", GameManager.Instance.SessionData.currentMission.name);
+            // Three stars on the first tier open the second, which is where the choice starts.
+            Assert.Equal(1, GameManager.Instance.SessionData.currentChallengeIndex);
+
+            // Dragging the tiers on by one shows the third tier, still locked: the choice stays.
+            Transform select = details.transform.Find("m_challengeDifficultySelect");
+            UIScrollView tiers = select.Find("m_challengeDifficultiesScrollView").GetComponent<UIScrollView>();
+            tiers.onDragStarted();
+            select.Find("m_challengeDifficultiesGrid").GetChild(0).position += Vector3.left;
+            tiers.onDragFinished();
+            Assert.Equal(1, GameManager.Instance.SessionData.currentChallengeIndex);
+
+            details.StartButtonClicked();
+            Assert.True(StartupScenes.RunUntil(() => GameManager.Instance.GetNextSceneName() == "1. prototype_level"));
+            Assert.Equal(stamina - int.Parse(node.costs.Single(x => x.key == "Stamina").value), client.GetActiveCharacterStaminaQuantity());
+            Assert.NotEmpty(client.MatchesClient.currentMatchId);
+            Assert.Equal("challenge_hard", GameManager.Instance.SessionData.currentChallenge.locName.id);
+            Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
+        }
+    }
+
+    [Fact]
+    public void TheStarsEarnedBringTheirRewardsOneByOneUnlockingTheQuestsAndTheDailyReward()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            CampaignScreenContext campaign = ReturningPlayerAtCampaign(server, 3);
+            CarnageClient client = CarnageOnlineManager.Instance.Client;
+            List<Rules.StarRewards.StarReward> rewards = GameTuningData.Get().starRewards.rewardList;
+            Assert.Equal(rewards.Where(x => x.stars <= 3).Select(x => x.id), client.PlayerClient.activeCharacter.starRewardsClaimed);
+            FeatureButton quests = GameObject.Find("TimedQuestButton").GetComponent<FeatureButton>();
+            Assert.False(quests.m_UnlockState.activeSelf);
+
+            List<string> shown = CollectStarRewards();
+            // Each reward's loot: the feature it unlocks and the currency that comes with it.
+            Assert.Equal(4, shown.Count);
+            Assert.Contains(LocManager.Instance.GetLocString("reward_quests_unlocked_name"), shown);
+            Assert.True(quests.m_UnlockState.activeSelf);
+            Assert.False(GameObject.Find("FireteamButton").GetComponent<FeatureButton>().m_UnlockState.activeSelf);
+            Assert.IsType<DailyRewards_DaysPopup>(ScreenManager.Instance.GetTopScreen());
+            // The progress bar now runs from the last reward reached to the next one.
+            StarRewardsInProgress progress = campaign.m_StarRewards.inProgress;
+            Assert.Equal(new[] { "3", "3", "5" }, new[] { progress.totalStarsLabel.text, progress.previousTargetLabel.text, progress.currentTargetLabel.text });
+            Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
+        }
+    }
+
+    [Fact]
+    public void TheDailyRewardIsReRolledForGoldThenClaimedOnceADay()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            CampaignScreenContext campaign = ReturningPlayerAtCampaign(server, 3);
+            CollectStarRewards();
+            CarnageClient client = CarnageOnlineManager.Instance.Client;
+            Character character = client.PlayerClient.activeCharacter;
+            DailyRewardContainer days = ((DailyRewards_DaysPopup)ScreenManager.Instance.GetTopScreen()).dailyRewardContainer;
+            int gold = client.GetCurrencyCount(GameConst.Currency.Hard);
+
+            // The first look at the week's rewards spins them; no re-roll until they stop.
+            SpinDailyRewards(days);
+            days.ReRollRewards();
+            Assert.True(StartupScenes.RunUntil(() => client.GetCurrencyCount(GameConst.Currency.Hard) != gold));
+            Assert.Equal(gold - GameTuningData.Get().dailyRewardRerollCost, client.GetCurrencyCount(GameConst.Currency.Hard));
+
+            days.ClaimReward();
+            Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is CampaignScreenContext));
+            Assert.Equal(1, character.dailyRewardStreak);
+            Assert.True(character.dailyRewardLastClaimed.HasValue);
+
+            // Back on the map the same day, the claimed reward is not offered again.
+            GameManager.Instance.TransitionScene("campaign_screen", false);
+            Assert.True(StartupScenes.RunUntil(() => campaign == null && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
+            Assert.IsType<CampaignScreenContext>(ScreenManager.Instance.GetTopScreen());
+            Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
+        }
+    }
+
+    [Fact]
+    public void TheUnlockedQuestButtonShowsTheTimedQuestWhichIsReRolledForSilver()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            ReturningPlayerAtCampaign(server, 3);
+            CollectStarRewards();
+            ScreenManager.Instance.PopScreen<DailyRewards_DaysPopup>();
+            CarnageClient client = CarnageOnlineManager.Instance.Client;
+
+            UICamera.Notify(GameObject.Find("TimedQuestButton"), "OnClick", null);
+            QuestScreen screen = Assert.IsType<QuestScreen>(ScreenManager.Instance.GetTopScreen());
+            CarnTimedQuestDTO quest = client.QuestsClient.GetQuest(client.PlayerClient.activeCharacter.id);
+            Assert.Equal(quest.quest.subQuests.Count, screen.m_QuestScrollViewModule.grid.transform.childCount);
+            int silver = client.GetCurrencyCount(GameConst.Currency.Soft);
+
+            screen.RefreshQuestClicked();
+            Assert.True(StartupScenes.RunUntil(() => QuestManager.Instance.isNew));
+            Assert.Equal(silver - GameTuningData.Get().timedQuestData.reRollCost, client.GetCurrencyCount(GameConst.Currency.Soft));
+            Assert.NotSame(quest, client.QuestsClient.GetQuest(client.PlayerClient.activeCharacter.id));
+            Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
+        }
+    }
+}
