@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The scenes start-up goes through, built as their scene files would hold them: each has a UI
-/// root with its screen manager and camera, and its own objects with the game's components.
+/// The scenes start-up goes through, and the campaign screen the Play button leads to, built as
+/// their scene files would hold them: each has a UI root with its screen manager and camera, and
+/// its own objects with the game's components.
 /// </summary>
 static class Scenes
 {
@@ -11,6 +12,7 @@ static class Scenes
         EngineLoop.RegisterScene("0. gameloader", BuildGameLoader);
         EngineLoop.RegisterScene("transition_screen", () => UIRoot().AddScreen<TransitionScreenContext>("TransitionScreen"));
         EngineLoop.RegisterScene("LandingScreen", BuildLandingScreen);
+        CampaignScene.Register();
 
         // The prefabs start-up instantiates, as their assets would carry them: the front end's
         // sounds (the landing screen's music), and the entity template, whose description adds

@@ -1,0 +1,146 @@
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// The campaign screen, built as its scene file would hold it, and the prefabs it and the front
+/// end instantiate, dressed as their assets would be (the art and the wiring are missing). The
+/// example and the tests both build it from here.
+/// </summary>
+static class CampaignScene
+{
+    public static void Register()
+    {
+        EngineLoop.RegisterScene("campaign_screen", BuildCampaignScreen);
+
+        // The rarities' colours, which the session keeps from start-up on.
+        RarityFrameColors rarityColors = ((GameObject)Resources.Load("Prefabs/RarityFrameColors")).AddComponent<RarityFrameColors>();
+        rarityColors.nameColorEntries = new RarityFrameColors.ColorEntry[5];
+        for (int i = 0; i < rarityColors.nameColorEntries.Length; i++)
+        {
+            rarityColors.nameColorEntries[i] = new RarityFrameColors.ColorEntry { ID = "rarity" + (i + 1), color = Color.white };
+        }
+        rarityColors.frameColorEntries = rarityColors.nameColorEntries;
+        DressCampaignPrefabs(rarityColors);
+    }
+
+    /// <summary>
+    /// The campaign screen: its feature buttons, map marker and floor manager (with the one floor),
+    /// and the star rewards panel that works for it.
+    /// </summary>
+    private static void BuildCampaignScreen()
+    {
+        CampaignScreenContext campaign = AddChild<CampaignScreenContext>(UIRoot());
+        StarRewards starRewards = campaign.m_StarRewards;
+        Object.DestroyImmediate(starRewards.campaignScreenContext.gameObject);
+        starRewards.campaignScreenContext = campaign;
+        Object.DestroyImmediate(starRewards.rarityColors.gameObject);
+        starRewards.rarityColors = ((GameObject)Resources.Load("Prefabs/RarityFrameColors")).GetComponent<RarityFrameColors>();
+        StarRewardsInProgress progress = starRewards.inProgress;
+        progress.totalStarsLabel = AddChild<UILabel>(progress.gameObject);
+        progress.previousTargetLabel = AddChild<UILabel>(progress.gameObject);
+        progress.currentTargetLabel = AddChild<UILabel>(progress.gameObject);
+        progress.starProgressSlider = AddChild<UISlider>(progress.gameObject);
+        campaign.m_avatarClusterPrefab.AddComponent<AvatarClusterModule>().m_avatarPrefab.AddComponent<AvatarModule>();
+        AddChild<MapMarkerContent>(campaign.gameObject);
+        foreach (FeatureButton.FeatureType type in new[] { FeatureButton.FeatureType.Fireteam, FeatureButton.FeatureType.TimedQuest })
+        {
+            GameObject button = AddChild<UIButton>(campaign.gameObject).gameObject;
+            button.name = type + "Button";
+            button.AddComponent<FeatureButton>().m_FeatureType = type;
+        }
+        AddChild<CampaignFloorManager>(campaign.gameObject).m_floorPrefabs = new[] { "ImperialRuins" };
+    }
+
+    /// <summary>
+    /// The campaign screen's floor with its node, and the popups it pushes with their parts.
+    /// </summary>
+    private static void DressCampaignPrefabs(RarityFrameColors rarityColors)
+    {
+        Transform node = AddPart<Transform>(Asset<CampaignMap>("Campaign/Maps/ImperialRuins").transform, "Node_Ruins_1");
+        CampaignNodeButton nodeButton = AddPart<CampaignNodeButton>(node, "NodeButton");
+        nodeButton.gameObject.AddComponent<BoxCollider>();
+        nodeButton.transform.Find("m_unlockedState").gameObject.AddComponent<ChapterColor>();
+        nodeButton.transform.Find("m_unlockedState").gameObject.AddComponent<ChapterIcon>();
+
+        Transform select = Asset<MissionDetailsPopup>("Prefabs/Screens/MissionDetailsPopup").transform.Find("m_challengeDifficultySelect");
+        select.Find("m_challengeDifficultiesGrid").gameObject.AddComponent<UICenterOnChild>();
+        ChallengeDifficultyItem tier = select.Find("m_challengeItemPrefab").gameObject.AddComponent<ChallengeDifficultyItem>();
+        SetField(tier, "m_backgroundColorSprites", AddParts<UISprite>(tier.transform, "Background", 3));
+        tier.transform.Find("m_challengeRewards/m_rewardPrefab").gameObject.AddComponent<RewardInstanceGUI>();
+        Transform stars = tier.transform.Find("m_starsContainer");
+        SetField(stars.GetComponent<CampaignNodeStarsContainer>(), "m_starScores", AddParts<UILabel>(stars, "Score", 3));
+
+        DailyRewardContainer days = Asset<DailyRewards_DaysPopup>("Prefabs/Screens/DailyRewards_DaysPopup").dailyRewardContainer;
+        Object.DestroyImmediate(days.campaignScreenContext.gameObject);
+        Object.DestroyImmediate(days.rarityColors.gameObject);
+        days.rarityColors = rarityColors;
+        // A slot for each day of the week's rewards.
+        days.dailyRewards = AddParts<DailyReward>(days.transform, "Day", 7);
+
+        // The quest screen's rows are prefabs of their own, not parts of the screen.
+        QuestScreen quests = Asset<QuestScreen>("Prefabs/Screens/QuestScreen");
+        Object.DestroyImmediate(quests.m_QuestContentPrefab);
+        quests.m_QuestContentPrefab = Resources.Load<QuestContent>("Prefabs/QuestContent").gameObject;
+        Object.DestroyImmediate(quests.m_RewardClaimExtraPrefab);
+        quests.m_RewardClaimExtraPrefab = Resources.Load<RewardClaimExtra>("Prefabs/RewardClaimExtra").gameObject;
+        AddPart<RewardInstanceGUI>(quests.m_RewardClaimExtraPrefab.transform, "Reward");
+    }
+
+    /// <summary>
+    /// The prefab at the path, as the game loads it, given its component.
+    /// </summary>
+    private static T Asset<T>(string path) where T : Component
+    {
+        return ((GameObject)Resources.Load(path)).AddComponent<T>();
+    }
+
+    /// <summary>
+    /// A part added to an asset under one of its parts, with its component; out of the scene, as
+    /// an asset's parts are.
+    /// </summary>
+    private static T AddPart<T>(Transform parent, string name) where T : Component
+    {
+        string path = name;
+        for (Transform t = parent; t != null; t = t.parent)
+        {
+            path = t.name + "/" + path;
+        }
+        T part = Resources.Load<T>(path);
+        part.transform.parent = parent;
+        return part;
+    }
+
+    private static T[] AddParts<T>(Transform parent, string name, int count) where T : Component
+    {
+        T[] parts = new T[count];
+        for (int i = 0; i < count; i++)
+        {
+            parts[i] = AddPart<T>(parent, name + i);
+        }
+        return parts;
+    }
+
+    /// <summary>
+    /// Sets a serialized field the type keeps private, as the asset does.
+    /// </summary>
+    private static void SetField(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    private static GameObject UIRoot()
+    {
+        GameObject root = new GameObject("UI Root");
+        root.AddComponent<UIRoot>();
+        ScreenManager screenManager = root.AddComponent<ScreenManager>();
+        screenManager.MainUICamera.gameObject.AddComponent<Camera>();
+        return root;
+    }
+
+    private static T AddChild<T>(GameObject parent) where T : Component
+    {
+        GameObject child = new GameObject(typeof(T).Name);
+        child.transform.parent = parent.transform;
+        return child.AddComponent<T>();
+    }
+}
