@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using TalviNia;
 using TalviNia.Tags;
 using UnityEngine;
 using Xunit;
@@ -84,20 +85,22 @@ public class ScreenManagerTests
     }
 
     [Fact]
-    public void ADialogButtonRunsItsCallbackWhichPopsTheDialog()
+    public void AFeatureButtonPressedOfflineRaisesADialogWhoseButtonPopsIt()
     {
         ScreenManager manager = UIRoot<OptionsPopup>();
-        UIDialogScreen dialog = manager.PushScreen<UIDialogScreen>();
-        List<string> pressed = new List<string>();
-        dialog.Setup("Connection error", "Try again later", new UIDialogScreen.ButtonParams("OK", UIDialogScreen.OK_COLOR, () =>
-        {
-            pressed.Add("OK");
-            ScreenManager.Instance.PopScreen();
-        }));
-        Assert.Equal("Connection error", dialog.m_titleLabel.text);
+        Singleton<EventBus>.Create();
+        LocManager.Create();
+        CarnageOnlineManager.Create();
+        GameObject quests = new GameObject("TimedQuestButton");
+        quests.AddComponent<UIButton>();
+        quests.AddComponent<FeatureButton>().m_FeatureType = FeatureButton.FeatureType.TimedQuest;
+        Singleton<EventBus>.Instance.Send(new OnButtonStateChange { featureType = FeatureButton.FeatureType.TimedQuest, eventType = FeatureButton.ButtonEventType.Unlocking, condition = true });
+
+        UICamera.Notify(quests, "OnClick", null);
+        UIDialogScreen dialog = Assert.IsType<UIDialogScreen>(manager.GetTopScreen());
+        Assert.Equal("connectionError_id", dialog.m_titleLabel.text);
 
         UICamera.Notify(dialog.m_buttonGrid.transform.GetChild(0).gameObject, "OnClick", null);
-        Assert.Equal(new[] { "OK" }, pressed);
         Assert.IsType<OptionsPopup>(manager.GetTopScreen());
     }
 
@@ -138,33 +141,22 @@ public class ScreenManagerTests
         Assert.Null(module.GetMedal(0));
     }
 
-    /// <summary>
-    /// A panel with a tagged button, as the inventory's panels have.
-    /// </summary>
-    private class SellPanel : MonoBehaviour
-    {
-        public int sold;
-
-        [RagTagButton("sell")]
-        public void OnSellButtonClicked()
-        {
-            sold++;
-        }
-    }
-
     [Fact]
-    public void ATaggedButtonRunsItsMethodWhenClicked()
+    public void AStoreItemsTaggedBuyButtonAsksToBuyItsItem()
     {
         EngineLoop.Reset();
-        GameObject panel = new GameObject("panel");
-        GameObject button = new GameObject("SellButton");
-        button.transform.parent = panel.transform;
-        button.AddComponent<RagTag>().tagID = "sell";
-        SellPanel sellPanel = panel.AddComponent<SellPanel>();
-        panel.AddComponent<RagTagAssembler>();
+        Singleton<EventBus>.Create();
+        GameObject tile = new GameObject("tile");
+        GameObject buy = new GameObject("BuyButton");
+        buy.transform.parent = tile.transform;
+        buy.AddComponent<RagTag>().tagID = "buy_button";
+        buy.AddComponent<UIButton>();
+        StoreRewardItemModule item = tile.AddComponent<StoreRewardItemModule>();
         EngineLoop.Frame();
+        List<object> asked = new List<object>();
+        Singleton<EventBus>.Instance.AddListener<BuyItemEventArgs>((sender, args) => asked.Add(sender));
 
-        UICamera.Notify(button, "OnClick", null);
-        Assert.Equal(1, sellPanel.sold);
+        UICamera.Notify(buy, "OnClick", null);
+        Assert.Equal(new object[] { item }, asked);
     }
 }
