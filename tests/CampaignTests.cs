@@ -68,7 +68,7 @@ public class CampaignTests
     }
 
     [Fact]
-    public void AMissionPickedOnTheMapWithItsDifficultyStartsAMatchOnThatChallenge()
+    public void TheMapBrowsedAndAMissionPickedWithItsDifficultyStartAMatchOnThatChallenge()
     {
         using (GameServer server = new GameServer(0).Start())
         {
@@ -79,6 +79,13 @@ public class CampaignTests
             CarnageClient client = CarnageOnlineManager.Instance.Client;
             Node node = RulesManager.instance.GetByName<Node>("Node_Ruins_1");
             int stamina = client.GetActiveCharacterStaminaQuantity();
+
+            List<CampaignScreenContext.CampaignComponentFocus> focus = new List<CampaignScreenContext.CampaignComponentFocus>();
+            Singleton<EventBus>.Instance.AddListener<OnCampaignMapFocusChanged>((sender, args) => focus.Add(args.NewCampaignFocus));
+            campaign.OnMapClicked();
+            Singleton<EventBus>.Instance.Send(new OnPlayerBarBackButtonClicked());
+            campaign.OnMapClicked();
+            Assert.Equal(new[] { CampaignScreenContext.CampaignComponentFocus.CampaignFocusOnMap, CampaignScreenContext.CampaignComponentFocus.CampaignFocusOnHUD, CampaignScreenContext.CampaignComponentFocus.CampaignFocusOnMap }, focus);
 
             UICamera.Notify(Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);
             MissionDetailsPopup details = ScreenManager.Instance.GetTopScreen() as MissionDetailsPopup;
@@ -181,6 +188,46 @@ public class CampaignTests
             Assert.True(StartupScenes.RunUntil(() => QuestManager.Instance.isNew));
             Assert.Equal(silver - GameTuningData.Get().timedQuestData.reRollCost, client.GetCurrencyCount(GameConst.Currency.Soft));
             Assert.NotSame(quest, client.QuestsClient.GetQuest(client.PlayerClient.activeCharacter.id));
+            Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
+        }
+    }
+
+    /// <summary>
+    /// A codex node of the character's lore entry, as a screen holds one, after its first frame.
+    /// </summary>
+    static CodexNode LoreNode()
+    {
+        CodexNode node = new GameObject("CodexNode").AddComponent<CodexNode>();
+        node.CodexName = CarnageOnlineManager.Instance.Client.ActiveCharacterName;
+        EngineLoop.Frame();
+        return node;
+    }
+
+    [Fact]
+    public void ACodexEntryOpenedIsUnlockedOnTheServerAtTheNextVisitToTheHubThenReportedRead()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            CampaignScreenContext campaign = ReturningPlayerAtCampaign(server, 0);
+            CodexNode node = LoreNode();
+            Assert.False(node.IsNewArtParent.activeSelf);
+
+            UICamera.Notify(node.CodexNodeButton.gameObject, "OnClick", null);
+            Assert.IsType<CodexPopup>(ScreenManager.Instance.GetTopScreen());
+            Assert.Equal(node.CodexName, PlayerPrefs.GetString("Carnage_Codex"));
+
+            GameManager.Instance.TransitionScene("campaign_screen", false);
+            Assert.True(StartupScenes.RunUntil(() => campaign == null && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
+            Assert.False(PlayerPrefs.HasKey("Carnage_Codex"));
+
+            // The next time the game starts, the player's codex holds the entry, new until read.
+            Assert.True(StartupScenes.StartToLanding(server, Environment.GetEnvironmentVariable("GAME_DATA_DIR")));
+            Player player = CarnageOnlineManager.Instance.Client.PlayerClient.player;
+            node = LoreNode();
+            Assert.True(node.IsNewArtParent.activeSelf);
+            UICamera.Notify(node.CodexNodeButton.gameObject, "OnClick", null);
+            Assert.True(StartupScenes.RunUntil(() => player.IsCodexViewed(node.CodexName)));
+            Assert.False(node.IsNewArtParent.activeSelf);
             Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
         }
     }
