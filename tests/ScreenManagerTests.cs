@@ -98,7 +98,7 @@ public class ScreenManagerTests
 
         UICamera.Notify(quests, "OnClick", null);
         UIDialogScreen dialog = Assert.IsType<UIDialogScreen>(manager.GetTopScreen());
-        Assert.Equal("connectionError_id", dialog.m_titleLabel.text);
+        Assert.Equal(LocManager.Instance.GetLocString("connectionError_id"), dialog.m_titleLabel.text);
 
         UICamera.Notify(dialog.m_buttonGrid.transform.GetChild(0).gameObject, "OnClick", null);
         Assert.IsType<OptionsPopup>(manager.GetTopScreen());
