@@ -21,6 +21,7 @@ static class CampaignScene
         }
         rarityColors.frameColorEntries = rarityColors.nameColorEntries;
         DressCampaignPrefabs(rarityColors);
+        DressSocialPrefabs();
     }
 
     /// <summary>
@@ -84,6 +85,46 @@ static class CampaignScene
         Object.DestroyImmediate(quests.m_RewardClaimExtraPrefab);
         quests.m_RewardClaimExtraPrefab = Resources.Load<RewardClaimExtra>("Prefabs/RewardClaimExtra").gameObject;
         AddPart<RewardInstanceGUI>(quests.m_RewardClaimExtraPrefab.transform, "Reward");
+    }
+
+    /// <summary>
+    /// The screens of the hub's social buttons: the fireteam screen with its slots, mission rows
+    /// and mission description; the friends screen with its friends, invites and finder; and the
+    /// social login screen, whose Facebook button hides its window for the failure window when the
+    /// login fails. Rows and descriptions are prefabs of their own.
+    /// </summary>
+    private static void DressSocialPrefabs()
+    {
+        FireteamInfoScreen fireteam = Asset<FireteamInfoScreen>("Prefabs/Screens/FireteamInfoScreen");
+        Object.DestroyImmediate(fireteam.m_slotPrefab);
+        fireteam.m_slotPrefab = Resources.Load<FireteamSlotButton>("Prefabs/FireteamSlot").gameObject;
+        Object.DestroyImmediate(fireteam.m_missionPrefab);
+        fireteam.m_missionPrefab = Resources.Load<UIButton>("Prefabs/FireteamMission").gameObject;
+        fireteam.m_missionPrefab.AddComponent<FireteamMissionPrefab>();
+        AddPart<ActiveFireteamInfo>(fireteam.m_missionPrefab.transform, "MissionInfo");
+        Object.DestroyImmediate(fireteam.m_descriptionPrefab);
+        FireteamDescription description = Resources.Load<FireteamDescription>("Prefabs/FireteamDescription");
+        fireteam.m_descriptionPrefab = description.gameObject;
+        AddPart<ActiveFireteamInfo>(description.transform, "MissionInfo");
+        Object.DestroyImmediate(description.transform.Find("rewardPrefab").gameObject);
+        SetField(description, "rewardPrefab", Resources.Load<RewardInstanceGUI>("Prefabs/RewardInstance").gameObject);
+
+        Transform friends = ((GameObject)Resources.Load("Prefabs/Screens/FriendsListScreenStandalone")).AddComponent<FriendsListScreen>().transform;
+        foreach (string grid in new[] { "m_friendsGrid", "m_invitesGrid", "m_finderTable" })
+        {
+            Object.DestroyImmediate(friends.Find(grid + "/m_DisplayedEntryPrefab").gameObject);
+        }
+        FriendListEntry friendEntry = Resources.Load<FriendListEntry>("Prefabs/FriendListEntry");
+        AddPart<UITexture>(friendEntry.m_FriendAvatarModule.transform, "AVATAR");
+        InviteListEntry inviteEntry = Resources.Load<InviteListEntry>("Prefabs/InviteListEntry");
+        AddPart<UITexture>(inviteEntry.m_FriendAvatarModule.transform, "AVATAR");
+        friends.Find("m_friendsGrid").GetComponent<FriendListGrid>().m_DisplayedEntryPrefab = friendEntry.gameObject;
+        friends.Find("m_finderTable").GetComponent<FriendSearchTable>().m_DisplayedEntryPrefab = friendEntry.gameObject;
+        friends.Find("m_invitesGrid").GetComponent<InviteListGrid>().m_DisplayedEntryPrefab = inviteEntry.gameObject;
+
+        Transform login = Asset<SocialWrapperLoginScreen>("Prefabs/Screens/SocialWrapperLoginScreen").transform;
+        AddPart<ButtonFacebookLogin>(AddPart<Transform>(login, "LoginWindow"), "FacebookButton").OnLoginFailedWindow = "LoginFailedWindow";
+        AddPart<Transform>(login, "LoginFailedWindow");
     }
 
     /// <summary>

@@ -25,6 +25,8 @@ public class ButtonFacebookLogin : MonoBehaviour {
 		
 		// The click goes through NGUI's listener on this object rather than a UIButton callback.
 		UIEventListener.Get(gameObject).onClick += ButtonPress; 
+		BribeVo.Bento.BentoSocialWrapper.onLoggedIn += (wrapper, accountId) => loginSucceededEvent(accountId, 0);
+		BribeVo.Bento.BentoSocialWrapper.onLoginFailed += (wrapper, error) => loginFailedEvent(error);
 	}
 
 	public void ButtonPress(GameObject go) {

@@ -11,7 +11,8 @@ using UnityEngine;
 /// The friends screen: the player's friends, the friend requests sent and received, and the friend
 /// finder, which suggests the players the player knows from the social platforms and searches
 /// them by name. It answers the rows' buttons: invite, remove, accept, decline, revoke; a platform
-/// invite goes out through the social wrapper's Facebook login. Initialize fills it after the push.
+/// invite goes out through the social wrapper's Facebook login. Initialize fills it after the push,
+/// with the friends and the invitations as the server has them.
 /// </summary>
 public class FriendsListScreen : UIScreen
 {
@@ -37,6 +38,18 @@ public class FriendsListScreen : UIScreen
         FriendsList.Instance.HandleFriendRemoveSuccessDispatch += HandleFriendRemoved;
         FriendsList.Instance.RefreshFriends();
 
+        CarnageOnlineManager.Instance.Client.InvitationClient.Get()
+            .WithSuccessHandler(HandleInvitationsReceived)
+            .Execute();
+    }
+
+    /// <summary>
+    /// Lists the pending invitations as the server has them now (the ones the invitations ticker
+    /// told of included), keeps them in the InvitationManager, and suggests players.
+    /// </summary>
+    void HandleInvitationsReceived(InvitationGetResponse response)
+    {
+        InvitationManager.Instance.StartManager(response);
         string me = CarnageOnlineManager.Instance.Client.UserId;
         foreach (InvitationDTO invitation in InvitationManager.Instance.Invitations.Where(i => i.status == InvitationStatus.Pending))
         {

@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using online.common.services.invitation;
 
 /// <summary>
-/// The invitations the user has sent and received, as the player start gave them.
+/// The invitations the user has sent and received, as the player start or the friends screen last
+/// had them from the server.
 /// </summary>
 public class InvitationManager : Singleton<InvitationManager>
 {

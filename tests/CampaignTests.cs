@@ -20,12 +20,17 @@ public class CampaignTests
 {
     /// <summary>
     /// A player who has won the first node's mission with the stars given comes back to the game
-    /// and presses Play: the campaign screen is up, its entering call answered.
+    /// (after what the test does meanwhile, if anything) and presses Play: the campaign screen is
+    /// up, its entering call answered.
     /// </summary>
-    internal static CampaignScreenContext ReturningPlayerAtCampaign(GameServer server, int stars)
+    internal static CampaignScreenContext ReturningPlayerAtCampaign(GameServer server, int stars, Action meanwhile = null)
     {
         Assert.True(StartupScenes.StartToLanding(server));
         ServerTests.WinMatch(CarnageOnlineManager.Instance.Client, 0, stars);
+        if (meanwhile != null)
+        {
+            meanwhile();
+        }
         Assert.True(StartupScenes.StartToLanding(server, Environment.GetEnvironmentVariable("GAME_DATA_DIR")));
         Object.FindObjectOfType<LandingScreenContext>().LocalLoginCallback();
         Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning

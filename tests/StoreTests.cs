@@ -14,8 +14,9 @@ using Xunit;
 
 /// <summary>
 /// The store, friends and gifts after start-up as the program runs it against the backend
-/// stand-in: the player start has set up the store (IAPManager) and the gifting system, and the
-/// landing screen is up. Other players are made with clients of their own.
+/// stand-in: the player start has set up the store (IAPManager) and the gifting system (with the
+/// gifts received), and the landing screen is up. Other players are made with clients of their
+/// own.
 /// </summary>
 public class StoreTests
 {
@@ -87,9 +88,9 @@ public class StoreTests
     }
 
     [Fact]
-    public void AGiftSentReachesTheReceiversGifts()
+    public void AGiftSentReachesTheReceiverWhoseGiftBackComesAtTheNextStartToBeCollected()
     {
-        using (StartUp())
+        using (GameServer server = StartUp())
         {
             string me = CarnageOnlineManager.Instance.Client.UserId;
             IGiftingController gifting = GameAccountManager.Instance.GiftingController;
@@ -111,13 +112,30 @@ public class StoreTests
                 return friendGifting.AllGiftInfo.GiftItems.Values.Any(gift => gift.Sender != null && gift.Sender.id == me);
             }));
             Assert.Equal("for you", friendGifting.AllGiftInfo.GiftItems.Values.Single().Gift.message);
+
+            // The friend collects it and gives one back, which the player's next start brings.
+            friendGifting.QueueCollectAndGiftBack(friendGifting.AllGiftInfo.GiftItems.Values.Single(), "thanks", null);
+            friendGifting.ExecutePendingCommands();
+            Assert.True(StartupScenes.RunUntil(() => friend.GetCurrencyCount(GameConst.Currency.Social) == 1));
+            Assert.True(StartupScenes.StartToLanding(server, Environment.GetEnvironmentVariable("GAME_DATA_DIR")));
+            CarnageClient client = CarnageOnlineManager.Instance.Client;
+            gifting = GameAccountManager.Instance.GiftingController;
+            IGiftItem back = gifting.AllGiftInfo.GiftItems.Values.Single();
+            Assert.Equal(new[] { friend.UserId, "thanks" }, new[] { back.Sender.id, back.Gift.message });
+            int social = client.GetCurrencyCount(GameConst.Currency.Social);
+
+            gifting.QueueCollectGift(back);
+            gifting.ExecutePendingCommands();
+
+            Assert.True(StartupScenes.RunUntil(() => gifting.AllGiftInfo.GiftItems.Count == 0));
+            Assert.Equal(social + 1, client.GetCurrencyCount(GameConst.Currency.Social));
         }
     }
 
     /// <summary>
     /// Starts the server and the game up to the landing screen, with the store set up.
     /// </summary>
-    private static GameServer StartUp()
+    internal static GameServer StartUp()
     {
         GameServer server = new GameServer(0).Start();
         StartupScenes.LoadGameLoader(server);
@@ -129,7 +147,7 @@ public class StoreTests
     /// Another player, new on the server, with a client (and its request factory) of its own made
     /// as the game makes its.
     /// </summary>
-    private static CarnageClient OtherPlayer(out RequestFactory factory)
+    internal static CarnageClient OtherPlayer(out RequestFactory factory)
     {
         RequestFactory game = CarnageOnlineManager.Instance.reqFactory;
         factory = new RequestFactory(Guid.NewGuid().ToString(), game.ClientType, game.ClientVersion, game.ServerUrl, game.HttpProvider, game.Logger, game.UseHttps);

@@ -393,13 +393,13 @@ namespace Server
         }
 
         /// <summary>
-        /// A new mission the user owns, when the user owns none that is live, and the game data has
-        /// quests with a goal to make one of.
+        /// A new mission the user owns, on a campaign node, when the user owns none that is live,
+        /// and the game data has quests with a goal to make one of.
         /// </summary>
         void OwnFireteam(Account user)
         {
             List<QuestDescription> missions = RulesManager.instance.GetAllOfType<QuestDescription>().Where(x => x.subQuestGenerator == null && x.progressTarget > 0).ToList();
-            List<Node> nodes = RulesManager.instance.GetAllOfType<Node>().Where(x => x.missionList.Count > 0 && x.missionList[0].challengeList.Count > 0).ToList();
+            List<Node> nodes = RulesManager.instance.GetAllOfType<Campaign>().SelectMany(x => x.nodeList).Where(x => x.missionList.Count > 0 && x.missionList[0].challengeList.Count > 0).ToList();
             if (missions.Count == 0 || nodes.Count == 0 || fireteams.Any(x => x.creatorId == user.id && Member(x, user) != null))
             {
                 return;

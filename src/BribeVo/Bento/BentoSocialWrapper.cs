@@ -9,11 +9,17 @@ namespace BribeVo.Bento
     /// <summary>
     /// One social platform the player can log in with. Login signs the player in on the platform
     /// and links that identity to the game account on the server; onLoggedIn then tells its
-    /// listeners, with the wrapper and the platform's account id.
+    /// listeners, with the wrapper and the platform's account id, and onLoginFailed tells them of a
+    /// refused sign-in.
     /// </summary>
     public class BentoSocialWrapper
     {
         public static event Action<BentoSocialWrapper, string> onLoggedIn;
+
+        /// <summary>
+        /// The platform refused the sign-in: the wrapper and why.
+        /// </summary>
+        public static event Action<BentoSocialWrapper, string> onLoginFailed;
 
         private readonly ExternalIdentityProvider m_provider;
 
@@ -41,6 +47,10 @@ namespace BribeVo.Bento
             {
                 if (!signedIn)
                 {
+                    if (onLoginFailed != null)
+                    {
+                        onLoginFailed(this, m_provider + " sign-in refused");
+                    }
                     return;
                 }
                 ExternalAuthentication[] externalAuthentications = { new ExternalAuthentication { provider = m_provider, externalUserId = accountId, authToken = authToken } };

@@ -1,0 +1,194 @@
+using System;
+using System.Linq;
+using carnage.client;
+using online.client.bootstrap;
+using online.common.services.accounts;
+using online.common.services.invitation;
+using online.common.services.relation;
+using Server;
+using TalviNia;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Friends, the account and marketing codes as the program runs them against the backend
+/// stand-in. Other players are made with clients of their own; no outside account signs in, so
+/// the player is the device's guest account.
+/// </summary>
+public class SocialTests
+{
+    [Fact]
+    public void TheFriendsScreenListsTheFriendsAndANewInvitationWhoseAcceptanceMakesAFriend()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            CarnageClient friend = null;
+            CampaignScreenContext campaign = CampaignTests.ReturningPlayerAtCampaign(server, 3, () => friend = Friend());
+            CarnageClient client = CarnageOnlineManager.Instance.Client;
+            RequestFactory factory;
+            CarnageClient stranger = StoreTests.OtherPlayer(out factory);
+            ServerTests.Answer(stranger.InvitationClient.Send(long.Parse(client.UserId), (long)RelationBuiltinTypes.Friend));
+
+            campaign.FriendsManagementButtonClicked();
+            FriendsListScreen screen = (FriendsListScreen)ScreenManager.Instance.GetTopScreen();
+            Assert.True(StartupScenes.RunUntil(() => screen.GetComponentsInChildren<InviteListEntry>().Length == 1));
+            Assert.Equal(new[] { friend.UserId }, screen.GetComponentsInChildren<FriendListEntry>().Select(x => x.GetData().id));
+            InviteListEntry invite = screen.GetComponentInChildren<InviteListEntry>();
+            Assert.Equal(stranger.UserId, invite.GetData().src_user.id);
+
+            invite.OnAcceptInviteButtonClicked();
+
+            Assert.True(StartupScenes.RunUntil(() => screen.GetComponentsInChildren<InviteListEntry>().Length == 0));
+            Assert.Contains(ServerTests.Answer(stranger.RelationClient.GetAllType((long)RelationBuiltinTypes.Friend)).relations, x => x.dest_user.id == client.UserId);
+            Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
+        }
+    }
+
+    [Fact]
+    public void ARemovedFriendLeavesTheListAndADeclinedInvitationMakesNoFriend()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            CarnageClient stranger = null;
+            CampaignScreenContext campaign = CampaignTests.ReturningPlayerAtCampaign(server, 3, () =>
+            {
+                Friend();
+                RequestFactory factory;
+                stranger = StoreTests.OtherPlayer(out factory);
+                ServerTests.Answer(stranger.InvitationClient.Send(long.Parse(CarnageOnlineManager.Instance.Client.UserId), (long)RelationBuiltinTypes.Friend));
+            });
+            campaign.FriendsManagementButtonClicked();
+            FriendsListScreen screen = (FriendsListScreen)ScreenManager.Instance.GetTopScreen();
+            Assert.True(StartupScenes.RunUntil(() => screen.GetComponentsInChildren<InviteListEntry>().Length == 1 && screen.GetComponentsInChildren<FriendListEntry>().Length == 1));
+
+            screen.GetComponentInChildren<FriendListEntry>().OnRemoveFriendButtonClicked();
+            screen.GetComponentInChildren<InviteListEntry>().OnDeclineInviteButtonClicked();
+
+            Assert.True(StartupScenes.RunUntil(() => screen.GetComponentsInChildren<InviteListEntry>().Length == 0 && screen.GetComponentsInChildren<FriendListEntry>().Length == 0));
+            Assert.Empty(FriendsList.Instance.Friends);
+            CarnageClient client = CarnageOnlineManager.Instance.Client;
+            Assert.Empty(ServerTests.Answer(client.RelationClient.GetAllType((long)RelationBuiltinTypes.Friend)).relations);
+            Assert.Equal(InvitationStatus.Rejected, ServerTests.Answer(client.InvitationClient.Get()).invites.Single(x => x.src_user.id == stranger.UserId).status);
+            Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
+        }
+    }
+
+    [Fact]
+    public void AGuestsFacebookLoginIsRefusedShowingTheFailureWindowAndTheAccountStaysUnlinked()
+    {
+        using (StoreTests.StartUp())
+        {
+            UnityEngine.Object.FindObjectOfType<LandingScreenContext>().SocialButtonClicked();
+            SocialWrapperLoginScreen login = ScreenManager.Instance.GetTopScreen() as SocialWrapperLoginScreen;
+            Assert.NotNull(login);
+            EngineLoop.Frame();
+
+            UICamera.Notify(login.GetComponentInChildren<ButtonFacebookLogin>().gameObject, "OnClick", null);
+
+            Assert.False(login.transform.Find("LoginWindow").gameObject.activeSelf);
+            Assert.True(login.transform.Find("LoginFailedWindow").gameObject.activeSelf);
+            Assert.False(CarnageOnlineManager.Instance.IsLinkedWithWrapper());
+        }
+    }
+
+    [Fact]
+    public void TheHubsFireteamButtonAsksAGuestToCreateAnAccount()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            CampaignTests.ReturningPlayerAtCampaign(server, 5);
+
+            UICamera.Notify(GameObject.Find("FireteamButton"), "OnClick", null);
+
+            Assert.IsType<CreateAccountScreen>(ScreenManager.Instance.GetTopScreen());
+            Assert.Empty(ScreenManager.Instance.GetScreenStack().OfType<FireteamInfoScreen>());
+        }
+    }
+
+    [Fact]
+    public void LoggingOutMakesANewGuestWhosePlayerReplacesTheLastOnes()
+    {
+        using (StoreTests.StartUp())
+        {
+            CarnageClient client = CarnageOnlineManager.Instance.Client;
+            string guest = client.UserId;
+            ServerTests.WinMatch(client, 1000, 1);
+            bool reloaded = false;
+            ScreenManager.Instance.ScreenPopped += screen => reloaded |= screen is GenericLoadingPopup;
+            DebugOptionsPopup debug = ScreenManager.Instance.PushScreen<DebugOptionsPopup>();
+            debug.methodName = "Logout";
+            EngineLoop.Frame();
+
+            UICamera.Notify(debug.gameObject, "OnClick", null);
+
+            Assert.True(StartupScenes.RunUntil(() => reloaded && EngineLoop.QuitRequested));
+            Assert.NotEqual(guest, client.UserId);
+            Assert.Equal(client.UserId, GameAccountManager.Instance.StoredUserId);
+            Assert.Equal(0, client.GetCurrencyCount(GameConst.Currency.Soft));
+        }
+    }
+
+    [Fact]
+    public void AMistypedMarketingCodeIsRefusedBeforeTheServerWithItsReason()
+    {
+        using (StoreTests.StartUp())
+        {
+            InventoryMarketingRewards().PopupInput(null, "abcde fghij klmno");
+            ((RedeemInputPopup)ScreenManager.Instance.GetTopScreen()).SubmitButtonClicked();
+
+            MarketingProblemPopup problem = ScreenManager.Instance.GetTopScreen() as MarketingProblemPopup;
+            Assert.NotNull(problem);
+            Assert.Equal(LocManager.Instance.GetLocString("invalidCodeChecksum"), problem.m_errorDescription.text);
+            Assert.DoesNotContain(ScreenManager.Instance.GetScreenStack(), x => x is RedeemInputPopup || x is WaitingScreen);
+        }
+    }
+
+    [Fact]
+    public void ASavedCodeComesUpInTheDropDownAndACodeOfTheWrongFormatIsRefusedAsSuch()
+    {
+        using (StoreTests.StartUp())
+        {
+            GameManager.Instance.SavedData.PersistentPlayerData.marketingRedemptionCodes.Add("ABCDE-12345");
+
+            InventoryMarketingRewards();
+            EngineLoop.Frame();
+            RedeemInputDropdownPopup input = (RedeemInputDropdownPopup)ScreenManager.Instance.GetTopScreen();
+            Assert.Equal("ABCDE-12345", input.GetComponentInChildren<UIInput>().value);
+            input.SubmitButtonClicked();
+
+            MarketingProblemPopup problem = ScreenManager.Instance.GetTopScreen() as MarketingProblemPopup;
+            Assert.Equal(LocManager.Instance.GetLocString("invalidCodeFormat"), problem.m_errorDescription.text);
+            Assert.DoesNotContain(ScreenManager.Instance.GetScreenStack(), x => x is RedeemInputPopup);
+        }
+    }
+
+    /// <summary>
+    /// Another player, with a character and the user data a player of the game has (as the
+    /// player's own), who is the player's friend.
+    /// </summary>
+    internal static CarnageClient Friend()
+    {
+        CarnageClient client = CarnageOnlineManager.Instance.Client;
+        RequestFactory factory;
+        CarnageClient friend = StoreTests.OtherPlayer(out factory);
+        ServerTests.Answer(friend.PlayerClient.Start(null));
+        ServerTests.Answer(friend.AccountsClient.UpdateMe(new UpdateMeRequest { meta = GameAccountManager.Instance.AccountsClient.loginResponse.user.meta }));
+        InvitationDTO invitation = ServerTests.Answer(friend.InvitationClient.Send(long.Parse(client.UserId), (long)RelationBuiltinTypes.Friend)).invitation;
+        ServerTests.Answer(client.InvitationClient.SetStatus(invitation.id, InvitationStatus.Accepted));
+        return friend;
+    }
+
+    /// <summary>
+    /// The marketing rewards presenter as the inventory screen holds it (its campaign screen field
+    /// left empty there).
+    /// </summary>
+    static MarketingRewards InventoryMarketingRewards()
+    {
+        GameObject holder = new GameObject("MarketingRewards");
+        holder.SetActive(false);
+        MarketingRewards rewards = holder.AddComponent<MarketingRewards>();
+        UnityEngine.Object.DestroyImmediate(rewards.campaignScreenContext.gameObject);
+        holder.SetActive(true);
+        return rewards;
+    }
+}
