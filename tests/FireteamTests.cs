@@ -52,14 +52,7 @@ public class FireteamTests
         using (GameServer server = new GameServer(0).Start())
         {
             FireteamMissionDTO friends = null;
-            CampaignTests.ReturningPlayerAtCampaign(server, 3, () =>
-            {
-                CarnageClient friend = SocialTests.Friend();
-                friends = ServerTests.Answer(friend.FireteamClient.GetFireteamMissions(new long[0])).activeFireteams.Single();
-                Node node = RulesManager.instance.GetByID<Node>(friends.mapId);
-                Dictionary<string, string> meta = new Dictionary<string, string> { { MatchMetaKeys.FireteamId, friends.fireteamId.ToString() } };
-                ServerTests.Answer(friend.MatchesClient.StartMatch(node.id, node.map, "fireteam", 0, meta));
-            });
+            CampaignTests.ReturningPlayerAtCampaign(server, 3, () => friends = StartedMission(SocialTests.Friend()));
             CarnageClient client = CarnageOnlineManager.Instance.Client;
             FireteamInfoScreen screen = OpenFireteams();
 
@@ -79,15 +72,47 @@ public class FireteamTests
         }
     }
 
+    [Fact]
+    public void AbortingAMissionInProgressWithoutTheGoldItCostsOffersGoldAndKeepsTheMission()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            FireteamMissionDTO own = null;
+            CampaignTests.ReturningPlayerAtCampaign(server, 3, () => own = StartedMission(CarnageOnlineManager.Instance.Client));
+            FireteamInfoScreen screen = OpenFireteams();
+            Assert.Equal(SlotAction.InProgress, screen.GetComponentsInChildren<FireteamSlotButton>()[0].CurrentState);
+            FireteamDescription description = screen.GetComponentInChildren<FireteamDescription>();
+
+            UICamera.Notify(description.abortButton.gameObject, "OnClick", null);
+
+            Assert.Equal("popup_not_enough_gold_title", ((Popup)ScreenManager.Instance.GetTopScreen()).popupInfo.locTitleId);
+            StartupScenes.RunUntil(() => LucyRequestDispatcher.Instance.ClearOfAllRequests);
+            Assert.True(FireteamManager.Instance.IsValidKey(own.fireteamId));
+            Assert.Contains(ServerTests.Answer(CarnageOnlineManager.Instance.Client.FireteamClient.GetFireteamMissions(new long[0])).activeFireteams, x => x.fireteamId == own.fireteamId);
+        }
+    }
+
+    /// <summary>
+    /// The player's own new mission, started on the server by a first match on it.
+    /// </summary>
+    static FireteamMissionDTO StartedMission(CarnageClient owner)
+    {
+        FireteamMissionDTO mission = ServerTests.Answer(owner.FireteamClient.GetFireteamMissions(new long[0])).activeFireteams.Single();
+        Node node = RulesManager.instance.GetByID<Node>(mission.mapId);
+        Dictionary<string, string> meta = new Dictionary<string, string> { { MatchMetaKeys.FireteamId, mission.fireteamId.ToString() } };
+        ServerTests.Answer(owner.MatchesClient.StartMatch(node.id, node.map, "fireteam", 0, meta));
+        return mission;
+    }
+
     /// <summary>
     /// What the hub's fireteam button does for a linked account: the fireteam mode, then the
-    /// fireteam screen, up once its missions are in.
+    /// fireteam screen, up once its slots have their missions.
     /// </summary>
     static FireteamInfoScreen OpenFireteams()
     {
         Singleton<GameModeManager>.Instance.SetCurrentMode(RulesManager.Instance().GetByName<Rules.GameMode>("fireteamDefault"));
         FireteamInfoScreen screen = ScreenManager.Instance.PushScreen<FireteamInfoScreen>();
-        Assert.True(StartupScenes.RunUntil(() => LucyRequestDispatcher.Instance.ClearOfAllRequests && screen.GetComponentsInChildren<FireteamMissionPrefab>().Length > 0));
+        Assert.True(StartupScenes.RunUntil(() => LucyRequestDispatcher.Instance.ClearOfAllRequests && screen.GetComponentInChildren<FireteamSlotButton>().CurrentState != SlotAction.Locked));
         return screen;
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using carnage.client;
 using online.client.bootstrap;
+using online.common.services;
 using online.common.services.accounts;
 using online.common.services.invitation;
 using online.common.services.relation;
@@ -102,6 +103,26 @@ public class SocialTests
 
             Assert.IsType<CreateAccountScreen>(ScreenManager.Instance.GetTopScreen());
             Assert.Empty(ScreenManager.Instance.GetScreenStack().OfType<FireteamInfoScreen>());
+        }
+    }
+
+    [Fact]
+    public void ThePlayersUserDataReachesTheServerAtTheHubForFriendsToSee()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            CampaignTests.ReturningPlayerAtCampaign(server, 3);
+            CarnageClient client = CarnageOnlineManager.Instance.Client;
+            RequestFactory factory;
+            CarnageClient friend = StoreTests.OtherPlayer(out factory);
+            InvitationDTO invitation = ServerTests.Answer(friend.InvitationClient.Send(long.Parse(client.UserId), (long)RelationBuiltinTypes.Friend)).invitation;
+            ServerTests.Answer(client.InvitationClient.SetStatus(invitation.id, InvitationStatus.Accepted));
+
+            UserInfo me = ServerTests.Answer(friend.RelationClient.GetAllType((long)RelationBuiltinTypes.Friend)).relations.Single().dest_user;
+
+            Assert.Equal(client.UserId, me.id);
+            Assert.Equal(client.ActiveCharacterLevel.ToString(), me.meta["Level"]);
+            Assert.All(new[] { "CampaignLevel", "HighestCharacterLevel", "CompanionName", "LastActive" }, key => Assert.Contains(key, me.meta.Keys));
         }
     }
 
