@@ -113,10 +113,7 @@ public class SocialTests
         {
             CampaignTests.ReturningPlayerAtCampaign(server, 3);
             CarnageClient client = CarnageOnlineManager.Instance.Client;
-            RequestFactory factory;
-            CarnageClient friend = StoreTests.OtherPlayer(out factory);
-            InvitationDTO invitation = ServerTests.Answer(friend.InvitationClient.Send(long.Parse(client.UserId), (long)RelationBuiltinTypes.Friend)).invitation;
-            ServerTests.Answer(client.InvitationClient.SetStatus(invitation.id, InvitationStatus.Accepted));
+            CarnageClient friend = Friend();
 
             UserInfo me = ServerTests.Answer(friend.RelationClient.GetAllType((long)RelationBuiltinTypes.Friend)).relations.Single().dest_user;
 
