@@ -41,7 +41,9 @@ static class CampaignScene
         progress.previousTargetLabel = AddChild<UILabel>(progress.gameObject);
         progress.currentTargetLabel = AddChild<UILabel>(progress.gameObject);
         progress.starProgressSlider = AddChild<UISlider>(progress.gameObject);
-        campaign.m_avatarClusterPrefab.AddComponent<AvatarClusterModule>().m_avatarPrefab.AddComponent<AvatarModule>();
+        // A player's avatar on the map shows their portrait.
+        AvatarModule avatar = campaign.m_avatarClusterPrefab.AddComponent<AvatarClusterModule>().m_avatarPrefab.AddComponent<AvatarModule>();
+        AddChild<UITexture>(avatar.gameObject).name = "AVATAR";
         AddChild<MapMarkerContent>(campaign.gameObject);
         foreach (FeatureButton.FeatureType type in new[] { FeatureButton.FeatureType.Fireteam, FeatureButton.FeatureType.TimedQuest })
         {
@@ -50,6 +52,8 @@ static class CampaignScene
             button.AddComponent<FeatureButton>().m_FeatureType = type;
         }
         AddChild<CampaignFloorManager>(campaign.gameObject).m_floorPrefabs = new[] { "ImperialRuins" };
+        // The map's entry effect fades a panel.
+        campaign.enterMapComponent.gameObject.AddComponent<UIPanel>();
     }
 
     /// <summary>
@@ -62,6 +66,7 @@ static class CampaignScene
         nodeButton.gameObject.AddComponent<BoxCollider>();
         nodeButton.transform.Find("m_unlockedState").gameObject.AddComponent<ChapterColor>();
         nodeButton.transform.Find("m_unlockedState").gameObject.AddComponent<ChapterIcon>();
+        DressStars(nodeButton.transform.Find("m_starsContainer").GetComponent<CampaignNodeStarsContainer>());
 
         Transform select = Asset<MissionDetailsPopup>("Prefabs/Screens/MissionDetailsPopup").transform.Find("m_challengeDifficultySelect");
         select.Find("m_challengeDifficultiesGrid").gameObject.AddComponent<UICenterOnChild>();
@@ -128,9 +133,31 @@ static class CampaignScene
     }
 
     /// <summary>
+    /// A stars panel's three stars, each with its sprite, its animated container, its effect and
+    /// its score threshold.
+    /// </summary>
+    internal static void DressStars(CampaignNodeStarsContainer stars)
+    {
+        SetField(stars, "m_starSprites", AddParts<UISprite>(stars.transform, "Star", 3));
+        SetField(stars, "m_starContainers", Objects(AddParts<Transform>(stars.transform, "StarContainer", 3)));
+        SetField(stars, "m_starVFXContainers", Objects(AddParts<Transform>(stars.transform, "StarVFX", 3)));
+        SetField(stars, "m_starScores", AddParts<UILabel>(stars.transform, "Score", 3));
+    }
+
+    internal static GameObject[] Objects(Transform[] parts)
+    {
+        GameObject[] objects = new GameObject[parts.Length];
+        for (int i = 0; i < parts.Length; i++)
+        {
+            objects[i] = parts[i].gameObject;
+        }
+        return objects;
+    }
+
+    /// <summary>
     /// The prefab at the path, as the game loads it, given its component.
     /// </summary>
-    private static T Asset<T>(string path) where T : Component
+    internal static T Asset<T>(string path) where T : Component
     {
         return ((GameObject)Resources.Load(path)).AddComponent<T>();
     }
@@ -139,7 +166,7 @@ static class CampaignScene
     /// A part added to an asset under one of its parts, with its component; out of the scene, as
     /// an asset's parts are.
     /// </summary>
-    private static T AddPart<T>(Transform parent, string name) where T : Component
+    internal static T AddPart<T>(Transform parent, string name) where T : Component
     {
         string path = name;
         for (Transform t = parent; t != null; t = t.parent)
@@ -151,7 +178,7 @@ static class CampaignScene
         return part;
     }
 
-    private static T[] AddParts<T>(Transform parent, string name, int count) where T : Component
+    internal static T[] AddParts<T>(Transform parent, string name, int count) where T : Component
     {
         T[] parts = new T[count];
         for (int i = 0; i < count; i++)
@@ -164,7 +191,7 @@ static class CampaignScene
     /// <summary>
     /// Sets a serialized field the type keeps private, as the asset does.
     /// </summary>
-    private static void SetField(object target, string field, object value)
+    internal static void SetField(object target, string field, object value)
     {
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
     }

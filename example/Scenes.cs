@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The scenes start-up goes through, and the campaign screen the Play button leads to, built as
-/// their scene files would hold them: each has a UI root with its screen manager and camera, and
-/// its own objects with the game's components.
+/// The scenes start-up goes through, the campaign screen the Play button leads to and the level a
+/// mission is played in, built as their scene files would hold them: each has a UI root with its
+/// screen manager and camera, and its own objects with the game's components.
 /// </summary>
 static class Scenes
 {
@@ -13,6 +13,7 @@ static class Scenes
         EngineLoop.RegisterScene("transition_screen", () => UIRoot().AddScreen<TransitionScreenContext>("TransitionScreen"));
         EngineLoop.RegisterScene("LandingScreen", BuildLandingScreen);
         CampaignScene.Register();
+        LevelScene.Register();
 
         // The prefabs start-up instantiates, as their assets would carry them: the front end's
         // sounds (the landing screen's music), and the entity template, whose description adds
@@ -39,6 +40,7 @@ static class Scenes
         monitor.m_loadingScreen.SetActive(false);
         monitor.m_lowMemoryWarningMessage.SetActive(false);
         monitor.m_noConnectionWarningMessage.SetActive(false);
+        monitor.m_loadingIcon.AddComponent<UISprite>();
         wipe.SetActive(false);
 
         GameLoader loader = new GameObject("GameLoader").AddComponent<GameLoader>();

@@ -3,8 +3,8 @@ using UnityEngine;
 /// <summary>
 /// The HUD screen of a campaign level, pushed once the level has loaded. It pauses the game (pause
 /// button, Escape, the controller's menu button, a lost controller) with the pause menu, and
-/// answers that menu: resume, restart the mission, or quit the level. The last one pushed is the
-/// one reached through Instance.
+/// answers that menu: resume, restart the mission, or quit the level (reported as a drop) back to
+/// the campaign. The last one pushed is the one reached through Instance.
 /// </summary>
 public class GameplayScreenContext : ScreenContext
 {
@@ -101,6 +101,7 @@ public class GameplayScreenContext : ScreenContext
         }
 
         LevelManager.Instance.QuitLevel();
+        SceneController.Instance.QuitLevel();
     }
 
     private void HandleControllerEvent(object sender, OnControllerButtonPress args)

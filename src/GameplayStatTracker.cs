@@ -12,6 +12,7 @@ public class GameplayStatTracker : MonoBehaviour
     float m_timeScore;
     RulesHandle m_rulesHandle;
     public List<string> LevelLootRewards = new List<string>();
+    [System.NonSerialized]
     public CombatData cd;
     public float LevelRangeDamage;
     public float LevelMeleeDamage;

@@ -28,7 +28,7 @@ public class LoadingScreen : MonoBehaviour
     /// </summary>
     void Awake()
     {
-        Singleton<LocManager>.Create();
+        DontDestroyOnLoad(Singleton<LocManager>.Create());
     }
 
     void Update()
@@ -104,19 +104,18 @@ public class LoadingScreen : MonoBehaviour
         switch (job.Type)
         {
             case AsyncLoadingJobType.CreateForLogin:
-                Singleton<GameManager>.Create();
+                DontDestroyOnLoad(Singleton<GameManager>.Create());
                 GameManager.Instance.m_debug = loader.m_debugSettings;
                 GameManager.Instance.SavedData.InitializePlayerData();
-                Singleton<EventBus>.Create();
-                Singleton<PersistenceManager>.Create();
-                Singleton<TransitionManager>.Create();
+                DontDestroyOnLoad(Singleton<EventBus>.Create());
+                DontDestroyOnLoad(Singleton<PersistenceManager>.Create());
+                DontDestroyOnLoad(Singleton<TransitionManager>.Create());
                 Singleton<TransitionManager>.Instance.Initialize();
-                Singleton<AssetManager>.Create();
+                DontDestroyOnLoad(Singleton<AssetManager>.Create());
                 Singleton<AssetManager>.Instance.Initialize();
-                CarnageOnlineManager.Create();
-                DontDestroyOnLoad(CarnageOnlineManager.Instance);
-                Singleton<CarnageLoginFlow>.Create();
-                Singleton<LucyRequestDispatcher>.Create();
+                DontDestroyOnLoad(CarnageOnlineManager.Create());
+                DontDestroyOnLoad(Singleton<CarnageLoginFlow>.Create());
+                DontDestroyOnLoad(Singleton<LucyRequestDispatcher>.Create());
                 break;
 
             case AsyncLoadingJobType.InitializeForLogin:
@@ -133,19 +132,19 @@ public class LoadingScreen : MonoBehaviour
 
             case AsyncLoadingJobType.CreateRemaining:
                 RulesSystemCallbacks.Init();
-                Singleton<CarnageAssetBundleManager>.Create();
+                DontDestroyOnLoad(Singleton<CarnageAssetBundleManager>.Create());
                 Singleton<CarnageAssetBundleManager>.Instance.Initialize();
-                Singleton<Audio.AudioManager>.Create();
-                Singleton<VFXManager>.Create();
-                Singleton<GameModeManager>.Create();
-                Singleton<QuestManager>.Create();
-                Singleton<FireteamManager>.Create();
-                Singleton<PvPManager>.Create();
-                Singleton<OnboardingManager>.Create();
-                Singleton<SearchManager>.Create();
-                Singleton<SceneInfoManager>.Create();
-                Singleton<MemoryManager>.Create();
-                Singleton<DeviceQualityManager>.Create();
+                DontDestroyOnLoad(Singleton<Audio.AudioManager>.Create());
+                DontDestroyOnLoad(Singleton<VFXManager>.Create());
+                DontDestroyOnLoad(Singleton<GameModeManager>.Create());
+                DontDestroyOnLoad(Singleton<QuestManager>.Create());
+                DontDestroyOnLoad(Singleton<FireteamManager>.Create());
+                DontDestroyOnLoad(Singleton<PvPManager>.Create());
+                DontDestroyOnLoad(Singleton<OnboardingManager>.Create());
+                DontDestroyOnLoad(Singleton<SearchManager>.Create());
+                DontDestroyOnLoad(Singleton<SceneInfoManager>.Create());
+                DontDestroyOnLoad(Singleton<MemoryManager>.Create());
+                DontDestroyOnLoad(Singleton<DeviceQualityManager>.Create());
                 break;
 
             case AsyncLoadingJobType.XMLDataAssetBundle:

@@ -2,8 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// Base of the game's managers: one component of type T, reached through the static Instance.
-/// Create makes it on a new game object kept across scene loads; one placed in a scene is found
-/// the first time Instance is read. Instance is null while none exists, and Exists says so
+/// Create makes it on a new game object of the current scene (a caller that wants it kept across
+/// scene loads says so with DontDestroyOnLoad); one placed in a scene is found the first time
+/// Instance is read. Instance is null while none exists, and Exists says so
 /// without making one.
 /// </summary>
 public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
@@ -35,7 +36,6 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
         if (Instance == null)
         {
             GameObject go = new GameObject(typeof(T).Name);
-            Object.DontDestroyOnLoad(go);
             s_instance = go.AddComponent<T>();
         }
         return s_instance;

@@ -2,7 +2,9 @@ using UnityEngine;
 using online.common.services;
 
 /// <summary>
-/// Shows a user's picture: the photo downloaded for them, or the default avatar.
+/// Shows a user's picture: the photo downloaded for them, or the default avatar, which is always
+/// at hand in the resources (a leaderboard shows it in a level too, where the asset manager loads
+/// nothing new).
 /// </summary>
 public static class UserInfoExtention
 {
@@ -15,7 +17,7 @@ public static class UserInfoExtention
         }
         else
         {
-            texture.mainTexture = Singleton<AssetManager>.Instance.GetAsset("avatar_default", "Online/") as Texture;
+            texture.mainTexture = Resources.Load<Texture>("Online/avatar_default");
         }
     }
 }

@@ -24,7 +24,7 @@ public class LevelTests : IDisposable
 
     /// <summary>
     /// The game started as the program starts it (against the backend stand-in), up to the
-    /// landing screen, with the level scene's builder registered.
+    /// landing screen.
     /// </summary>
     private void StartGame()
     {
@@ -33,88 +33,6 @@ public class LevelTests : IDisposable
         // this one may have put its own in.
         RulesSystemCallbacks._instance = null;
         Assert.True(StartupScenes.StartToLanding(server));
-        EngineLoop.RegisterScene("1. prototype_level", BuildLevelScene);
-    }
-
-    /// <summary>
-    /// A scene's UI root: its screen manager, whose camera is the object the engine gave that field.
-    /// </summary>
-    private static GameObject UIRoot()
-    {
-        ScreenManager screens = new GameObject("UI Root").AddComponent<ScreenManager>();
-        screens.MainUICamera.gameObject.AddComponent<Camera>();
-        return screens.gameObject;
-    }
-
-    /// <summary>
-    /// A stretch of level whose main path runs along x through the given points.
-    /// </summary>
-    private static SceneNode Stretch(GameObject go, params float[] xs)
-    {
-        SceneNode node = go.AddComponent<SceneNode>();
-        Spline spline = new GameObject("path").AddComponent<Spline>();
-        spline.transform.parent = go.transform;
-        List<Transform> points = new List<Transform>();
-        foreach (float x in xs)
-        {
-            Transform point = new GameObject("point").transform;
-            point.parent = spline.transform;
-            point.localPosition = new Vector3(x, 0, 0);
-            points.Add(point);
-        }
-        spline.m_controlPoints = points.ToArray();
-        node.m_laneData.Add(new CommonSceneNode.LaneData { splinePath = spline });
-        return node;
-    }
-
-    /// <summary>
-    /// The level scene as its scene file holds it: the UI root with the level loader, the gameplay
-    /// camera, a place for each layer of stretches and the player's spawn point; and the prefabs
-    /// the mission's scene names, dressed as their assets are.
-    /// </summary>
-    private static void BuildLevelScene()
-    {
-        GameObject root = UIRoot();
-        GameObject loader = new GameObject("LevelLoader");
-        loader.transform.parent = root.transform;
-        loader.AddComponent<LevelLoader>();
-        new GameObject("Kickers").AddComponent<TextKickerGroup>();
-
-        GameObject camera = new GameObject("Main Camera");
-        camera.tag = "MainCamera";
-        camera.AddComponent<Camera>();
-        camera.AddComponent<CameraController>();
-        foreach (PrefabGroupLayer layer in new[] { PrefabGroupLayer.GAMEPLAY, PrefabGroupLayer.BACKGROUND })
-        {
-            new GameObject(layer.ToString()).AddComponent<LevelLayer>().m_prefabGroupLayer = layer;
-        }
-        SpawnNode spawn = new GameObject("PlayerSpawn").AddComponent<SpawnNode>();
-        spawn.m_spawnTag = "PlayerSpawn";
-        spawn.transform.rotation = Quaternion.Euler(0, 90, 0);
-
-        GameObject hud = (GameObject)Resources.Load("Prefabs/Screens/GameplayScreenContext");
-        GameObject playerHud = new GameObject("PlayerHUD");
-        playerHud.AddComponent<PlayerHUD>().transform.parent = hud.transform;
-        GameObject grenade = new GameObject("GrenadeButton");
-        grenade.AddComponent<BoostButtonPress>().BoostButtonType = BoostButtonPress.BoostType.Grenade;
-        grenade.transform.parent = playerHud.transform;
-        foreach (string stretch in new[] { "stretch_start", "stretch_a", "stretch_b", "backdrop_ruins" })
-        {
-            Stretch((GameObject)Resources.Load("Level/" + stretch), 0, 20, 40);
-        }
-        // The first stretch starts the level's camera as the player enters it.
-        GameObject cameraStart = new GameObject("CameraTrigger");
-        cameraStart.transform.parent = ((GameObject)Resources.Load("Level/stretch_start")).transform;
-        CameraTrigger trigger = cameraStart.AddComponent<CameraTrigger>();
-        trigger.m_triggerMode = CameraTrigger.TriggerMode.StartPolicy;
-        trigger.m_cameraPolicyName = "levelFollow";
-        trigger.m_cubeSize = new Vector3(20, 20, 20);
-        ((GameObject)Resources.Load("SkyBox")).AddComponent<Skybox>().material = new Material("skybox");
-        ((GameObject)Resources.Load("LightingRigs/rig_ruins")).AddComponent<ShaderManager>();
-        ((GameObject)Resources.Load("Misc/StatusCollider")).AddComponent<RulesStatusCollider>();
-        ((GameObject)Resources.Load("Prefabs/TextKickerLabel")).AddComponent<UILabel>();
-        ((GameObject)Resources.Load("Prefabs/AudioController_Game")).AddComponent<AudioController>().AudioCategories =
-            new[] { new AudioCategory { Name = "Music", AudioItems = new AudioItem[0] } };
     }
 
     /// <summary>

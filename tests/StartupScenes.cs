@@ -9,7 +9,7 @@ using UnityEngine;
 /// The scenes start-up goes through, for the tests: the game loader's scene (the game manager with
 /// its wipe, the loader with its loading screen), the transition screen and the landing screen
 /// (its Play button, and its UI root reporting to analytics), each under a UI root with its
-/// screen manager; the campaign screen, as the example builds it; and the prefabs start-up
+/// screen manager; the campaign screen and the level, as the example builds them; and the prefabs start-up
 /// instantiates. Also starts the game up, and runs frames.
 /// </summary>
 public static class StartupScenes
@@ -21,7 +21,7 @@ public static class StartupScenes
             GameObject wipe = new GameObject("GameManager").AddComponent<GameManager>().TransitionWipe;
             AddChild<Camera>(wipe);
             AddChild<Animation>(wipe);
-            wipe.AddComponent<TransitionMonitor>();
+            wipe.AddComponent<TransitionMonitor>().m_loadingIcon.AddComponent<UISprite>();
             wipe.SetActive(false);
             new GameObject("GameLoader").AddComponent<GameLoader>().loadingScreen.transform.parent = UIRoot().transform;
         });
@@ -37,6 +37,7 @@ public static class StartupScenes
             new[] { new AudioCategory { Name = "Music", AudioItems = new[] { new AudioItem { Name = "music_landing" } } } };
         ((GameObject)Resources.Load("ObjectTemplate")).AddComponent<ObjectDescription>();
         CampaignScene.Register();
+        LevelScene.Register();
     }
 
     /// <summary>

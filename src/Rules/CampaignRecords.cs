@@ -420,10 +420,19 @@ namespace Rules
             return (uint)allegiance;
         }
 
+        /// <summary>
+        /// Ready for a level being loaded: nothing spawned yet, and the objects it spawns
+        /// preloaded, as they spawn later in play.
+        /// </summary>
         public void ResetInstanceValues()
         {
             spawned = 0;
             lastDistance = float.MinValue;
+            if (spawnLoot != null)
+            {
+                foreach (string name in spawnLoot.GetEverything(null))
+                    Utilities.LoadHelper.Preload(RulesManager.instance.GetByName<Object>(name));
+            }
         }
 
         /// <summary>

@@ -131,32 +131,36 @@ namespace Rules
 }
 
 /// <summary>
-/// Fires rules events on its object some seconds after it is given them (a player's spawn data
-/// names them), each event once. As data, an entry is one event and its delay.
+/// Fires rules events on its object as it travels along the level (a player's spawn data names
+/// them): each event once at each of the level's event nodes its object reaches, from the node.
+/// As data, an entry is one event.
 /// </summary>
 public class EventTriggerAgent : MonoBehaviour
 {
     public string eventName = string.Empty;
-    public float delay;
 
-    private List<EventTriggerAgent> pending = new List<EventTriggerAgent>();
-    private float elapsed;
+    private List<EventTriggerAgent> triggers = new List<EventTriggerAgent>();
+    private int[] searchIndices = new int[0];
 
     public void SetEventTriggers(List<EventTriggerAgent> triggers)
     {
-        pending = new List<EventTriggerAgent>(triggers);
-        elapsed = 0.0f;
+        this.triggers = new List<EventTriggerAgent>(triggers);
+        searchIndices = new int[triggers.Count];
     }
 
     public void Update()
     {
-        elapsed += Time.deltaTime;
-        for (int i = pending.Count - 1; i >= 0; i--)
+        if (!Singleton<LevelManager>.Exists)
+            return;
+        float distance = GetComponent<MovementController>().TotalDistanceTravelled;
+        for (int i = 0; i < triggers.Count; i++)
         {
-            if (elapsed >= pending[i].delay)
+            List<EventNode> reached;
+            searchIndices[i] = Singleton<LevelManager>.Instance.EventNodeDistanceCheck(gameObject, triggers[i].eventName, distance, searchIndices[i], out reached);
+            foreach (EventNode node in reached)
             {
-                GetComponent<RulesHandle>().FireEvent(pending[i].eventName, gameObject);
-                pending.RemoveAt(i);
+                node.GetTriggeredEventList(gameObject).Add(triggers[i].eventName);
+                GetComponent<RulesHandle>().FireEvent(triggers[i].eventName, node.gameObject, gameObject);
             }
         }
     }

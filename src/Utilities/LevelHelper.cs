@@ -31,11 +31,13 @@ namespace Utilities
         }
 
         /// <summary>
-        /// The name a node's mission is known by on the server (matches and leaderboards).
+        /// The name a node's mission is known by on the server (matches and leaderboards): the
+        /// node's name and, after "__", the mission mode, the number of the challenge picked
+        /// (1 for the first), e.g. "Node_Ruins_1__2".
         /// </summary>
         public static string GetMapNameFromNodeDefinition(Node node)
         {
-            return node.name;
+            return node.name + "__" + (Singleton<GameManager>.Instance.SessionData.currentChallengeIndex + 1);
         }
 
         /// <summary>

@@ -287,8 +287,9 @@ namespace Server
         #region Leaderboards
 
         /// <summary>
-        /// The map's board, best first: the asked users' entries, or the entries around the
-        /// user's own (nearMe), from startRank, at most limit of them (0: all).
+        /// The map's board, best first: the asked users' entries with the user's own (a friends'
+        /// board), or the entries around the user's own (nearMe), from startRank, at most limit of
+        /// them (0: all).
         /// </summary>
         LeaderboardsByMapResponse Leaderboard(Account user, LeaderboardsByMapRequest req)
         {
@@ -300,7 +301,7 @@ namespace Server
             IEnumerable<int> places = Enumerable.Range(0, ranked.Count);
             if (req.userIds != null)
             {
-                places = places.Where(i => req.userIds.Contains(ranked[i].Key.ToString()));
+                places = places.Where(i => ranked[i].Key == user.id || req.userIds.Contains(ranked[i].Key.ToString()));
             }
             return new LeaderboardsByMapResponse
             {

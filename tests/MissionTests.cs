@@ -1,0 +1,181 @@
+using System;
+using System.Linq;
+using carnage.client;
+using carnage.common.services.players;
+using Rules;
+using Server;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// Playing a campaign mission as the program runs it: picked on the campaign map and started from
+/// its details, the level loads and the player runs through it, meeting the grunts its stretches
+/// spawn, to the end of the ruins or to a quit from the pause menu; the match is reported, and a
+/// won mission's results lead on.
+/// </summary>
+public class MissionTests : IDisposable
+{
+    private readonly GameServer server = new GameServer(0).Start();
+
+    public void Dispose()
+    {
+        server.Stop();
+    }
+
+    /// <summary>
+    /// A player who has played the first mission before comes back to the campaign, picks the
+    /// mission on the map and presses Start: the level is loaded and play has begun.
+    /// </summary>
+    internal static ComponentAccessor PlayMissionFromDetails(GameServer server)
+    {
+        // Start-up sets the rules engine up with the game's callbacks once per run; a test before
+        // this one may have put its own in.
+        RulesSystemCallbacks._instance = null;
+        CampaignTests.ReturningPlayerAtCampaign(server, 0);
+        UICamera.Notify(Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);
+        Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen()).StartButtonClicked();
+        return InLevel();
+    }
+
+    /// <summary>
+    /// Runs frames until the level is loaded and play has begun; its main player.
+    /// </summary>
+    internal static ComponentAccessor InLevel()
+    {
+        Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "1. prototype_level" && !TransitionManager.Instance.IsTransitioning && Time.timeScale > 0));
+        return LevelManager.Instance.MainPlayer;
+    }
+
+    /// <summary>
+    /// Runs the player on through the level, throwing a grenade (the HUD's button) at each enemy
+    /// that comes within reach ahead, until the condition holds.
+    /// </summary>
+    internal static void RunUntil(ComponentAccessor player, Func<bool> condition)
+    {
+        GameObject grenade = Object.FindObjectOfType<BoostButtonPress>().gameObject;
+        Assert.True(StartupScenes.RunUntil(() =>
+        {
+            float x = player.go.transform.position.x;
+            if (Object.FindObjectsOfType<CombatData>().Any(e => e.IsAlive && !e.IsPlayerTeam && e.transform.position.x > x && e.transform.position.x < x + 8))
+            {
+                UICamera.Notify(grenade, "OnClick", null);
+            }
+            return condition();
+        }));
+    }
+
+    /// <summary>
+    /// Runs the player to the end of the level: the results of the won mission are up.
+    /// </summary>
+    internal static LevelEndPopup RunToTheEnd(ComponentAccessor player)
+    {
+        RunUntil(player, () => ScreenManager.Instance.GetTopScreen() is LevelEndPopup);
+        return (LevelEndPopup)ScreenManager.Instance.GetTopScreen();
+    }
+
+    /// <summary>
+    /// The errors logged since start-up, but the one each way out of a level logs: the level puts
+    /// the front end's sounds back (LevelManagerCallbacks.OnLeaveGameScene) while the transition
+    /// has loading turned off, and the asset manager loads them all the same.
+    /// </summary>
+    internal static string Errors()
+    {
+        return string.Join("\n", StartupScenes.Errors.Where(x => !x.StartsWith("LoadAsset 'AudioController_FE'")));
+    }
+
+    [Fact]
+    public void AMissionStartedFromItsDetailsIsPlayedToTheEndOfTheRuinsAndReportedAsAWin()
+    {
+        ComponentAccessor player = PlayMissionFromDetails(server);
+        CarnageClient client = CarnageOnlineManager.Instance.Client;
+        Node node = GameManager.Instance.SessionData.currentNode;
+        int stamina = client.GetActiveCharacterStaminaQuantity();
+        int silver = client.GetCurrencyCount(GameConst.Currency.Soft);
+
+        RunToTheEnd(player);
+
+        // The two middle stretches each spawned a grunt as the player reached their event node,
+        // and the grenades killed both: 20 points each, one star's worth.
+        SessionData.LevelResultsData results = GameManager.Instance.SessionData.levelResultsData;
+        Assert.Equal(2, results.levelKills);
+        Assert.Equal(40, results.levelScore);
+        LevelProgress progress = client.ActiveCharacter.GetLevelProgressForID(node.id);
+        Assert.Equal(1, progress.GetStarsForChallengeIndex(0));
+        Assert.Contains("mission_one", progress.missions);
+        Assert.True(client.GetCurrencyCount(GameConst.Currency.Soft) > silver);
+        Assert.Equal(stamina, client.GetActiveCharacterStaminaQuantity());
+        Assert.True(Errors() == string.Empty, Errors());
+    }
+
+    [Fact]
+    public void QuittingFromThePauseMenuReportsADropAndGoesBackToTheCampaign()
+    {
+        ComponentAccessor player = PlayMissionFromDetails(server);
+        CarnageClient client = CarnageOnlineManager.Instance.Client;
+        string map = Utilities.LevelHelper.GetMapNameFromNodeDefinition(GameManager.Instance.SessionData.currentNode);
+        RunUntil(player, () => player.go.GetComponent<GameplayStatTracker>().LevelKills == 1);
+
+        UICamera.Notify(Object.FindObjectOfType<TopHudBar>().GetComponentInChildren<UIButton>().gameObject, "OnClick", null);
+        PauseMenuPopup pause = Assert.IsType<PauseMenuPopup>(ScreenManager.Instance.GetTopScreen());
+        Assert.Equal(0, Time.timeScale);
+        pause.QuitButtonClicked();
+
+        Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
+        Assert.Equal(1, Time.timeScale);
+        // Reported as a drop: the mission's leaderboard has no score for it.
+        Assert.Empty(ServerTests.Answer(client.LeaderboardsClient.GetLeaderboardsByMap(map, "score", new string[0], null, null, 0, 10)).leaderboards[0].entries);
+        Assert.True(Errors() == string.Empty, Errors());
+    }
+
+    [Fact]
+    public void TheResultsShowTheRunAndTheMissionsLeaderboardThenTheLevelUpAndTheStoryLeadBackToTheCampaign()
+    {
+        LevelEndPopup results = RunToTheEnd(PlayMissionFromDetails(server));
+        Transform popup = results.transform;
+        Assert.Equal("40", popup.Find("m_levelScoreValueLabel").GetComponent<UILabel>().text);
+
+        // The popup's slides report coming in, as its animations do.
+        results.StarsSlideCompleted();
+        results.BackgroundSlideCompleted();
+        results.LootSlideCompleted();
+        Transform grid = popup.Find("m_levelLeaderboard/m_leaderboardGrid");
+        Assert.True(StartupScenes.RunUntil(() => grid.childCount == 1));
+        ResultsLeaderboardEntry me = grid.GetComponentInChildren<ResultsLeaderboardEntry>();
+        Assert.Equal(new[] { "Guest", "40", "1" }, new[] { me.m_label_username.text, me.m_label_score_value.text, me.m_label_rank_value.text });
+
+        // The grunts' experience took the player from level 1 to 2.
+        results.NextButtonClicked();
+        LevelUpPopup levelUp = Assert.IsType<LevelUpPopup>(ScreenManager.Instance.GetTopScreen());
+        Assert.Equal("Level 2", levelUp.transform.Find("currentLevelLabel").GetComponent<UILabel>().text);
+        levelUp.OnClick();
+        Assert.Same(results, ScreenManager.Instance.GetTopScreen());
+        Assert.Equal("Reach the end of the ruins alive.", popup.Find("m_levelStoryLabel").GetComponent<UILabel>().text);
+        results.StorySlideCompleted();
+        EngineLoop.Frame();
+        Assert.True(popup.Find("m_retryButton").gameObject.activeSelf);
+
+        results.NextButtonClicked();
+        Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
+        Assert.True(Errors() == string.Empty, Errors());
+    }
+
+    [Fact]
+    public void RetryPlaysTheMissionAgainOnANewMatch()
+    {
+        LevelEndPopup results = RunToTheEnd(PlayMissionFromDetails(server));
+        CarnageClient client = CarnageOnlineManager.Instance.Client;
+        string match = client.MatchesClient.currentMatchId;
+        int stamina = client.GetActiveCharacterStaminaQuantity();
+
+        results.RetryButtonClicked();
+        Assert.True(StartupScenes.RunUntil(() => TransitionManager.Instance.IsTransitioning));
+        ComponentAccessor player = InLevel();
+
+        Assert.NotEqual(match, client.MatchesClient.currentMatchId);
+        Assert.Equal(stamina - 2, client.GetActiveCharacterStaminaQuantity());
+        RunToTheEnd(player);
+        Assert.Equal(2, GameManager.Instance.SessionData.levelResultsData.levelKills);
+        Assert.True(Errors() == string.Empty, Errors());
+    }
+}
