@@ -26,7 +26,7 @@ static class CampaignScene
 
     /// <summary>
     /// The campaign screen: its feature buttons, map marker and floor manager (with the one floor),
-    /// and the star rewards panel that works for it.
+    /// the star rewards panel that works for it, and the player bar.
     /// </summary>
     private static void BuildCampaignScreen()
     {
@@ -54,6 +54,15 @@ static class CampaignScene
         AddChild<CampaignFloorManager>(campaign.gameObject).m_floorPrefabs = new[] { "ImperialRuins" };
         // The map's entry effect fades a panel.
         campaign.enterMapComponent.gameObject.AddComponent<UIPanel>();
+        // The player bar: its currencies count up, and its stamina bar is the button that offers
+        // a refill.
+        PlayerBarModule playerBar = AddChild<PlayerBarModule>(campaign.gameObject);
+        foreach (string currency in new[] { "m_softCurrencyValueLabel", "m_premiumCurrencyValueLabel", "m_pvpCurrencyValueLabel" })
+        {
+            playerBar.transform.Find(currency).gameObject.AddComponent<UICounterDisplay>();
+        }
+        StaminaBarModule stamina = playerBar.transform.Find("staminaBar").GetComponent<StaminaBarModule>();
+        UIEventListener.Get(stamina.gameObject).onClick = stamina.StaminaButtonClickedCallback;
     }
 
     /// <summary>
@@ -68,7 +77,9 @@ static class CampaignScene
         nodeButton.transform.Find("m_unlockedState").gameObject.AddComponent<ChapterIcon>();
         DressStars(nodeButton.transform.Find("m_starsContainer").GetComponent<CampaignNodeStarsContainer>());
 
-        Transform select = Asset<MissionDetailsPopup>("Prefabs/Screens/MissionDetailsPopup").transform.Find("m_challengeDifficultySelect");
+        Transform details = Asset<MissionDetailsPopup>("Prefabs/Screens/MissionDetailsPopup").transform;
+        DressLeaderboard(details.Find("m_levelLeaderboard").GetComponent<LevelLeaderboard>());
+        Transform select = details.Find("m_challengeDifficultySelect");
         select.Find("m_challengeDifficultiesGrid").gameObject.AddComponent<UICenterOnChild>();
         ChallengeDifficultyItem tier = select.Find("m_challengeItemPrefab").gameObject.AddComponent<ChallengeDifficultyItem>();
         SetField(tier, "m_backgroundColorSprites", AddParts<UISprite>(tier.transform, "Background", 3));
@@ -142,6 +153,22 @@ static class CampaignScene
         SetField(stars, "m_starContainers", Objects(AddParts<Transform>(stars.transform, "StarContainer", 3)));
         SetField(stars, "m_starVFXContainers", Objects(AddParts<Transform>(stars.transform, "StarVFX", 3)));
         SetField(stars, "m_starScores", AddParts<UILabel>(stars.transform, "Score", 3));
+    }
+
+    /// <summary>
+    /// A mission leaderboard's rows, a prefab of their own: a row has an award for each of the
+    /// top three ranks and a mark for each challenge.
+    /// </summary>
+    internal static void DressLeaderboard(LevelLeaderboard leaderboard)
+    {
+        ResultsLeaderboardEntry row = Resources.Load<ResultsLeaderboardEntry>("Prefabs/ResultsLeaderboardEntry");
+        if (row.m_award_state.Length == 0)
+        {
+            row.m_award_state = Objects(AddParts<Transform>(row.transform, "Award", 3));
+            row.m_gamemode = Objects(AddParts<Transform>(row.transform, "Challenge", 3));
+        }
+        Object.DestroyImmediate(leaderboard.transform.Find("m_leaderboardItemPrefab").gameObject);
+        SetField(leaderboard, "m_leaderboardItemPrefab", row.gameObject);
     }
 
     internal static GameObject[] Objects(Transform[] parts)

@@ -46,14 +46,7 @@ static class LevelScene
         CampaignScene.DressStars(results.transform.Find("m_starsContainer").GetComponent<CampaignNodeStarsContainer>());
         Transform fireteamInfo = results.transform.Find("m_activeFireteamInfo");
         fireteamInfo.GetComponent<ActiveFireteamInfo>().ATPForIndicator.m_progressBar = CampaignScene.AddPart<UISprite>(fireteamInfo, "ProgressBar");
-        // The mission's leaderboard rows are a prefab of their own: a row has an award for each
-        // of the top three ranks and a mark for each challenge.
-        ResultsLeaderboardEntry row = Resources.Load<ResultsLeaderboardEntry>("Prefabs/ResultsLeaderboardEntry");
-        row.m_award_state = CampaignScene.Objects(CampaignScene.AddParts<Transform>(row.transform, "Award", 3));
-        row.m_gamemode = CampaignScene.Objects(CampaignScene.AddParts<Transform>(row.transform, "Challenge", 3));
-        LevelLeaderboard leaderboard = results.transform.Find("m_levelLeaderboard").GetComponent<LevelLeaderboard>();
-        Object.DestroyImmediate(leaderboard.transform.Find("m_leaderboardItemPrefab").gameObject);
-        CampaignScene.SetField(leaderboard, "m_leaderboardItemPrefab", row.gameObject);
+        CampaignScene.DressLeaderboard(results.transform.Find("m_levelLeaderboard").GetComponent<LevelLeaderboard>());
 
         // The level-up popup's attribute rows are a prefab of their own too.
         LevelUpPopup levelUp = CampaignScene.Asset<LevelUpPopup>("Prefabs/Screens/LevelUpPopup");

@@ -41,7 +41,7 @@ public class CampaignTests
     /// <summary>
     /// Collects the star rewards the hub shows, one popup after another.
     /// </summary>
-    static List<string> CollectStarRewards()
+    internal static List<string> CollectStarRewards()
     {
         List<string> shown = new List<string>();
         StarRewardPopup popup;

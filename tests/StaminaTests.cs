@@ -1,0 +1,99 @@
+using System;
+using System.Linq;
+using carnage.client;
+using Rules;
+using Server;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// Stamina as the campaign shows and spends it: the player bar's stamina and its refill for gold,
+/// a mission refused for want of stamina, and the results offering no retry without it.
+/// </summary>
+public class StaminaTests : IDisposable
+{
+    private readonly GameServer server = new GameServer(0).Start();
+
+    public void Dispose()
+    {
+        server.Stop();
+    }
+
+    /// <summary>
+    /// A player who has won the first mission with three stars comes back to the campaign and
+    /// collects the star rewards (with gold among them).
+    /// </summary>
+    private void AtCampaignWithGold()
+    {
+        CampaignTests.ReturningPlayerAtCampaign(server, 3);
+        CampaignTests.CollectStarRewards();
+        ScreenManager.Instance.PopScreen<DailyRewards_DaysPopup>();
+        Assert.True(CarnageOnlineManager.Instance.Client.GetCurrencyCount(GameConst.Currency.Hard) > 0);
+    }
+
+    [Fact]
+    public void ThePlayerBarShowsTheStaminaLeftAndItsButtonBuysARefillForGold()
+    {
+        AtCampaignWithGold();
+        CarnageClient client = CarnageOnlineManager.Instance.Client;
+        StaminaBarModule bar = Object.FindObjectOfType<StaminaBarModule>();
+        // The bar reads the stamina once a second.
+        Assert.True(StartupScenes.RunUntil(() => bar.StaminaValue.text == "8/10"));
+        Assert.True(bar.StaminaTimerValue.gameObject.activeSelf);
+        int gold = client.GetCurrencyCount(GameConst.Currency.Hard);
+
+        UICamera.Notify(bar.gameObject, "OnClick", null);
+        Assert.IsType<PurchaseStaminaPopup>(ScreenManager.Instance.GetTopScreen()).PurchaseButtonClicked();
+
+        Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is CampaignScreenContext));
+        Assert.Equal(10, client.GetActiveCharacterStaminaQuantity());
+        Assert.True(client.GetCurrencyCount(GameConst.Currency.Hard) < gold);
+        Assert.True(StartupScenes.RunUntil(() => bar.StaminaValue.text == "10/10"));
+        Assert.True(MissionTests.Errors() == string.Empty, MissionTests.Errors());
+    }
+
+    [Fact]
+    public void WithoutTheStaminaForIt_TheResultsOfferNoRetryAndTheNextStartOffersARefill()
+    {
+        // Three matches played elsewhere leave the stamina for one more mission.
+        AtCampaignWithGold();
+        CarnageClient client = CarnageOnlineManager.Instance.Client;
+        Node node = RulesManager.instance.GetByName<Node>("Node_Ruins_1");
+        for (int i = 0; i < 3; i++)
+        {
+            ServerTests.Answer(client.MatchesClient.StartMatch(node.id, node.map, "campaign", 0, new System.Collections.Generic.Dictionary<string, string>()));
+        }
+        UICamera.Notify(Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);
+        Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen()).StartButtonClicked();
+        LevelEndPopup results = MissionTests.RunToTheEnd(MissionTests.InLevel());
+        Assert.Equal(0, client.GetActiveCharacterStaminaQuantity());
+
+        results.StarsSlideCompleted();
+        results.BackgroundSlideCompleted();
+        results.LootSlideCompleted();
+        results.NextButtonClicked();
+        ((LevelUpPopup)ScreenManager.Instance.GetTopScreen()).OnClick();
+        results.StorySlideCompleted();
+        EngineLoop.Frame();
+        Assert.False(results.transform.Find("m_retryButton").gameObject.activeSelf);
+        results.NextButtonClicked();
+        Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
+        CampaignTests.CollectStarRewards();
+
+        // The server refuses the next start; the refill offered says why, and once bought the
+        // mission starts.
+        UICamera.Notify(Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);
+        MissionDetailsPopup details = Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen());
+        details.StartButtonClicked();
+        Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is PurchaseStaminaPopup));
+        PurchaseStaminaPopup refill = (PurchaseStaminaPopup)ScreenManager.Instance.GetTopScreen();
+        Assert.Equal(TalviNia.LocManager.Instance.GetLocString("StartMissionFailed_StaminaFailure"), refill.transform.Find("m_failReasonLabel").GetComponent<UILabel>().text);
+        refill.PurchaseButtonClicked();
+        Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() == details));
+        details.StartButtonClicked();
+        MissionTests.InLevel();
+        Assert.Equal(8, client.GetActiveCharacterStaminaQuantity());
+        Assert.True(MissionTests.Errors() == string.Empty, MissionTests.Errors());
+    }
+}
