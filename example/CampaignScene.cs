@@ -22,6 +22,7 @@ static class CampaignScene
         rarityColors.frameColorEntries = rarityColors.nameColorEntries;
         DressCampaignPrefabs(rarityColors);
         DressSocialPrefabs();
+        DressPvPPrefabs();
     }
 
     /// <summary>
@@ -141,6 +142,27 @@ static class CampaignScene
         Transform login = Asset<SocialWrapperLoginScreen>("Prefabs/Screens/SocialWrapperLoginScreen").transform;
         AddPart<ButtonFacebookLogin>(AddPart<Transform>(login, "LoginWindow"), "FacebookButton").OnLoginFailedWindow = "LoginFailedWindow";
         AddPart<Transform>(login, "LoginFailedWindow");
+    }
+
+    /// <summary>
+    /// The PvP screens: the navigation screen's battle types (each its own button, named after
+    /// its battle type) and the opponent list's rows, a prefab of their own whose fight button
+    /// starts the match.
+    /// </summary>
+    private static void DressPvPPrefabs()
+    {
+        Transform navigation = Asset<PvPNavigationScreen>("Prefabs/Screens/PvPNavigationScreen").transform;
+        Transform battles = AddPart<PvPBattleSelection>(navigation, "BattleSelection").transform;
+        foreach (string battleType in new[] { "battleFriend", "battleRandomByPower" })
+        {
+            PvPBattleSelectionItem battle = AddPart<PvPBattleSelectionItem>(battles, battleType);
+            EventDelegate.Set(battle.gameObject.AddComponent<UIButton>().onClick, battle.BattleButtonClicked);
+        }
+        PvPFindOpponentScreen opponents = Asset<PvPFindOpponentScreen>("Prefabs/Screens/PvPFindOpponentScreen");
+        Object.DestroyImmediate(opponents.pvpOpponentSelectionItemPrefab);
+        PvPOpponentSelectionItem row = Resources.Load<PvPOpponentSelectionItem>("Prefabs/PvPOpponentSelectionItem");
+        EventDelegate.Set(AddPart<UIButton>(row.transform, "FightButton").onClick, row.FightOpponentClicked);
+        opponents.pvpOpponentSelectionItemPrefab = row.gameObject;
     }
 
     /// <summary>
