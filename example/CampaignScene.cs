@@ -1,4 +1,6 @@
 using System.Reflection;
+using TalviNia;
+using TalviNia.Tags;
 using UnityEngine;
 
 /// <summary>
@@ -23,6 +25,7 @@ static class CampaignScene
         DressCampaignPrefabs(rarityColors);
         DressSocialPrefabs();
         DressPvPPrefabs();
+        DressInventoryPrefabs();
     }
 
     /// <summary>
@@ -204,6 +207,74 @@ static class CampaignScene
     }
 
     /// <summary>
+    /// The inventory screen: the grid of the "Inventory" slot a page at a time, its three pages
+    /// (the free one and two to buy), and a slot of one for each equipment slot, each slot holding
+    /// an item that drags between them; the store list's grid and its categories; the prefabs of a
+    /// store item, a supply cache (opened by its button) and an attribute row; the info panel; the
+    /// labels that copy the first two attributes; and the equipment comparer, combat data with its
+    /// wargear. And the lighting rig that the screens showing a character light it with.
+    /// </summary>
+    private static void DressInventoryPrefabs()
+    {
+        Asset<ShaderManager>("LightingRigs/wargear_LightingRig01");
+        InventoryScreen inventory = Asset<InventoryScreen>("Prefabs/Screens/InventoryScreen");
+        Transform screen = inventory.transform;
+        SetField(inventory, "_storeItemPrefab", Asset<StoreRewardItemModule>("Prefabs/StoreRewardItem").gameObject);
+        SupplyCacheModule cache = Asset<SupplyCacheModule>("Prefabs/SupplyCache");
+        EventDelegate.Set(AddPart<UIButton>(cache.transform, "open_button").onClick, cache.OpenSupplyCache);
+        SetField(inventory, "_supplyCachePrefab", cache.gameObject);
+        SetField(inventory, "_attributePrefab", Asset<InventoryAttribute>("Prefabs/InventoryAttribute").gameObject);
+        PopulateStorePopupList categories = Tagged<PopulateStorePopupList>(screen, "Populate Store Popup List");
+        EventDelegate.Set(categories.categoryPopupList.onChange, categories.OnSelectionChange);
+        Tagged<UIGrid>(screen, "Store Item List Parent");
+        Tagged<UIKeyBinding>(screen, "BackButton");
+        foreach (string copy in new[] { "Health Value", "Armour Value", "Armour Desc" })
+        {
+            Tagged<CopyLabel>(screen, copy);
+        }
+        CombatData comparer = Tagged<CombatData>(screen, "Equipment Comparer");
+        comparer.gameObject.AddComponent<WargearManager>();
+        comparer.gameObject.AddComponent<RulesHandle>();
+        InfoPanel info = Tagged<InfoPanel>(screen, "Info Panel");
+        Tagged<UIScrollView>(info.transform, "ClippedPanel_ItemAttributes");
+        SetField(info, "_itemAttributePrefab", Asset<ItemAttributeModule>("Prefabs/ItemAttribute").gameObject);
+
+        InventorySlotModule slot = Asset<InventorySlotModule>("Prefabs/InventorySlot");
+        slot.gameObject.AddComponent<UIDragDropContainer>();
+        SetField(slot, "inventoryItemPrefab", Asset<InventoryItemModule>("Prefabs/InventoryItem").gameObject);
+        InventoryComponentHandler grid = Slot(Tagged<UIGrid>(screen, "InventoryGrid"), InventoryScreen.InventorySlotName, slot, 20, true);
+        foreach (string equipment in new[] { "weapon", "melee", "armour" })
+        {
+            Slot(AddPart<UIGrid>(screen, equipment), equipment, slot, 1, false);
+        }
+        foreach (InventoryPageActivator page in AddParts<InventoryPageActivator>(AddPart<Transform>(screen, "Pages"), "Page", 3))
+        {
+            SetField(page, "inventoryComponent", grid);
+        }
+    }
+
+    private static InventoryComponentHandler Slot(UIGrid grid, string slotName, InventorySlotModule slot, int size, bool dragging)
+    {
+        InventoryComponentHandler handler = grid.gameObject.AddComponent<InventoryComponentHandler>();
+        SetField(handler, "_slotName", slotName);
+        SetField(handler, "_itemIconPrefab", slot.gameObject);
+        SetField(handler, "_upperSequenceLimit", size - 1);
+        SetField(handler, "_enableDragging", dragging);
+        SetField(handler, "_itemsCountLabel", null);
+        return handler;
+    }
+
+    /// <summary>
+    /// A part of an asset that its screen finds by its tag, with its component.
+    /// </summary>
+    private static T Tagged<T>(Transform parent, string tagID) where T : Component
+    {
+        T part = AddPart<T>(parent, tagID);
+        part.gameObject.AddComponent<RagTag>().tagID = tagID;
+        return part;
+    }
+
+    /// <summary>
     /// The prefab at the path, as the game loads it, given its component.
     /// </summary>
     internal static T Asset<T>(string path) where T : Component
@@ -238,11 +309,17 @@ static class CampaignScene
     }
 
     /// <summary>
-    /// Sets a serialized field the type keeps private, as the asset does.
+    /// Sets a serialized field as the asset does, in place of the blank part the engine gave it.
     /// </summary>
     internal static void SetField(object target, string field, object value)
     {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+        FieldInfo info = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        Object placeholder = info.GetValue(target) as Object;
+        if (placeholder != null && placeholder != value)
+        {
+            Object.DestroyImmediate(placeholder is Component ? ((Component)placeholder).gameObject : placeholder);
+        }
+        info.SetValue(target, value);
     }
 
     private static GameObject UIRoot()

@@ -297,10 +297,10 @@ public class InventoryScreenActionAggregator
         Singleton<OnboardingManager>.Instance.RunItemUpgradeFinishedEvent();
 
         Wargear gear = itemInstance.GetWargear();
-        // Stays 0 for a currency other than Social or Hard, and that 0 is still reported to
+        // Stays 0 for a currency other than Soft or Hard, and that 0 is still reported to
         // analytics.
         float cost = 0;
-        if (price.Currency == GameConst.Currency.Social)
+        if (price.Currency == GameConst.Currency.Soft)
         {
             cost = ItemLogic.GenerateItemUpgradePrice(itemInstance.level, price.Currency, gear);
         }

@@ -4,7 +4,8 @@ using Rules;
 /// <summary>
 /// Prices and levels of wargear. An item's price in a currency is its wargear's price in that
 /// currency (cashprice for silver, premiumprice for gold, socialprice for blood ore) scaled by the
-/// data's progression graph at the item's level; selling gives half of it back and a level-up
+/// data's progression graph at the item's level (in the free currencies, for what a supply cache
+/// found, it costs nothing); selling gives half of it back and a level-up
 /// costs a quarter of the price at the next level. Gold upgrades cost the wargear's rarity per
 /// level, a higher level cap costs blood ore by the cap, and each inventory page costs more
 /// than the last.
@@ -38,14 +39,23 @@ public static class ItemLogic
         }
     }
 
+    /// <summary>
+    /// An item offered in a free currency (what a supply cache found) costs nothing to take.
+    /// </summary>
     public static GameConst.Price GenerateItemPrice(int level, Wargear wargear, GameConst.Currency currency)
     {
-        return new GameConst.Price(currency, (int)Math.Round(BasePrice(wargear, currency) * Scale(level)));
+        bool free = currency == GameConst.Currency.FreeSoft || currency == GameConst.Currency.FreeSocial;
+        return new GameConst.Price(currency, free ? 0 : ValueAt(level, wargear, currency));
     }
 
     public static int GenerateItemSellPrice(int level, GameConst.Currency currency, Wargear wargear)
     {
-        return GenerateItemPrice(level, wargear, currency).Amount / 2;
+        return ValueAt(level, wargear, currency) / 2;
+    }
+
+    private static int ValueAt(int level, Wargear wargear, GameConst.Currency currency)
+    {
+        return (int)Math.Round(BasePrice(wargear, currency) * Scale(level));
     }
 
     public static int GenerateItemUpgradePrice(int level, GameConst.Currency currency, Wargear wargear)

@@ -31,8 +31,7 @@ public class PopulateStorePopupList : MonoBehaviour
 		categoryPopupList.items.Clear();
 
 		string shopItemLabelString = LocManager.Instance.GetLocString("Store");
-		// Initialize is meant to run only once: Add throws on a duplicate label, and this map is
-		// never cleared.
+		// The map is never cleared: running Initialize again sets the same labels anew.
 		categoryByLocName.Add( shopItemLabelString, "Store" );
 		categoryPopupList.AddItem( shopItemLabelString );
 

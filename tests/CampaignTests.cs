@@ -19,14 +19,14 @@ using Object = UnityEngine.Object;
 public class CampaignTests
 {
     /// <summary>
-    /// A player who has won the first node's mission with the stars given comes back to the game
-    /// (after what the test does meanwhile, if anything) and presses Play: the campaign screen is
-    /// up, its entering call answered.
+    /// A player who has won the first node's mission with the stars given (and picked up the
+    /// silver given) comes back to the game (after what the test does meanwhile, if anything) and
+    /// presses Play: the campaign screen is up, its entering call answered.
     /// </summary>
-    internal static CampaignScreenContext ReturningPlayerAtCampaign(GameServer server, int stars, Action meanwhile = null)
+    internal static CampaignScreenContext ReturningPlayerAtCampaign(GameServer server, int stars, Action meanwhile = null, int silver = 0)
     {
         Assert.True(StartupScenes.StartToLanding(server));
-        ServerTests.WinMatch(CarnageOnlineManager.Instance.Client, 0, stars);
+        ServerTests.WinMatch(CarnageOnlineManager.Instance.Client, silver, stars);
         if (meanwhile != null)
         {
             meanwhile();

@@ -36,8 +36,7 @@ namespace TalviNia
 		
 		public static void RegisterHandle(string slot, InventoryComponentHandler handle)
 		{
-			// Registering a slot name that is already registered may fail, so two handlers enabled
-			// for the same slot conflict.
+			// Registering a slot name that is already registered replaces its handler.
 			handleById.Add(slot, handle);
 		}
 

@@ -1,0 +1,215 @@
+using System.Linq;
+using carnage.client;
+using online.common.services.itemtx;
+using Rules;
+using Server;
+using TalviNia;
+using TalviNia.Store;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The inventory screen as the program runs it: the campaign hub's inventory button pushes it for
+/// a returning player, its store list sells wargear and opens supply caches, gear is dragged onto
+/// the character, upgraded and sold, and pages of slots are bought; what the screen did goes to
+/// the server when it closes (or at once, for a cache, a sale or a page).
+/// </summary>
+public class InventoryTests
+{
+    /// <summary>
+    /// A returning player who won the first mission with the stars and silver given, on the
+    /// campaign hub with its star rewards collected.
+    /// </summary>
+    static CampaignScreenContext AtCampaign(GameServer server, int stars, int silver)
+    {
+        CampaignScreenContext campaign = CampaignTests.ReturningPlayerAtCampaign(server, stars, silver: silver);
+        CampaignTests.CollectStarRewards();
+        ScreenManager.Instance.PopScreen<DailyRewards_DaysPopup>();
+        return campaign;
+    }
+
+    /// <summary>
+    /// The hub's inventory button pressed.
+    /// </summary>
+    static InventoryScreen OpenInventory(CampaignScreenContext campaign)
+    {
+        campaign.InventoryButtonClicked();
+        return Assert.IsType<InventoryScreen>(ScreenManager.Instance.GetTopScreen());
+    }
+
+    static CarnageClient Client
+    {
+        get { return CarnageOnlineManager.Instance.Client; }
+    }
+
+    static void Click(GameObject button)
+    {
+        UICamera.Notify(button, "OnClick", null);
+    }
+
+    /// <summary>
+    /// Presses the OK button of the popup on top, once it has started.
+    /// </summary>
+    static void PressOk()
+    {
+        EngineLoop.Frame();
+        Click(Assert.IsAssignableFrom<Popup>(ScreenManager.Instance.GetTopScreen()).Ok.gameObject);
+    }
+
+    /// <summary>
+    /// Presses the buy button of the store list's item of that name.
+    /// </summary>
+    static void Buy(InventoryScreen inventory, string itemName)
+    {
+        StoreRewardItemModule item = inventory.GetComponentsInChildren<StoreRewardItemModule>().First(x => x.name == itemName);
+        Click(item.transform.Find("buy_button").gameObject);
+    }
+
+    /// <summary>
+    /// The inventory's item of that wargear, as the grid shows it.
+    /// </summary>
+    static InventoryItemModule Item(InventoryScreen inventory, string wargearName)
+    {
+        return inventory.GetComponentsInChildren<InventoryItemModule>().Single(x => x.Item != null && x.name == wargearName);
+    }
+
+    /// <summary>
+    /// Closes the screen with its back button (the large one, which the store list shows) and waits for the server to take what it did.
+    /// </summary>
+    static void Close(InventoryScreen inventory)
+    {
+        Click(inventory.transform.Find("BackButtonLg").gameObject.activeSelf ? inventory.transform.Find("BackButtonLg").gameObject : inventory.transform.Find("BackButton").gameObject);
+        Assert.True(StartupScenes.RunUntil(() => LucyRequestDispatcher.Instance.ClearOfAllRequests && Client.GetActiveCharacterOwnedItems().All(x => x.id > 0)));
+    }
+
+    [Fact]
+    public void WargearDraggedOntoItsSlotIsWornAndTheServerKeepsItThere()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            InventoryScreen inventory = OpenInventory(AtCampaign(server, 1, 1000));
+            Buy(inventory, "Service Rifle");
+            InventoryItemModule rifle = Item(inventory, "rifle_basic");
+
+            UICamera.Notify(rifle.gameObject, "OnDragStart", null);
+            UICamera.hoveredObject = InventoryComponentHandler.GetHandle("weapon").GetComponentInChildren<UIDragDropContainer>().gameObject;
+            UICamera.Notify(rifle.gameObject, "OnDragEnd", null);
+
+            Assert.Equal("weapon", rifle.GetCurrentSlot().GetSlotName());
+            WargearManager worn = GameManager.Instance.SessionData.InventoryPlayerObject.wargearManager;
+            Assert.Equal(new[] { "rifle_basic" }, worn.equippedGear.Select(x => x.desc.name));
+            Close(inventory);
+            ItemInstanceDTO equipped = Client.GetActiveCharacterEquippedItems().Single();
+            Assert.Equal(Client.GetItemSlotDTO("weapon").id, equipped.itemSlot_id);
+            Assert.Empty(StartupScenes.Errors);
+        }
+    }
+
+    [Fact]
+    public void AnUpgradeAndASaleArePaidAtTheirPricesAndTheServerAgrees()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            InventoryScreen inventory = OpenInventory(AtCampaign(server, 1, 1000));
+            Buy(inventory, "Service Rifle");
+            Buy(inventory, "Combat Blade");
+            int silver = Client.GetCurrencyCount(GameConst.Currency.Soft);
+            InfoPanel info = inventory.GetComponentInChildren<InfoPanel>();
+
+            Click(Item(inventory, "rifle_basic").gameObject);
+            Click(info.transform.Find("upgrade_item_button").gameObject);
+            Click(Item(inventory, "blade_basic").gameObject);
+            Click(info.transform.Find("sell").gameObject);
+            Assert.IsType<SellConfirmationPopup>(ScreenManager.Instance.GetTopScreen()).SellButtonClicked();
+            Assert.True(StartupScenes.RunUntil(() => Client.GetActiveCharacterOwnedItems().All(x => x.GetWargear().name == "rifle_basic")));
+            Close(inventory);
+
+            Wargear rifle = RulesManager.instance.GetByName<Wargear>("rifle_basic");
+            Wargear blade = RulesManager.instance.GetByName<Wargear>("blade_basic");
+            Assert.Equal(2, Client.GetActiveCharacterOwnedItems().Single().level);
+            Assert.Equal(silver - ItemLogic.GenerateItemUpgradePrice(1, GameConst.Currency.Soft, rifle) + ItemLogic.GenerateItemSellPrice(1, GameConst.Currency.Soft, blade),
+                Client.GetCurrencyCount(GameConst.Currency.Soft));
+            Assert.Empty(StartupScenes.Errors);
+        }
+    }
+
+    [Fact]
+    public void WargearThePlayerCannotPayInSilverIsOfferedForGoldAndWithoutTheGoldTheStoreOpens()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            InventoryScreen inventory = OpenInventory(AtCampaign(server, 3, 0));
+            Wargear heavyRifle = RulesManager.instance.GetByName<Wargear>("rifle_heavy");
+            int gold = Client.GetCurrencyCount(GameConst.Currency.Hard);
+            Assert.InRange(ItemLogic.GenerateItemPrice(1, heavyRifle, GameConst.Currency.Hard).Amount, 1, gold);
+
+            Buy(inventory, "Heavy Rifle");
+            PressOk();
+            Assert.Equal(new[] { "rifle_heavy" }, Client.GetActiveCharacterInventoryItems().Select(x => x.GetWargear().name));
+            Buy(inventory, "Plate Armour");
+            PressOk();
+
+            Assert.IsType<RealMoneyStoreScreen2>(ScreenManager.Instance.GetTopScreen());
+            Assert.True(StartupScenes.RunUntil(() => LucyRequestDispatcher.Instance.ClearOfAllRequests && Client.GetActiveCharacterInventoryItems().Single().id > 0));
+            Assert.Equal(gold - ItemLogic.GenerateItemPrice(1, heavyRifle, GameConst.Currency.Hard).Amount, Client.GetCurrencyCount(GameConst.Currency.Hard));
+            Assert.Empty(StartupScenes.Errors);
+        }
+    }
+
+    [Fact]
+    public void ASupplyCacheOpenedInTheInventoryOffersItsFindsForFree()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            CampaignScreenContext campaign = AtCampaign(server, 1, 1000);
+            campaign.PushStore();
+            UIScreen store = ScreenManager.Instance.GetTopScreen();
+            Click(store.GetComponentsInChildren<UIButton>().Single(x => x.name == "supplyCaches").gameObject);
+            Click(store.GetComponentsInChildren<UIButton>().Single(x => x.name == "crudeCache").gameObject);
+            Assert.True(StartupScenes.RunUntil(() => Client.GetActiveCharacterUnopenedSupplyCaches().Any()));
+            store.PopMe();
+            InventoryScreen inventory = OpenInventory(campaign);
+            int silver = Client.GetCurrencyCount(GameConst.Currency.Soft);
+
+            UIPopupList categories = inventory.GetComponentInChildren<PopulateStorePopupList>().categoryPopupList;
+            categories.value = categories.items.Last();
+            Click(inventory.GetComponentInChildren<SupplyCacheModule>().transform.Find("open_button").gameObject);
+            Assert.True(StartupScenes.RunUntil(() => !InventoryScreen.openCache && inventory.GetComponentsInChildren<StoreRewardItemModule>().Any()));
+            StoreRewardItemModule find = inventory.GetComponentsInChildren<StoreRewardItemModule>().First();
+            Assert.Equal(0, find.StoreItem.Price.Amount);
+            Buy(inventory, find.name);
+            Close(inventory);
+
+            Assert.Equal(find.StoreItem.Wargear, Client.GetActiveCharacterInventoryItems().Single().GetWargear());
+            Assert.Empty(Client.GetActiveCharacterUnopenedSupplyCaches());
+            Assert.Equal(silver, Client.GetCurrencyCount(GameConst.Currency.Soft));
+            Assert.Empty(StartupScenes.Errors);
+        }
+    }
+
+    [Fact]
+    public void APageOfSlotsBoughtWithGoldOpensOnceTheServerAddsItAndWithoutTheGoldTheStoreOpens()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            InventoryScreen inventory = OpenInventory(AtCampaign(server, 3, 0));
+            InventoryPageActivator[] pages = inventory.GetComponentsInChildren<InventoryPageActivator>();
+            int size = Client.GetActiveCharacterInventorySize();
+            int gold = Client.GetCurrencyCount(GameConst.Currency.Hard);
+            Assert.True(pages[1].PurchaseMeButton.activeSelf);
+
+            inventory.OnBuyInventoryButtonClicked(pages[1]);
+            Assert.IsType<InventoryFullPopup>(ScreenManager.Instance.GetTopScreen()).PurchaseButtonClicked();
+            Assert.True(StartupScenes.RunUntil(() => !pages[1].PurchaseMeButton.activeSelf));
+            Assert.Equal(size + GameTuningData.Get().inventoryTuning.inventorySlotsPerPage, Client.GetActiveCharacterInventorySize());
+            Assert.Equal(gold - ItemLogic.GetInventoryExpansionCost(size), Client.GetCurrencyCount(GameConst.Currency.Hard));
+
+            inventory.OnBuyInventoryButtonClicked(pages[2]);
+            Assert.IsType<InventoryFullPopup>(ScreenManager.Instance.GetTopScreen()).PurchaseButtonClicked();
+            Assert.IsType<RealMoneyStoreScreen2>(ScreenManager.Instance.GetTopScreen());
+            Assert.True(pages[2].PurchaseMeButton.activeSelf);
+            Assert.Empty(StartupScenes.Errors);
+        }
+    }
+}
