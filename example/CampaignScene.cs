@@ -26,6 +26,7 @@ static class CampaignScene
         DressSocialPrefabs();
         DressPvPPrefabs();
         DressInventoryPrefabs();
+        DressCharacterPrefabs();
     }
 
     /// <summary>
@@ -58,13 +59,10 @@ static class CampaignScene
         AddChild<CampaignFloorManager>(campaign.gameObject).m_floorPrefabs = new[] { "ImperialRuins" };
         // The map's entry effect fades a panel.
         campaign.enterMapComponent.gameObject.AddComponent<UIPanel>();
-        // The player bar: its currencies count up, and its stamina bar is the button that offers
-        // a refill.
+        // The player bar: its currencies count up, its store button opens the store, and its
+        // stamina bar is the button that offers a refill.
         PlayerBarModule playerBar = AddChild<PlayerBarModule>(campaign.gameObject);
-        foreach (string currency in new[] { "m_softCurrencyValueLabel", "m_premiumCurrencyValueLabel", "m_pvpCurrencyValueLabel" })
-        {
-            playerBar.transform.Find(currency).gameObject.AddComponent<UICounterDisplay>();
-        }
+        DressPlayerBar(playerBar);
         StaminaBarModule stamina = playerBar.transform.Find("staminaBar").GetComponent<StaminaBarModule>();
         UIEventListener.Get(stamina.gameObject).onClick = stamina.StaminaButtonClickedCallback;
     }
@@ -237,7 +235,7 @@ static class CampaignScene
         comparer.gameObject.AddComponent<RulesHandle>();
         InfoPanel info = Tagged<InfoPanel>(screen, "Info Panel");
         Tagged<UIScrollView>(info.transform, "ClippedPanel_ItemAttributes");
-        SetField(info, "_itemAttributePrefab", Asset<ItemAttributeModule>("Prefabs/ItemAttribute").gameObject);
+        SetField(info, "_itemAttributePrefab", Resources.Load<ItemAttributeModule>("Prefabs/ItemAttribute").gameObject);
 
         InventorySlotModule slot = Asset<InventorySlotModule>("Prefabs/InventorySlot");
         slot.gameObject.AddComponent<UIDragDropContainer>();
@@ -250,6 +248,57 @@ static class CampaignScene
         foreach (InventoryPageActivator page in AddParts<InventoryPageActivator>(AddPart<Transform>(screen, "Pages"), "Page", 3))
         {
             SetField(page, "inventoryComponent", grid);
+        }
+    }
+
+    /// <summary>
+    /// The character screen: its grid of characters centres the one chosen in its panel; an
+    /// entry (a character's model shown in its texture, its name and cost, and the unlock and
+    /// locked panels) is chosen by a click, and bought by its unlock button.
+    /// </summary>
+    private static void DressCharacterPrefabs()
+    {
+        PurchaseCharacterScreenContext screen = Asset<PurchaseCharacterScreenContext>("Prefabs/Screens/PurchaseCharacterScreenContext");
+        screen.m_StoreGrid.gameObject.AddComponent<UIPanel>();
+        screen.m_StoreGrid.gameObject.AddComponent<UICenterOnChild>();
+        SetField(screen, "itemAttributePrefab", Resources.Load<ItemAttributeModule>("Prefabs/ItemAttribute").gameObject);
+        PurchaseCharacter entry = Asset<PurchaseCharacter>("Prefabs/StoreCharacter");
+        entry.gameObject.AddComponent<ModuleContext>();
+        EventDelegate.Set(entry.gameObject.AddComponent<UIButton>().onClick, entry.OnCharacterItemClicked);
+        AddPart<UITexture>(entry.transform, "MARINE_TEXTURE");
+        foreach (string label in new[] { "NAME", "COST", "LOCKED_LABEL" })
+        {
+            AddPart<UILabel>(entry.transform, label);
+        }
+        foreach (string part in new[] { "COST_ICON", "LOCKED_PANEL", "SALE" })
+        {
+            AddPart<Transform>(entry.transform, part);
+        }
+        EventDelegate.Set(AddPart<UIButton>(AddPart<Transform>(entry.transform, "UNLOCK_PANEL"), "UnlockButton").onClick, entry.OnUnlockButtonClicked);
+        SetField(screen, "m_StoreCharacterPrefab", entry.gameObject);
+        DressPlayerBar(screen.GetComponentInChildren<PlayerBarModule>());
+    }
+
+    /// <summary>
+    /// A player bar as its prefab carries it: a counter on each currency label, the stamina bar's
+    /// labels and fill, and its store button.
+    /// </summary>
+    private static void DressPlayerBar(PlayerBarModule bar)
+    {
+        EventDelegate.Set(bar.transform.Find("m_storeButton").GetComponent<UIButton>().onClick, bar.StoreButtonClicked);
+        foreach (string currency in new[] { "m_softCurrencyValueLabel", "m_premiumCurrencyValueLabel", "m_pvpCurrencyValueLabel" })
+        {
+            UILabel label = bar.transform.Find(currency).GetComponent<UILabel>();
+            SetField(label.gameObject.AddComponent<UICounterDisplay>(), "m_label", label);
+        }
+        // Below a screen's bar, deeper than the engine gives parts, the stamina bar has none yet.
+        StaminaBarModule stamina = bar.GetComponentInChildren<StaminaBarModule>();
+        if (stamina.StaminaValue == null)
+        {
+            stamina.StaminaTimerValue = AddPart<UILabel>(stamina.transform, "StaminaTimerValue");
+            stamina.StaminaMaxValue = AddPart<UILabel>(stamina.transform, "StaminaMaxValue");
+            stamina.StaminaValue = AddPart<UILabel>(stamina.transform, "StaminaValue");
+            stamina.StaminaValueSprite = AddPart<UISprite>(stamina.transform, "StaminaValueSprite");
         }
     }
 

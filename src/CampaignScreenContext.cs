@@ -432,6 +432,7 @@ public class CampaignScreenContext :
         Singleton<EventBus>.Instance.SetListener<OnControllerButtonPress>(HandleControllerButtonPress);
 
         Singleton<EventBus>.Instance.SetListener<OnPlayerBarBackButtonClicked>(HandlePlayerBarBackButtonClicked);
+        Singleton<EventBus>.Instance.SetListener<OnPlayerBarStoreButtonClicked>((sender, args) => GameLogicFunctions.SwitchToPurchaseScreen());
         Singleton<EventBus>.Instance.SetListener<OnCampaignMapHUDFocus>(HandleCampaignMapHUDFocus);
         m_mapDragger.target = CampaignFloorManager.Instance.CurrentMap.m_mapContentToMove.transform;
         m_mapDragger.contentRect = CampaignFloorManager.Instance.CurrentMap.m_mapSprite;

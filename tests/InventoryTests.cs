@@ -21,7 +21,7 @@ public class InventoryTests
     /// A returning player who won the first mission with the stars and silver given, on the
     /// campaign hub with its star rewards collected.
     /// </summary>
-    static CampaignScreenContext AtCampaign(GameServer server, int stars, int silver)
+    internal static CampaignScreenContext AtCampaign(GameServer server, int stars, int silver)
     {
         CampaignScreenContext campaign = CampaignTests.ReturningPlayerAtCampaign(server, stars, silver: silver);
         CampaignTests.CollectStarRewards();
@@ -51,7 +51,7 @@ public class InventoryTests
     /// <summary>
     /// Presses the OK button of the popup on top, once it has started.
     /// </summary>
-    static void PressOk()
+    internal static void PressOk()
     {
         EngineLoop.Frame();
         Click(Assert.IsAssignableFrom<Popup>(ScreenManager.Instance.GetTopScreen()).Ok.gameObject);

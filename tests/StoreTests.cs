@@ -44,6 +44,21 @@ public class StoreTests
     }
 
     [Fact]
+    public void ThePlayerBarsStoreButtonOpensTheStoreOverTheHub()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            CampaignScreenContext campaign = InventoryTests.AtCampaign(server, 1, 0);
+
+            Click(campaign, "m_storeButton");
+
+            RealMoneyStoreScreen2 store = Assert.IsType<RealMoneyStoreScreen2>(ScreenManager.Instance.GetTopScreen());
+            Assert.Equal(Singleton<IAPManager>.Instance.getTabbedStoreCatalogs().Select(x => x.name), store.transform.Find("m_tabGrid").GetComponentsInChildren<UIButton>().Select(x => x.name));
+            Assert.Empty(StartupScenes.Errors);
+        }
+    }
+
+    [Fact]
     public void ARealMoneyPurchaseEndsUnpaidAtTheBillingStandIn()
     {
         using (StartUp())
@@ -156,7 +171,7 @@ public class StoreTests
         return other;
     }
 
-    private static void Click(UIScreen screen, string buttonName)
+    private static void Click(Component screen, string buttonName)
     {
         UICamera.Notify(screen.GetComponentsInChildren<UIButton>().Single(x => x.name == buttonName).gameObject, "OnClick", null);
     }
