@@ -64,7 +64,11 @@ public static class StartupScenes
                 Errors.Add(text + "\n" + stack);
             }
         };
+        // What a new process starts without: the rules' callbacks (a rules test may have left a
+        // rules manager of its own) and the rewards of a mission played before.
         GameLoader.Ready = false;
+        RulesSystemCallbacks._instance = null;
+        InventoryScreen.missionRewards.Clear();
         Register();
         Application.LoadLevel("0. gameloader");
     }
