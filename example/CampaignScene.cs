@@ -1,4 +1,5 @@
 using System.Reflection;
+using carnage.client.unity;
 using TalviNia;
 using TalviNia.Tags;
 using UnityEngine;
@@ -208,9 +209,10 @@ static class CampaignScene
     /// The inventory screen: the grid of the "Inventory" slot a page at a time, its three pages
     /// (the free one and two to buy), and a slot of one for each equipment slot, each slot holding
     /// an item that drags between them; the store list's grid and its categories; the prefabs of a
-    /// store item, a supply cache (opened by its button) and an attribute row; the info panel; the
-    /// labels that copy the first two attributes; and the equipment comparer, combat data with its
-    /// wargear. And the lighting rig that the screens showing a character light it with.
+    /// store item, a supply cache (opened by its button) and an attribute row; the info panel with
+    /// its augmentor slot button, and the popup listing the augmentors to attach; the labels that
+    /// copy the first two attributes; and the equipment comparer, combat data with its wargear.
+    /// And the lighting rig that the screens showing a character light it with.
     /// </summary>
     private static void DressInventoryPrefabs()
     {
@@ -236,6 +238,11 @@ static class CampaignScene
         InfoPanel info = Tagged<InfoPanel>(screen, "Info Panel");
         Tagged<UIScrollView>(info.transform, "ClippedPanel_ItemAttributes");
         SetField(info, "_itemAttributePrefab", Resources.Load<ItemAttributeModule>("Prefabs/ItemAttribute").gameObject);
+        InventoryAugmentorButton augmentorSlot = AddPart<InventoryAugmentorButton>(info.augmentorInfo.transform, "AugmentorSlot");
+        EventDelegate.Set(augmentorSlot.gameObject.AddComponent<UIButton>().onClick, augmentorSlot.OnButtonClicked);
+        InventoryItemIcon augmentor = Resources.Load<InventoryItemIcon>("Prefabs/AugmentorIcon");
+        EventDelegate.Set(augmentor.gameObject.AddComponent<UIButton>().onClick, augmentor.OnClickAction);
+        SetField(Asset<AttachAugmentorPopup>("Prefabs/Screens/AttachAugmentorPopup"), "m_augmentorPrefab", augmentor);
 
         InventorySlotModule slot = Asset<InventorySlotModule>("Prefabs/InventorySlot");
         slot.gameObject.AddComponent<UIDragDropContainer>();

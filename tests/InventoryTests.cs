@@ -1,5 +1,7 @@
+using System;
 using System.Linq;
 using carnage.client;
+using carnage.client.unity;
 using online.common.services.itemtx;
 using Rules;
 using Server;
@@ -18,12 +20,12 @@ using Object = UnityEngine.Object;
 public class InventoryTests
 {
     /// <summary>
-    /// A returning player who won the first mission with the stars and silver given, on the
-    /// campaign hub with its star rewards collected.
+    /// A returning player who won the first mission with the stars and silver given (and did what
+    /// the test does meanwhile), on the campaign hub with its star rewards collected.
     /// </summary>
-    internal static CampaignScreenContext AtCampaign(GameServer server, int stars, int silver)
+    internal static CampaignScreenContext AtCampaign(GameServer server, int stars, int silver, Action meanwhile = null)
     {
-        CampaignScreenContext campaign = CampaignTests.ReturningPlayerAtCampaign(server, stars, silver: silver);
+        CampaignScreenContext campaign = CampaignTests.ReturningPlayerAtCampaign(server, stars, meanwhile, silver);
         CampaignTests.CollectStarRewards();
         ScreenManager.Instance.PopScreen<DailyRewards_DaysPopup>();
         return campaign;
@@ -209,6 +211,65 @@ public class InventoryTests
             Assert.IsType<InventoryFullPopup>(ScreenManager.Instance.GetTopScreen()).PurchaseButtonClicked();
             Assert.IsType<RealMoneyStoreScreen2>(ScreenManager.Instance.GetTopScreen());
             Assert.True(pages[2].PurchaseMeButton.activeSelf);
+            Assert.Empty(StartupScenes.Errors);
+        }
+    }
+
+    [Fact]
+    public void AMissionsRewardWaitingInTheRewardSlotJoinsTheInventoryWhenTheScreenOpens()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            CampaignScreenContext campaign = AtCampaign(server, 1, 0, () => ServerTests.WinMatch(Client, 0, 1, 1));
+            ItemInstanceDTO reward = Client.GetActiveCharacterRewardItemDTOs().Single();
+
+            InventoryScreen inventory = OpenInventory(campaign);
+
+            Assert.Empty(Client.GetActiveCharacterRewardItemDTOs());
+            Assert.Equal(reward.id, Item(inventory, reward.GetWargear().name).Item.id);
+            Close(inventory);
+            ServerTests.Answer(Client.PlayerClient.Start(null));
+            Assert.Equal(reward.id, Client.GetActiveCharacterInventoryItems().Single().id);
+            Assert.Empty(StartupScenes.Errors);
+        }
+    }
+
+    [Fact]
+    public void TheWarningOfAFullInventoryBeforeAMissionOffersToExpandItInTheInventory()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            AtCampaign(server, 1, 0);
+            InventoryOverLimitPopup warning = ScreenManager.Instance.PushScreen<InventoryOverLimitPopup>();
+            warning.ShownFrom(InventoryOverLimitPopup.InventoryOverLimitShownFrom.InventoryOverLimitCampaign);
+
+            Assert.True(warning.transform.Find("m_expandButton").GetComponent<UIButton>().enabled);
+            warning.ExpandButtonClicked();
+
+            Assert.IsType<InventoryScreen>(ScreenManager.Instance.GetTopScreen());
+            Assert.Empty(StartupScenes.Errors);
+        }
+    }
+
+    [Fact]
+    public void AnAugmentorFoundIsAttachedToARiflesSlotAndTheServerKeepsItThere()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            InventoryScreen inventory = OpenInventory(AtCampaign(server, 1, 1000, () => ServerTests.WinMatch(Client, 0, 1, 2)));
+            Buy(inventory, "Service Rifle");
+            Click(Item(inventory, "rifle_basic").gameObject);
+
+            Click(inventory.GetComponentInChildren<InventoryAugmentorButton>().gameObject);
+            Click(Assert.IsType<AttachAugmentorPopup>(ScreenManager.Instance.GetTopScreen()).GetComponentInChildren<InventoryItemIcon>().gameObject);
+            Assert.Same(inventory, ScreenManager.Instance.GetTopScreen());
+            Close(inventory);
+
+            ServerTests.Answer(Client.PlayerClient.Start(null));
+            ItemInstanceDTO rifle = Client.GetActiveCharacterInventoryItems().Single();
+            ItemInstanceDTO scope = Client.GetAugmentorItems().Single();
+            Assert.Equal(scope.id, rifle.GetMetaData().wargearMeta.augmentors[0]);
+            Assert.Equal(rifle.id, scope.GetMetaData().augmentorMeta.attachedTo);
             Assert.Empty(StartupScenes.Errors);
         }
     }

@@ -76,15 +76,16 @@ public class ServerTests : IDisposable
     }
 
     /// <summary>
-    /// Plays the first node's mission on its first challenge and wins it with a silver pickup.
+    /// Plays the first node's mission on a challenge (the first unless given) and wins it with a
+    /// silver pickup.
     /// </summary>
-    internal static CarnReportMatchResponse WinMatch(CarnageClient client, int pickedUpSilver, int stars)
+    internal static CarnReportMatchResponse WinMatch(CarnageClient client, int pickedUpSilver, int stars, int challenge = 0)
     {
         Node node = RulesManager.instance.GetByName<Campaign>("ForgeWorld").nodeList[0];
-        CarnStartMatchResponse start = Answer(client.MatchesClient.StartMatch(node.id, node.map, "campaign", 0, new System.Collections.Generic.Dictionary<string, string>()));
+        CarnStartMatchResponse start = Answer(client.MatchesClient.StartMatch(node.id, node.map, "campaign", challenge, new System.Collections.Generic.Dictionary<string, string>()));
         Assert.Equal(CarnMatchResponseStatus.Success, start.status);
         LevelProgress progress = new LevelProgress { levelID = node.id };
-        progress.SetStarForIndex(0, stars);
+        progress.SetStarForIndex(challenge, stars);
         CarnEndOfMatchReport report = new CarnEndOfMatchReport
         {
             nodeId = node.id,
@@ -100,7 +101,7 @@ public class ServerTests : IDisposable
         Assert.True(client.IsNewPlayer);
         Assert.Equal(GameConst.Globals.defaultCharacterType, client.ActiveCharacterName);
         Assert.Equal(GameTuningData.Get().campaignStamina.initialStamina, client.GetActiveCharacterStaminaQuantity());
-        Assert.Equal(GameTuningData.Get().GetMaxInventorySize(), client.GetActiveCharacterInventorySize());
+        Assert.Equal(GameTuningData.Get().inventoryTuning.inventorySlotsPerPage * GameTuningData.Get().inventoryTuning.numberOfFreePages, client.GetActiveCharacterInventorySize());
         Assert.Equal(0, Silver);
         Assert.All(client.ItemTxClient.userItemInstanceCache.Keys, id => Assert.True(id >= 10000));
         Assert.NotEmpty(client.ActiveCharacter.storeItems);

@@ -64,11 +64,12 @@ namespace Rules
         public NewsData newsData = new NewsData();
 
         /// <summary>
-        /// Inventory slots: the free pages' worth.
+        /// The most inventory slots a character can have: every page's worth, the free ones and
+        /// those bought.
         /// </summary>
         public int GetMaxInventorySize()
         {
-            return inventoryTuning.inventorySlotsPerPage * inventoryTuning.numberOfFreePages;
+            return inventoryTuning.inventorySlotsPerPage * inventoryTuning.numberOfPages;
         }
     }
 
@@ -242,6 +243,7 @@ namespace Rules
     {
         public int inventorySlotsPerPage;
         public int numberOfFreePages = 1;
+        public int numberOfPages = 1;
         public string additionalSlotCurrencyType = "Hard";
         public string additionalSlotCurrencyIcon = string.Empty;
     }

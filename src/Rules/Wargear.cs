@@ -43,7 +43,12 @@ namespace Rules
             this.desc = desc;
             this.level = level;
             this.maxLevel = maxLevel > level ? maxLevel : level;
+            // One entry for each of the wargear's augmentor slots, an empty slot's null.
             this.augments = augments ?? new AugmentorInstance[0];
+            if (desc != null && this.augments.Length < desc.augmentorSlots.Count)
+            {
+                System.Array.Resize(ref this.augments, desc.augmentorSlots.Count);
+            }
         }
 
         public string wargearType

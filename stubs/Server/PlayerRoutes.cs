@@ -204,7 +204,8 @@ namespace Server
             long resources = CarnTxUtil.GetCharacterResourceSlotId(desc.name);
             tx.Add(CarnTxUtil.GetCharacterStaminaId(c.characterType), stamina, resources);
             tx.Create(CarnTxUtil.GetCharacterStaminaGenId(c.characterType), 1, resources);
-            tx.Add(InventorySizeId(c), GameTuningData.Get().GetMaxInventorySize(), resources);
+            InventoryTuning inventory = GameTuningData.Get().inventoryTuning;
+            tx.Add(InventorySizeId(c), inventory.inventorySlotsPerPage * inventory.numberOfFreePages, resources);
             foreach (BoostDisplayData boost in desc.boostDataList)
             {
                 tx.Add(CarnTxUtil.GetBoostTxId(RulesManager.instance.GetByName<BoostDescription>(boost.boost).id), 0, resources);
@@ -294,7 +295,8 @@ namespace Server
         }
 
         /// <summary>
-        /// Gives what a reward stands for; a character it gives joins newCharacters.
+        /// Gives what a reward stands for (wargear waits in the reward slot, an augmentor joins the
+        /// character's resources); a character it gives joins newCharacters.
         /// </summary>
         void Grant(Account user, Tx tx, Character c, Reward reward, List<Character> newCharacters)
         {
@@ -330,7 +332,7 @@ namespace Server
                     tx.Add(CarnTxUtil.GetResourceTxId(RulesManager.instance.GetByName<ResourceDesc>(desc.reference).id), Math.Max(1, value), resources);
                     break;
                 case RewardType.AUGMENTOR:
-                    tx.Create(CarnTxUtil.GetAugmentorTxId(RulesManager.instance.GetByName<Augmentor>(desc.reference).id), 1, CarnTxUtil.GetCharacterRewardSlotId(c.characterType),
+                    tx.Create(CarnTxUtil.GetAugmentorTxId(RulesManager.instance.GetByName<Augmentor>(desc.reference).id), 1, resources,
                         Math.Max(1, reward.level), new ItemInstanceMetadata { augmentorMeta = new AugmentorMetaData() });
                     break;
                 case RewardType.EXPERIENCE:

@@ -5,7 +5,7 @@ using UnityEngine;
 namespace carnage.client.unity
 {
     /// <summary>
-    /// Lists the augmentors the active character holds that fit a wargear's empty augmentor slot;
+    /// Lists the augmentors the player holds unattached that fit a wargear's empty augmentor slot;
     /// the one picked goes into the slot (AttachAugmentorToWargearArgs, saved with the inventory)
     /// and the popup closes.
     /// </summary>
@@ -27,15 +27,12 @@ namespace carnage.client.unity
             popup.m_wargear = wargear;
             popup.m_index = index;
             string slotType = wargear.desc.augmentorSlots[index].type;
-            foreach (ItemInstanceDTO item in CarnageOnlineManager.Instance.Client.GetActiveCharacterInventoryItems())
+            foreach (ItemInstanceDTO item in CarnageOnlineManager.Instance.Client.GetUnattachedAugmentorsOfType(slotType))
             {
+                ItemInstanceDTO augmentorItem = item;
                 AugmentorInstance augmentor = item.CreateAugmentorInstance();
-                if (augmentor != null && augmentor.desc.type.type == slotType)
-                {
-                    ItemInstanceDTO augmentorItem = item;
-                    InventoryItemIcon entry = NGUITools.AddChild(popup.m_augmentorGrid.gameObject, popup.m_augmentorPrefab.gameObject).GetComponent<InventoryItemIcon>();
-                    entry.Setup(augmentor.desc.icon, () => popup.Attach(augmentorItem, augmentor));
-                }
+                InventoryItemIcon entry = NGUITools.AddChild(popup.m_augmentorGrid.gameObject, popup.m_augmentorPrefab.gameObject).GetComponent<InventoryItemIcon>();
+                entry.Setup(augmentor.desc.icon, () => popup.Attach(augmentorItem, augmentor));
             }
             popup.m_augmentorGrid.Reposition();
         }
