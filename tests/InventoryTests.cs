@@ -252,11 +252,12 @@ public class InventoryTests
     }
 
     [Fact]
-    public void AnAugmentorFoundIsAttachedToARiflesSlotAndTheServerKeepsItThere()
+    public void AnAugmentorFoundIsAttachedToARiflesSlotAndUpgradedThereAndTheServerKeepsIt()
     {
         using (GameServer server = new GameServer(0).Start())
         {
-            InventoryScreen inventory = OpenInventory(AtCampaign(server, 1, 1000, () => ServerTests.WinMatch(Client, 0, 1, 2)));
+            CampaignScreenContext campaign = AtCampaign(server, 1, 1000, () => ServerTests.WinMatch(Client, 0, 1, 2));
+            InventoryScreen inventory = OpenInventory(campaign);
             Buy(inventory, "Service Rifle");
             Click(Item(inventory, "rifle_basic").gameObject);
 
@@ -270,6 +271,15 @@ public class InventoryTests
             ItemInstanceDTO scope = Client.GetAugmentorItems().Single();
             Assert.Equal(scope.id, rifle.GetMetaData().wargearMeta.augmentors[0]);
             Assert.Equal(rifle.id, scope.GetMetaData().augmentorMeta.attachedTo);
+            int rank = scope.level;
+
+            inventory = OpenInventory(campaign);
+            Click(Item(inventory, "rifle_basic").gameObject);
+            Click(inventory.GetComponentInChildren<InventoryAugmentorButton>().gameObject);
+            Assert.IsType<UpgradeAugmentorPopup>(ScreenManager.Instance.GetTopScreen()).UpgradeButtonClicked();
+            Close(inventory);
+            ServerTests.Answer(Client.PlayerClient.Start(null));
+            Assert.Equal(rank + 1, Client.GetAugmentorItems().Single().level);
             Assert.Empty(StartupScenes.Errors);
         }
     }
