@@ -491,11 +491,6 @@ namespace UnityEngine
             return s_sceneNames.IndexOf(name);
         }
 
-        internal static string SceneName(int index)
-        {
-            return index >= 0 && index < s_sceneNames.Count ? s_sceneNames[index] : null;
-        }
-
         /// <summary>Asks for a scene load at the end of the frame.</summary>
         internal static AsyncOperation RequestLoad(string name, bool additive)
         {

@@ -38,12 +38,6 @@ namespace UnityEngine
             set { m_localScale = value; }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return m_localRotation.eulerAngles; }
-            set { m_localRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 position
         {
             get { return m_parent == null ? m_localPosition : m_parent.TransformPoint(m_localPosition); }
@@ -244,16 +238,6 @@ namespace UnityEngine
         {
             Vector3 v = m_parent == null ? vector : m_parent.InverseTransformVector(vector);
             return Vector3.Scale(Inverse(m_localScale), Quaternion.Inverse(m_localRotation) * v);
-        }
-
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
         }
 
         public Matrix4x4 localToWorldMatrix
