@@ -57,7 +57,7 @@ public class SingleCameraPolicyManager
 		// In animated mode the target transform comes from the main player's scene node, not from
 		// go_Target; if any link is missing it stays null and the animated framing returns without
 		// change.
-		if(m_CameraPolicy.policyType.Equals("ANIMATED")){
+		if(m_CameraPolicy.policyType == CameraPolicyType.ANIMATED){
 			if(Singleton<LevelManager>.Instance != null && 
 			   Singleton<LevelManager>.Instance.MainPlayer != null){
 				MovementController movementController = Singleton<LevelManager>.Instance.MainPlayer.movementController;
@@ -397,12 +397,10 @@ public class SingleCameraPolicyManager
 		float orbitSpeed = CameraPolicy.orbitParams.orbitSpeed;
 		float orbitRadius = CameraPolicy.orbitParams.orbitDistance;
 		
-		// Sin and Cos take radians here, so orbitSpeed and the starting value of 180 are applied
-		// in radians even though the comment above calls it degrees.
 		m_orbitAngle = (m_orbitAngle + delta * orbitSpeed) % 360;
-		nextCamPosition.x = (orbitRadius * Mathf.Sin(m_orbitAngle)) + targetPos.x;
+		nextCamPosition.x = (orbitRadius * Mathf.Sin(m_orbitAngle * Mathf.Deg2Rad)) + targetPos.x;
  		nextCamPosition.y = m_TargetTransform.position.y + CameraPolicy.orbitParams.orbitHeight;
-		nextCamPosition.z = (orbitRadius * Mathf.Cos(m_orbitAngle)) + targetPos.z;
+		nextCamPosition.z = (orbitRadius * Mathf.Cos(m_orbitAngle * Mathf.Deg2Rad)) + targetPos.z;
 
 		Quaternion rotation = Quaternion.LookRotation(targetPos-nextCamPosition, Vector3.up);
 		nextCamRotation = rotation.eulerAngles;

@@ -91,9 +91,9 @@ public class SpawnGenerator : SpawnManager
 			{
 				if (spawnInOrder == false)
 				{
-					spawnIndex = RulesManager.random.Next(0, spawnDescriptions.Count - 1);
+					spawnIndex = RulesManager.random.Next(0, spawnDescriptions.Count);
 				}
-				chosenCharacter = characters[spawnIndex];
+				chosenCharacter = spawnDescriptions[spawnIndex].name;
 				// The index wraps to 0 after the last candidate, which cycles the spawn order.
 				spawnIndex = spawnIndex + 1 < spawnDescriptions.Count ? spawnIndex + 1 : 0;
 			}
@@ -294,7 +294,7 @@ public class SpawnGenerator : SpawnManager
 					Spawner selectedSpawner = null;
 
 					// A weighted pick walks the shuffled spawners, subtracting each weight until
-					// the roll no longer exceeds a spawner's weight. If nothing matches, the last
+					// the roll falls below a spawner's weight. If nothing matches, the last
 					// spawner is used.
 					randomSpawnerWeight = RulesManager.random.Next(0, totalSpawnerWeight);
 
@@ -302,7 +302,7 @@ public class SpawnGenerator : SpawnManager
 					{
 						selectedSpawner = spawners[i];
 
-						if (randomSpawnerWeight > selectedSpawner.weight)
+						if (randomSpawnerWeight >= selectedSpawner.weight)
 						{
 							randomSpawnerWeight -= selectedSpawner.weight;
 						}

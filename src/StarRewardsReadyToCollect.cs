@@ -12,8 +12,7 @@ public class StarRewardsReadyToCollect : MonoBehaviour
     public void PrepareDisplay(int currentStars, int targetStars, int previousTargetStars)
     {
         totalStarsLabel.text = currentStars.ToString();
-        // Both target labels show targetStars; previousTargetStars goes unused.
-        previousTargetLabel.text = targetStars.ToString();
+        previousTargetLabel.text = previousTargetStars.ToString();
         currentTargetLabel.text = targetStars.ToString();
     }
 }

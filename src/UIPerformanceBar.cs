@@ -73,9 +73,8 @@ public class UIPerformanceBar : MonoBehaviour
 
 	private void UpdateSliderBar()
 	{
-		// The map holds one entry per key only when Awake finished, which is also the only case
-		// where angles may be needed.
-		if (m_scoreMultiplierMap.Count == m_scoreMultiplierKeyValues.Length)
+		// The angle map holds one entry per key only when fake angles were given.
+		if (m_scoreMultiplierAnglesMap.Count == m_scoreMultiplierKeyValues.Length)
 		{
 			float maxFakeAngle = m_scoreMultiplierFakeAngles[m_scoreMultiplierFakeAngles.Length - 1];
 			Rules.PerformanceStage currentPerformanceStage = null;

@@ -46,13 +46,12 @@ public class UIStretchToContainer : MonoBehaviour
             _newDimensions.y = max.y - min.y + offset.y;
             if (style == Style.Horizontal)
             {
-                // Keeps the unstretched axis at the transform scale rather than the widget's
-                // current height.
-                _newDimensions.y = _transform.localScale.y;
+                // Keeps the unstretched axis at the widget's current height.
+                _newDimensions.y = _widget.height;
             }
             else if (style == Style.Vertical)
             {
-                _newDimensions.x = _transform.localScale.x;
+                _newDimensions.x = _widget.width;
             }
             _widget.width = Mathf.RoundToInt(_newDimensions.x);
             _widget.height = Mathf.RoundToInt(_newDimensions.y);

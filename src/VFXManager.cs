@@ -316,7 +316,7 @@ public class VFXManager : Singleton<VFXManager>, TransitionListener {
         result = vfxObject.AddComponent<VFXHandle>();
         DeviceStats.VFXQuality vfxQuality = DeviceQualityManager.Instance.VFXQualityLevel();
 
-        if (vfxQuality == DeviceStats.VFXQuality.ultra) {
+        if (vfxQuality < DeviceStats.VFXQuality.ultra) {
           var allTransforms = particle.GetComponentsInChildren<Transform>(true);
           foreach (var tr in allTransforms) {
             if (tr != null) {

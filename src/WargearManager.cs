@@ -34,7 +34,7 @@ public class WargearManager : EntityComponent
 	void OnDestroy()
 	{
 		// accessor is only set in Awake, so an object destroyed before Awake throws here.
-		accessor.characterManager = null;
+		accessor.wargearManager = null;
 		ComponentAccessor.OnDestroy(this);
 	}
 

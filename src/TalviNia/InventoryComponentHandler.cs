@@ -148,9 +148,8 @@ namespace TalviNia
 				{
 					ItemInstanceDTO itemDTO = null;
 					itemsDict.TryGetValue(i + pageOffset, out itemDTO);
-					// i never reaches upperLimit+1 inside the loop, so new children are added
-					// without repositioning the grid.
-					var newChild = AddChild(i == (_upperSequenceLimit + 1), itemDTO);
+					// The grid is repositioned once the last child is added.
+					var newChild = AddChild(i == _upperSequenceLimit, itemDTO);
 					newChild.SetSequence(i + pageOffset);
 				}
 			}

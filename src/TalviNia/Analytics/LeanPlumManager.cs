@@ -452,12 +452,11 @@ public sealed class LeanplumManager : Singleton<LeanplumManager>, IAnalyticsProv
 		public string name { get; private set; }
 		public T defaultValue { get; private set; }		//Note this default value and the latest value could be completely different depending on configurations on the server.
 		/// <summary>
-		/// Reading value or defaultValueString throws until RegisterVar has set varValue.
-		/// defaultValueString reads the current value, not defaultValue.
+		/// Reading value throws until RegisterVar has set varValue.
 		/// </summary>
 		public T value { get { return varValue.Value; } }
 		public string valueString { get { return (varValue != null) ? varValue.Value.ToString() : null; } }
-		public string defaultValueString { get { return varValue.Value.ToString(); } }
+		public string defaultValueString { get { return defaultValue.ToString(); } }
 		public DateTime lastUpdatedOn { get; private set; }
 
         private static DateTime DefaultUtcNow()

@@ -25,14 +25,12 @@ namespace online.common.services.iap
 
         public ItemTxParamDTO GetItemTxParam()
         {
-            // Both values are negated. For example, debit(12,3) gives outChangeQuantity -3 and
-            // inMinQuantity -3. The parser admits no minus sign, so for parsed programs both are
-            // zero or below.
+            // For example, debit(12,3) gives outChangeQuantity -3 and needs at least 3 held.
             return new ItemTxParamDTO()
             {
                 in_ItemDef_id = _itemdefId,
                 outChangeQuantity = -_quantity,
-                inMinQuantity = -_quantity
+                inMinQuantity = _quantity
             };
         }
 
