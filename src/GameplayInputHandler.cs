@@ -76,7 +76,7 @@ public class GameplayInputHandler : MonoBehaviour
         {
             // Restricts EasyTouch's GUI picking to the FrontEnd layer, using the UI camera set up
             // above.
-            easyTouch.nGUILayers = LayerMask.NameToLayer("FrontEnd");
+            easyTouch.nGUILayers = 1 << LayerMask.NameToLayer("FrontEnd");
         }
     }
 

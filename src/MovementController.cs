@@ -1151,7 +1151,7 @@ public class MovementController : CommonMovementController
 
         if (!movedUpLane)
         {
-            if (MoveByRail(m_currentLaneID, swipeSpeed))
+            if (MoveByRail(m_currentLaneID, swipeSpeed, useVelocity))
             {
                 m_entityController.OnEvent(m_entityController.OnMoveUp, null);
             }

@@ -51,7 +51,7 @@ public class PvPGameplayInputHandler : MonoBehaviour
 		EasyTouch eT = Singleton<EasyTouchInputReceiver>.Instance.EnableEasyTouch(playerCamera, playerCamera);
 		if(eT != null){
 			// Touches on the FrontEnd layer go to NGUI.
-			eT.nGUILayers = LayerMask.NameToLayer("FrontEnd");
+			eT.nGUILayers = 1 << LayerMask.NameToLayer("FrontEnd");
 		}
     }
 
