@@ -98,6 +98,7 @@ public partial class PurchaseScreenContext : RagTagScreen, TransitionListener
 		SetClippedGridSize(m_guiCamera.aspect);
 		EventBus.Instance.SetListener<OnStoreItemTileClick>(HandleStoreItemTileClicked);
 		EventBus.Instance.SetListener<OnStoreItemBuyClick>(HandleStoreItemBuyClicked);
+		EventBus.Instance.SetListener<OnPlayerBarBackButtonClicked>(HandlePlayerBarBackButtonClicked);
 		// Registering last means transition callbacks only arrive once the screen is fully set up.
 		TransitionManager.Instance.Register(this);
 	}

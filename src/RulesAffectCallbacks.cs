@@ -63,6 +63,7 @@ public class RulesAffectCallbacks
         new SetAnimationRandom(),
         new SetAnimationInt(),
         new Tether(),
+        new Untether(),
 		new MovementFollowPlayerBehavior(),
         new OnRecycle(),
         new SetInstantRecycle(),

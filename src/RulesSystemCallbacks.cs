@@ -814,7 +814,6 @@ public partial class RulesSystemCallbacks : IGameCallbacks
 				float returnValue = 1.0f;
 
 				Vector3 targetPosition = targetGameObject.transform.position + (targetGameObject.transform.forward * 2.0f);
-				// The raycast below is called without this mask, so it hits any layer.
 				int mask = 1 << LayerMask.NameToLayer("Ground") | 1 << LayerMask.NameToLayer("PassThrough") | 1 << LayerMask.NameToLayer("Breakable");
 				Vector3 offset = new Vector3(0, 3, 0);
 
@@ -1336,9 +1335,9 @@ public partial class RulesSystemCallbacks : IGameCallbacks
     {
         CombatData cdaga = ComponentAccessor.GetAccessor(a as GameObject).combatData;
         CombatData cdagb = ComponentAccessor.GetAccessor(b as GameObject).combatData;
-        // Sorts in descending order of health percent, so the healthiest come first. Equal values
+        // Sorts in ascending order of health percent, so the most hurt come first. Equal values
         // return -1, which is not a consistent comparison.
-        if ( cdaga.CurrentHealthPercent < cdagb.CurrentHealthPercent )
+        if ( cdaga.CurrentHealthPercent > cdagb.CurrentHealthPercent )
         {
             return 1;
         }
@@ -1357,9 +1356,9 @@ public partial class RulesSystemCallbacks : IGameCallbacks
         {
             GameObject g1 = x as GameObject;
             GameObject g2 = y as GameObject;
-			// A closer candidate sorts later, so the farthest objects come first. Closest then
-			// trims from the end, which removes the nearest ones.
-			if((target.transform.position - g1.transform.position).sqrMagnitude< (target.transform.position - g2.transform.position).sqrMagnitude) return 1;
+			// A farther candidate sorts later, so the nearest objects come first. Closest then
+			// trims from the end, which removes the farthest ones.
+			if((target.transform.position - g1.transform.position).sqrMagnitude> (target.transform.position - g2.transform.position).sqrMagnitude) return 1;
 			return -1;
         }
     }
@@ -1978,7 +1977,7 @@ public partial class RulesSystemCallbacks : IGameCallbacks
             public void Evaluate(Search search, object searchTarget, ObjectList found, bool first)
             {
                 sorter.target = searchTarget as GameObject;
-                // Because of the comparer's order, the closest objects end up at the end and are
+                // Because of the comparer's order, the farthest objects end up at the end and are
                 // the ones removed.
                 found.list.Sort(sorter);
 

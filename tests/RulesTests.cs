@@ -191,4 +191,37 @@ public class RulesTests
         Assert.Same(first, second);
         Assert.Equal(3, first.runtimeValue);
     }
+
+    private static GameObject Fighter(string name, Vector3 position, float health)
+    {
+        GameObject fighter = new GameObject(name);
+        fighter.transform.position = position;
+        fighter.AddComponent<CombatData>().m_healthPoints = health;
+        return fighter;
+    }
+
+    /// <summary>
+    /// Of the objects a rule's searches found, Closest keeps the ones nearest the searcher and
+    /// MostHurt the most wounded.
+    /// </summary>
+    [Fact]
+    public void ClosestAndMostHurtSearchesKeepTheNearestAndTheMostWounded()
+    {
+        Init();
+        GameObject hero = Hero();
+        GameObject near = Fighter("near", new Vector3(2.0f, 0.0f, 0.0f), 90.0f);
+        GameObject far = Fighter("far", new Vector3(9.0f, 0.0f, 0.0f), 20.0f);
+        Search one = new Search { length = 1 };
+
+        using (RulesSystemCallbacks.ObjectList found = RulesSystemCallbacks.ObjectList.pool.Create())
+        {
+            found.list.AddRange(new object[] { far, near });
+            new RulesSystemCallbacks.SearchCallbacks.Closest().Evaluate(one, hero, found, false);
+            Assert.Equal(new object[] { near }, found.list);
+
+            found.list.Add(far);
+            new RulesSystemCallbacks.SearchCallbacks.MostHurt().Evaluate(one, hero, found, false);
+            Assert.Equal(new object[] { far }, found.list);
+        }
+    }
 }

@@ -433,7 +433,7 @@ namespace Rules
                     result = ReadValueToken(fs.text, ref fs.offset, sb);
                     if (result == false)
                     {
-                        ReportFileError(fs, previousOffset, string.Format("got {3}, expecting quoted string", sb.ToString()));
+                        ReportFileError(fs, previousOffset, string.Format("got {0}, expecting quoted string", sb.ToString()));
                         continue;
                     }
 
