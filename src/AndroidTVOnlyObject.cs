@@ -3,8 +3,8 @@ using UnityEngine;
 using common.x;
 
 /// <summary>
-/// On Android TV devices, turns some objects on and others off, and remembers the UIGrid parents
-/// that will need their layout redone.
+/// On Android TV devices, turns some objects on and others off, and redoes the layout of their
+/// UIGrid parents.
 /// </summary>
 [RequireComponent(typeof(AndroidDeviceInfo))]
 public class AndroidTVOnlyObject : MonoBehaviour
@@ -23,6 +23,7 @@ public class AndroidTVOnlyObject : MonoBehaviour
         if (AndroidDeviceInfo.IsTVDeviceWithAndroidOS())
         {
             ChangeObjectsActive();
+            StartCoroutine(RepositionGrids());
         }
     }
 

@@ -187,8 +187,6 @@ public class CampaignManager : Singleton<CampaignManager>
             if (key != 0)
             {
                 List<Node> nodes = CurrentCampaign.nodeList;
-                // Looks the node up by rules id here, while GetAvatarPosition indexes nodeList by
-                // position, so both only agree when ids match list indices.
                 Node node = RulesManager.Instance().GetByID<Node>(key, true);
                 if (node != null && Singleton<CampaignManager>.Instance.NodeButtonsByLocation.ContainsKey(node.location))
                 {
@@ -212,8 +210,7 @@ public class CampaignManager : Singleton<CampaignManager>
             if (key != 0)
             {
                 List<Node> nodes = CurrentCampaign.nodeList;
-                // Out-of-range keys fall back to the starting position instead of throwing.
-                Node node = (key >= 0 && key < nodes.Count) ? nodes[key] : null;
+                Node node = RulesManager.Instance().GetByID<Node>(key, true);
                 if (node != null && Singleton<CampaignManager>.Instance.NodeButtonsByLocation.ContainsKey(node.location))
                 {
                     position = Singleton<CampaignManager>.Instance.NodeButtonsByLocation[node.location].transform.position;

@@ -52,7 +52,7 @@ public static class CarnageDTOExtensions
         var wargearId = CarnTxUtil.ItemDefIdToWargearId(itemInstance.itemDef_id);
         var wargear = RulesManager.instance.GetByID<Wargear>((int)wargearId, true);
         // Currency is always FreeSoft here, whatever the instance metadata holds.
-        return new StoreItem(wargear, itemInstance.level, (int)meta.startLvl, (int)meta.maxLvl, 0, GameConst.Currency.FreeSoft);
+        return new StoreItem(wargear, (int)meta.startLvl, itemInstance.level, (int)meta.maxLvl, 0, GameConst.Currency.FreeSoft);
     }
 
     public static Reward ToReward(this ItemInstanceDTO itemInstance)

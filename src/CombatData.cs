@@ -1257,8 +1257,8 @@ public class CombatData : EntityComponent
 	}
 	
 	/// <summary>
-	/// Health is refilled to the new max and the blocked-damage total is cleared. expToLevel is
-	/// recomputed here only when the definition has a level graph.
+	/// Health keeps its share of the new max (an empty one is refilled) and the blocked-damage
+	/// total is cleared. expToLevel is recomputed here only when the definition has a level graph.
 	/// </summary>
 	public void LevelSet(int level)
 	{
@@ -1276,7 +1276,7 @@ public class CombatData : EntityComponent
 		
 		
 		m_maxHealthPoints = m_maxHealthPoints + (m_maxHealthPoints * rulesMixin.GetModifier(ModifierType.HealthPercent) * 0.01f);
-		m_healthPoints = m_maxHealthPoints;
+		m_healthPoints = m_maxHealthPoints * percent;
 		
 		m_damageWhileBlocking = 0; 
 
@@ -1740,6 +1740,8 @@ public class CombatData : EntityComponent
 					m_maxHealthPoints = m_maxHealthPoints + curr;				
 					m_maxHealthPoints = m_maxHealthPoints + (m_maxHealthPoints * perc * 0.01f);
 					m_healthPoints = m_maxHealthPoints * oldPerc;
+					currentHealthModifier = curr;
+					currentHealthPercentModifier = perc;
 				}
 				
 			}
@@ -1748,7 +1750,6 @@ public class CombatData : EntityComponent
 
 			// The Level modifier is applied as a change relative to the last value seen. Going
 			// from 0 to 2 raises the level by 2, and removing it later lowers it by 2 again.
-			// LevelSet also refills health.
 			if (currentLevelModifier != curLevel)
 			{
 				LevelSet(m_level + curLevel - currentLevelModifier);	

@@ -8,7 +8,8 @@ using Xunit;
 /// <summary>
 /// Playing a campaign mission: the level scene builds the mission's stretches of level from the
 /// game data and spawns the player of its game mode; the combat rules hit and kill, and the kill
-/// goes into the level's match report; movement carries an entity along the level's paths.
+/// goes into the level's match report; a character's health follows its level and statuses;
+/// movement carries an entity along the level's paths.
 /// </summary>
 public class LevelTests : IDisposable
 {
@@ -94,6 +95,34 @@ public class LevelTests : IDisposable
         MatchKillReport kill = Assert.Single(MatchEventRecorder.Instance.GetEndOfMatchReport().matchKills);
         Assert.Equal("grunt", kill.name);
         Assert.Equal(1, kill.quantity);
+    }
+
+    [Fact]
+    public void AWoundedEnemyKeepsItsShareOfHealthAsItsLevelAndItsHealthStatusesChange()
+    {
+        ComponentAccessor player = PlayMission();
+        GameObject place = new GameObject("place");
+        place.transform.position = player.go.transform.position + new Vector3(-30, 0, 0);
+        GameObject grunt = Utilities.WorldObjectHelpers.SpawnCharacter(place, RulesManager.instance.GetByName<Rules.Object>("grunt"), place, (uint)AllegianceTeam.Team2, 1, 1);
+        CombatData gruntCombat = ComponentAccessor.GetAccessor(grunt).combatData;
+        float baseMax = gruntCombat.MaxHitpoints;
+        gruntCombat.DirectDamage(baseMax / 2, player.go, new common.x.XHashSet<string>(), true);
+
+        gruntCombat.LevelUp(1);
+        Assert.Equal(50f, gruntCombat.CurrentHealthPercent, 3);
+
+        // A status that doubles the health it had: the max follows it in and out, and the share
+        // of health stays.
+        float max = gruntCombat.MaxHitpoints;
+        Status vigour = new Status { name = "vigour", duration = 0.5f };
+        vigour.modifiers.Add(new Modifier { type = ModifierType.HealthPercent, value = 100.0f });
+        StatusInstance status = gruntCombat.rulesMixin.AddStatus(vigour, grunt, grunt);
+        EngineLoop.Frame();
+        Assert.Equal(2 * max, gruntCombat.MaxHitpoints, 3);
+        Assert.True(StartupScenes.RunUntil(() => status.isRemoved));
+        EngineLoop.Frame();
+        Assert.Equal(max, gruntCombat.MaxHitpoints, 3);
+        Assert.Equal(50f, gruntCombat.CurrentHealthPercent, 3);
     }
 
     [Fact]
