@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
 using carnage.client;
+using carnage.common.services.carnmatch;
 using carnage.common.services.players;
+using online.common.services.matches;
 using Rules;
 using Server;
 using UnityEngine;
@@ -27,12 +29,12 @@ public class MissionTests : IDisposable
     /// A player who has played the first mission before comes back to the campaign, picks the
     /// mission on the map and presses Start: the level is loaded and play has begun.
     /// </summary>
-    internal static ComponentAccessor PlayMissionFromDetails(GameServer server)
+    internal static ComponentAccessor PlayMissionFromDetails(GameServer server, Action meanwhile = null)
     {
         // Start-up sets the rules engine up with the game's callbacks once per run; a test before
         // this one may have put its own in.
         RulesSystemCallbacks._instance = null;
-        CampaignTests.ReturningPlayerAtCampaign(server, 0);
+        CampaignTests.ReturningPlayerAtCampaign(server, 0, meanwhile);
         UICamera.Notify(Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);
         Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen()).StartButtonClicked();
         return InLevel();
@@ -134,7 +136,15 @@ public class MissionTests : IDisposable
     [Fact]
     public void TheResultsShowTheRunAndTheMissionsLeaderboardThenTheLevelUpAndTheStoryLeadBackToTheCampaign()
     {
-        LevelEndPopup results = RunToTheEnd(PlayMissionFromDetails(server));
+        // A friend who scored more on the mission.
+        CarnageClient friend = null;
+        LevelEndPopup results = RunToTheEnd(PlayMissionFromDetails(server, () =>
+        {
+            friend = SocialTests.Friend();
+            Node node = RulesManager.instance.GetByName<Node>("Node_Ruins_1");
+            ServerTests.Answer(friend.MatchesClient.StartMatch(node.id, node.name + "__1", "campaign", 0, new System.Collections.Generic.Dictionary<string, string>()));
+            ServerTests.Answer(friend.MatchesClient.ReportMatchOutcome(friend.UserId, new LevelProgress { levelID = node.id }, MatchOutcome.Win, 300, new CarnEndOfMatchReport(), null, null, false, null));
+        }));
         Transform popup = results.transform;
         Assert.Equal("40", popup.Find("m_levelScoreValueLabel").GetComponent<UILabel>().text);
 
@@ -143,9 +153,10 @@ public class MissionTests : IDisposable
         results.BackgroundSlideCompleted();
         results.LootSlideCompleted();
         Transform grid = popup.Find("m_levelLeaderboard/m_leaderboardGrid");
-        Assert.True(StartupScenes.RunUntil(() => grid.childCount == 1));
-        ResultsLeaderboardEntry me = grid.GetComponentInChildren<ResultsLeaderboardEntry>();
-        Assert.Equal(new[] { "Guest", "40", "1" }, new[] { me.m_label_username.text, me.m_label_score_value.text, me.m_label_rank_value.text });
+        Assert.True(StartupScenes.RunUntil(() => grid.childCount == 2));
+        ResultsLeaderboardEntry[] rows = grid.GetComponentsInChildren<ResultsLeaderboardEntry>();
+        Assert.Equal(new[] { "300", "1" }, new[] { rows[0].m_label_score_value.text, rows[0].m_label_rank_value.text });
+        Assert.Equal(new[] { "Guest", "40", "2" }, new[] { rows[1].m_label_username.text, rows[1].m_label_score_value.text, rows[1].m_label_rank_value.text });
 
         // The grunts' experience took the player from level 1 to 2.
         results.NextButtonClicked();

@@ -287,9 +287,9 @@ namespace Server
         #region Leaderboards
 
         /// <summary>
-        /// The map's board, best first: the asked users' entries with the user's own (a friends'
-        /// board), or the entries around the user's own (nearMe), from startRank, at most limit of
-        /// them (0: all).
+        /// The map's board: the asked users' entries with the user's own (a friends' board), or
+        /// the entries around the user's own (nearMe), from startRank, at most limit of them (0:
+        /// all), worst first, as the game's boards read them from the end.
         /// </summary>
         LeaderboardsByMapResponse Leaderboard(Account user, LeaderboardsByMapRequest req)
         {
@@ -321,7 +321,7 @@ namespace Server
                                 meta = (ranked[i].Value.reportInfo.meta ?? new Dictionary<string, string>())
                                     .Where(x => req.reportMetaKeys == null || req.reportMetaKeys.Contains(x.Key)).ToDictionary(x => x.Key, x => x.Value)
                             }
-                        }).ToArray()
+                        }).Reverse().ToArray()
                     }
                 }
             };
