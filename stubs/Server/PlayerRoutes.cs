@@ -5,7 +5,6 @@ using System.Linq;
 using carnage.common.services.carnitemtx;
 using carnage.common.services.carnquest;
 using carnage.common.services.players;
-using carnage.common.services.pvp;
 using GameConst;
 using online.common.services.cms.lobby;
 using online.common.services.eventschedule;
@@ -212,7 +211,6 @@ namespace Server
             }
             c.storeItems = StoreItems(c);
             c.dailyRewardItems = RollDailyRewards(c, 0);
-            user.pvp[c.id] = new pvpCharacterDTO { userid = user.id, characterType = c.characterType, skills = new Dictionary<string, int>() };
             return c;
         }
 
