@@ -466,14 +466,10 @@ namespace Server
             Account user = call.user;
             FireteamMissionDTO fireteam = fireteams.FirstOrDefault(x => x.fireteamId == req.fireteamId);
             FireteamMemberDTO member = fireteam == null ? null : Member(fireteam, user);
-            Tx tx = NewTx(user);
-            if (member == null)
-            {
-                return new FireteamLeaveResponse { responseStatus = FTResponseStatus.Failure, activeFireteams = Viewed(user, fireteams.Where(x => Member(x, user) != null)), txOuput = tx.Outputs() };
-            }
             FireteamData tuning = GameTuningData.Get().fireteamData;
-            bool cooldown = fireteam.startDate.HasValue && FireteamEnd(fireteam) <= DateTime.UtcNow;
-            if (cooldown && !tx.Add(CarnTxUtil.GetCurrencyDBID((Currency)Enum.Parse(typeof(Currency), tuning.skipCurrency)), -tuning.skipCost, CarnTxUtil.GetPlayerResourceSlotId()))
+            Tx tx = NewTx(user);
+            bool cooldown = member != null && fireteam.startDate.HasValue && FireteamEnd(fireteam) <= DateTime.UtcNow;
+            if (member == null || (cooldown && !tx.Add(CarnTxUtil.GetCurrencyDBID((Currency)Enum.Parse(typeof(Currency), tuning.skipCurrency)), -tuning.skipCost, CarnTxUtil.GetPlayerResourceSlotId())))
             {
                 return new FireteamLeaveResponse { responseStatus = FTResponseStatus.Failure, activeFireteams = Viewed(user, fireteams.Where(x => Member(x, user) != null)), txOuput = tx.Outputs() };
             }
