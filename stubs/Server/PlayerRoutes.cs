@@ -108,6 +108,11 @@ namespace Server
             return Jenkins96.GetHash("InventorySlot_" + CarnTxUtil.GetCharacterName(c.characterType));
         }
 
+        static long BuyInventoryTxId(Character c)
+        {
+            return Jenkins96.GetHash("BuyInventory_" + CarnTxUtil.GetCharacterName(c.characterType));
+        }
+
         object StartPlayer(Call call, StartPlayerRequest req)
         {
             Account user = call.user;
@@ -133,7 +138,7 @@ namespace Server
             {
                 itemSlots = Slots(user).Select(x => new ItemSlotDTO { id = x, itemDefTagsAllowed = new int[0] }).ToArray(),
                 itemTxParams = user.player.characters
-                    .SelectMany(c => new long[] { Jenkins96.GetHash("BuyInventory_" + CarnTxUtil.GetCharacterName(c.characterType)), CarnTxUtil.GetCharacterRefillStaminaTxId(c.characterType) })
+                    .SelectMany(c => new long[] { BuyInventoryTxId(c), CarnTxUtil.GetCharacterRefillStaminaTxId(c.characterType) })
                     .Concat(iap.purchaseItems.Select(x => (long)x.itemTx_id))
                     .SelectMany(x => TxParams(user, x)).ToArray(),
                 itemTxScheduleDefs = user.player.characters.Select(c => new ItemTxScheduleDefDTO
@@ -383,7 +388,7 @@ namespace Server
             List<ItemTxParamDTO> lines = new List<ItemTxParamDTO>();
             foreach (Character c in user.player.characters)
             {
-                if (txId == Jenkins96.GetHash("BuyInventory_" + CarnTxUtil.GetCharacterName(c.characterType)))
+                if (txId == BuyInventoryTxId(c))
                 {
                     Currency currency = (Currency)Enum.Parse(typeof(Currency), tuning.inventoryTuning.additionalSlotCurrencyType);
                     lines.Add(Line(txId, CurrencyId(currency), -ItemLogic.GetInventoryExpansionCost(user.Quantity(InventorySizeId(c)))));
@@ -515,7 +520,7 @@ namespace Server
             }
             if (req.ExpandInventory)
             {
-                txs.Add(RunTx(user, Jenkins96.GetHash("BuyInventory_" + CarnTxUtil.GetCharacterName(c.characterType))));
+                txs.Add(RunTx(user, BuyInventoryTxId(c)));
             }
             if (req.SupplyCacheToOpen != 0)
             {
