@@ -436,8 +436,7 @@ namespace Server
         Account FindUser(string id)
         {
             long userId;
-            Account user;
-            return long.TryParse(id, out userId) && accounts.TryGetValue(userId, out user) ? user : null;
+            return long.TryParse(id, out userId) ? FindUser(userId) : null;
         }
 
         Account FindUser(long id)
