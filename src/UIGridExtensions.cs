@@ -19,7 +19,6 @@ public static class UIGridExtensions
         }
         foreach (Transform row in rows)
         {
-            row.parent = null;
             NGUITools.Destroy(row.gameObject);
         }
     }

@@ -13,16 +13,7 @@ namespace Utilities
         /// </summary>
         public static void AddAffixAttributesToGrid(UIGrid grid, List<string> descriptions, GameObject attributePrefab)
         {
-            List<Transform> rows = new List<Transform>();
-            foreach (Transform child in grid.transform)
-            {
-                rows.Add(child);
-            }
-            foreach (Transform row in rows)
-            {
-                row.parent = null;
-                Object.Destroy(row.gameObject);
-            }
+            grid.ClearGrid();
             foreach (string description in descriptions)
             {
                 GameObject attribute = NGUITools.AddChild(grid.gameObject, attributePrefab);
