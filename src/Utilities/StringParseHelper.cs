@@ -37,7 +37,7 @@ namespace Utilities
                 {
                     rgba = (rgba << 8) | 0xff;
                 }
-                return new Color((rgba >> 24) / 255f, ((rgba >> 16) & 0xff) / 255f, ((rgba >> 8) & 0xff) / 255f, (rgba & 0xff) / 255f);
+                return NGUIMath.HexToColor(rgba);
             }
             float[] parts = ParseFloats(text, 4, 1f);
             return new Color(parts[0], parts[1], parts[2], parts[3]);
