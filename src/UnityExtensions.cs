@@ -11,15 +11,7 @@ public static class UnityExtensions
     /// </summary>
     public static T GetComponentInParents<T>(this GameObject go) where T : Component
     {
-        for (Transform t = go.transform; t != null; t = t.parent)
-        {
-            T component = t.GetComponent<T>();
-            if (component != null)
-            {
-                return component;
-            }
-        }
-        return null;
+        return NGUITools.FindInParents<T>(go);
     }
 
     /// <summary>
