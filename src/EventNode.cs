@@ -17,16 +17,7 @@ public class EventNode : MonoBehaviour
     /// </summary>
     public CommonSceneNode SceneNode
     {
-        get
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                CommonSceneNode node = t.GetComponent<CommonSceneNode>();
-                if (node != null)
-                    return node;
-            }
-            return null;
-        }
+        get { return gameObject.GetComponentInParents<CommonSceneNode>(); }
     }
 
     /// <summary>
