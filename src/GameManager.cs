@@ -37,7 +37,6 @@ public class GameManager : Singleton<GameManager>
 
     private string m_nextSceneName;
     private Stack<string> m_sceneHistory = new Stack<string>();
-    private float m_gameSpeed = 1f;
     private Dictionary<string, object> m_interfaces = new Dictionary<string, object>();
 
     public DebugSettings Debug
@@ -50,12 +49,8 @@ public class GameManager : Singleton<GameManager>
     /// </summary>
     public float GameSpeed
     {
-        get { return m_gameSpeed; }
-        set
-        {
-            m_gameSpeed = value;
-            Time.timeScale = value;
-        }
+        get { return Time.timeScale; }
+        set { Time.timeScale = value; }
     }
 
     void Awake()
