@@ -6,19 +6,15 @@ using UnityEngine;
 /// <summary>
 /// The codex of lore entries. Unlocking an entry queues its name in PlayerPrefs (Carnage_Codex,
 /// comma-separated), which the campaign screen sends to the server on entering; the server then
-/// marks the player's entry unlocked. The codex lists the unlocked entries, with any entry a rule
-/// displays for an object, and viewing one tells the server it has been read. Made on first use
-/// and kept across scenes.
+/// marks the player's entry unlocked. Viewing an entry tells the server it has been read; an entry
+/// a rule displays is unlocked. The codex screen holds no list of its own to refresh. Made on
+/// first use and kept across scenes.
 /// </summary>
 public class CodexManager : MonoBehaviour
 {
     private const string PENDING_UNLOCKS_KEY = "Carnage_Codex";
 
     private static CodexManager s_instance;
-
-    private List<string> m_entries = new List<string>();
-    private List<CodexMapEntry> m_mapEntries = new List<CodexMapEntry>();
-    private string m_currentEntry;
 
     public static CodexManager Instance
     {
@@ -75,22 +71,11 @@ public class CodexManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Gathers the entries the player has unlocked, in the server's order.
+    /// The player's data is in. Nothing is gathered here: what the codex shows is read from the
+    /// player's entries as it is shown.
     /// </summary>
     public void InitCodex()
     {
-        m_entries.Clear();
-        CodexEntry[] codex = CarnageOnlineManager.Instance.Client.PlayerClient.player.Codex;
-        if (codex != null)
-        {
-            foreach (CodexEntry entry in codex)
-            {
-                if (entry.state != CodexEntry.State.Locked)
-                {
-                    m_entries.Add(entry.name);
-                }
-            }
-        }
     }
 
     /// <summary>
@@ -98,7 +83,6 @@ public class CodexManager : MonoBehaviour
     /// </summary>
     public void JumpToCodexEntry(string codexName)
     {
-        m_currentEntry = codexName;
         Player player = CarnageOnlineManager.Instance.Client.PlayerClient.player;
         if (player.IsCodexUnlocked(codexName) && !player.IsCodexViewed(codexName))
         {
@@ -109,23 +93,17 @@ public class CodexManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The entries' texts are read again in the new language.
+    /// The entries' texts are looked up in the current language when shown.
     /// </summary>
     public void LanguageHasChanged()
     {
-        InitCodex();
     }
 
     /// <summary>
-    /// A rule displays the codex entry of an object: it is listed with the object it tells of and
-    /// unlocked.
+    /// A rule displays the codex entry of an object: it is unlocked.
     /// </summary>
     public void AddCodexEntries(string codexName, Rules.Object objectDefinition)
     {
-        if (!m_mapEntries.Exists(e => e.name == codexName))
-        {
-            m_mapEntries.Add(new CodexMapEntry { name = codexName, codexObjectDefinition = objectDefinition });
-        }
         UnlockCodexWithCodexName(codexName);
     }
 }
@@ -136,6 +114,5 @@ public class CodexManager : MonoBehaviour
 /// </summary>
 public class CodexMapEntry
 {
-    public string name;
     public Rules.Object codexObjectDefinition;
 }
