@@ -213,7 +213,6 @@ public class UIAtlas : MonoBehaviour
     [SerializeField] private Material material;
     [SerializeField] private List<UISpriteData> mSprites = new List<UISpriteData>();
     [SerializeField] private UIAtlas mReplacement;
-    private List<UISpriteData> mBlank = new List<UISpriteData>();
 
     public UIAtlas replacement
     {
@@ -243,22 +242,20 @@ public class UIAtlas : MonoBehaviour
         {
             return null;
         }
-        List<UISpriteData> list = mSprites.Count > 0 ? mSprites : mBlank;
-        for (int i = 0; i < list.Count; ++i)
+        if (mSprites.Count == 0)
         {
-            if (list[i].name == name)
+            UISpriteData blank = new UISpriteData();
+            blank.name = name;
+            return blank;
+        }
+        for (int i = 0; i < mSprites.Count; ++i)
+        {
+            if (mSprites[i].name == name)
             {
-                return list[i];
+                return mSprites[i];
             }
         }
-        if (mSprites.Count > 0)
-        {
-            return null;
-        }
-        UISpriteData blank = new UISpriteData();
-        blank.name = name;
-        mBlank.Add(blank);
-        return blank;
+        return null;
     }
 }
 
