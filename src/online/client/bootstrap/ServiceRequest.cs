@@ -207,7 +207,10 @@ namespace online.client.bootstrap
             Complete(RequestOutcome.Success, (ApplicationCode)httpStatusCode);
             try
             {
-                RunSuccessHandlers();
+                foreach (Action handler in successHandlers.ToArray())
+                {
+                    handler();
+                }
             }
             finally
             {
@@ -253,14 +256,6 @@ namespace online.client.bootstrap
         /// </summary>
         protected virtual void Decode()
         {
-        }
-
-        protected virtual void RunSuccessHandlers()
-        {
-            foreach (Action handler in successHandlers.ToArray())
-            {
-                handler();
-            }
         }
 
         void Complete(RequestOutcome outcome, ApplicationCode applicationCode)
@@ -343,8 +338,6 @@ namespace online.client.bootstrap
     /// </summary>
     public class ServiceRequest<TResp> : ServiceRequest, IServiceRequest<TResp>, IRequestHandle<TResp>
     {
-        readonly List<Action<TResp>> successHandlers = new List<Action<TResp>>();
-
         public ServiceRequest(RequestFactory factory, Type requestType, string defaultMethod)
             : base(factory, requestType, defaultMethod)
         {
@@ -354,7 +347,7 @@ namespace online.client.bootstrap
 
         public IServiceRequest<TResp> WithSuccessHandler(Action<TResp> handler)
         {
-            successHandlers.Add(handler);
+            base.WithSuccessHandler(() => handler(Response));
             return this;
         }
 
@@ -405,14 +398,6 @@ namespace online.client.bootstrap
         protected override void Decode()
         {
             Response = Json.FromJson<TResp>(ServerResponse);
-        }
-
-        protected override void RunSuccessHandlers()
-        {
-            foreach (Action<TResp> handler in successHandlers.ToArray())
-            {
-                handler(Response);
-            }
         }
     }
 }
