@@ -17,6 +17,7 @@ namespace common.x.tinyjson
         public readonly List<MemberInfo> Members = new List<MemberInfo>();
         readonly Dictionary<string, MemberInfo> byName = new Dictionary<string, MemberInfo>(StringComparer.Ordinal);
         readonly Dictionary<string, MemberInfo> byNameIgnoreCase = new Dictionary<string, MemberInfo>(StringComparer.OrdinalIgnoreCase);
+        readonly List<KeyValuePair<MemberInfo, object>> defaults = new List<KeyValuePair<MemberInfo, object>>();
 
         NameLookup(Type type)
         {
@@ -48,6 +49,11 @@ namespace common.x.tinyjson
             if (!byNameIgnoreCase.ContainsKey(m.Name))
             {
                 byNameIgnoreCase[m.Name] = m;
+            }
+            DefaultValueAttribute d = (DefaultValueAttribute)Attribute.GetCustomAttribute(m, typeof(DefaultValueAttribute));
+            if (d != null)
+            {
+                defaults.Add(new KeyValuePair<MemberInfo, object>(m, d.Value));
             }
         }
 
@@ -105,13 +111,9 @@ namespace common.x.tinyjson
         /// </summary>
         public void ApplyDefaults(object target)
         {
-            foreach (MemberInfo m in Members)
+            foreach (KeyValuePair<MemberInfo, object> d in defaults)
             {
-                DefaultValueAttribute d = (DefaultValueAttribute)Attribute.GetCustomAttribute(m, typeof(DefaultValueAttribute));
-                if (d != null)
-                {
-                    SetValue(m, target, Json.Convert(d.Value, TypeOf(m)));
-                }
+                SetValue(d.Key, target, Json.Convert(d.Value, TypeOf(d.Key)));
             }
         }
     }
