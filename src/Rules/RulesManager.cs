@@ -121,10 +121,10 @@ namespace Rules
             List<object> records = new List<object>();
             foreach (FieldInfo field in typeof(GameDataTypes).GetFields())
             {
-                IEnumerable list = field.GetValue(data) as IEnumerable;
+                IEnumerable list = ConditionListItems(field.GetValue(data));
                 if (list == null)
                     continue;
-                foreach (object record in ConditionListItems(list))
+                foreach (object record in list)
                 {
                     records.Add(record);
                     Register(record, true);
@@ -138,10 +138,10 @@ namespace Rules
             }
         }
 
-        private static IEnumerable ConditionListItems(IEnumerable list)
+        private static IEnumerable ConditionListItems(object value)
         {
-            ConditionList conditions = list as ConditionList;
-            return conditions != null ? conditions.conditions : list;
+            ConditionList conditions = value as ConditionList;
+            return conditions != null ? conditions.conditions : value as IEnumerable;
         }
 
         public void Register(object record, bool topLevel)
