@@ -6,40 +6,11 @@ using Server;
 using UnityEngine;
 
 /// <summary>
-/// The scenes start-up goes through, for the tests: the game loader's scene (the game manager with
-/// its wipe, the loader with its loading screen), the transition screen and the landing screen
-/// (its Play button, and its UI root reporting to analytics), each under a UI root with its
-/// screen manager; the campaign screen and the level, as the example builds them; and the prefabs start-up
-/// instantiates. Also starts the game up, and runs frames.
+/// Starts the game up for the tests, through the scenes and prefabs the example builds
+/// (Scenes.Register), and runs frames.
 /// </summary>
 public static class StartupScenes
 {
-    public static void Register()
-    {
-        EngineLoop.RegisterScene("0. gameloader", () =>
-        {
-            GameObject wipe = new GameObject("GameManager").AddComponent<GameManager>().TransitionWipe;
-            AddChild<Camera>(wipe);
-            AddChild<Animation>(wipe);
-            wipe.AddComponent<TransitionMonitor>().m_loadingIcon.AddComponent<UISprite>();
-            wipe.SetActive(false);
-            new GameObject("GameLoader").AddComponent<GameLoader>().loadingScreen.transform.parent = UIRoot().transform;
-        });
-        EngineLoop.RegisterScene("transition_screen", () => AddChild<TransitionScreenContext>(UIRoot()));
-        EngineLoop.RegisterScene("LandingScreen", () =>
-        {
-            GameObject root = UIRoot();
-            root.AddComponent<CarnageLeanplum>();
-            LandingScreenContext landing = AddChild<LandingScreenContext>(root);
-            EventDelegate.Set(landing.PlayButton.AddComponent<UIButton>().onClick, landing.LocalLoginCallback);
-        });
-        ((GameObject)Resources.Load("Prefabs/AudioController_FE")).AddComponent<AudioController>().AudioCategories =
-            new[] { new AudioCategory { Name = "Music", AudioItems = new[] { new AudioItem { Name = "music_landing" } } } };
-        ((GameObject)Resources.Load("ObjectTemplate")).AddComponent<ObjectDescription>();
-        CampaignScene.Register();
-        LevelScene.Register();
-    }
-
     /// <summary>
     /// The errors and exceptions logged since the game loader was loaded.
     /// </summary>
@@ -69,7 +40,7 @@ public static class StartupScenes
         GameLoader.Ready = false;
         RulesSystemCallbacks._instance = null;
         InventoryScreen.missionRewards.Clear();
-        Register();
+        Scenes.Register();
         Application.LoadLevel("0. gameloader");
     }
 
@@ -99,19 +70,5 @@ public static class StartupScenes
             System.Threading.Thread.Sleep(1);
         }
         return false;
-    }
-
-    private static GameObject UIRoot()
-    {
-        ScreenManager screenManager = new GameObject("UI Root").AddComponent<ScreenManager>();
-        screenManager.MainUICamera.gameObject.AddComponent<Camera>();
-        return screenManager.gameObject;
-    }
-
-    private static T AddChild<T>(GameObject parent) where T : Component
-    {
-        GameObject child = new GameObject(typeof(T).Name);
-        child.transform.parent = parent.transform;
-        return child.AddComponent<T>();
     }
 }
