@@ -36,7 +36,7 @@ static class CampaignScene
     /// </summary>
     private static void BuildCampaignScreen()
     {
-        CampaignScreenContext campaign = AddChild<CampaignScreenContext>(UIRoot());
+        CampaignScreenContext campaign = AddChild<CampaignScreenContext>(UIRoot().gameObject);
         StarRewards starRewards = campaign.m_StarRewards;
         Object.DestroyImmediate(starRewards.campaignScreenContext.gameObject);
         starRewards.campaignScreenContext = campaign;
@@ -378,19 +378,28 @@ static class CampaignScene
         info.SetValue(target, value);
     }
 
-    private static GameObject UIRoot()
+    /// <summary>
+    /// A UI root with its screen manager; the manager's camera is the object the engine gave
+    /// that field.
+    /// </summary>
+    internal static ScreenManager UIRoot()
     {
         GameObject root = new GameObject("UI Root");
         root.AddComponent<UIRoot>();
         ScreenManager screenManager = root.AddComponent<ScreenManager>();
         screenManager.MainUICamera.gameObject.AddComponent<Camera>();
-        return root;
+        return screenManager;
     }
 
-    private static T AddChild<T>(GameObject parent) where T : Component
+    internal static T AddChild<T>(GameObject parent) where T : Component
     {
-        GameObject child = new GameObject(typeof(T).Name);
+        return Child(parent, typeof(T).Name).AddComponent<T>();
+    }
+
+    internal static GameObject Child(GameObject parent, string name)
+    {
+        GameObject child = new GameObject(name);
         child.transform.parent = parent.transform;
-        return child.AddComponent<T>();
+        return child;
     }
 }

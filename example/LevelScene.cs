@@ -60,12 +60,7 @@ static class LevelScene
     /// </summary>
     private static void BuildLevelScene()
     {
-        GameObject root = new GameObject("UI Root");
-        root.AddComponent<UIRoot>();
-        root.AddComponent<ScreenManager>().MainUICamera.gameObject.AddComponent<Camera>();
-        GameObject loader = new GameObject("LevelLoader");
-        loader.transform.parent = root.transform;
-        loader.AddComponent<LevelLoader>();
+        CampaignScene.AddChild<LevelLoader>(CampaignScene.UIRoot().gameObject);
         new GameObject("Kickers").AddComponent<TextKickerGroup>();
 
         GameObject camera = new GameObject("Main Camera");

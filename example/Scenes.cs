@@ -10,7 +10,7 @@ static class Scenes
     public static void Register()
     {
         EngineLoop.RegisterScene("0. gameloader", BuildGameLoader);
-        EngineLoop.RegisterScene("transition_screen", () => UIRoot().AddScreen<TransitionScreenContext>("TransitionScreen"));
+        EngineLoop.RegisterScene("transition_screen", () => CampaignScene.UIRoot().AddScreen<TransitionScreenContext>("TransitionScreen"));
         EngineLoop.RegisterScene("LandingScreen", BuildLandingScreen);
         CampaignScene.Register();
         LevelScene.Register();
@@ -34,8 +34,8 @@ static class Scenes
     {
         GameManager gameManager = new GameObject("GameManager").AddComponent<GameManager>();
         GameObject wipe = gameManager.TransitionWipe;
-        Child(wipe, "WipeCamera").AddComponent<Camera>();
-        Child(wipe, "WipeAnimation").AddComponent<Animation>();
+        CampaignScene.Child(wipe, "WipeCamera").AddComponent<Camera>();
+        CampaignScene.Child(wipe, "WipeAnimation").AddComponent<Animation>();
         TransitionMonitor monitor = wipe.AddComponent<TransitionMonitor>();
         monitor.m_loadingScreen.SetActive(false);
         monitor.m_lowMemoryWarningMessage.SetActive(false);
@@ -44,21 +44,8 @@ static class Scenes
         wipe.SetActive(false);
 
         GameLoader loader = new GameObject("GameLoader").AddComponent<GameLoader>();
-        loader.loadingScreen.transform.parent = UIRoot().transform;
+        loader.loadingScreen.transform.parent = CampaignScene.UIRoot().transform;
         loader.loadingScreen.gameObject.AddComponent<GameLoadingProgressBar>();
-    }
-
-    /// <summary>
-    /// A UI root with its screen manager; the manager's camera is the object the engine gave
-    /// that field.
-    /// </summary>
-    private static ScreenManager UIRoot()
-    {
-        GameObject root = new GameObject("UI Root");
-        root.AddComponent<UIRoot>();
-        ScreenManager screenManager = root.AddComponent<ScreenManager>();
-        screenManager.MainUICamera.gameObject.AddComponent<Camera>();
-        return screenManager;
     }
 
     /// <summary>
@@ -67,7 +54,7 @@ static class Scenes
     /// </summary>
     private static void BuildLandingScreen()
     {
-        ScreenManager root = UIRoot();
+        ScreenManager root = CampaignScene.UIRoot();
         root.gameObject.AddComponent<CarnageLeanplum>();
         LandingScreenContext landing = root.AddScreen<LandingScreenContext>("LandingScreen");
         EventDelegate.Set(landing.PlayButton.AddComponent<UIButton>().onClick, landing.LocalLoginCallback);
@@ -75,13 +62,6 @@ static class Scenes
 
     private static T AddScreen<T>(this ScreenManager screenManager, string name) where T : UIScreen
     {
-        return Child(screenManager.gameObject, name).AddComponent<T>();
-    }
-
-    private static GameObject Child(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.parent = parent.transform;
-        return child;
+        return CampaignScene.Child(screenManager.gameObject, name).AddComponent<T>();
     }
 }
