@@ -13,44 +13,26 @@ using Xunit;
 /// </summary>
 public class LevelTests : IDisposable
 {
-    private GameServer server;
+    private readonly GameServer server = new GameServer(0).Start();
 
     public void Dispose()
     {
-        if (server != null)
-        {
-            server.Stop();
-        }
+        server.Stop();
     }
 
     /// <summary>
-    /// The game started as the program starts it (against the backend stand-in), up to the
-    /// landing screen.
-    /// </summary>
-    private void StartGame()
-    {
-        server = new GameServer(0).Start();
-        // Start-up sets the rules engine up with the game's callbacks once per run; a test before
-        // this one may have put its own in.
-        RulesSystemCallbacks._instance = null;
-        Assert.True(StartupScenes.StartToLanding(server));
-    }
-
-    /// <summary>
-    /// Starts the campaign's first mission as the campaign screen does once it is picked: on the
-    /// server, then the transition into the level scene, which loads the level and spawns the
+    /// Starts the game as the program starts it (against the backend stand-in), up to the landing
+    /// screen, then the campaign's first mission as the campaign screen does once it is picked: on
+    /// the server, then the transition into the level scene, which loads the level and spawns the
     /// player.
     /// </summary>
     private ComponentAccessor PlayMission()
     {
-        StartGame();
+        Assert.True(StartupScenes.StartToLanding(server));
         Node node = RulesManager.instance.GetByName<Campaign>("ForgeWorld").nodeList[0];
         Singleton<GameModeManager>.Instance.SetCurrentModeByNode(node);
         Singleton<GameModeManager>.Instance.StartGameSession(node);
-        Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "1. prototype_level" && !TransitionManager.Instance.IsTransitioning));
-        // Play starts once the scene controller has the HUD, the player and the wipe.
-        Assert.True(StartupScenes.RunUntil(() => Time.timeScale > 0));
-        return LevelManager.Instance.MainPlayer;
+        return MissionTests.InLevel();
     }
 
     [Fact]

@@ -31,9 +31,6 @@ public class MissionTests : IDisposable
     /// </summary>
     internal static ComponentAccessor PlayMissionFromDetails(GameServer server, Action meanwhile = null)
     {
-        // Start-up sets the rules engine up with the game's callbacks once per run; a test before
-        // this one may have put its own in.
-        RulesSystemCallbacks._instance = null;
         CampaignTests.ReturningPlayerAtCampaign(server, 0, meanwhile);
         UICamera.Notify(Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);
         Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen()).StartButtonClicked();
