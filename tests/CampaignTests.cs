@@ -77,9 +77,7 @@ public class CampaignTests
     {
         using (GameServer server = new GameServer(0).Start())
         {
-            CampaignScreenContext campaign = ReturningPlayerAtCampaign(server, 3);
-            CollectStarRewards();
-            ScreenManager.Instance.PopScreen<DailyRewards_DaysPopup>();
+            CampaignScreenContext campaign = InventoryTests.AtCampaign(server, 3, 0);
             Assert.Same(campaign, ScreenManager.Instance.GetTopScreen());
             CarnageClient client = CarnageOnlineManager.Instance.Client;
             Node node = RulesManager.instance.GetByName<Node>("Node_Ruins_1");
@@ -178,9 +176,7 @@ public class CampaignTests
     {
         using (GameServer server = new GameServer(0).Start())
         {
-            ReturningPlayerAtCampaign(server, 3);
-            CollectStarRewards();
-            ScreenManager.Instance.PopScreen<DailyRewards_DaysPopup>();
+            InventoryTests.AtCampaign(server, 3, 0);
             CarnageClient client = CarnageOnlineManager.Instance.Client;
 
             UICamera.Notify(GameObject.Find("TimedQuestButton"), "OnClick", null);

@@ -10,7 +10,7 @@ using Xunit;
 /// </summary>
 public class RulesDataTests
 {
-    static RulesTestCallbacks Load()
+    internal static RulesTestCallbacks Load()
     {
         EngineLoop.Reset();
         Singleton<AssetManager>.Create();

@@ -25,12 +25,8 @@ public class ServerTests : IDisposable
 
     public ServerTests()
     {
-        EngineLoop.Reset();
+        RulesDataTests.Load();
         PlayerPrefs.DeleteAll();
-        Singleton<AssetManager>.Create();
-        Singleton<CarnageAssetBundleManager>.Create();
-        RulesManager.Init(new RulesTestCallbacks());
-        new XMLReader().ReadXMLSynchronous("Data/filesFTP.xml", new Type[] { typeof(GameData) });
         server = new GameServer(0).Start();
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
         CarnageOnlineManager online = CarnageOnlineManager.Create();

@@ -26,9 +26,7 @@ public class StaminaTests : IDisposable
     /// </summary>
     private void AtCampaignWithGold()
     {
-        CampaignTests.ReturningPlayerAtCampaign(server, 3);
-        CampaignTests.CollectStarRewards();
-        ScreenManager.Instance.PopScreen<DailyRewards_DaysPopup>();
+        InventoryTests.AtCampaign(server, 3, 0);
         Assert.True(CarnageOnlineManager.Instance.Client.GetCurrencyCount(GameConst.Currency.Hard) > 0);
     }
 

@@ -14,8 +14,7 @@ public class StartupTests
     {
         using (GameServer server = new GameServer(0).Start())
         {
-            StartupScenes.LoadGameLoader(server);
-            Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "LandingScreen" && !TransitionManager.Instance.IsTransitioning));
+            Assert.True(StartupScenes.StartToLanding(server));
         }
         Assert.Empty(StartupScenes.Errors);
         Assert.True(GameLoader.Ready);
