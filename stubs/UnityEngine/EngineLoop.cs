@@ -107,13 +107,7 @@ namespace UnityEngine
             s_unscaledTime += FrameTime;
             s_time += FrameTime * s_timeScale;
             RunStarts();
-            foreach (MonoBehaviour mb in s_behaviours.ToArray())
-            {
-                if (mb.m_started && mb.m_onEnabled && !mb.m_destroyed)
-                {
-                    Messages.Send(mb, "Update", null);
-                }
-            }
+            SendToStarted("Update");
             foreach (Invocation call in s_invokes.ToArray())
             {
                 if (call.time <= s_time && s_invokes.Remove(call) && !Object.IsNull(call.target))
@@ -123,13 +117,7 @@ namespace UnityEngine
             }
             RunCoroutines(false);
             RunStarts();
-            foreach (MonoBehaviour mb in s_behaviours.ToArray())
-            {
-                if (mb.m_started && mb.m_onEnabled && !mb.m_destroyed)
-                {
-                    Messages.Send(mb, "LateUpdate", null);
-                }
-            }
+            SendToStarted("LateUpdate");
             RunCoroutines(true);
             foreach (KeyValuePair<Object, float> entry in s_destroys.ToArray())
             {
@@ -165,6 +153,18 @@ namespace UnityEngine
                         any = true;
                         Messages.Send(mb, "Start", null);
                     }
+                }
+            }
+        }
+
+        /// <summary>Sends the message to the enabled scripts that have started.</summary>
+        private static void SendToStarted(string message)
+        {
+            foreach (MonoBehaviour mb in s_behaviours.ToArray())
+            {
+                if (mb.m_started && mb.m_onEnabled && !mb.m_destroyed)
+                {
+                    Messages.Send(mb, message, null);
                 }
             }
         }
@@ -333,7 +333,7 @@ namespace UnityEngine
             if (go != null)
             {
                 DeactivateTree(go);
-                SendDestroy(go);
+                Broadcast(go, "OnDestroy");
                 if (go.m_transform.m_parent != null)
                 {
                     go.m_transform.m_parent.m_children.Remove(go.m_transform);
@@ -365,22 +365,6 @@ namespace UnityEngine
             else
             {
                 obj.MarkDestroyed();
-            }
-        }
-
-        private static void SendDestroy(GameObject go)
-        {
-            foreach (Component c in go.m_components.ToArray())
-            {
-                MonoBehaviour mb = c as MonoBehaviour;
-                if (mb != null && mb.m_awoken && !mb.m_destroyed)
-                {
-                    Messages.Send(mb, "OnDestroy", null);
-                }
-            }
-            foreach (Transform child in go.m_transform.m_children.ToArray())
-            {
-                SendDestroy(child.m_gameObject);
             }
         }
 
