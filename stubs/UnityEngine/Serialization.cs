@@ -28,12 +28,9 @@ namespace UnityEngine
             }
             foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type needed in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                if (!require.m_Type0.IsAbstract && go.GetComponent(require.m_Type0) == null)
                 {
-                    if (needed != null && !needed.IsAbstract && go.GetComponent(needed) == null)
-                    {
-                        AddComponent(go, needed, depth);
-                    }
+                    AddComponent(go, require.m_Type0, depth);
                 }
             }
             Component c = (Component)Activator.CreateInstance(type, true);
