@@ -105,7 +105,7 @@ namespace UnityEngine
                 && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
         }
 
-        private static bool IsList(Type t)
+        public static bool IsList(Type t)
         {
             return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
         }
@@ -308,7 +308,7 @@ namespace UnityEngine
                 }
                 return copy;
             }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            if (Serialization.IsList(t))
             {
                 IList copy = (IList)Activator.CreateInstance(t);
                 foreach (object item in (IList)value)
