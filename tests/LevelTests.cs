@@ -45,6 +45,7 @@ public class LevelTests : IDisposable
         Assert.InRange(Vector3.Distance(UnityEngine.Object.FindObjectOfType<SpawnNode>().transform.position, player.go.transform.position), 0f, 5f);
         Assert.Equal("stretch_start", player.movementController.m_sceneNode.prefabGroupDef.prefabs[0].name);
         Assert.True(player.combatData.IsAlive);
+        Assert.Equal("laneJump", player.movementController.GetMovementBehaviour<MovementLob>().GetBestLobSettings().name);
 
         float distance = player.movementController.TotalDistanceTravelled;
         for (int i = 0; i < 60; i++)
