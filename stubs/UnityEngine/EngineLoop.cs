@@ -525,7 +525,7 @@ namespace UnityEngine
             s_loading = false;
             load.operation.m_isDone = true;
             SendToAll("OnLevelWasLoaded", SceneIndex(load.name));
-            SceneManager.RaiseLoaded(new Scene(load.name, SceneIndex(load.name)), load.additive ? LoadSceneMode.Additive : LoadSceneMode.Single);
+            SceneManager.RaiseLoaded(new Scene(load.name), load.additive ? LoadSceneMode.Additive : LoadSceneMode.Single);
         }
     }
 }
@@ -539,27 +539,20 @@ namespace UnityEngine.SceneManagement
     }
 
     /// <summary>
-    /// A loaded scene, by name and build index.
+    /// A loaded scene, by name.
     /// </summary>
     public struct Scene
     {
         private readonly string m_name;
-        private readonly int m_buildIndex;
 
-        internal Scene(string name, int buildIndex)
+        internal Scene(string name)
         {
             m_name = name;
-            m_buildIndex = buildIndex;
         }
 
         public string name
         {
             get { return m_name; }
-        }
-
-        public int buildIndex
-        {
-            get { return m_buildIndex; }
         }
     }
 

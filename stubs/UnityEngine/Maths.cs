@@ -728,16 +728,11 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Random numbers from one generator (seed it with InitState).
+    /// Random numbers from one generator.
     /// </summary>
     public static class Random
     {
-        private static System.Random s_random = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            s_random = new System.Random(seed);
-        }
+        private static readonly System.Random s_random = new System.Random();
 
         public static float value
         {

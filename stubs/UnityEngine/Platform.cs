@@ -454,10 +454,6 @@ namespace UnityEngine
                             {
                                 s_values[key] = int.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
                             }
-                            else if (parts[0] == "f")
-                            {
-                                s_values[key] = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
-                            }
                             else
                             {
                                 s_values[key] = value;
@@ -479,9 +475,8 @@ namespace UnityEngine
             StringBuilder text = new StringBuilder();
             foreach (KeyValuePair<string, object> pair in Values)
             {
-                string type = pair.Value is int ? "i" : (pair.Value is float ? "f" : "s");
-                string value = pair.Value is float ? ((float)pair.Value).ToString("R", System.Globalization.CultureInfo.InvariantCulture)
-                    : Convert.ToString(pair.Value, System.Globalization.CultureInfo.InvariantCulture);
+                string type = pair.Value is int ? "i" : "s";
+                string value = Convert.ToString(pair.Value, System.Globalization.CultureInfo.InvariantCulture);
                 text.Append(type).Append('\t').Append(Uri.EscapeDataString(pair.Key)).Append('\t').Append(Uri.EscapeDataString(value)).Append('\n');
             }
             File.WriteAllText(FilePath, text.ToString(), Encoding.UTF8);
@@ -500,12 +495,9 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
         public static int GetInt(string key) { return Get(key, 0); }
         public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-        public static float GetFloat(string key) { return Get(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
         public static string GetString(string key) { return Get(key, ""); }
         public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
 
@@ -724,29 +716,13 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Form fields for a web request.
+    /// Form fields for a web request. The game adds none, so a form post sends an empty body.
     /// </summary>
     public class WWWForm
     {
-        private readonly Dictionary<string, string> m_fields = new Dictionary<string, string>();
-
-        public void AddField(string fieldName, string value)
-        {
-            m_fields[fieldName] = value;
-        }
-
-        /// <summary>The fields, url-encoded, as a form post sends them.</summary>
         public byte[] data
         {
-            get
-            {
-                StringBuilder sb = new StringBuilder();
-                foreach (KeyValuePair<string, string> field in m_fields)
-                {
-                    sb.Append(sb.Length == 0 ? "" : "&").Append(Uri.EscapeDataString(field.Key)).Append('=').Append(Uri.EscapeDataString(field.Value ?? ""));
-                }
-                return Encoding.UTF8.GetBytes(sb.ToString());
-            }
+            get { return new byte[0]; }
         }
     }
 

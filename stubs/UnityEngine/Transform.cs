@@ -228,12 +228,6 @@ namespace UnityEngine
             return Vector3.Scale(Inverse(m_localScale), Quaternion.Inverse(m_localRotation) * (v - m_localPosition));
         }
 
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            Vector3 v = m_localRotation * Vector3.Scale(m_localScale, vector);
-            return m_parent == null ? v : m_parent.TransformVector(v);
-        }
-
         public Vector3 InverseTransformVector(Vector3 vector)
         {
             Vector3 v = m_parent == null ? vector : m_parent.InverseTransformVector(vector);
