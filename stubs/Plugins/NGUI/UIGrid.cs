@@ -12,34 +12,11 @@ public class UIWidgetContainer : MonoBehaviour
 }
 
 /// <summary>
-/// Lays its children out in cells, in rows (Horizontal) or columns (Vertical) of maxPerLine
-/// (0: one line), sorted as set. Reposition places them at once; repositionNow asks for it at the
-/// end of the frame.
+/// Base of UIGrid and UITable: they place their children at Start, and again at the end of a
+/// frame in which repositionNow was set.
 /// </summary>
-public class UIGrid : UIWidgetContainer
+public abstract class UILayoutContainer : UIWidgetContainer
 {
-    public enum Arrangement
-    {
-        Horizontal,
-        Vertical,
-    }
-
-    public enum Sorting
-    {
-        None,
-        Alphabetic,
-        Horizontal,
-        Vertical,
-    }
-
-    public Arrangement arrangement = Arrangement.Horizontal;
-    public Sorting sorting = Sorting.None;
-    public int maxPerLine = 0;
-    public float cellWidth = 200f;
-    public float cellHeight = 200f;
-    public bool animateSmoothly = false;
-    public bool hideInactive = true;
-
     private bool mReposition;
 
     public bool repositionNow
@@ -65,6 +42,47 @@ public class UIGrid : UIWidgetContainer
             Reposition();
         }
     }
+
+    /// <summary>
+    /// Places the children at once (a pending repositionNow is then done).
+    /// </summary>
+    public void Reposition()
+    {
+        mReposition = false;
+        Place();
+    }
+
+    protected abstract void Place();
+}
+
+/// <summary>
+/// Lays its children out in cells, in rows (Horizontal) or columns (Vertical) of maxPerLine
+/// (0: one line), sorted as set. Reposition places them at once; repositionNow asks for it at the
+/// end of the frame.
+/// </summary>
+public class UIGrid : UILayoutContainer
+{
+    public enum Arrangement
+    {
+        Horizontal,
+        Vertical,
+    }
+
+    public enum Sorting
+    {
+        None,
+        Alphabetic,
+        Horizontal,
+        Vertical,
+    }
+
+    public Arrangement arrangement = Arrangement.Horizontal;
+    public Sorting sorting = Sorting.None;
+    public int maxPerLine = 0;
+    public float cellWidth = 200f;
+    public float cellHeight = 200f;
+    public bool animateSmoothly = false;
+    public bool hideInactive = true;
 
     /// <summary>
     /// The children that take part in the layout, in layout order.
@@ -97,9 +115,8 @@ public class UIGrid : UIWidgetContainer
         return list;
     }
 
-    public void Reposition()
+    protected override void Place()
     {
-        mReposition = false;
         List<Transform> list = GetChildList();
         for (int i = 0; i < list.Count; ++i)
         {
@@ -118,42 +135,15 @@ public class UIGrid : UIWidgetContainer
 /// Lays its children out by their widgets' sizes: in rows of columns children (0: one row), each
 /// column as wide as its widest child and each row as high as its highest, going down.
 /// </summary>
-public class UITable : UIWidgetContainer
+public class UITable : UILayoutContainer
 {
     public int columns = 0;
     public Vector2 padding = Vector2.zero;
     public UIGrid.Sorting sorting = UIGrid.Sorting.None;
     public bool hideInactive = true;
 
-    private bool mReposition;
-
-    public bool repositionNow
+    protected override void Place()
     {
-        set
-        {
-            if (value)
-            {
-                mReposition = true;
-            }
-        }
-    }
-
-    private void Start()
-    {
-        Reposition();
-    }
-
-    private void LateUpdate()
-    {
-        if (mReposition)
-        {
-            Reposition();
-        }
-    }
-
-    public void Reposition()
-    {
-        mReposition = false;
         List<Transform> list = UIGrid.SortedChildren(transform, hideInactive, sorting);
         int cols = columns > 0 ? columns : Mathf.Max(list.Count, 1);
         int rows = (list.Count + cols - 1) / cols;
