@@ -8,7 +8,8 @@ using UnityEngine;
 /// EventNode.SceneNode); its members belong to the level code. Its lanes are the paths a
 /// character can run along (lane 0 is the main path), each with the event nodes placed on it.
 /// LevelManager pools the nodes, chains the active ones of a layer through m_prev and m_next, and
-/// hands each its prefab group's spawn and camera policies.
+/// hands each its prefab group's spawn and camera policies (the camera policies are not kept:
+/// nothing reads them).
 /// </summary>
 public class CommonSceneNode : MonoBehaviour
 {
@@ -64,7 +65,6 @@ public class CommonSceneNode : MonoBehaviour
     public Dictionary<string, bool> collectables = new Dictionary<string, bool>();
 
     private List<SpawnPolicy> m_spawnPolicies = new List<SpawnPolicy>();
-    private List<CameraPolicy> m_cameraPolicies = new List<CameraPolicy>();
 
     public List<SpawnPolicy> SpawnPolicies
     {
@@ -78,7 +78,6 @@ public class CommonSceneNode : MonoBehaviour
 
     public void SetCameraPolicList(List<CameraPolicy> cameraPolicies)
     {
-        m_cameraPolicies = cameraPolicies;
     }
 
     public int GetLaneCount()
@@ -140,7 +139,6 @@ public class CommonSceneNode : MonoBehaviour
         prefabGroupDef = null;
         musicTrigger = null;
         m_spawnPolicies = new List<SpawnPolicy>();
-        m_cameraPolicies = new List<CameraPolicy>();
     }
 
     /// <summary>

@@ -132,15 +132,6 @@ namespace TalviNia.Store
 			m_billingService.purchase(purchaseItem, purchaseItem.cookie);
 		}
 
-		/// <summary>
-		/// Asks the billing service for the purchases it already holds; each comes back as a
-		/// purchase and is verified like one.
-		/// </summary>
-		public void RestoreTransactions()
-		{
-			m_billingService.restoreTransactions();
-		}
-
 		public void onSetupComplete(bool available)
 		{
 			Initialized = true;
