@@ -104,6 +104,7 @@ public class InventoryTests
             Close(inventory);
             ItemInstanceDTO equipped = Client.GetActiveCharacterEquippedItems().Single();
             Assert.Equal(Client.GetItemSlotDTO("weapon").id, equipped.itemSlot_id);
+            Assert.Empty(Client.GetActiveCharacterInventoryItems());
             Assert.Empty(StartupScenes.Errors);
         }
     }

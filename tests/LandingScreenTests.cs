@@ -47,6 +47,8 @@ public class LandingScreenTests
             CarnageClient client = CarnageOnlineManager.Instance.Client;
             Assert.True(client.IsNewPlayer);
             int stamina = client.GetActiveCharacterStaminaQuantity();
+            Assert.Equal(GameTuningData.Get().campaignStamina.initialStamina, stamina);
+            Assert.Equal(GameTuningData.Get().inventoryTuning.inventorySlotsPerPage * GameTuningData.Get().inventoryTuning.numberOfFreePages, client.GetActiveCharacterInventorySize());
 
             Object.FindObjectOfType<LandingScreenContext>().LocalLoginCallback();
             Assert.True(StartupScenes.RunUntil(() => GameManager.Instance.GetNextSceneName() == "1. prototype_level"));

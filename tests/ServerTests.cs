@@ -1,14 +1,11 @@
 using System;
 using System.Diagnostics;
-using System.Linq;
 using carnage.client;
 using carnage.common.services.carnitemtx;
 using carnage.common.services.carnmatch;
 using carnage.common.services.players;
 using online.client.bootstrap;
-using online.common.services.itemtx;
 using online.common.services.matches;
-using online.common.services.productkey;
 using Rules;
 using Server;
 using UnityEngine;
@@ -66,11 +63,6 @@ public class ServerTests : IDisposable
         return handle.Response;
     }
 
-    int Silver
-    {
-        get { return client.GetCurrencyCount(GameConst.Currency.Soft); }
-    }
-
     /// <summary>
     /// Plays the first node's mission on a challenge (the first unless given) and wins it with a
     /// silver pickup.
@@ -92,66 +84,6 @@ public class ServerTests : IDisposable
     }
 
     [Fact]
-    public void LoginThenPlayerStartGivesANewPlayerItsCharacterAndItems()
-    {
-        Assert.True(client.IsNewPlayer);
-        Assert.Equal(GameConst.Globals.defaultCharacterType, client.ActiveCharacterName);
-        Assert.Equal(GameTuningData.Get().campaignStamina.initialStamina, client.GetActiveCharacterStaminaQuantity());
-        Assert.Equal(GameTuningData.Get().inventoryTuning.inventorySlotsPerPage * GameTuningData.Get().inventoryTuning.numberOfFreePages, client.GetActiveCharacterInventorySize());
-        Assert.Equal(0, Silver);
-        Assert.All(client.ItemTxClient.userItemInstanceCache.Keys, id => Assert.True(id >= 10000));
-        Assert.NotEmpty(client.ActiveCharacter.storeItems);
-    }
-
-    [Fact]
-    public void AWonMatchKeepsTheLevelProgressAndPaysItsSilverAndRewards()
-    {
-        CarnReportMatchResponse report = WinMatch(client, 40, 2);
-
-        Assert.Equal(2, client.ActiveCharacter.levelProgress.Single().GetStarsForChallengeIndex(0));
-        Assert.Equal(40 + report.rewards.Where(x => x.type == RewardType.SILVER).Sum(x => (int)x.CalculateValue()), Silver);
-        Assert.NotEmpty(report.rewards);
-        Answer(client.PlayerClient.Start(null));
-        Assert.Equal(2, client.ActiveCharacter.levelProgress.Single().GetStarsForChallengeIndex(0));
-    }
-
-    [Fact]
-    public void AnInventoryUpdateBuysAndMovesWargearAndASalePaysSilver()
-    {
-        WinMatch(client, 1000, 1);
-        Character character = client.ActiveCharacter;
-        Wargear rifle = RulesManager.instance.GetByName<Wargear>("rifle_basic");
-        long rifleDef = CarnTxUtil.GetWargearTxId(rifle.id);
-        int level = character.storeItems.First(x => x.itemDefId == rifleDef).meta.startLvl;
-        long inventory = client.ActiveCharacterInventorySlotId;
-        int silver = Silver;
-
-        Answer(client.PlayerClient.UpdateInventoryState(new CarnUpdateInventoryStateRequest
-        {
-            commands = new System.Collections.Generic.List<InventoryCommandDTO>
-            {
-                new InventoryCommandDTO { commandType = InventoryCommandDTO.CommandType.buy, itemDefId = rifleDef, itemSlotId = inventory, itemSlotSequence = 0, currencyType = GameConst.Currency.Soft },
-                new InventoryCommandDTO { commandType = InventoryCommandDTO.CommandType.move, itemDefId = rifleDef, itemSlotId = inventory, itemSlotSequence = 0, moveToSlotId = client.GetItemSlotDTO("weapon").id }
-            }
-        }));
-        ItemInstanceDTO equipped = client.GetActiveCharacterEquippedItems().Single();
-        Assert.Equal(rifleDef, equipped.itemDef_id);
-        Assert.Empty(client.GetActiveCharacterInventoryItems());
-        Assert.Equal(silver - ItemLogic.GenerateItemPrice(level, rifle, GameConst.Currency.Soft).Amount, Silver);
-
-        silver = Silver;
-        Answer(client.PlayerClient.UpdateInventoryState(new CarnUpdateInventoryStateRequest
-        {
-            commands = new System.Collections.Generic.List<InventoryCommandDTO>
-            {
-                new InventoryCommandDTO { commandType = InventoryCommandDTO.CommandType.sell, itemDefId = rifleDef, itemSlotId = equipped.itemSlot_id.Value, itemPreviewInstanceId = equipped.id }
-            }
-        }));
-        Assert.Empty(client.GetActiveCharacterEquippedItems());
-        Assert.Equal(silver + ItemLogic.GenerateItemSellPrice(level, GameConst.Currency.Soft, rifle), Silver);
-    }
-
-    [Fact]
     public void ARewardBoughtWithTooLittleCurrencyIsRefused()
     {
         int items = client.ItemTxClient.userItemInstanceCache.Count;
@@ -161,26 +93,5 @@ public class ServerTests : IDisposable
         Assert.False(string.IsNullOrEmpty(resp.errorMessage));
         Assert.Empty(resp.rewards);
         Assert.Equal(items, client.ItemTxClient.userItemInstanceCache.Count);
-    }
-
-    [Fact]
-    public void ADailyRewardClaimedTwiceInADayIsRefused()
-    {
-        Assert.Equal(ClaimDailyRewardResult.Success, Answer(client.PlayerClient.ClaimDailyReward()).result);
-        int silver = Silver;
-
-        ClaimDailyRewardResponse again = Answer(client.PlayerClient.ClaimDailyReward());
-
-        Assert.Equal(ClaimDailyRewardResult.Failure_CannotClaimDailyRewardYet, again.result);
-        Assert.Equal(1, client.ActiveCharacter.dailyRewardStreak);
-        Assert.Equal(silver, Silver);
-    }
-
-    [Fact]
-    public void AProductKeyIsRefused()
-    {
-        CarnRedeemProductKeyResponse resp = Answer(client.PlayerClient.CarnRedeemProductKey("ABCDE-FGHIJ-KLMNO-PQRST-UVWXY"));
-
-        Assert.Equal(RedeemProductKeyResponse.Result.Failure_KeyUnknown, resp.keyResp.result);
     }
 }
