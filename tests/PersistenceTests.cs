@@ -7,26 +7,6 @@ using Xunit;
 public class PersistenceTests
 {
     [Fact]
-    public void SettingsDataSavedThroughPersistenceManagerLoadsBack()
-    {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "core-tests-" + Guid.NewGuid().ToString("N")));
-        EngineLoop.Reset();
-        PersistenceManager.Create();
-        SavedData saved = new SavedData();
-        saved.Initialize();
-        saved.settingsData.firstSocialPrompted = true;
-        saved.settingsData.SetAudioSetting("Music", false, 0.25f);
-        saved.SaveSettingsData();
-
-        SavedData loaded = new SavedData();
-        loaded.Initialize();
-        Assert.True(loaded.settingsData.firstSocialPrompted);
-        SettingsData.AudioSettingData music = loaded.settingsData.GetAudioSetting("Music", 1f);
-        Assert.False(music.enabled);
-        Assert.Equal(0.25f, music.volumePercent);
-    }
-
-    [Fact]
     public void AnalyticsCountersKeyedByNumberLoadBack()
     {
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "core-tests-" + Guid.NewGuid().ToString("N")));

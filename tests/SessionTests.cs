@@ -39,6 +39,7 @@ public class SessionTests
             Assert.True(StartupScenes.StartToLanding(server, dataDir));
             string userId = CarnageOnlineManager.Instance.Client.UserId;
             GameManager.Instance.SavedData.settingsData.SetAudioSetting("Music", 0.5f);
+            GameManager.Instance.SavedData.settingsData.firstSocialPrompted = true;
             GameManager.Instance.SavedData.SaveSettingsData();
             OnboardingManager.Instance.oneTimeEvents.Add("seenMap");
             Application.Quit();
@@ -47,6 +48,7 @@ public class SessionTests
             Assert.True(StartupScenes.StartToLanding(server, dataDir));
             Assert.Equal(userId, CarnageOnlineManager.Instance.Client.UserId);
             Assert.Equal(0.5f, AudioController.GetCategory("Music").Volume);
+            Assert.True(GameManager.Instance.SavedData.settingsData.firstSocialPrompted);
             Assert.Contains("seenMap", OnboardingManager.Instance.oneTimeEvents);
             Assert.Empty(StartupScenes.Errors);
         }
