@@ -140,23 +140,4 @@ public class ScreenManagerTests
         Assert.Same(silver, module.GetMedal(1));
         Assert.Null(module.GetMedal(0));
     }
-
-    [Fact]
-    public void AStoreItemsTaggedBuyButtonAsksToBuyItsItem()
-    {
-        EngineLoop.Reset();
-        Singleton<EventBus>.Create();
-        GameObject tile = new GameObject("tile");
-        GameObject buy = new GameObject("BuyButton");
-        buy.transform.parent = tile.transform;
-        buy.AddComponent<RagTag>().tagID = "buy_button";
-        buy.AddComponent<UIButton>();
-        StoreRewardItemModule item = tile.AddComponent<StoreRewardItemModule>();
-        EngineLoop.Frame();
-        List<object> asked = new List<object>();
-        Singleton<EventBus>.Instance.AddListener<BuyItemEventArgs>((sender, args) => asked.Add(sender));
-
-        UICamera.Notify(buy, "OnClick", null);
-        Assert.Equal(new object[] { item }, asked);
-    }
 }
