@@ -29,6 +29,8 @@ public class SocialTests
             RequestFactory factory;
             CarnageClient stranger = StoreTests.OtherPlayer(out factory);
             ServerTests.Answer(stranger.InvitationClient.Send(long.Parse(client.UserId), (long)RelationBuiltinTypes.Friend));
+            // The hub's invitations ticker, at its first check, shows that an invitation is new.
+            Assert.True(StartupScenes.RunUntil(() => campaign.m_InvitationsTicker.m_NewInvitationsNotificationObject.activeSelf));
 
             campaign.FriendsManagementButtonClicked();
             FriendsListScreen screen = (FriendsListScreen)ScreenManager.Instance.GetTopScreen();

@@ -3,8 +3,6 @@ using System.Linq;
 using carnage.client;
 using carnage.common.services.players;
 using online.client.bootstrap;
-using online.common.services.invitation;
-using online.common.services.relation;
 using Rules;
 using Server;
 using TalviNia.Gifting;
@@ -13,7 +11,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The store, friends and gifts after start-up as the program runs it against the backend
+/// The store and gifts after start-up as the program runs it against the backend
 /// stand-in: the player start has set up the store (IAPManager) and the gifting system (with the
 /// gifts received), and the landing screen is up. Other players are made with clients of their
 /// own.
@@ -73,32 +71,6 @@ public class StoreTests
             Assert.True(ended);
             Assert.False(ScreenManager.Instance.GetTopScreen() is WaitingScreen);
             Assert.Equal(gold, client.GetCurrencyCount(GameConst.Currency.Hard));
-        }
-    }
-
-    [Fact]
-    public void TheFriendsListAndTheInvitationsToThePlayerLoadFromTheServer()
-    {
-        using (StartUp())
-        {
-            CarnageClient client = CarnageOnlineManager.Instance.Client;
-            long me = long.Parse(client.UserId);
-            RequestFactory factory;
-            CarnageClient friend = OtherPlayer(out factory);
-            CarnageClient stranger = OtherPlayer(out factory);
-            InvitationDTO invitation = ServerTests.Answer(friend.InvitationClient.Send(me, (long)RelationBuiltinTypes.Friend)).invitation;
-            ServerTests.Answer(client.InvitationClient.SetStatus(invitation.id, InvitationStatus.Accepted));
-            ServerTests.Answer(stranger.InvitationClient.Send(me, (long)RelationBuiltinTypes.Friend));
-
-            FriendsList.Create();
-            FriendsList.Instance.Initialize();
-            InvitationsTicker ticker = new GameObject("InvitationsTicker").AddComponent<InvitationsTicker>();
-            ticker.ActiveScreenName = GameManager.Instance.GetNextSceneName();
-            ticker.FirstInvitationsCheckDelay = 0;
-            ticker.StartTicker();
-
-            Assert.True(StartupScenes.RunUntil(() => FriendsList.Instance.FriendsReceived && ticker.m_NewInvitationsNotificationObject.activeSelf));
-            Assert.Equal(new[] { friend.UserId }, FriendsList.Instance.Friends.Keys);
         }
     }
 
