@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using carnage.client;
+using carnage.common.services.carnmatch;
 using carnage.common.services.carnquest;
 using carnage.common.services.players;
+using online.common.services.matches;
 using Rules;
 using Server;
 using TalviNia;
@@ -190,6 +192,33 @@ public class CampaignTests
             Assert.Equal(silver - GameTuningData.Get().timedQuestData.reRollCost, client.GetCurrencyCount(GameConst.Currency.Soft));
             Assert.NotSame(quest, client.QuestsClient.GetQuest(client.PlayerClient.activeCharacter.id));
             Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
+        }
+    }
+
+    [Fact]
+    public void AQuestRewardAnsweredWithAMatchIsNotHandedOutAgainAtTheHub()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            // Entering the hub gave the player a timed quest; two won missions do its missions
+            // sub-quest, whose reward comes with the second match's answer.
+            CampaignScreenContext campaign = InventoryTests.AtCampaign(server, 3, 0);
+            CarnageClient client = CarnageOnlineManager.Instance.Client;
+            Node node = RulesManager.instance.GetByName<Node>("Node_Ruins_1");
+            CarnReportMatchResponse answer = null;
+            for (int i = 0; i < 2; i++)
+            {
+                ServerTests.Answer(client.MatchesClient.StartMatch(node.id, node.map, "campaign", 0, new Dictionary<string, string>()));
+                CarnEndOfMatchReport report = new CarnEndOfMatchReport { nodeId = node.id, missionCompleted = true, reportByCreatureAndDamageType = new Dictionary<string, Dictionary<string, DamageAndKill>>() };
+                answer = ServerTests.Answer(client.MatchesClient.ReportMatchOutcome(client.UserId, new LevelProgress { levelID = node.id }, MatchOutcome.Win, 0, report, null, null, false, null));
+            }
+            Assert.NotEmpty(answer.questResults.newRewards);
+
+            GameManager.Instance.TransitionScene("campaign_screen", false);
+
+            Assert.True(StartupScenes.RunUntil(() => campaign == null && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
+            Assert.Empty(ScreenManager.Instance.GetScreenStack().OfType<ClaimPopup>());
+            Assert.Empty(GameManager.Instance.rewardCache.Consume(RewardSource.Quest));
         }
     }
 

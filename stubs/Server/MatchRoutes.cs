@@ -332,7 +332,8 @@ namespace Server
 
         /// <summary>
         /// Adds the match to the running quest's sub-quests and gives the rewards they have
-        /// earned since the last match.
+        /// earned since the last match. The answer names them as the quest's new rewards; the kept
+        /// quest, which the other routes answer, has none, so they are answered once.
         /// </summary>
         CarnTimedQuestDTO ProgressQuest(Account user, Character c, CarnEndOfMatchReport report, Tx tx)
         {
@@ -353,8 +354,16 @@ namespace Server
                 earned.Add(quest.quest.rewards[quest.numRewardsClaimed]);
                 Grant(user, tx, c, earned.Last(), new List<Character>());
             }
-            quest.newRewards = earned.ToArray();
-            return quest;
+            return new CarnTimedQuestDTO
+            {
+                id = quest.id,
+                characterId = quest.characterId,
+                quest = quest.quest,
+                startDate = quest.startDate,
+                endDate = quest.endDate,
+                numRewardsClaimed = quest.numRewardsClaimed,
+                newRewards = earned.ToArray()
+            };
         }
 
         #endregion
