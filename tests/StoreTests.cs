@@ -64,15 +64,20 @@ public class StoreTests
         using (StartUp())
         {
             CarnageClient client = CarnageOnlineManager.Instance.Client;
+            long cacheDef = CarnTxUtil.GetWargearTxId(RulesManager.instance.GetByName<Wargear>("masterCache").id);
             int gold = client.GetCurrencyCount(GameConst.Currency.Hard);
             bool ended = false;
             Singleton<EventBus>.Instance.AddListener<RefreshPlayerBarEventArgs>((sender, args) => ended = true);
+            RealMoneyStoreScreen2 store = ScreenManager.Instance.PushScreen<RealMoneyStoreScreen2>();
+            store.Setup(Singleton<IAPManager>.Instance.getTabbedStoreCatalogs(), 0);
 
-            Singleton<IAPManager>.Instance.Purchase(new PurchaseItem { name = "gold_pack", sku = "gold_pack", quantity = 1 });
+            // The first tab is the in-app purchase catalog, sold for real money.
+            Click(store, "masterCache");
 
             Assert.True(ended);
-            Assert.False(ScreenManager.Instance.GetTopScreen() is WaitingScreen);
+            Assert.Same(store, ScreenManager.Instance.GetTopScreen());
             Assert.Equal(gold, client.GetCurrencyCount(GameConst.Currency.Hard));
+            Assert.DoesNotContain(client.ItemTxClient.userItemInstanceCache.Values, x => x.itemDef_id == cacheDef);
         }
     }
 

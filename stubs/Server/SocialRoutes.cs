@@ -24,8 +24,9 @@ namespace Server
     /// invitation makes both users friends. The one kind of gift is a unit of the social currency
     /// (blood ore), sent to another user and given when collected. Leaderboards keep each user's
     /// best score per map. A store catalog holds the priced wargear tagged with the catalog's name,
-    /// bought with the game's currencies. No identity of another provider is known, no product key
-    /// is valid, no store receipt verifies, and the image library holds no images (they are art).
+    /// bought with the game's currencies, or with real money in the in-app purchase catalog. No
+    /// identity of another provider is known, no product key is valid, no store receipt verifies,
+    /// and the image library holds no images (they are art).
     /// </summary>
     public partial class GameServer
     {
@@ -337,8 +338,16 @@ namespace Server
         }
 
         /// <summary>
-        /// The asked catalogs: the wargear with a price tagged with each catalog's name, each sold
-        /// by the item transaction of its id (so bought for the game's currency; it has no sku).
+        /// The catalog of in-app purchases, whose items are sold for real money.
+        /// </summary>
+        const string RealMoneyCatalog = "iap";
+
+        /// <summary>
+        /// The asked catalogs: the wargear with a price tagged with each catalog's name, each given
+        /// by the item transaction of its id. An item of the in-app purchase catalog is sold for
+        /// real money through the platform's store, by its sku (its name; the platform's store
+        /// holds its price, so none is given here); the others have no sku and are bought for the
+        /// game's currency.
         /// </summary>
         static StartIapSystemResponse StartIap(StartIapSystemRequest req)
         {
@@ -347,7 +356,7 @@ namespace Server
             {
                 name = name,
                 purchaseItems = wargear.Where(x => x.tags.Contains(name) && StorePrice(x, 1).HasValue)
-                    .Select(x => new PurchaseItem { name = x.name, catalogName = name, itemTx_id = x.id, quantity = 1, cmsImageName = x.icon.path }).ToList()
+                    .Select(x => new PurchaseItem { name = x.name, sku = name == RealMoneyCatalog ? x.name : null, catalogName = name, itemTx_id = x.id, quantity = 1, cmsImageName = x.icon.path }).ToList()
             }).ToArray();
             return new StartIapSystemResponse { catalogs = catalogs, purchaseItems = catalogs.SelectMany(x => x.purchaseItems).ToArray() };
         }
