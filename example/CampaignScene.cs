@@ -109,8 +109,9 @@ static class CampaignScene
     /// <summary>
     /// The screens of the hub's social buttons: the fireteam screen with its slots, mission rows
     /// and mission description; the friends screen with its friends, invites and finder; and the
-    /// social login screen, whose Facebook button hides its window for the failure window when the
-    /// login fails. Rows and descriptions are prefabs of their own.
+    /// social login screen, whose Facebook button hides its window for the success window when the
+    /// login links the account, or the failure window when it fails. Rows and descriptions are
+    /// prefabs of their own.
     /// </summary>
     private static void DressSocialPrefabs()
     {
@@ -142,7 +143,10 @@ static class CampaignScene
         friends.Find("m_invitesGrid").GetComponent<InviteListGrid>().m_DisplayedEntryPrefab = inviteEntry.gameObject;
 
         Transform login = Asset<SocialWrapperLoginScreen>("Prefabs/Screens/SocialWrapperLoginScreen").transform;
-        AddPart<ButtonFacebookLogin>(AddPart<Transform>(login, "LoginWindow"), "FacebookButton").OnLoginFailedWindow = "LoginFailedWindow";
+        ButtonFacebookLogin facebook = AddPart<ButtonFacebookLogin>(AddPart<Transform>(login, "LoginWindow"), "FacebookButton");
+        facebook.OnLoginSuccessWindow = "LoginSuccessWindow";
+        facebook.OnLoginFailedWindow = "LoginFailedWindow";
+        AddPart<Transform>(login, "LoginSuccessWindow");
         AddPart<Transform>(login, "LoginFailedWindow");
     }
 

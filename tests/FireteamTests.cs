@@ -11,9 +11,9 @@ using Xunit;
 
 /// <summary>
 /// Fireteams from the campaign hub as the program runs them against the backend stand-in. The
-/// hub's fireteam button opens the fireteam screen only for an account linked with a social
-/// platform, which no guest is (SocialTests shows where it sends a guest), so the tests set the
-/// fireteam mode and push the screen as the button does for a linked account.
+/// hub's fireteam button opens the fireteam screen once five stars have unlocked it, and only for
+/// an account linked with a social platform (SocialTests links one and presses it), so the tests,
+/// at three stars, set the fireteam mode and push the screen as the button does.
 /// </summary>
 public class FireteamTests
 {

@@ -6,6 +6,7 @@ using online.common.services;
 using online.common.services.accounts;
 using online.common.services.invitation;
 using online.common.services.relation;
+using online.common.services.social;
 using Server;
 using TalviNia;
 using UnityEngine;
@@ -13,8 +14,8 @@ using Xunit;
 
 /// <summary>
 /// Friends, the account and marketing codes as the program runs them against the backend
-/// stand-in. Other players are made with clients of their own; no outside account signs in, so
-/// the player is the device's guest account.
+/// stand-in. Other players are made with clients of their own; the player is the device's guest
+/// account until a social login links it with a platform identity.
 /// </summary>
 public class SocialTests
 {
@@ -75,34 +76,43 @@ public class SocialTests
     }
 
     [Fact]
-    public void AGuestsFacebookLoginIsRefusedShowingTheFailureWindowAndTheAccountStaysUnlinked()
+    public void AGuestsFacebookLoginLinksTheAccountShowingTheSuccessWindow()
     {
         using (StoreTests.StartUp())
         {
             UnityEngine.Object.FindObjectOfType<LandingScreenContext>().SocialButtonClicked();
             SocialWrapperLoginScreen login = ScreenManager.Instance.GetTopScreen() as SocialWrapperLoginScreen;
             Assert.NotNull(login);
-            EngineLoop.Frame();
 
-            UICamera.Notify(login.GetComponentInChildren<ButtonFacebookLogin>().gameObject, "OnClick", null);
+            LinkWithFacebook(login);
 
             Assert.False(login.transform.Find("LoginWindow").gameObject.activeSelf);
-            Assert.True(login.transform.Find("LoginFailedWindow").gameObject.activeSelf);
-            Assert.False(CarnageOnlineManager.Instance.IsLinkedWithWrapper());
+            Assert.True(login.transform.Find("LoginSuccessWindow").gameObject.activeSelf);
+            ExternalIdentityDTO identity = GameAccountManager.Instance.AccountsClient.externalIdentities.Single();
+            Assert.Equal(ExternalIdentityProvider.Facebook, identity.provider);
+            Assert.Equal(CarnageOnlineManager.Instance.Client.UserId, identity.userInfo.id);
         }
     }
 
     [Fact]
-    public void TheHubsFireteamButtonAsksAGuestToCreateAnAccount()
+    public void TheHubsFireteamButtonAsksAGuestToCreateAnAccountAndOpensTheFireteamsOnceLinked()
     {
         using (GameServer server = new GameServer(0).Start())
         {
-            CampaignTests.ReturningPlayerAtCampaign(server, 5);
+            CampaignScreenContext campaign = CampaignTests.ReturningPlayerAtCampaign(server, 5);
 
             UICamera.Notify(GameObject.Find("FireteamButton"), "OnClick", null);
 
             Assert.IsType<CreateAccountScreen>(ScreenManager.Instance.GetTopScreen());
             Assert.Empty(ScreenManager.Instance.GetScreenStack().OfType<FireteamInfoScreen>());
+
+            campaign.SocialButtonClicked();
+            LinkWithFacebook((SocialWrapperLoginScreen)ScreenManager.Instance.GetTopScreen());
+            UICamera.Notify(GameObject.Find("FireteamButton"), "OnClick", null);
+
+            Assert.IsType<FireteamInfoScreen>(ScreenManager.Instance.GetTopScreen());
+            Assert.True(StartupScenes.RunUntil(() => LucyRequestDispatcher.Instance.ClearOfAllRequests));
+            Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
         }
     }
 
@@ -194,6 +204,17 @@ public class SocialTests
         InvitationDTO invitation = ServerTests.Answer(friend.InvitationClient.Send(long.Parse(client.UserId), (long)RelationBuiltinTypes.Friend)).invitation;
         ServerTests.Answer(client.InvitationClient.SetStatus(invitation.id, InvitationStatus.Accepted));
         return friend;
+    }
+
+    /// <summary>
+    /// Presses the social login screen's Facebook button (once the screen has started): the
+    /// account is linked once the server has answered.
+    /// </summary>
+    static void LinkWithFacebook(SocialWrapperLoginScreen login)
+    {
+        EngineLoop.Frame();
+        UICamera.Notify(login.GetComponentInChildren<ButtonFacebookLogin>().gameObject, "OnClick", null);
+        Assert.True(StartupScenes.RunUntil(() => CarnageOnlineManager.Instance.IsLinkedWithWrapper()));
     }
 
     /// <summary>

@@ -15,6 +15,7 @@ using GARLETOR;
 using online.common;
 using online.common.services.accounts;
 using online.common.services.healthcheck;
+using online.common.services.social;
 using Rules;
 
 namespace Server
@@ -321,7 +322,7 @@ namespace Server
             On<LoginRequest>(Login);
             On<LoginExternalRequest>((call, req) => new LoginResponse { result = LoginResponse.Result.FailureInvalidLogin });
             On<GetUserRequest>((call, req) => new GetUserResponse { result = GetUserResponse.Result.FailureUnauthorized });
-            On<LinkExternalIdentityRequest>((call, req) => new LinkExternalIdentityResponse { externalIdentities = new online.common.services.social.ExternalIdentityDTO[0] });
+            On<LinkExternalIdentityRequest>(Link);
             On<UnlinkExternalIdentityRequest>((call, req) => new UnlinkExternalIdentityResponse { externalIdentities = new online.common.services.social.ExternalIdentityDTO[0] });
             On<LogoutRequest>(Logout);
             On<UpdateMeRequest>((call, req) => UpdateMe(call.user, req));
@@ -431,6 +432,24 @@ namespace Server
                 images = (req.userIds ?? new string[0]).Select(FindUser).Where(x => x != null)
                     .Select(x => new DownloadImageResponse.UserImage { id = x.id.ToString(), imageData = x.imageData }).ToArray()
             };
+        }
+
+        /// <summary>
+        /// Links the platform identities the player signed in with to the user, and answers the
+        /// user's identities. No platform is reachable to check an identity's auth token, so it is
+        /// taken as given.
+        /// </summary>
+        object Link(Call call, LinkExternalIdentityRequest req)
+        {
+            Account user = call.user;
+            foreach (ExternalAuthentication auth in req.externalAuthentications ?? new ExternalAuthentication[0])
+            {
+                if (!user.identities.Any(x => x.provider == auth.provider && x.id == auth.externalUserId))
+                {
+                    user.identities.Add(new ExternalIdentityLookup { provider = auth.provider, id = auth.externalUserId });
+                }
+            }
+            return new LinkExternalIdentityResponse { externalIdentities = user.Identities() };
         }
 
         Account FindUser(string id)

@@ -9,6 +9,7 @@ using online.common.services;
 using online.common.services.accounts;
 using online.common.services.gifting;
 using online.common.services.itemtx;
+using online.common.services.social;
 using Rules;
 
 namespace Server
@@ -26,6 +27,7 @@ namespace Server
         public string imageData;
         public string achievements;
         public Dictionary<string, string> meta;
+        public readonly List<ExternalIdentityLookup> identities = new List<ExternalIdentityLookup>();
         public Player player;
         public readonly Dictionary<long, ItemInstanceDTO> items = new Dictionary<long, ItemInstanceDTO>();
         public readonly Dictionary<long, CarnTimedQuestDTO> quests = new Dictionary<long, CarnTimedQuestDTO>();
@@ -44,6 +46,14 @@ namespace Server
         public UserInfo Info()
         {
             return new UserInfo { id = id.ToString(), displayName = displayName, meta = meta };
+        }
+
+        /// <summary>
+        /// The platform identities linked to the user, each with the user as it is now.
+        /// </summary>
+        public ExternalIdentityDTO[] Identities()
+        {
+            return identities.Select(x => new ExternalIdentityDTO { provider = x.provider, id = x.id, userInfo = Info() }).ToArray();
         }
 
         public Character Active

@@ -24,9 +24,9 @@ namespace Server
     /// invitation makes both users friends. The one kind of gift is a unit of the social currency
     /// (blood ore), sent to another user and given when collected. Leaderboards keep each user's
     /// best score per map. A store catalog holds the priced wargear tagged with the catalog's name,
-    /// bought with the game's currencies, or with real money in the in-app purchase catalog. No
-    /// identity of another provider is known, no product key is valid, no store receipt verifies,
-    /// and the image library holds no images (they are art).
+    /// bought with the game's currencies, or with real money in the in-app purchase catalog. A
+    /// reported platform friend is known by the identity linked to a user, no product key is valid,
+    /// no store receipt verifies, and the image library holds no images (they are art).
     /// </summary>
     public partial class GameServer
     {
@@ -36,7 +36,11 @@ namespace Server
 
         void AddSocialRoutes()
         {
-            On<ReportFriendsRequest>((call, req) => new UserInfoByExternalIdentityResponse { externalIdentities = new ExternalIdentityDTO[0] });
+            On<ReportFriendsRequest>((call, req) => new UserInfoByExternalIdentityResponse
+            {
+                externalIdentities = accounts.Values.SelectMany(x => x.Identities())
+                    .Where(x => (req.friends ?? new ExternalIdentityLookup[0]).Any(f => f.provider == x.provider && f.id == x.id)).ToArray()
+            });
             On<RelationAddRequest>(AddRelation);
             On<RelationRemoveRequest>(RemoveRelation);
             On<RelationGetAllTypeRequest>((call, req) => new RelationGetAllTypeResponse { relations = Relations(call.user, req.relationType_id) });

@@ -1,9 +1,12 @@
 // Stand-in for the platform sign-in SDKs that the game's Bento social wrappers drive (the
 // Facebook SDK, Google Play Games sign-in, Game Center), written for this project from its
-// callers: not the libraries' code. No outside account exists here: nobody is signed in and every
-// sign-in is refused, so the game plays on its guest device account.
+// callers: not the libraries' code. No platform is reachable here: a sign-in signs the player in
+// at once as a local identity on the platform the game names (its account id made from that
+// platform and the name of this machine's user, with a new auth token each time), and the player
+// has no friends there.
 
 using System;
+using System.Collections.Generic;
 
 namespace PlatformSignIn
 {
@@ -12,9 +15,14 @@ namespace PlatformSignIn
     /// </summary>
     public static class SignInService
     {
+        /// <summary>
+        /// The platforms the player has signed in on.
+        /// </summary>
+        static readonly HashSet<string> signedIn = new HashSet<string>();
+
         public static bool IsSignedIn(string platform)
         {
-            return false;
+            return signedIn.Contains(platform);
         }
 
         /// <summary>
@@ -23,7 +31,8 @@ namespace PlatformSignIn
         /// </summary>
         public static void SignIn(string platform, Action<bool, string, string> onComplete)
         {
-            onComplete(false, null, null);
+            signedIn.Add(platform);
+            onComplete(true, platform + "." + Environment.UserName, Guid.NewGuid().ToString("N"));
         }
 
         /// <summary>
