@@ -8,7 +8,6 @@ using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
-using carnage.common.services.admin;
 using carnage.common.services.players;
 using common.x.tinyjson;
 using GARLETOR;
@@ -22,14 +21,14 @@ namespace Server
 {
     /// <summary>
     /// Stands in for the game's server and its asset-bundle CDN: an HttpListener on 127.0.0.1 that
-    /// answers each route of the game's request classes (the path of their RhRoute attribute) with
+    /// answers each route the game calls (the path of its request class's RhRoute attribute) with
     /// JSON written by the game's own DTO classes and tinyjson codec, computed from the request,
     /// the per-user state kept in memory and the game data (through RulesManager). Requests
     /// are answered one at a time on the server's own thread. Every answer carries the server
     /// version the health check names (X-Server-Version). A route marked RhAuthenticated takes the
     /// session token of a login, or, where it allows external authentication, the account secret
-    /// as the Carnage uid; no account is an administrator. Game-level refusals are answers in the
-    /// body; an HTTP error means the call itself was wrong.
+    /// as the Carnage uid. Game-level refusals are answers in the body; an HTTP error means the
+    /// call itself was wrong.
     /// </summary>
     public partial class GameServer : IDisposable
     {
@@ -56,13 +55,12 @@ namespace Server
 
         /// <summary>
         /// What a handler knows of the call besides its body: the user it is for (null on an
-        /// unauthenticated route), the value of the route's {token}, and the HTTP request.
+        /// unauthenticated route) and the value of the route's {token}.
         /// </summary>
         class Call
         {
             public Account user;
             public string token;
-            public HttpListenerRequest request;
         }
 
         /// <summary>
@@ -214,7 +212,7 @@ namespace Server
 
         string AnswerRoute(HttpListenerRequest request, string path)
         {
-            Call call = new Call { request = request };
+            Call call = new Call();
             Route route;
             if (!routes.TryGetValue(path, out route))
             {
@@ -242,10 +240,6 @@ namespace Server
 
         Account Authenticate(HttpListenerRequest request, RhAuthenticatedAttribute auth)
         {
-            if (auth.IsAdminRequired)
-            {
-                throw new HttpError(403, ApplicationCode.HttpForbidden, "no account is an administrator");
-            }
             Account user;
             string token = request.Headers[Headers.XSessionToken];
             if (token != null && sessions.TryGetValue(token, out user))
@@ -320,20 +314,9 @@ namespace Server
             On<HealthCheckRequest>(HealthCheck);
             On<CreateUserRequest>(CreateUser);
             On<LoginRequest>(Login);
-            On<LoginExternalRequest>((call, req) => new LoginResponse { result = LoginResponse.Result.FailureInvalidLogin });
-            On<GetUserRequest>((call, req) => new GetUserResponse { result = GetUserResponse.Result.FailureUnauthorized });
             On<LinkExternalIdentityRequest>(Link);
-            On<UnlinkExternalIdentityRequest>((call, req) => new UnlinkExternalIdentityResponse { externalIdentities = new online.common.services.social.ExternalIdentityDTO[0] });
-            On<LogoutRequest>(Logout);
             On<UpdateMeRequest>((call, req) => UpdateMe(call.user, req));
-            On<UploadImageRequest>((call, req) =>
-            {
-                call.user.imageData = req.imageData;
-                return null;
-            });
             On<DownloadImageRequest>(DownloadImage);
-            On<ResetPasswordRequest>((call, req) => null);
-            On<CheckVersionRequest>((call, req) => new CheckVersionResponse { AssetBundleNumber = AssetBundleVersion });
         }
 
         /// <summary>
@@ -409,12 +392,6 @@ namespace Server
             };
         }
 
-        object Logout(Call call, LogoutRequest req)
-        {
-            sessions.Remove(call.request.Headers[Headers.XSessionToken]);
-            return null;
-        }
-
         UpdateMeResponse UpdateMe(Account user, UpdateMeRequest req)
         {
             if (req == null)
@@ -425,12 +402,15 @@ namespace Server
             return new UpdateMeResponse { user = user.User() };
         }
 
+        /// <summary>
+        /// Nothing in the game uploads a picture: each user asked for has none.
+        /// </summary>
         object DownloadImage(Call call, DownloadImageRequest req)
         {
             return new DownloadImageResponse
             {
                 images = (req.userIds ?? new string[0]).Select(FindUser).Where(x => x != null)
-                    .Select(x => new DownloadImageResponse.UserImage { id = x.id.ToString(), imageData = x.imageData }).ToArray()
+                    .Select(x => new DownloadImageResponse.UserImage { id = x.id.ToString() }).ToArray()
             };
         }
 

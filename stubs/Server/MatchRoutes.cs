@@ -53,8 +53,6 @@ namespace Server
             On<CharacterPvPStatsRequest>((call, req) => CharacterPvPStats(call.user,
                 call.user.player.characters.FirstOrDefault(x => CarnTxUtil.GetCharacterName(x.characterType) == req.characterName) ?? call.user.Active));
             On<FindPvPOpponentRequest>(FindOpponent);
-            On<PvPSkillUpdateRequest>(UpdateSkill);
-            On<PvPSkillResetRequest>(ResetSkills);
             On<CreatePvPMatchRequest>((call, req) =>
             {
                 call.user.match = new MatchState { id = NextId(), map = req.map };
@@ -631,53 +629,6 @@ namespace Server
                 user.victoryPoints += earned;
             }
             return new PvPMatchReportResponse { characterPvPStats = CharacterPvPStats(user, c), victoryPointsEarned = earned, txOutput = tx.Outputs() };
-        }
-
-        /// <summary>
-        /// Raises a skill of the active character a rank for the skill points, blood ore and gold
-        /// asked.
-        /// </summary>
-        object UpdateSkill(Call call, PvPSkillUpdateRequest req)
-        {
-            Account user = call.user;
-            Character c = user.Active;
-            pvpCharacterDTO stats = PvP(user, c);
-            long social = CarnTxUtil.GetCurrencyDBID(Currency.Social);
-            long hard = CarnTxUtil.GetCurrencyDBID(Currency.Hard);
-            if (string.IsNullOrEmpty(req.skillID) || req.skillPoints < 0 || req.bloodOre < 0 || req.gold < 0
-                || stats.skillPoints < req.skillPoints || user.Quantity(social) < req.bloodOre || user.Quantity(hard) < req.gold)
-            {
-                return CharacterPvPStats(user, c);
-            }
-            Tx tx = NewTx(user);
-            tx.Add(social, -(int)req.bloodOre, CarnTxUtil.GetPlayerResourceSlotId());
-            tx.Add(hard, -(int)req.gold, CarnTxUtil.GetPlayerResourceSlotId());
-            stats.skillPoints -= req.skillPoints;
-            stats.skillPointsSpent += req.skillPoints;
-            stats.bloodOreSpent += req.bloodOre;
-            int rank;
-            stats.skills.TryGetValue(req.skillID, out rank);
-            stats.skills[req.skillID] = rank + 1;
-            return CharacterPvPStats(user, c);
-        }
-
-        /// <summary>
-        /// Gives back the skill points spent, for as much blood ore as points (or gold with
-        /// useGold); the blood ore spent on skills is not given back.
-        /// </summary>
-        object ResetSkills(Call call, PvPSkillResetRequest req)
-        {
-            Account user = call.user;
-            pvpCharacterDTO stats = PvP(user, user.Active);
-            long social = CarnTxUtil.GetCurrencyDBID(Currency.Social);
-            if (NewTx(user).Add(CarnTxUtil.GetCurrencyDBID(req.useGold ? Currency.Hard : Currency.Social), -(int)stats.skillPointsSpent, CarnTxUtil.GetPlayerResourceSlotId()))
-            {
-                stats.skillPoints += stats.skillPointsSpent;
-                stats.skillPointsSpent = 0;
-                stats.bloodOreSpent = 0;
-                stats.skills.Clear();
-            }
-            return new PvPSkillResetResponse { skillPoints = stats.skillPoints, bloodOre = user.Quantity(social) };
         }
 
         #endregion

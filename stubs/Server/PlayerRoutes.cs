@@ -56,36 +56,12 @@ namespace Server
                 txOutput = RunTx(call.user, CarnTxUtil.GetCharacterRefillStaminaTxId(call.user.Active.characterType)).Outputs()
             });
             On<RunItemTxRequest>((call, req) => new ItemTxResponse { txOutput = RunTx(call.user, req.itemTx_id).Outputs() });
-            On<SetFTPRequest>((call, req) =>
-            {
-                SetFTPResponse resp = new SetFTPResponse { UserAlreadyFTP = call.user.player.PremiumPlayer == 0, GoldBalance = call.user.Quantity(CurrencyId(Currency.Hard)) };
-                call.user.player.PremiumPlayer = 0;
-                return resp;
-            });
-            On<PlayerSetAchievementsRequest>((call, req) =>
-            {
-                call.user.achievements = req.Achievements;
-                return null;
-            });
             On<CarnRedeemProductKeyRequest>((call, req) => new CarnRedeemProductKeyResponse
             {
                 keyResp = RedeemProductKey(),
                 txOuput = NewTx(call.user).Outputs(),
                 rewards = new List<Reward>()
             });
-            // No earlier game holds players to move or recover.
-            On<PlayerMigrationRequest>((call, req) => new PlayerMigrationResponse { successful = false });
-            On<ScoresMigrationRequest>((call, req) => new ScoresMigrationResponse());
-            On<RecoverAccountRequest>((call, req) => new RecoverAccountResponse { successful = false });
-            On<RecoverQueryRequest>((call, req) => new RecoverQueryResponse { isValid = false });
-            On<PlayerListingRequest>(null);
-            On<SetPlayerCurrencyRequest>(null);
-            On<SetPlayerWargearRequest>(null);
-            On<SetPlayerCharacterDataRequest>(null);
-            On<SetPlayerCharacterBoostRequest>(null);
-            On<SetPremiumRequest>(null);
-            On<GetMigrationHistoryRequest>(null);
-            On<DeleteMigrationHistoryRequest>(null);
         }
 
         Tx NewTx(Account user)

@@ -24,8 +24,6 @@ namespace Server
         public string secret;
         public string salt = string.Empty;
         public string displayName;
-        public string imageData;
-        public string achievements;
         public Dictionary<string, string> meta;
         public readonly List<ExternalIdentityLookup> identities = new List<ExternalIdentityLookup>();
         public Player player;

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using carnage.common.services.carniap;
 using carnage.common.services.players;
 using GameConst;
 using online.common.services;
@@ -80,15 +79,8 @@ namespace Server
                 leaderboards = (req.maps ?? new string[0]).Select(x => Leaderboard(call.user, new LeaderboardsByMapRequest { map = x, userIds = new[] { req.userId }, reportMetaKeys = req.reportMetaKeys })).ToArray()
             });
             On<GetImageRequest>((call, req) => new GetImageResponse());
-            On<GetProductsRequest>((call, req) => new GetProductsResponse { products = new ProductDTO[0] });
-            On<GetProductKeyRedemptionsRequest>((call, req) => new GetProductKeyRedemptionsResponse { productKeyRedemptions = new ProductKeyRedemption[0] });
-            On<RedeemProductKeyRequest>((call, req) => RedeemProductKey());
-            On<StartIapSystemRequest>((call, req) => StartIap(req));
-            On<GetCatalogsRequest>((call, req) => new GetCatalogsResponse { catalogs = StartIap(new StartIapSystemRequest { catalogNames = (req.catalogs ?? new CatalogUID[0]).Select(x => x.name).ToArray() }).catalogs });
             On<VerifyPurchaseRequest>((call, req) => VerifyPurchases(call.user, req.requests));
-            On<CarnVerifyPurchaseRequest>((call, req) => VerifyPurchases(call.user, req.requests));
             On<VerifyVCPurchaseRequest>(VerifyVCPurchases);
-            On<ClaimEscrowRewardsRequest>((call, req) => new ClaimEscrowRewardsResponse { itemTxOutput = NewTx(call.user).Outputs() });
         }
 
         UserInfo Info(long userId)
