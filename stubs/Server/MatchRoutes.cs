@@ -53,8 +53,6 @@ namespace Server
             On<CharacterPvPStatsRequest>((call, req) => CharacterPvPStats(call.user,
                 call.user.player.characters.FirstOrDefault(x => CarnTxUtil.GetCharacterName(x.characterType) == req.characterName) ?? call.user.Active));
             On<FindPvPOpponentRequest>(FindOpponent);
-            On<PvPSkillUpdateRequest>(UpdateSkill);
-            On<PvPSkillResetRequest>(ResetSkills);
             On<CreatePvPMatchRequest>((call, req) =>
             {
                 call.user.match = new MatchState { id = NextId(), map = req.map };
@@ -332,7 +330,8 @@ namespace Server
 
         /// <summary>
         /// Adds the match to the running quest's sub-quests and gives the rewards they have
-        /// earned since the last match.
+        /// earned since the last match. The answer names them as the quest's new rewards; the kept
+        /// quest, which the other routes answer, has none, so they are answered once.
         /// </summary>
         CarnTimedQuestDTO ProgressQuest(Account user, Character c, CarnEndOfMatchReport report, Tx tx)
         {
@@ -353,8 +352,16 @@ namespace Server
                 earned.Add(quest.quest.rewards[quest.numRewardsClaimed]);
                 Grant(user, tx, c, earned.Last(), new List<Character>());
             }
-            quest.newRewards = earned.ToArray();
-            return quest;
+            return new CarnTimedQuestDTO
+            {
+                id = quest.id,
+                characterId = quest.characterId,
+                quest = quest.quest,
+                startDate = quest.startDate,
+                endDate = quest.endDate,
+                numRewardsClaimed = quest.numRewardsClaimed,
+                newRewards = earned.ToArray()
+            };
         }
 
         #endregion
@@ -622,53 +629,6 @@ namespace Server
                 user.victoryPoints += earned;
             }
             return new PvPMatchReportResponse { characterPvPStats = CharacterPvPStats(user, c), victoryPointsEarned = earned, txOutput = tx.Outputs() };
-        }
-
-        /// <summary>
-        /// Raises a skill of the active character a rank for the skill points, blood ore and gold
-        /// asked.
-        /// </summary>
-        object UpdateSkill(Call call, PvPSkillUpdateRequest req)
-        {
-            Account user = call.user;
-            Character c = user.Active;
-            pvpCharacterDTO stats = PvP(user, c);
-            long social = CarnTxUtil.GetCurrencyDBID(Currency.Social);
-            long hard = CarnTxUtil.GetCurrencyDBID(Currency.Hard);
-            if (string.IsNullOrEmpty(req.skillID) || req.skillPoints < 0 || req.bloodOre < 0 || req.gold < 0
-                || stats.skillPoints < req.skillPoints || user.Quantity(social) < req.bloodOre || user.Quantity(hard) < req.gold)
-            {
-                return CharacterPvPStats(user, c);
-            }
-            Tx tx = NewTx(user);
-            tx.Add(social, -(int)req.bloodOre, CarnTxUtil.GetPlayerResourceSlotId());
-            tx.Add(hard, -(int)req.gold, CarnTxUtil.GetPlayerResourceSlotId());
-            stats.skillPoints -= req.skillPoints;
-            stats.skillPointsSpent += req.skillPoints;
-            stats.bloodOreSpent += req.bloodOre;
-            int rank;
-            stats.skills.TryGetValue(req.skillID, out rank);
-            stats.skills[req.skillID] = rank + 1;
-            return CharacterPvPStats(user, c);
-        }
-
-        /// <summary>
-        /// Gives back the skill points spent, for as much blood ore as points (or gold with
-        /// useGold); the blood ore spent on skills is not given back.
-        /// </summary>
-        object ResetSkills(Call call, PvPSkillResetRequest req)
-        {
-            Account user = call.user;
-            pvpCharacterDTO stats = PvP(user, user.Active);
-            long social = CarnTxUtil.GetCurrencyDBID(Currency.Social);
-            if (NewTx(user).Add(CarnTxUtil.GetCurrencyDBID(req.useGold ? Currency.Hard : Currency.Social), -(int)stats.skillPointsSpent, CarnTxUtil.GetPlayerResourceSlotId()))
-            {
-                stats.skillPoints += stats.skillPointsSpent;
-                stats.skillPointsSpent = 0;
-                stats.bloodOreSpent = 0;
-                stats.skills.Clear();
-            }
-            return new PvPSkillResetResponse { skillPoints = stats.skillPoints, bloodOre = user.Quantity(social) };
         }
 
         #endregion

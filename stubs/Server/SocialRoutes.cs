@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using carnage.common.services.carniap;
 using carnage.common.services.players;
 using GameConst;
 using online.common.services;
@@ -24,8 +23,9 @@ namespace Server
     /// invitation makes both users friends. The one kind of gift is a unit of the social currency
     /// (blood ore), sent to another user and given when collected. Leaderboards keep each user's
     /// best score per map. A store catalog holds the priced wargear tagged with the catalog's name,
-    /// bought with the game's currencies. No identity of another provider is known, no product key
-    /// is valid, no store receipt verifies, and the image library holds no images (they are art).
+    /// bought with the game's currencies, or with real money in the in-app purchase catalog. A
+    /// reported platform friend is known by the identity linked to a user, no product key is valid,
+    /// no store receipt verifies, and the image library holds no images (they are art).
     /// </summary>
     public partial class GameServer
     {
@@ -35,7 +35,11 @@ namespace Server
 
         void AddSocialRoutes()
         {
-            On<ReportFriendsRequest>((call, req) => new UserInfoByExternalIdentityResponse { externalIdentities = new ExternalIdentityDTO[0] });
+            On<ReportFriendsRequest>((call, req) => new UserInfoByExternalIdentityResponse
+            {
+                externalIdentities = accounts.Values.SelectMany(x => x.Identities())
+                    .Where(x => (req.friends ?? new ExternalIdentityLookup[0]).Any(f => f.provider == x.provider && f.id == x.id)).ToArray()
+            });
             On<RelationAddRequest>(AddRelation);
             On<RelationRemoveRequest>(RemoveRelation);
             On<RelationGetAllTypeRequest>((call, req) => new RelationGetAllTypeResponse { relations = Relations(call.user, req.relationType_id) });
@@ -75,15 +79,8 @@ namespace Server
                 leaderboards = (req.maps ?? new string[0]).Select(x => Leaderboard(call.user, new LeaderboardsByMapRequest { map = x, userIds = new[] { req.userId }, reportMetaKeys = req.reportMetaKeys })).ToArray()
             });
             On<GetImageRequest>((call, req) => new GetImageResponse());
-            On<GetProductsRequest>((call, req) => new GetProductsResponse { products = new ProductDTO[0] });
-            On<GetProductKeyRedemptionsRequest>((call, req) => new GetProductKeyRedemptionsResponse { productKeyRedemptions = new ProductKeyRedemption[0] });
-            On<RedeemProductKeyRequest>((call, req) => RedeemProductKey());
-            On<StartIapSystemRequest>((call, req) => StartIap(req));
-            On<GetCatalogsRequest>((call, req) => new GetCatalogsResponse { catalogs = StartIap(new StartIapSystemRequest { catalogNames = (req.catalogs ?? new CatalogUID[0]).Select(x => x.name).ToArray() }).catalogs });
             On<VerifyPurchaseRequest>((call, req) => VerifyPurchases(call.user, req.requests));
-            On<CarnVerifyPurchaseRequest>((call, req) => VerifyPurchases(call.user, req.requests));
             On<VerifyVCPurchaseRequest>(VerifyVCPurchases);
-            On<ClaimEscrowRewardsRequest>((call, req) => new ClaimEscrowRewardsResponse { itemTxOutput = NewTx(call.user).Outputs() });
         }
 
         UserInfo Info(long userId)
@@ -337,8 +334,16 @@ namespace Server
         }
 
         /// <summary>
-        /// The asked catalogs: the wargear with a price tagged with each catalog's name, each sold
-        /// by the item transaction of its id (so bought for the game's currency; it has no sku).
+        /// The catalog of in-app purchases, whose items are sold for real money.
+        /// </summary>
+        const string RealMoneyCatalog = "iap";
+
+        /// <summary>
+        /// The asked catalogs: the wargear with a price tagged with each catalog's name, each given
+        /// by the item transaction of its id. An item of the in-app purchase catalog is sold for
+        /// real money through the platform's store, by its sku (its name; the platform's store
+        /// holds its price, so none is given here); the others have no sku and are bought for the
+        /// game's currency.
         /// </summary>
         static StartIapSystemResponse StartIap(StartIapSystemRequest req)
         {
@@ -347,7 +352,7 @@ namespace Server
             {
                 name = name,
                 purchaseItems = wargear.Where(x => x.tags.Contains(name) && StorePrice(x, 1).HasValue)
-                    .Select(x => new PurchaseItem { name = x.name, catalogName = name, itemTx_id = x.id, quantity = 1, cmsImageName = x.icon.path }).ToList()
+                    .Select(x => new PurchaseItem { name = x.name, sku = name == RealMoneyCatalog ? x.name : null, catalogName = name, itemTx_id = x.id, quantity = 1, cmsImageName = x.icon.path }).ToList()
             }).ToArray();
             return new StartIapSystemResponse { catalogs = catalogs, purchaseItems = catalogs.SelectMany(x => x.purchaseItems).ToArray() };
         }
