@@ -152,17 +152,15 @@ public class OptionsTests
             UIScreen menu = ScreenManager.Instance.GetTopScreen();
             UICamera.selectedObject = menu.transform.Find("Buttons/UserFeedbackButtonClicked").gameObject;
 
-            UICamera.Notify(UICamera.selectedObject, "OnKey", KeyCode.DownArrow);
+            StartupScenes.Press(KeyCode.DownArrow);
             Assert.Equal("ControlsLayoutButtonClicked", UICamera.selectedObject.name);
             Assert.Equal(UICamera.selectedObject, menu.GetComponent<UIScreenKeyNavigation>().LastSelected);
-            UICamera.Notify(UICamera.selectedObject, "OnKey", KeyCode.UpArrow);
-            UICamera.Notify(UICamera.selectedObject, "OnKey", KeyCode.UpArrow);
+            StartupScenes.Press(KeyCode.UpArrow);
+            StartupScenes.Press(KeyCode.UpArrow);
             Assert.Equal("UserFeedbackButtonClicked", UICamera.selectedObject.name);
-            UICamera.Notify(UICamera.selectedObject, "OnKey", KeyCode.DownArrow);
+            StartupScenes.Press(KeyCode.DownArrow);
 
-            UICamera.currentTouch = UICamera.controller;
-            UICamera.controller.current = UICamera.selectedObject;
-            ScreenManager.Instance.MainUICamera.ProcessTouch(true, true);
+            StartupScenes.Press(KeyCode.Return);
             Assert.IsType<ControlsPopup>(ScreenManager.Instance.GetTopScreen());
             Assert.Empty(StartupScenes.Errors);
         }

@@ -71,4 +71,14 @@ public static class StartupScenes
         }
         return false;
     }
+
+    /// <summary>
+    /// Holds the key through a frame and lets it go in the next.
+    /// </summary>
+    public static void Press(KeyCode key)
+    {
+        EngineLoop.HoldKey(key);
+        EngineLoop.Frame();
+        EngineLoop.Frame();
+    }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine), written for this project: not Unity's code.
-// The frame loop the host drives (EngineLoop is not Unity API), activation, destroys and scenes.
+// The frame loop the host drives (EngineLoop is not Unity API), the input it holds, activation,
+// destroys and scenes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,8 +9,8 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
     /// <summary>
-    /// The engine's part for a headless host: runs frames, registers scene builders, and
-    /// resets the engine between tests. Not Unity API.
+    /// The engine's part for a headless host: runs frames, holds input for them, registers scene
+    /// builders, and resets the engine between tests. Not Unity API.
     /// </summary>
     public static class EngineLoop
     {
@@ -56,6 +57,32 @@ namespace UnityEngine
         /// <summary>Whether Application.Quit was called.</summary>
         public static bool QuitRequested { get; internal set; }
 
+        /// <summary>Holds the key down through the next frame; a pad's buttons are keys from
+        /// KeyCode.JoystickButton0 on. GetKeyDown answers it in the first frame it is held,
+        /// GetKeyUp in the first frame after.</summary>
+        public static void HoldKey(KeyCode key)
+        {
+            Input.s_keys.Add(key);
+        }
+
+        /// <summary>Holds the mouse button (0 the left) down through the next frame.</summary>
+        public static void HoldMouseButton(int button)
+        {
+            Input.s_buttons.Add(button);
+        }
+
+        /// <summary>Holds the named axis at the value (-1 to 1) through the next frame.</summary>
+        public static void HoldAxis(string name, float value)
+        {
+            Input.s_axes[name] = value;
+        }
+
+        /// <summary>The connected joysticks, by name, until the host says otherwise.</summary>
+        public static void ConnectJoysticks(params string[] names)
+        {
+            Input.s_joystickNames = names;
+        }
+
         /// <summary>Registers the builder that creates the root objects of the named scene.</summary>
         public static void RegisterScene(string name, Action build)
         {
@@ -66,8 +93,8 @@ namespace UnityEngine
             s_builders[name] = build;
         }
 
-        /// <summary>Destroys every object (kept ones too), clears pending work, time and the
-        /// loaded scene; registered scenes stay. The data folder is read again when next needed.</summary>
+        /// <summary>Destroys every object (kept ones too), clears pending work, time, input and
+        /// the loaded scene; registered scenes stay. The data folder is read again when next needed.</summary>
         public static void Reset()
         {
             foreach (GameObject go in s_objects.ToArray())
@@ -97,6 +124,7 @@ namespace UnityEngine
             PlayerPrefs.Clear();
             Application.ClearData();
             SceneManager.ClearHandlers();
+            Input.Clear();
         }
 
         /// <summary>Runs one frame: Start, Update, Invokes, coroutines, LateUpdate, end-of-frame
@@ -137,6 +165,7 @@ namespace UnityEngine
                 s_pendingLoad = null;
                 Load(load);
             }
+            Input.EndFrame();
         }
 
         private static void RunStarts()

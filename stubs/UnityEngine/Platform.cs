@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine), written for this project: not Unity's code.
-// The platform: Application, Time, Input (no input), Screen, SystemInfo, Debug, PlayerPrefs,
+// The platform: Application, Time, Input (what the host holds), Screen, SystemInfo, Debug, PlayerPrefs,
 // Resources, TextAsset, AssetBundle, and the Android, social and web types the code names.
 using System;
 using System.Collections.Generic;
@@ -169,10 +169,19 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// No input device: no touches, keys or buttons.
+    /// The input the host holds through EngineLoop: keys (a pad's buttons are keys from
+    /// JoystickButton0 on), mouse buttons and axes for a frame, and the connected joysticks'
+    /// names. No touches.
     /// </summary>
     public static class Input
     {
+        internal static HashSet<KeyCode> s_keys = new HashSet<KeyCode>();
+        internal static HashSet<KeyCode> s_keysBefore = new HashSet<KeyCode>();
+        internal static HashSet<int> s_buttons = new HashSet<int>();
+        internal static HashSet<int> s_buttonsBefore = new HashSet<int>();
+        internal static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
+        internal static string[] s_joystickNames = new string[0];
+
         public static int touchCount
         {
             get { return 0; }
@@ -195,32 +204,71 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key)
         {
-            return false;
+            return s_keys.Contains(key);
         }
 
+        /// <summary>True in the first frame the key is held.</summary>
         public static bool GetKeyDown(KeyCode key)
         {
-            return false;
+            return s_keys.Contains(key) && !s_keysBefore.Contains(key);
+        }
+
+        /// <summary>True in the first frame after the key was let go.</summary>
+        public static bool GetKeyUp(KeyCode key)
+        {
+            return !s_keys.Contains(key) && s_keysBefore.Contains(key);
         }
 
         public static bool GetMouseButton(int button)
         {
-            return false;
+            return s_buttons.Contains(button);
         }
 
         public static bool GetMouseButtonDown(int button)
         {
-            return false;
+            return s_buttons.Contains(button) && !s_buttonsBefore.Contains(button);
         }
 
         public static bool GetMouseButtonUp(int button)
         {
-            return false;
+            return !s_buttons.Contains(button) && s_buttonsBefore.Contains(button);
+        }
+
+        /// <summary>The named axis (-1 to 1); 0 when the host holds it nowhere.</summary>
+        public static float GetAxis(string axisName)
+        {
+            float value;
+            return s_axes.TryGetValue(axisName, out value) ? value : 0f;
         }
 
         public static string[] GetJoystickNames()
         {
-            return new string[0];
+            return (string[])s_joystickNames.Clone();
+        }
+
+        /// <summary>At the end of a frame: what was held becomes what was held before, and the
+        /// host holds nothing until it says so again.</summary>
+        internal static void EndFrame()
+        {
+            HashSet<KeyCode> keys = s_keysBefore;
+            s_keysBefore = s_keys;
+            s_keys = keys;
+            s_keys.Clear();
+            HashSet<int> buttons = s_buttonsBefore;
+            s_buttonsBefore = s_buttons;
+            s_buttons = buttons;
+            s_buttons.Clear();
+            s_axes.Clear();
+        }
+
+        internal static void Clear()
+        {
+            s_keys.Clear();
+            s_keysBefore.Clear();
+            s_buttons.Clear();
+            s_buttonsBefore.Clear();
+            s_axes.Clear();
+            s_joystickNames = new string[0];
         }
     }
 
@@ -254,7 +302,8 @@ namespace UnityEngine
         UpArrow = 273,
         DownArrow = 274,
         RightArrow = 275,
-        LeftArrow = 276
+        LeftArrow = 276,
+        JoystickButton0 = 330
     }
 
     /// <summary>

@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// NGUI's event camera. It reads no device input: events reach objects through Notify and
-/// ProcessTouch, which the game's gamepad scripts (and a host or a test) call, and are sent to
-/// the object's components as messages (OnPress, OnClick, OnKey, OnSelect, OnHover).
+/// NGUI's event camera. Of the devices it reads the keyboard: an arrow key pressed goes to the
+/// selected object as OnKey, and Return presses the selected object and releases it when let go.
+/// Other events reach objects through Notify and ProcessTouch, which the game's gamepad scripts
+/// (and a host or a test) call, and are sent to the object's components as messages (OnPress,
+/// OnClick, OnKey, OnSelect, OnHover).
 /// </summary>
 public class UICamera : MonoBehaviour
 {
@@ -50,6 +52,8 @@ public class UICamera : MonoBehaviour
     public static bool inputHasFocus;
 
     private static GameObject mSelected;
+    private static readonly KeyCode[] mArrowKeys = { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.RightArrow };
+    private static int mKeysReadInFrame = -1;
 
     public EventType eventType = EventType.UI_3D;
     public LayerMask eventReceiverMask = -1;
@@ -103,6 +107,36 @@ public class UICamera : MonoBehaviour
         if (go != null && go.activeInHierarchy)
         {
             go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
+        }
+    }
+
+    /// <summary>
+    /// Reads the keyboard once a frame, whichever camera comes first.
+    /// </summary>
+    private void Update()
+    {
+        if (mKeysReadInFrame == Time.frameCount)
+        {
+            return;
+        }
+        mKeysReadInFrame = Time.frameCount;
+        foreach (KeyCode key in mArrowKeys)
+        {
+            if (Input.GetKeyDown(key))
+            {
+                Notify(selectedObject, "OnKey", key);
+            }
+        }
+        bool pressed = Input.GetKeyDown(KeyCode.Return);
+        bool released = Input.GetKeyUp(KeyCode.Return);
+        if (pressed || released)
+        {
+            currentKey = KeyCode.Return;
+            currentTouch = controller;
+            controller.current = selectedObject;
+            ProcessTouch(pressed, released);
+            currentTouch = null;
+            currentKey = KeyCode.None;
         }
     }
 
