@@ -10,7 +10,8 @@ using UnityEngine;
 /// screen class of that name, or a plain UIScreen). The screens the scene is built with, the
 /// active direct children of this object that carry a UIScreen (overlays shown before then
 /// aside), are pushed at Start in sibling order. A popped screen is destroyed once its transition has played. Overlays are screens shown
-/// above the stack without entering it.
+/// above the stack without entering it. When the manager goes with its scene, its screens are
+/// popped.
 /// </summary>
 public class ScreenManager : MonoBehaviour
 {
@@ -82,8 +83,23 @@ public class ScreenManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The scene's screens go with it: they leave the stack and the overlays, then each runs
+    /// OnPop, the top one first, so what their push set up (their listeners) goes too.
+    /// </summary>
     void OnDestroy()
     {
+        List<UIScreen> screens = new List<UIScreen>(m_screenStack);
+        screens.AddRange(m_overlays);
+        m_screenStack.Clear();
+        m_overlays.Clear();
+        foreach (UIScreen screen in screens)
+        {
+            if (screen != null)
+            {
+                screen.OnPop();
+            }
+        }
         if (instance == this)
         {
             instance = null;

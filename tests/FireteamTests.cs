@@ -18,7 +18,7 @@ using Xunit;
 public class FireteamTests
 {
     [Fact]
-    public void TheFireteamScreenShowsTheSlotsAndThePlayersNewMissionWhichPlayingStarts()
+    public void TheFireteamScreenShowsTheSlotsAndThePlayersNewMissionWhichPlayingStartsAndOpensAgainAfterIt()
     {
         using (GameServer server = new GameServer(0).Start())
         {
@@ -42,7 +42,16 @@ public class FireteamTests
             FireteamMissionDTO started = ServerTests.Answer(client.FireteamClient.GetFireteamMissions(new long[0])).activeFireteams.Single();
             Assert.Equal(FireteamManager.Instance.CurrentMission.fireteamId, started.fireteamId);
             Assert.True(started.startDate.HasValue);
-            Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
+
+            // Escape pauses the mission, and the pause menu quits it: back at the hub, the
+            // fireteam screen opens again with its missions.
+            MissionTests.InLevel();
+            StartupScenes.Press(KeyCode.Escape);
+            Assert.IsType<PauseMenuPopup>(ScreenManager.Instance.GetTopScreen()).QuitButtonClicked();
+            Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
+            screen = OpenFireteams();
+            Assert.NotNull(screen.GetComponentInChildren<FireteamDescription>());
+            Assert.True(MissionTests.Errors() == string.Empty, MissionTests.Errors());
         }
     }
 
