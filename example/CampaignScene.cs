@@ -66,6 +66,33 @@ static class CampaignScene
         DressPlayerBar(playerBar);
         StaminaBarModule stamina = playerBar.transform.Find("staminaBar").GetComponent<StaminaBarModule>();
         UIEventListener.Get(stamina.gameObject).onClick = stamina.StaminaButtonClickedCallback;
+        AddKeyNavigation(campaign);
+    }
+
+    /// <summary>
+    /// The campaign screen's key navigation, which a pad's selection on the screen falls back on:
+    /// the feature buttons side by side, the fireteam button selected when the screen is pushed.
+    /// </summary>
+    private static void AddKeyNavigation(CampaignScreenContext campaign)
+    {
+        UIKeyNavigation fireteam = KeyNavigation(campaign.transform.Find("FireteamButton").gameObject);
+        UIKeyNavigation quests = KeyNavigation(campaign.transform.Find("TimedQuestButton").gameObject);
+        fireteam.onRight = quests.gameObject;
+        quests.onLeft = fireteam.gameObject;
+        SetField(campaign.gameObject.AddComponent<UIScreenKeyNavigation>(), "selectOnPush", fireteam);
+    }
+
+    /// <summary>
+    /// A button's key navigation with no neighbour set, which NGUI leaves empty.
+    /// </summary>
+    private static UIKeyNavigation KeyNavigation(GameObject button)
+    {
+        UIKeyNavigation navigation = button.AddComponent<UIKeyNavigation>();
+        foreach (string neighbour in new[] { "onUp", "onDown", "onLeft", "onRight" })
+        {
+            SetField(navigation, neighbour, null);
+        }
+        return navigation;
     }
 
     /// <summary>
@@ -380,7 +407,7 @@ static class CampaignScene
 
     /// <summary>
     /// A UI root with its screen manager; the manager's camera is the object the engine gave
-    /// that field.
+    /// that field, and a pad drives it.
     /// </summary>
     internal static ScreenManager UIRoot()
     {
@@ -388,6 +415,7 @@ static class CampaignScene
         root.AddComponent<UIRoot>();
         ScreenManager screenManager = root.AddComponent<ScreenManager>();
         screenManager.MainUICamera.gameObject.AddComponent<Camera>();
+        screenManager.MainUICamera.gameObject.AddComponent<UIGamepadNavigation>();
         return screenManager;
     }
 

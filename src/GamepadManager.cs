@@ -4,9 +4,10 @@ using UnityEngine;
 /// <summary>
 /// The gamepads, as the engine reports them: how many are connected (GamepadCountChanged is
 /// raised when that changes) and the buttons of the pads, read once a frame, so isPressed and
-/// isReleased report the frame a button went down or up. The engine gives no axis readings, so
-/// the sticks, triggers and D-pad read as centred and up. While disabled no button reads as
-/// down. Made on first use and kept across scenes.
+/// isReleased report the frame a button went down or up. The sticks and triggers are the engine's
+/// axes named after their ControllerAnalogs value (-1 to 1); the D-pad, which no named axis
+/// gives, reads as up. While disabled, or with no pad, no button reads as down and the sticks
+/// read as centred. Made on first use and kept across scenes.
 /// </summary>
 public class GamepadManager : MonoBehaviour
 {
@@ -14,7 +15,6 @@ public class GamepadManager : MonoBehaviour
     /// The engine's joystick button number of each ControllerButtons value (-1: an axis).
     /// </summary>
     private static readonly int[] s_buttonNumbers = { 8, 9, 2, 3, 0, 1, -1, -1, -1, -1, 4, 5, 6, 7, -1 };
-    private const int JOYSTICK_BUTTON_0 = 330;
 
     public static event Action GamepadCountChanged;
 
@@ -66,7 +66,7 @@ public class GamepadManager : MonoBehaviour
         m_down = previous;
         for (int i = 0; i < s_buttonNumbers.Length; i++)
         {
-            m_down[i] = m_padCount > 0 && s_buttonNumbers[i] >= 0 && Input.GetKey((KeyCode)(JOYSTICK_BUTTON_0 + s_buttonNumbers[i]));
+            m_down[i] = m_padCount > 0 && s_buttonNumbers[i] >= 0 && Input.GetKey(KeyCode.JoystickButton0 + s_buttonNumbers[i]);
         }
     }
 
@@ -105,8 +105,8 @@ public class GamepadManager : MonoBehaviour
         return m_enabled && !m_down[(int)button] && m_wasDown[(int)button];
     }
 
-    public short getAnalog(ControllerAnalogs analog)
+    public float getAnalog(ControllerAnalogs analog)
     {
-        return 0;
+        return m_enabled && m_padCount > 0 ? Input.GetAxis(analog.ToString()) : 0f;
     }
 }

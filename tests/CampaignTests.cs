@@ -172,14 +172,22 @@ public class CampaignTests
     }
 
     [Fact]
-    public void TheUnlockedQuestButtonShowsTheTimedQuestWhichIsReRolledForSilver()
+    public void TheUnlockedQuestButtonPressedWithAPadShowsTheTimedQuestWhichIsReRolledForSilver()
     {
         using (GameServer server = new GameServer(0).Start())
         {
             InventoryTests.AtCampaign(server, 3, 0);
             CarnageClient client = CarnageOnlineManager.Instance.Client;
 
-            UICamera.Notify(GameObject.Find("TimedQuestButton"), "OnClick", null);
+            // With a pad connected, the hub selects its fireteam button; the left stick moves the
+            // selection to the quest button, and A (a quarter second after a move) presses it.
+            EngineLoop.ConnectJoysticks("Gamepad");
+            Assert.True(StartupScenes.RunUntil(() => UICamera.selectedObject == GameObject.Find("FireteamButton")));
+            EngineLoop.HoldAxis("LeftStickX", 1f);
+            EngineLoop.Frame();
+            Assert.Equal("TimedQuestButton", UICamera.selectedObject.name);
+            System.Threading.Thread.Sleep(250);
+            StartupScenes.Press(KeyCode.JoystickButton0);
             QuestScreen screen = Assert.IsType<QuestScreen>(ScreenManager.Instance.GetTopScreen());
             CarnTimedQuestDTO quest = client.QuestsClient.GetQuest(client.PlayerClient.activeCharacter.id);
             Assert.Equal(quest.quest.subQuests.Count, screen.m_QuestScrollViewModule.grid.transform.childCount);
