@@ -53,7 +53,7 @@ public class UICamera : MonoBehaviour
 
     private static GameObject mSelected;
     private static readonly KeyCode[] mArrowKeys = { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.RightArrow };
-    private static int mKeysReadInFrame = -1;
+    private static readonly List<UICamera> mList = new List<UICamera>();
 
     public EventType eventType = EventType.UI_3D;
     public LayerMask eventReceiverMask = -1;
@@ -110,16 +110,25 @@ public class UICamera : MonoBehaviour
         }
     }
 
+    private void OnEnable()
+    {
+        mList.Add(this);
+    }
+
+    private void OnDisable()
+    {
+        mList.Remove(this);
+    }
+
     /// <summary>
-    /// Reads the keyboard once a frame, whichever camera comes first.
+    /// The first camera enabled reads the keyboard.
     /// </summary>
     private void Update()
     {
-        if (mKeysReadInFrame == Time.frameCount)
+        if (mList[0] != this)
         {
             return;
         }
-        mKeysReadInFrame = Time.frameCount;
         foreach (KeyCode key in mArrowKeys)
         {
             if (Input.GetKeyDown(key))
