@@ -165,6 +165,8 @@ static class CampaignScene
         PvPOpponentSelectionItem row = Resources.Load<PvPOpponentSelectionItem>("Prefabs/PvPOpponentSelectionItem");
         EventDelegate.Set(AddPart<UIButton>(row.transform, "FightButton").onClick, row.FightOpponentClicked);
         opponents.pvpOpponentSelectionItemPrefab = row.gameObject;
+        // A friend's row shows their portrait.
+        AddPart<UITexture>(row.avatar.transform, "AVATAR");
     }
 
     /// <summary>

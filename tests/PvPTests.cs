@@ -1,6 +1,5 @@
 using System.Linq;
 using carnage.client;
-using online.client.bootstrap;
 using Server;
 using UnityEngine;
 using Xunit;
@@ -21,12 +20,8 @@ public class PvPTests
         using (GameServer server = new GameServer(0).Start())
         {
             string opponent = null;
-            CampaignTests.ReturningPlayerAtCampaign(server, 0, () =>
-            {
-                RequestFactory factory;
-                CarnageClient other = StoreTests.OtherPlayer(out factory);
-                opponent = ServerTests.Answer(other.PlayerClient.Start(null)).player.PlayerName;
-            });
+            // The opponent is a friend, whose row shows their portrait.
+            CampaignTests.ReturningPlayerAtCampaign(server, 0, () => opponent = SocialTests.Friend().PlayerClient.player.PlayerName);
             CarnageClient client = CarnageOnlineManager.Instance.Client;
             int silver = client.GetCurrencyCount(GameConst.Currency.Soft);
 
@@ -39,6 +34,7 @@ public class PvPTests
             Assert.True(StartupScenes.RunUntil(() => opponents.GetComponentsInChildren<PvPOpponentSelectionItem>().Length == 1));
             PvPOpponentSelectionItem row = opponents.GetComponentInChildren<PvPOpponentSelectionItem>();
             Assert.Equal(opponent, row.playerName.text);
+            Assert.NotNull(row.avatar.GetElement<UITexture>("AVATAR").mainTexture);
             Assert.Equal(silver - 20, client.GetCurrencyCount(GameConst.Currency.Soft));
 
             UICamera.Notify(row.transform.Find("FightButton").gameObject, "OnClick", null);
