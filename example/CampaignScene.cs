@@ -140,6 +140,13 @@ static class CampaignScene
         friends.Find("m_friendsGrid").GetComponent<FriendListGrid>().m_DisplayedEntryPrefab = friendEntry.gameObject;
         friends.Find("m_finderTable").GetComponent<FriendSearchTable>().m_DisplayedEntryPrefab = friendEntry.gameObject;
         friends.Find("m_invitesGrid").GetComponent<InviteListGrid>().m_DisplayedEntryPrefab = inviteEntry.gameObject;
+        // The finder's search box submits its text; the finder shows the search's progress (or its
+        // lack of results) and a spacer after the rows, prefabs of their own.
+        SearchInput search = AddPart<SearchInput>(friends, "SearchInput");
+        EventDelegate.Set(search.m_InputTextField.onSubmit, search.OnSubmit);
+        FriendSearchTable finder = friends.Find("m_finderTable").GetComponent<FriendSearchTable>();
+        SetField(finder, "m_SearchProgressPrefab", Asset<SearchProgressEntry>("Prefabs/SearchProgressEntry").gameObject);
+        SetField(finder, "m_InertEntryPrefab", Resources.Load("Prefabs/FriendSearchSpacer"));
 
         Transform login = Asset<SocialWrapperLoginScreen>("Prefabs/Screens/SocialWrapperLoginScreen").transform;
         AddPart<ButtonFacebookLogin>(AddPart<Transform>(login, "LoginWindow"), "FacebookButton").OnLoginFailedWindow = "LoginFailedWindow";

@@ -19,7 +19,7 @@ using Xunit;
 public class SocialTests
 {
     [Fact]
-    public void TheFriendsScreenListsTheFriendsAndANewInvitationWhoseAcceptanceMakesAFriend()
+    public void TheFriendsScreenListsTheFriendsAndANewInvitationWhoseAcceptanceMakesAFriendAndASearchFindingNoneSaysSo()
     {
         using (GameServer server = new GameServer(0).Start())
         {
@@ -41,6 +41,13 @@ public class SocialTests
 
             Assert.True(StartupScenes.RunUntil(() => screen.GetComponentsInChildren<InviteListEntry>().Length == 0));
             Assert.Contains(ServerTests.Answer(stranger.RelationClient.GetAllType((long)RelationBuiltinTypes.Friend)).relations, x => x.dest_user.id == client.UserId);
+
+            // A guest knows no players from the social platforms: a search finds none, and says so.
+            UIInput search = screen.GetComponentInChildren<SearchInput>().m_InputTextField;
+            search.value = "nobody";
+            UICamera.Notify(search.gameObject, "OnKey", KeyCode.Return);
+            Assert.True(StartupScenes.RunUntil(() => screen.GetComponentInChildren<SearchProgressEntry>() != null));
+            Assert.True(screen.GetComponentInChildren<SearchProgressEntry>().m_SearchNoResults.activeSelf);
             Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
         }
     }
