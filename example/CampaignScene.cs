@@ -89,6 +89,7 @@ static class CampaignScene
         tier.transform.Find("m_challengeRewards/m_rewardPrefab").gameObject.AddComponent<RewardInstanceGUI>();
         Transform stars = tier.transform.Find("m_starsContainer");
         SetField(stars.GetComponent<CampaignNodeStarsContainer>(), "m_starScores", AddParts<UILabel>(stars, "Score", 3));
+        DressCompanionPanel(details);
 
         DailyRewardContainer days = Asset<DailyRewards_DaysPopup>("Prefabs/Screens/DailyRewards_DaysPopup").dailyRewardContainer;
         Object.DestroyImmediate(days.campaignScreenContext.gameObject);
@@ -104,6 +105,19 @@ static class CampaignScene
         Object.DestroyImmediate(quests.m_RewardClaimExtraPrefab);
         quests.m_RewardClaimExtraPrefab = Resources.Load<RewardClaimExtra>("Prefabs/RewardClaimExtra").gameObject;
         AddPart<RewardInstanceGUI>(quests.m_RewardClaimExtraPrefab.transform, "Reward");
+    }
+
+    /// <summary>
+    /// The mission details popup's companion panel, which lists the friends who played the mission
+    /// and the companions to pick; its rows are a prefab of their own, selected by a click.
+    /// </summary>
+    private static void DressCompanionPanel(Transform details)
+    {
+        CompanionSelectionLeaderboard panel = AddPart<CompanionSelectionLeaderboard>(details, "m_companionPanel");
+        SetField(panel.m_CompanionLeaderboardGrid, "m_DisplayedEntryPrefab", null);
+        CompanionLeaderboardEntry row = Asset<CompanionLeaderboardEntry>("Prefabs/CompanionLeaderboardEntry");
+        EventDelegate.Set(row.gameObject.AddComponent<UIButton>().onClick, row.OnEntrySelected);
+        SetField(panel, "m_CompanionLeaderboardEntryPrefab", row.gameObject);
     }
 
     /// <summary>

@@ -20,7 +20,7 @@ public class CompanionSelectionLeaderboard : MonoBehaviour
     string m_CurrentFullMissionName = string.Empty;
     bool m_IsRefreshInProgress;
 
-    public OnPlayerDataReadyCallback OnPlayerDataReady;
+    public OnPlayerDataReadyCallback OnPlayerDataReady = delegate { };
 
     public void Awake()
     {
@@ -32,6 +32,7 @@ public class CompanionSelectionLeaderboard : MonoBehaviour
 
     public void Start()
     {
+        Refresh();
     }
 
     public void Update()

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using carnage.client;
 using carnage.common.services.carnmatch;
 using carnage.common.services.players;
-using online.common.services;
 using online.common.services.matches;
 using Rules;
 using Server;
@@ -11,11 +10,9 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Choosing a companion for a mission, as far as this tree wires it: the companion panel
-/// (CompanionSelectionLeaderboard) refreshed for the mission picked lists its friends' best and
-/// the friends to pick from, and a choice is kept for that mission. Nothing in the tree refreshes
-/// the panel, takes the player's own entry (OnPlayerDataReady), draws its rows or spawns the
-/// companion chosen: the test does the first two as the panel's owner would.
+/// Choosing a companion for a mission: the mission details popup's companion panel lists its
+/// friends' best and the friends to pick, and a friend picked is kept for that mission. Nothing in
+/// the tree spawns the companion chosen.
 /// </summary>
 public class CompanionTests
 {
@@ -36,24 +33,17 @@ public class CompanionTests
                 ServerTests.Answer(friend.MatchesClient.ReportMatchOutcome(friend.UserId, new LevelProgress { levelID = node.id }, MatchOutcome.Win, 300, new CarnEndOfMatchReport(), null, null, false, null));
             });
             UICamera.Notify(Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);
-
-            // The panel, its rows (of a class not in the tree) not drawn.
-            CompanionSelectionLeaderboard panel = new GameObject("CompanionPanel").AddComponent<CompanionSelectionLeaderboard>();
-            panel.m_CompanionLeaderboardGrid.gameObject.SetActive(false);
-            LeaderboardEntry mine = null;
-            bool ready = false;
-            panel.OnPlayerDataReady = entry => { mine = entry; ready = true; };
-            panel.Refresh();
-            Assert.True(StartupScenes.RunUntil(() => panel.m_CompanionLeaderboardGrid.ItemsCount() == 4));
+            MissionDetailsPopup details = Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen());
 
             // The friend's score tops the three rows (the player has none on this board: two empty
             // rows fill it), and the other friend is the one to pick.
-            Assert.True(ready);
-            Assert.Null(mine);
-            Assert.True(panel.m_CompanionLeaderboardGrid.ContainsDataEntry(new LeaderboardEntry { userInfo = new UserInfo { id = friend.UserId } }));
-            Assert.True(panel.m_CompanionLeaderboardGrid.ContainsDataEntry(new LeaderboardEntry { userInfo = new UserInfo { id = other.UserId } }));
+            CompanionLeaderboardEntry[] rows = null;
+            Assert.True(StartupScenes.RunUntil(() => (rows = details.GetComponentsInChildren<CompanionLeaderboardEntry>()).Length == 4));
+            Assert.Equal(friend.UserId, rows[0].GetData().userInfo.id);
+            Assert.Equal(other.UserId, rows[3].GetData().userInfo.id);
 
-            Singleton<EventBus>.Instance.Send(new OnCompanionWargearChoice { CustomCompanionInfo = new CompanionChoiceInfo() });
+            UICamera.Notify(rows[3].gameObject, "OnClick", null);
+            Assert.True(rows[3].IsSelected());
             Assert.Equal("Node_Ruins_1__1", GameManager.Instance.SessionData.CustomCompanionChoice.FullMissionName);
             Assert.True(MissionTests.Errors() == string.Empty, MissionTests.Errors());
         }
