@@ -51,6 +51,8 @@ static class CampaignScene
         AvatarModule avatar = campaign.m_avatarClusterPrefab.AddComponent<AvatarClusterModule>().m_avatarPrefab.AddComponent<AvatarModule>();
         AddChild<UITexture>(avatar.gameObject).name = "AVATAR";
         AddChild<MapMarkerContent>(campaign.gameObject);
+        // A lore entry's node, which opens the codex at its entry.
+        AddChild<CodexNode>(campaign.gameObject).CodexName = "codex_ruins";
         foreach (FeatureButton.FeatureType type in new[] { FeatureButton.FeatureType.Fireteam, FeatureButton.FeatureType.TimedQuest })
         {
             GameObject button = AddChild<UIButton>(campaign.gameObject).gameObject;
@@ -90,6 +92,8 @@ static class CampaignScene
         Transform stars = tier.transform.Find("m_starsContainer");
         SetField(stars.GetComponent<CampaignNodeStarsContainer>(), "m_starScores", AddParts<UILabel>(stars, "Score", 3));
         DressCompanionPanel(details);
+        // The codex lists its entries in rows of their own.
+        SetField(Asset<CodexPopup>("Prefabs/Screens/CodexPopup"), "m_EntryPrefab", Resources.Load<UILabel>("Prefabs/CodexEntry").gameObject);
 
         DailyRewardContainer days = Asset<DailyRewards_DaysPopup>("Prefabs/Screens/DailyRewards_DaysPopup").dailyRewardContainer;
         Object.DestroyImmediate(days.campaignScreenContext.gameObject);

@@ -33,6 +33,11 @@ static class LevelScene
         trigger.m_triggerMode = CameraTrigger.TriggerMode.StartPolicy;
         trigger.m_cameraPolicyName = "levelFollow";
         trigger.m_cubeSize = new Vector3(20, 20, 20);
+        // A lore pickup along the first gameplay stretch unlocks its codex entry.
+        CodexMarker marker = CampaignScene.AddPart<CodexMarker>(((GameObject)Resources.Load("Level/stretch_a")).transform, "CodexMarker");
+        marker.CodexName = "codex_shrine";
+        marker.transform.localPosition = new Vector3(10, 0, 0);
+        marker.gameObject.AddComponent<UnityEngine.BoxCollider>().isTrigger = true;
 
         CampaignScene.Asset<Skybox>("SkyBox").material = new Material("skybox");
         CampaignScene.Asset<ShaderManager>("LightingRigs/rig_ruins");

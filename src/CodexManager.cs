@@ -6,15 +6,17 @@ using UnityEngine;
 /// <summary>
 /// The codex of lore entries. Unlocking an entry queues its name in PlayerPrefs (Carnage_Codex,
 /// comma-separated), which the campaign screen sends to the server on entering; the server then
-/// marks the player's entry unlocked. Viewing an entry tells the server it has been read; an entry
-/// a rule displays is unlocked. The codex screen holds no list of its own to refresh. Made on
-/// first use and kept across scenes.
+/// marks the player's entry unlocked. The codex lists the player's unlocked entries and those
+/// unlocked since, each with its text (the loc text of its name); viewing one tells the server it
+/// has been read; an entry a rule displays is unlocked. Made on first use and kept across scenes.
 /// </summary>
 public class CodexManager : MonoBehaviour
 {
     private const string PENDING_UNLOCKS_KEY = "Carnage_Codex";
 
     private static CodexManager s_instance;
+
+    private List<string> m_entries = new List<string>();
 
     public static CodexManager Instance
     {
@@ -51,6 +53,10 @@ public class CodexManager : MonoBehaviour
             PlayerPrefs.SetString(PENDING_UNLOCKS_KEY, string.Join(",", pending.ToArray()));
             PlayerPrefs.Save();
         }
+        if (!Instance.m_entries.Contains(codexName))
+        {
+            Instance.m_entries.Add(codexName);
+        }
     }
 
     public void UnlockCodex(string codexName)
@@ -71,18 +77,42 @@ public class CodexManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The player's data is in. Nothing is gathered here: what the codex shows is read from the
-    /// player's entries as it is shown.
+    /// Lists the entries the player has unlocked, in the server's order, after those listed
+    /// already: an entry unlocked since start-up stays, as the player's codex gains it only at the
+    /// next start.
     /// </summary>
     public void InitCodex()
     {
+        foreach (CodexEntry entry in CarnageOnlineManager.Instance.Client.PlayerClient.player.Codex)
+        {
+            if (entry.state != CodexEntry.State.Locked && !m_entries.Contains(entry.name))
+            {
+                m_entries.Add(entry.name);
+            }
+        }
     }
 
     /// <summary>
-    /// Shows an entry; one not read before is reported read.
+    /// Fills the codex popup's table with a row for each entry listed, showing its text.
+    /// </summary>
+    public void FillCodex(CodexPopup popup)
+    {
+        foreach (string codexName in m_entries)
+        {
+            GameObject row = NGUITools.AddChild(popup.m_EntryTable.gameObject, popup.m_EntryPrefab);
+            row.name = codexName;
+            row.GetComponent<UILabel>().text = TalviNia.LocManager.Instance.GetLocString(codexName);
+        }
+        popup.m_EntryTable.Reposition();
+    }
+
+    /// <summary>
+    /// Shows an entry: its row in the codex popup is selected. One not read before is reported
+    /// read.
     /// </summary>
     public void JumpToCodexEntry(string codexName)
     {
+        UICamera.selectedObject = FindObjectOfType<CodexPopup>().m_EntryTable.transform.Find(codexName).gameObject;
         Player player = CarnageOnlineManager.Instance.Client.PlayerClient.player;
         if (player.IsCodexUnlocked(codexName) && !player.IsCodexViewed(codexName))
         {

@@ -32,6 +32,14 @@ public class CampaignTests
             meanwhile();
         }
         Assert.True(StartupScenes.StartToLanding(server, Environment.GetEnvironmentVariable("GAME_DATA_DIR")));
+        return LandingToCampaign();
+    }
+
+    /// <summary>
+    /// The landing screen's Play button, and the hub once it has been entered.
+    /// </summary>
+    static CampaignScreenContext LandingToCampaign()
+    {
         Object.FindObjectOfType<LandingScreenContext>().LocalLoginCallback();
         Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning
             && LucyRequestDispatcher.Instance.ClearOfAllRequests));
@@ -193,28 +201,21 @@ public class CampaignTests
         }
     }
 
-    /// <summary>
-    /// A codex node of the character's lore entry, as a screen holds one, after its first frame.
-    /// </summary>
-    static CodexNode LoreNode()
-    {
-        CodexNode node = new GameObject("CodexNode").AddComponent<CodexNode>();
-        node.CodexName = CarnageOnlineManager.Instance.Client.ActiveCharacterName;
-        EngineLoop.Frame();
-        return node;
-    }
-
     [Fact]
     public void ACodexEntryOpenedIsUnlockedOnTheServerAtTheNextVisitToTheHubThenReportedRead()
     {
         using (GameServer server = new GameServer(0).Start())
         {
             CampaignScreenContext campaign = ReturningPlayerAtCampaign(server, 0);
-            CodexNode node = LoreNode();
+            CodexNode node = Object.FindObjectOfType<CodexNode>();
             Assert.False(node.IsNewArtParent.activeSelf);
 
+            // The codex opens on the entry, listed with its text.
             UICamera.Notify(node.CodexNodeButton.gameObject, "OnClick", null);
-            Assert.IsType<CodexPopup>(ScreenManager.Instance.GetTopScreen());
+            CodexPopup codex = Assert.IsType<CodexPopup>(ScreenManager.Instance.GetTopScreen());
+            UILabel entry = codex.GetComponentInChildren<UITable>().GetComponentInChildren<UILabel>();
+            Assert.Equal("The ruins were a city of the Imperium before the war reached it.", entry.text);
+            Assert.Same(entry.gameObject, UICamera.selectedObject);
             Assert.Equal(node.CodexName, PlayerPrefs.GetString("Carnage_Codex"));
 
             GameManager.Instance.TransitionScene("campaign_screen", false);
@@ -223,8 +224,8 @@ public class CampaignTests
 
             // The next time the game starts, the player's codex holds the entry, new until read.
             Assert.True(StartupScenes.StartToLanding(server, Environment.GetEnvironmentVariable("GAME_DATA_DIR")));
+            node = LandingToCampaign().GetComponentInChildren<CodexNode>();
             Player player = CarnageOnlineManager.Instance.Client.PlayerClient.player;
-            node = LoreNode();
             Assert.True(node.IsNewArtParent.activeSelf);
             UICamera.Notify(node.CodexNodeButton.gameObject, "OnClick", null);
             Assert.True(StartupScenes.RunUntil(() => player.IsCodexViewed(node.CodexName)));
