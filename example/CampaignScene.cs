@@ -51,6 +51,8 @@ static class CampaignScene
         AvatarModule avatar = campaign.m_avatarClusterPrefab.AddComponent<AvatarClusterModule>().m_avatarPrefab.AddComponent<AvatarModule>();
         AddChild<UITexture>(avatar.gameObject).name = "AVATAR";
         AddChild<MapMarkerContent>(campaign.gameObject);
+        // A lore entry's node, which opens the codex at its entry.
+        AddChild<CodexNode>(campaign.gameObject).CodexName = "codex_ruins";
         foreach (FeatureButton.FeatureType type in new[] { FeatureButton.FeatureType.Fireteam, FeatureButton.FeatureType.TimedQuest })
         {
             GameObject button = AddChild<UIButton>(campaign.gameObject).gameObject;
@@ -116,6 +118,9 @@ static class CampaignScene
         tier.transform.Find("m_challengeRewards/m_rewardPrefab").gameObject.AddComponent<RewardInstanceGUI>();
         Transform stars = tier.transform.Find("m_starsContainer");
         SetField(stars.GetComponent<CampaignNodeStarsContainer>(), "m_starScores", AddParts<UILabel>(stars, "Score", 3));
+        DressCompanionPanel(details);
+        // The codex lists its entries in rows of their own.
+        SetField(Asset<CodexPopup>("Prefabs/Screens/CodexPopup"), "m_EntryPrefab", Resources.Load<UILabel>("Prefabs/CodexEntry").gameObject);
 
         DailyRewardContainer days = Asset<DailyRewards_DaysPopup>("Prefabs/Screens/DailyRewards_DaysPopup").dailyRewardContainer;
         Object.DestroyImmediate(days.campaignScreenContext.gameObject);
@@ -131,6 +136,19 @@ static class CampaignScene
         Object.DestroyImmediate(quests.m_RewardClaimExtraPrefab);
         quests.m_RewardClaimExtraPrefab = Resources.Load<RewardClaimExtra>("Prefabs/RewardClaimExtra").gameObject;
         AddPart<RewardInstanceGUI>(quests.m_RewardClaimExtraPrefab.transform, "Reward");
+    }
+
+    /// <summary>
+    /// The mission details popup's companion panel, which lists the friends who played the mission
+    /// and the companions to pick; its rows are a prefab of their own, selected by a click.
+    /// </summary>
+    private static void DressCompanionPanel(Transform details)
+    {
+        CompanionSelectionLeaderboard panel = AddPart<CompanionSelectionLeaderboard>(details, "m_companionPanel");
+        SetField(panel.m_CompanionLeaderboardGrid, "m_DisplayedEntryPrefab", null);
+        CompanionLeaderboardEntry row = Asset<CompanionLeaderboardEntry>("Prefabs/CompanionLeaderboardEntry");
+        EventDelegate.Set(row.gameObject.AddComponent<UIButton>().onClick, row.OnEntrySelected);
+        SetField(panel, "m_CompanionLeaderboardEntryPrefab", row.gameObject);
     }
 
     /// <summary>
@@ -168,6 +186,13 @@ static class CampaignScene
         friends.Find("m_friendsGrid").GetComponent<FriendListGrid>().m_DisplayedEntryPrefab = friendEntry.gameObject;
         friends.Find("m_finderTable").GetComponent<FriendSearchTable>().m_DisplayedEntryPrefab = friendEntry.gameObject;
         friends.Find("m_invitesGrid").GetComponent<InviteListGrid>().m_DisplayedEntryPrefab = inviteEntry.gameObject;
+        // The finder's search box submits its text; the finder shows the search's progress (or its
+        // lack of results) and a spacer after the rows, prefabs of their own.
+        SearchInput search = AddPart<SearchInput>(friends, "SearchInput");
+        EventDelegate.Set(search.m_InputTextField.onSubmit, search.OnSubmit);
+        FriendSearchTable finder = friends.Find("m_finderTable").GetComponent<FriendSearchTable>();
+        SetField(finder, "m_SearchProgressPrefab", Asset<SearchProgressEntry>("Prefabs/SearchProgressEntry").gameObject);
+        SetField(finder, "m_InertEntryPrefab", Resources.Load("Prefabs/FriendSearchSpacer"));
 
         Transform login = Asset<SocialWrapperLoginScreen>("Prefabs/Screens/SocialWrapperLoginScreen").transform;
         ButtonFacebookLogin facebook = AddPart<ButtonFacebookLogin>(AddPart<Transform>(login, "LoginWindow"), "FacebookButton");
@@ -196,6 +221,8 @@ static class CampaignScene
         PvPOpponentSelectionItem row = Resources.Load<PvPOpponentSelectionItem>("Prefabs/PvPOpponentSelectionItem");
         EventDelegate.Set(AddPart<UIButton>(row.transform, "FightButton").onClick, row.FightOpponentClicked);
         opponents.pvpOpponentSelectionItemPrefab = row.gameObject;
+        // A friend's row shows their portrait.
+        AddPart<UITexture>(row.avatar.transform, "AVATAR");
     }
 
     /// <summary>
