@@ -12,19 +12,22 @@ using Xunit;
 public class OptionsTests
 {
     [Fact]
-    public void TheMusicSliderSetsTheMusicVolumeAndTheBackButtonSavesIt()
+    public void TheSlidersSetTheMusicAndSoundEffectsVolumesAndTheBackButtonSavesThem()
     {
         using (GameServer server = new GameServer(0).Start())
         {
             OpenOptions(server);
-            OptionsScreens.Click("Buttons/AudioButton");
+            Click("Buttons/AudioButton");
             EngineLoop.Frame();
             ScreenManager.Instance.GetTopScreen().GetComponentInChildren<UISlider>().value = 0.25f;
+            ScreenManager.Instance.GetTopScreen().transform.Find("AudioPanel/SFXSlider").GetComponent<UISlider>().value = 0.5f;
 
             Assert.Equal(0.25f, AudioController.GetCategory("Music").Volume);
             Assert.Equal(0.25f, GameManager.Instance.SavedData.settingsData.GetAudioSetting("Music", 1f).volumePercent);
+            Assert.Equal(0.5f, AudioController.GetCategory("SFX").Volume);
+            Assert.Equal(0.5f, GameManager.Instance.SavedData.settingsData.GetAudioSetting("SFX", 1f).volumePercent);
             Assert.False(File.Exists(SavedFile("SettingsData.dat")));
-            OptionsScreens.Click("AudioPanel/BackButton");
+            Click("AudioPanel/BackButton");
             Assert.True(File.Exists(SavedFile("SettingsData.dat")));
             Assert.Empty(StartupScenes.Errors);
         }
@@ -37,17 +40,39 @@ public class OptionsTests
         {
             OpenSettings(server);
             int quality = QualitySettings.GetQualityLevel();
-            OptionsScreens.Click("Music/RightButtonToggle");
-            OptionsScreens.Click("Quality/RightButtonToggle");
+            Click("Music/RightButtonToggle");
+            Click("Quality/RightButtonToggle");
 
             Assert.Equal(1, PlayerPrefs.GetInt("Music"));
             Assert.Equal("Off", ScreenManager.Instance.GetTopScreen().transform.Find("Music").GetComponent<SettingsItemModule>().currentString.text);
+            Assert.Equal(QualitySettings.names[PlayerPrefs.GetInt("Quality")], ScreenManager.Instance.GetTopScreen().transform.Find("Quality").GetComponent<SettingsItemModule>().currentString.text);
             Assert.Null(AudioController.GetCurrentMusic());
             Assert.Equal(quality, QualitySettings.GetQualityLevel());
-            OptionsScreens.Click("Close");
+            Click("Close");
             Assert.NotEqual(quality, QualitySettings.GetQualityLevel());
             Assert.Equal(PlayerPrefs.GetInt("Quality"), QualitySettings.GetQualityLevel());
             Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen().GetComponent<SettingsController>() == null));
+            Assert.Empty(StartupScenes.Errors);
+        }
+    }
+
+    [Fact]
+    public void TheGraphicsEntriesSwitchTheCamerasBloomAndTheKeyLightsShadows()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            OpenOptions(server);
+            Click("Buttons/GraphicsButton");
+            EngineLoop.Frame();
+            Transform panel = ScreenManager.Instance.GetTopScreen().transform.Find("GraphicsPanel");
+            bool shadows = TalviNia.DeviceQualityManager.Instance.ShadowsEnabled();
+
+            Click("GraphicsPanel/PostProcessing");
+            Click("GraphicsPanel/Shadows");
+            Assert.False(Camera.main.GetComponent<GARLETORMobileBloom>().enabled);
+            Assert.Equal("Bloom: False", panel.Find("PostProcessing").GetComponent<GraphicsOptionsButton>().buttonLabel.text);
+            Assert.Equal(!shadows, TalviNia.DeviceQualityManager.Instance.ShadowsEnabled());
+            Assert.Equal(shadows ? LightShadows.None : LightShadows.Hard, GameObject.Find("Key").GetComponent<Light>().shadows);
             Assert.Empty(StartupScenes.Errors);
         }
     }
@@ -87,15 +112,15 @@ public class OptionsTests
             string opened = null;
             Application.logMessageReceived += (text, stack, type) => opened = text;
 
-            OptionsScreens.Click("Buttons/MoreGamesButtonClicked");
+            Click("Buttons/MoreGamesButtonClicked");
             Assert.Equal("OpenURL: http://licensing.publisher.example/video-games/", opened);
-            OptionsScreens.Click("Buttons/UserFeedbackButtonClicked");
+            Click("Buttons/UserFeedbackButtonClicked");
             Assert.IsType<UserFeedbackPopup>(ScreenManager.Instance.GetTopScreen());
             ScreenManager.Instance.PopScreen();
-            OptionsScreens.Click("Buttons/ControlsLayoutButtonClicked");
+            Click("Buttons/ControlsLayoutButtonClicked");
             Assert.IsType<ControlsPopup>(ScreenManager.Instance.GetTopScreen());
             ScreenManager.Instance.PopScreen();
-            OptionsScreens.Click("Buttons/ScreenSizeButtonClicked");
+            Click("Buttons/ScreenSizeButtonClicked");
             Assert.IsType<ScreenSizePopup>(ScreenManager.Instance.GetTopScreen());
             Assert.Empty(StartupScenes.Errors);
         }
@@ -111,10 +136,10 @@ public class OptionsTests
             GameManager.Instance.SavedData.settingsData.firstSocialPrompted = true;
             GameManager.Instance.SavedData.SaveSettingsData();
 
-            OptionsScreens.Click("ResetProgress");
+            Click("ResetProgress");
             EngineLoop.Frame();
             Assert.IsType<GenericPopup>(ScreenManager.Instance.GetTopScreen());
-            OptionsScreens.Click("Ok");
+            Click("Ok");
 
             Assert.Empty(Directory.GetFiles(PersistenceManager.Instance.GetPath(), "*.dat"));
             Assert.False(GameManager.Instance.SavedData.settingsData.firstSocialPrompted);
@@ -130,7 +155,7 @@ public class OptionsTests
         using (GameServer server = new GameServer(0).Start())
         {
             OpenOptions(server);
-            OptionsScreens.Click("Buttons/QuitGameButtonClicked");
+            Click("Buttons/QuitGameButtonClicked");
             QuitGameConfirmationPopup confirmation = Assert.IsType<QuitGameConfirmationPopup>(ScreenManager.Instance.GetTopScreen());
             Assert.False(EngineLoop.QuitRequested);
 
@@ -174,23 +199,33 @@ public class OptionsTests
     private static void OpenOptions(GameServer server)
     {
         Assert.True(StartupScenes.StartToLanding(server));
-        OptionsScreens.Register();
-        Object.FindObjectOfType<LandingScreenContext>().OptionsButtonClicked();
-        EngineLoop.Frame();
+        PressOnLanding("OptionsButton");
         Assert.IsType<OptionsPopup>(ScreenManager.Instance.GetTopScreen());
     }
 
     /// <summary>
-    /// Starts up to the landing screen and opens the in-game options there, as the level's scene
-    /// controller does.
+    /// Starts up to the landing screen and presses its settings button, which opens the front
+    /// end's settings popup.
     /// </summary>
     private static void OpenSettings(GameServer server)
     {
         Assert.True(StartupScenes.StartToLanding(server));
-        OptionsScreens.Register();
-        Singleton<SceneController>.Create().ShowIngameOptions();
-        EngineLoop.Frame();
+        PressOnLanding("SettingsButton");
         Assert.IsType<SettingsController>(ScreenManager.Instance.GetTopScreen().GetComponent<SettingsController>());
+    }
+
+    private static void PressOnLanding(string button)
+    {
+        UICamera.Notify(Object.FindObjectOfType<LandingScreenContext>().transform.Find(button).gameObject, "OnClick", null);
+        EngineLoop.Frame();
+    }
+
+    /// <summary>
+    /// Clicks the child at that path of the top screen.
+    /// </summary>
+    private static void Click(string path)
+    {
+        UICamera.Notify(ScreenManager.Instance.GetTopScreen().transform.Find(path).gameObject, "OnClick", null);
     }
 
     private static string SavedFile(string name)
