@@ -20,13 +20,14 @@ static class Scenes
         // The prefabs start-up instantiates, as their assets would carry them: the front end's
         // sounds (the landing screen's music, and the sound effects' category), and the entity
         // template, whose description adds the rest of an entity's components from its definition;
-        // and the prefabs of the front end's options.
+        // and the prefabs of the front end's options and marketing codes.
         AudioItem landingMusic = new AudioItem { Name = "music_landing" };
         ((GameObject)Resources.Load("Prefabs/AudioController_FE")).AddComponent<AudioController>().AudioCategories =
             new[] { new AudioCategory { Name = "Music", AudioItems = new[] { landingMusic } },
                 new AudioCategory { Name = "SFX", AudioItems = new AudioItem[0] } };
         ((GameObject)Resources.Load("ObjectTemplate")).AddComponent<ObjectDescription>();
         DressOptionsPrefabs();
+        DressMarketingPrefabs();
     }
 
     /// <summary>
@@ -181,6 +182,24 @@ static class Scenes
         UIButtonMessage message = button.AddComponent<UIButtonMessage>();
         CampaignScene.SetField(message, "target", target);
         message.functionName = functionName;
+    }
+
+    /// <summary>
+    /// The inventory screen's marketing rewards (its campaign screen field left empty there),
+    /// whose redeem button asks for a code, and the code inputs' submit buttons.
+    /// </summary>
+    private static void DressMarketingPrefabs()
+    {
+        Transform inventory = ((GameObject)Resources.Load("Prefabs/Screens/InventoryScreen")).transform;
+        MarketingRewards rewards = CampaignScene.AddPart<MarketingRewards>(inventory, "MarketingRewards");
+        CampaignScene.SetField(rewards, "campaignScreenContext", null);
+        CampaignScene.SetField(rewards, "rarityColors", ((GameObject)Resources.Load("Prefabs/RarityFrameColors")).GetComponent<RarityFrameColors>());
+        CampaignScene.AddPart<UIButton>(inventory, "RedeemButton").onClick.Add(new EventDelegate(rewards, "PopupInput"));
+        foreach (RedeemInputPopup input in new[] { CampaignScene.Asset<RedeemInputPopup>("Prefabs/Screens/RedeemInputPopup"),
+            CampaignScene.Asset<RedeemInputDropdownPopup>("Prefabs/Screens/RedeemInputDropdownPopup") })
+        {
+            EventDelegate.Set(CampaignScene.AddPart<UIButton>(input.transform, "SubmitButton").onClick, input.SubmitButtonClicked);
+        }
     }
 
     private static T AddScreen<T>(this ScreenManager screenManager, string name) where T : UIScreen

@@ -147,36 +147,45 @@ public class SocialTests
     }
 
     [Fact]
-    public void AMistypedMarketingCodeIsRefusedBeforeTheServerWithItsReason()
+    public void ACodeTypedInTheInventoryIsRefusedWithItsReasonAndGrantsNothing()
     {
-        using (StoreTests.StartUp())
+        using (GameServer server = new GameServer(0).Start())
         {
-            InventoryMarketingRewards().PopupInput(null, "abcde fghij klmno");
-            ((RedeemInputPopup)ScreenManager.Instance.GetTopScreen()).SubmitButtonClicked();
+            InventoryTests.AtCampaign(server, 1, 0).InventoryButtonClicked();
+            CarnageClient client = CarnageOnlineManager.Instance.Client;
+            int silver = client.GetCurrencyCount(GameConst.Currency.Soft);
+            Press(ScreenManager.Instance.GetTopScreen(), "RedeemButton");
+            RedeemInputPopup input = Assert.IsType<RedeemInputPopup>(ScreenManager.Instance.GetTopScreen());
+            input.GetComponentInChildren<UIInput>().value = "abcde fghij klmno";
+            Press(input, "SubmitButton");
 
-            MarketingProblemPopup problem = ScreenManager.Instance.GetTopScreen() as MarketingProblemPopup;
-            Assert.NotNull(problem);
+            MarketingProblemPopup problem = Assert.IsType<MarketingProblemPopup>(ScreenManager.Instance.GetTopScreen());
             Assert.Equal(LocManager.Instance.GetLocString("invalidCodeChecksum"), problem.m_errorDescription.text);
             Assert.DoesNotContain(ScreenManager.Instance.GetScreenStack(), x => x is RedeemInputPopup || x is WaitingScreen);
+            Assert.Equal(silver, client.GetCurrencyCount(GameConst.Currency.Soft));
+            Assert.Empty(StarRewards.rewardResults);
+            Assert.Empty(StartupScenes.Errors);
         }
     }
 
     [Fact]
-    public void ASavedCodeComesUpInTheDropDownAndACodeOfTheWrongFormatIsRefusedAsSuch()
+    public void ASavedCodeComesUpInTheDropDownAsTheInventoryOpensAndACodeOfTheWrongFormatIsRefusedAsSuch()
     {
-        using (StoreTests.StartUp())
+        using (GameServer server = new GameServer(0).Start())
         {
+            CampaignScreenContext campaign = InventoryTests.AtCampaign(server, 1, 0);
             GameManager.Instance.SavedData.PersistentPlayerData.marketingRedemptionCodes.Add("ABCDE-12345");
 
-            InventoryMarketingRewards();
+            campaign.InventoryButtonClicked();
             EngineLoop.Frame();
-            RedeemInputDropdownPopup input = (RedeemInputDropdownPopup)ScreenManager.Instance.GetTopScreen();
+            RedeemInputDropdownPopup input = Assert.IsType<RedeemInputDropdownPopup>(ScreenManager.Instance.GetTopScreen());
             Assert.Equal("ABCDE-12345", input.GetComponentInChildren<UIInput>().value);
-            input.SubmitButtonClicked();
+            Press(input, "SubmitButton");
 
-            MarketingProblemPopup problem = ScreenManager.Instance.GetTopScreen() as MarketingProblemPopup;
+            MarketingProblemPopup problem = Assert.IsType<MarketingProblemPopup>(ScreenManager.Instance.GetTopScreen());
             Assert.Equal(LocManager.Instance.GetLocString("invalidCodeFormat"), problem.m_errorDescription.text);
             Assert.DoesNotContain(ScreenManager.Instance.GetScreenStack(), x => x is RedeemInputPopup);
+            Assert.Empty(StartupScenes.Errors);
         }
     }
 
@@ -196,17 +205,8 @@ public class SocialTests
         return friend;
     }
 
-    /// <summary>
-    /// The marketing rewards presenter as the inventory screen holds it (its campaign screen field
-    /// left empty there).
-    /// </summary>
-    static MarketingRewards InventoryMarketingRewards()
+    static void Press(Component screen, string button)
     {
-        GameObject holder = new GameObject("MarketingRewards");
-        holder.SetActive(false);
-        MarketingRewards rewards = holder.AddComponent<MarketingRewards>();
-        UnityEngine.Object.DestroyImmediate(rewards.campaignScreenContext.gameObject);
-        holder.SetActive(true);
-        return rewards;
+        UICamera.Notify(screen.transform.Find(button).gameObject, "OnClick", null);
     }
 }

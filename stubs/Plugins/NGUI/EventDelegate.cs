@@ -6,8 +6,8 @@ using UnityEngine;
 
 /// <summary>
 /// A callback kept in NGUI's event lists (onClick, onChange, onFinished...): either a delegate or
-/// a target and the name of one of its parameterless methods. One-shot entries leave the list
-/// after they run. The target and method name are serialized, so a copied prefab's entry calls
+/// a target and the name of one of its methods. One-shot entries leave the list after they run.
+/// The target and method name are serialized, so a copied prefab's entry calls
 /// the copy's component.
 /// </summary>
 [Serializable]
@@ -39,16 +39,24 @@ public class EventDelegate
     }
 
     /// <summary>
-    /// Runs the callback; a named method is looked up on its target, public or not.
+    /// Runs the callback; a named method is looked up on its target, public or not. A method
+    /// that takes parameters gets each its empty value, as NGUI gives parameters left unbound.
     /// </summary>
     public bool Execute()
     {
         if (mCallback == null && mTarget != null && !string.IsNullOrEmpty(mMethodName))
         {
-            MethodInfo method = mTarget.GetType().GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            MethodInfo method = mTarget.GetType().GetMethod(mMethodName, flags, null, Type.EmptyTypes, null);
             if (method != null)
             {
                 mCallback = (Callback)Delegate.CreateDelegate(typeof(Callback), mTarget, method);
+            }
+            else if ((method = mTarget.GetType().GetMethod(mMethodName, flags)) != null)
+            {
+                MonoBehaviour target = mTarget;
+                object[] unbound = new object[method.GetParameters().Length];
+                mCallback = () => method.Invoke(target, unbound);
             }
         }
         if (mCallback == null)
