@@ -37,6 +37,7 @@ static class CampaignScene
     private static void BuildCampaignScreen()
     {
         CampaignScreenContext campaign = AddChild<CampaignScreenContext>(UIRoot().gameObject);
+        campaign.transform.parent.gameObject.AddComponent<CarnageLeanplum>();
         StarRewards starRewards = campaign.m_StarRewards;
         Object.DestroyImmediate(starRewards.campaignScreenContext.gameObject);
         starRewards.campaignScreenContext = campaign;

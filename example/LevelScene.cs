@@ -61,6 +61,7 @@ static class LevelScene
     private static void BuildLevelScene()
     {
         CampaignScene.AddChild<LevelLoader>(CampaignScene.UIRoot().gameObject);
+        GameObject.Find("UI Root").AddComponent<CarnageLeanplum>();
         new GameObject("Kickers").AddComponent<TextKickerGroup>();
 
         GameObject camera = new GameObject("Main Camera");

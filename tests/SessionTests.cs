@@ -6,8 +6,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// What outlives a screen: the analytics session, and the local progress saved on one run and
-/// loaded on the next.
+/// What outlives a screen: the analytics session through the front end and the level, and the
+/// local progress saved on one run and loaded on the next.
 /// </summary>
 public class SessionTests
 {
@@ -26,6 +26,26 @@ public class SessionTests
             Assert.Equal("OptionsPopup", sdk.state);
             ScreenManager.Instance.PopScreen();
             Assert.Equal(landingTop, sdk.state);
+            Assert.Empty(StartupScenes.Errors);
+        }
+    }
+
+    [Fact]
+    public void TheCampaignAndTheLevelReportTheirScreensAndQuittingThereEndsTheSession()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            CampaignTests.ReturningPlayerAtCampaign(server, 0);
+            Assert.Equal(ScreenManager.Instance.GetTopScreen().name, LeanplumSDK.LeanplumFactory.SDK.state);
+            UICamera.Notify(UnityEngine.Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);
+            Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen()).StartButtonClicked();
+            MissionTests.InLevel();
+            Assert.Equal(ScreenManager.Instance.GetTopScreen().name, LeanplumSDK.LeanplumFactory.SDK.state);
+
+            Application.Quit();
+            EngineLoop.Frame();
+            Assert.Equal("Session Stop", LeanplumSDK.LeanplumFactory.SDK.events[LeanplumSDK.LeanplumFactory.SDK.events.Count - 1].name);
+            Assert.True(File.Exists(Path.Combine(TalviNia.PersistenceManager.Instance.GetPath(), AnalyticsData.FILENAME)));
             Assert.Empty(StartupScenes.Errors);
         }
     }
