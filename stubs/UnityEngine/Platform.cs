@@ -751,7 +751,8 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A Java object on Android. There is no Java here: calls do nothing and return defaults.
+    /// A Java object on Android. There is no Java here: calls do nothing and return defaults, and
+    /// a Java object asked for is another such blank object.
     /// </summary>
     public class AndroidJavaObject : IDisposable
     {
@@ -761,7 +762,7 @@ namespace UnityEngine
 
         public T Call<T>(string methodName, params object[] args)
         {
-            return default(T);
+            return Blank<T>();
         }
 
         public void Call(string methodName, params object[] args)
@@ -770,12 +771,17 @@ namespace UnityEngine
 
         public T GetStatic<T>(string fieldName)
         {
-            return default(T);
+            return Blank<T>();
         }
 
         public T CallStatic<T>(string methodName, params object[] args)
         {
-            return default(T);
+            return Blank<T>();
+        }
+
+        private static T Blank<T>()
+        {
+            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(null) : default(T);
         }
 
         public void CallStatic(string methodName, params object[] args)
