@@ -77,6 +77,16 @@ public class InventoryTests
     }
 
     /// <summary>
+    /// Drags the item onto a cell of the slot of that name, as a finger does.
+    /// </summary>
+    static void Drag(InventoryItemModule item, string slotName, int cell)
+    {
+        UICamera.Notify(item.gameObject, "OnDragStart", null);
+        UICamera.hoveredObject = InventoryComponentHandler.GetHandle(slotName).transform.GetChild(cell).gameObject;
+        UICamera.Notify(item.gameObject, "OnDragEnd", null);
+    }
+
+    /// <summary>
     /// Closes the screen with its back button (the large one, which the store list shows) and waits for the server to take what it did.
     /// </summary>
     static void Close(InventoryScreen inventory)
@@ -94,9 +104,7 @@ public class InventoryTests
             Buy(inventory, "Service Rifle");
             InventoryItemModule rifle = Item(inventory, "rifle_basic");
 
-            UICamera.Notify(rifle.gameObject, "OnDragStart", null);
-            UICamera.hoveredObject = InventoryComponentHandler.GetHandle("weapon").GetComponentInChildren<UIDragDropContainer>().gameObject;
-            UICamera.Notify(rifle.gameObject, "OnDragEnd", null);
+            Drag(rifle, "weapon", 0);
 
             Assert.Equal("weapon", rifle.GetCurrentSlot().GetSlotName());
             WargearManager worn = GameManager.Instance.SessionData.InventoryPlayerObject.wargearManager;
@@ -119,6 +127,7 @@ public class InventoryTests
             int silver = Client.GetCurrencyCount(GameConst.Currency.Soft);
             InfoPanel info = inventory.GetComponentInChildren<InfoPanel>();
 
+            Drag(Item(inventory, "rifle_basic"), "weapon", 0);
             Click(Item(inventory, "rifle_basic").gameObject);
             Click(info.transform.Find("upgrade_item_button").gameObject);
             Click(Item(inventory, "blade_basic").gameObject);
@@ -126,6 +135,7 @@ public class InventoryTests
             Assert.IsType<SellConfirmationPopup>(ScreenManager.Instance.GetTopScreen()).SellButtonClicked();
             Assert.True(StartupScenes.RunUntil(() => Client.GetActiveCharacterOwnedItems().All(x => x.GetWargear().name == "rifle_basic")));
             Close(inventory);
+            ServerTests.Answer(Client.PlayerClient.Start(null));
 
             Wargear rifle = RulesManager.instance.GetByName<Wargear>("rifle_basic");
             Wargear blade = RulesManager.instance.GetByName<Wargear>("blade_basic");

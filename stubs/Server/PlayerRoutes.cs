@@ -530,11 +530,12 @@ namespace Server
         }
 
         /// <summary>
-        /// The item the command names: its def, slot and place, not yet moved by this request.
+        /// The item the command names: its def, slot and place; of two there, the one moved there
+        /// earlier in this request (the other is the one it displaced).
         /// </summary>
         static ItemInstanceDTO Find(Account user, long itemDefId, long slotId, long sequence, HashSet<long> moved)
         {
-            return user.items.Values.FirstOrDefault(x => x.itemDef_id == itemDefId && x.itemSlot_id == slotId && x.itemSlotSequence == sequence && !moved.Contains(x.id));
+            return user.items.Values.Where(x => x.itemDef_id == itemDefId && x.itemSlot_id == slotId && x.itemSlotSequence == sequence).OrderBy(x => !moved.Contains(x.id)).FirstOrDefault();
         }
 
         /// <summary>
@@ -638,7 +639,7 @@ namespace Server
                     return true;
                 case InventoryCommandDTO.CommandType.attach:
                 case InventoryCommandDTO.CommandType.unattach:
-                    ItemInstanceDTO target = Find(user, command.targetItemDefId, command.moveToSlotId, command.moveToSlotSequence, new HashSet<long>());
+                    ItemInstanceDTO target = Find(user, command.targetItemDefId, command.moveToSlotId, command.moveToSlotSequence, moved);
                     if (item == null || target == null || !CarnTxUtil.IsTxIdAugmentor(item.itemDef_id) || command.attachIndex < 0)
                     {
                         return false;
