@@ -96,7 +96,7 @@ public class InventoryTests
     }
 
     [Fact]
-    public void WargearDraggedOntoItsSlotIsWornAndTheServerKeepsItThere()
+    public void WargearMovedToAnotherCellAndThenOntoItsSlotIsWornAndTheServerKeepsItThere()
     {
         using (GameServer server = new GameServer(0).Start())
         {
@@ -104,6 +104,9 @@ public class InventoryTests
             Buy(inventory, "Service Rifle");
             InventoryItemModule rifle = Item(inventory, "rifle_basic");
 
+            Drag(rifle, InventoryScreen.InventorySlotName, 5);
+            Assert.Equal(InventoryScreen.InventorySlotName, rifle.GetCurrentSlot().GetSlotName());
+            Assert.Equal(5, rifle.Item.itemSlotSequence);
             Drag(rifle, "weapon", 0);
 
             Assert.Equal("weapon", rifle.GetCurrentSlot().GetSlotName());

@@ -136,7 +136,7 @@ namespace Server
             online.common.services.iap.StartIapSystemResponse iap = StartIap(req.startIapSystemRequest);
             user.player.itemTx = new StartItemTxSystemResponse
             {
-                itemSlots = Slots(user).Select(x => new ItemSlotDTO { id = x, itemDefTagsAllowed = new int[0] }).ToArray(),
+                itemSlots = Slots(user).Select(x => new ItemSlotDTO { id = x, itemDefTagsAllowed = SlotTags(user, x) }).ToArray(),
                 itemTxParams = user.player.characters
                     .SelectMany(c => new long[] { BuyInventoryTxId(c), CarnTxUtil.GetCharacterRefillStaminaTxId(c.characterType) })
                     .Concat(iap.purchaseItems.Select(x => (long)x.itemTx_id))
@@ -187,6 +187,18 @@ namespace Server
                 slots.Add(CarnTxUtil.GetCharacterSupplySlotId(c.characterType));
             }
             return slots;
+        }
+
+        /// <summary>
+        /// The wargear tags a slot takes, as the Jenkins96 hashes the game reads: a character's
+        /// equipment slot the tag named after it (its wargear's slot), its main inventory those of
+        /// all its equipment slots; other slots none.
+        /// </summary>
+        static int[] SlotTags(Account user, long slotId)
+        {
+            return user.player.characters.Select(c => RulesManager.instance.GetByID<Rules.Object>(c.characterType))
+                .SelectMany(desc => desc.equipmentSlotList.Where(x => slotId == CarnTxUtil.GetMainInventory(desc.id) || slotId == Jenkins96.GetHash(desc.name + "_" + x.slot)))
+                .Select(x => Jenkins96.GetHash(x.slot)).Distinct().ToArray();
         }
 
         Character NewCharacter(Account user, Tx tx, Rules.Object desc)
