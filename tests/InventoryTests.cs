@@ -172,8 +172,18 @@ public class InventoryTests
         }
     }
 
+    /// <summary>
+    /// Opens the cache the inventory's store list shows and waits for its finds.
+    /// </summary>
+    static StoreRewardItemModule[] OpenCache(InventoryScreen inventory)
+    {
+        Click(inventory.GetComponentInChildren<SupplyCacheModule>().transform.Find("open_button").gameObject);
+        Assert.True(StartupScenes.RunUntil(() => !InventoryScreen.openCache && inventory.GetComponentsInChildren<StoreRewardItemModule>().Any()));
+        return inventory.GetComponentsInChildren<StoreRewardItemModule>();
+    }
+
     [Fact]
-    public void ASupplyCacheOpenedInTheInventoryOffersItsFindsForFree()
+    public void ASupplyCacheOpenedInTheInventoryOffersItsFindsForFreeAndTheNextOnlyItsOwn()
     {
         using (GameServer server = new GameServer(0).Start())
         {
@@ -181,19 +191,23 @@ public class InventoryTests
             campaign.PushStore();
             UIScreen store = ScreenManager.Instance.GetTopScreen();
             Click(store.GetComponentsInChildren<UIButton>().Single(x => x.name == "supplyCaches").gameObject);
-            Click(store.GetComponentsInChildren<UIButton>().Single(x => x.name == "crudeCache").gameObject);
-            Assert.True(StartupScenes.RunUntil(() => Client.GetActiveCharacterUnopenedSupplyCaches().Any()));
+            for (int i = 1; i <= 2; i++)
+            {
+                Click(store.GetComponentsInChildren<UIButton>().Single(x => x.name == "crudeCache").gameObject);
+                Assert.True(StartupScenes.RunUntil(() => Client.GetActiveCharacterUnopenedSupplyCaches().Count() == i));
+            }
             store.PopMe();
             InventoryScreen inventory = OpenInventory(campaign);
             int silver = Client.GetCurrencyCount(GameConst.Currency.Soft);
 
             UIPopupList categories = inventory.GetComponentInChildren<PopulateStorePopupList>().categoryPopupList;
             categories.value = categories.items.Last();
-            Click(inventory.GetComponentInChildren<SupplyCacheModule>().transform.Find("open_button").gameObject);
-            Assert.True(StartupScenes.RunUntil(() => !InventoryScreen.openCache && inventory.GetComponentsInChildren<StoreRewardItemModule>().Any()));
-            StoreRewardItemModule find = inventory.GetComponentsInChildren<StoreRewardItemModule>().First();
+            StoreRewardItemModule find = OpenCache(inventory).First();
             Assert.Equal(0, find.StoreItem.Price.Amount);
             Buy(inventory, find.name);
+            inventory.OnClearSupplyCacheButtonClicked();
+            PressOk();
+            Assert.Equal(RulesManager.instance.GetByName<Wargear>("crudeCache").lootOnDestruction.count, OpenCache(inventory).Length);
             Close(inventory);
 
             Assert.Equal(find.StoreItem.Wargear, Client.GetActiveCharacterInventoryItems().Single().GetWargear());

@@ -691,9 +691,9 @@ namespace Server
         }
 
         /// <summary>
-        /// Opens one of the character's supply caches: what its loot gives of wargear joins the
-        /// character's supply cache items, free to take into the inventory; anything else is given
-        /// at once.
+        /// Opens one of the character's supply caches: what its loot gives of wargear becomes the
+        /// character's supply cache items (the last cache's go), free to take into the inventory;
+        /// anything else is given at once.
         /// </summary>
         Tx OpenSupplyCache(Account user, Character c, long instanceId)
         {
@@ -706,7 +706,7 @@ namespace Server
             }
             tx.Destroy(cache);
             Wargear wargear = RulesManager.instance.GetByID<Wargear>(CarnTxUtil.GetWargearId(cache.itemDef_id));
-            List<ItemCache.Item> found = c.supplyCacheItems.ToList();
+            List<ItemCache.Item> found = new List<ItemCache.Item>();
             foreach (Reward reward in wargear.lootOnDestruction == null ? new List<Reward>() : Reward.Generate(wargear.lootOnDestruction, cache.level, null, random))
             {
                 if (reward.type == RewardType.WARGEAR)
