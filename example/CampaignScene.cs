@@ -212,7 +212,8 @@ static class CampaignScene
     /// store item, a supply cache (opened by its button) and an attribute row; the info panel with
     /// its augmentor slot button, and the popup listing the augmentors to attach; the labels that
     /// copy the first two attributes; and the equipment comparer, combat data with its wargear.
-    /// And the lighting rig that the screens showing a character light it with.
+    /// And the lighting rig that the screens showing a character light it with, and the popup of
+    /// rewards claimed, whose close button closes it.
     /// </summary>
     private static void DressInventoryPrefabs()
     {
@@ -256,6 +257,8 @@ static class CampaignScene
         {
             SetField(page, "inventoryComponent", grid);
         }
+        ClaimPopup claim = Asset<ClaimPopup>("Prefabs/Screens/ClaimPopup");
+        EventDelegate.Set(claim.transform.Find("m_closeButton").gameObject.AddComponent<UIButton>().onClick, claim.PopMe);
     }
 
     /// <summary>

@@ -168,6 +168,21 @@ public class MissionTests : IDisposable
 
         results.NextButtonClicked();
         Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
+        CampaignTests.CollectStarRewards();
+        ScreenManager.Instance.PopScreen<DailyRewards_DaysPopup>();
+        // The quest's rewards come in chests, each opened by a press and the end of its opening
+        // (which its animation reports); then the popup's close button closes it. The inventory
+        // then shows what the mission gave, in a popup closed the same way.
+        ClaimPopup claim = Assert.IsType<ClaimPopup>(ScreenManager.Instance.GetTopScreen());
+        foreach (RewardClaimChest chest in claim.transform.Find("m_rewardGrid").GetComponentsInChildren<RewardClaimChest>())
+        {
+            UICamera.Notify(chest.button.gameObject, "OnClick", null);
+            chest.AnimationComplete();
+        }
+        UICamera.Notify(claim.transform.Find("m_closeButton").gameObject, "OnClick", null);
+        Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is ClaimPopup && ScreenManager.Instance.GetTopScreen() != claim));
+        UICamera.Notify(ScreenManager.Instance.GetTopScreen().transform.Find("m_closeButton").gameObject, "OnClick", null);
+        Assert.IsType<InventoryScreen>(ScreenManager.Instance.GetTopScreen());
         Assert.True(Errors() == string.Empty, Errors());
     }
 
