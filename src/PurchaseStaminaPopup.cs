@@ -1,9 +1,11 @@
+using System.Linq;
+using online.common.services.itemtx;
 using UnityEngine;
 
 /// <summary>
 /// Offers a stamina refill: shows why a level could not start (CurrentLevelFailReason, a loc id
 /// set before the push and used once) and asks the server to replenish the stamina when the
-/// player buys.
+/// player buys; a refill refused for want of gold leads to the premium store.
 /// </summary>
 public class PurchaseStaminaPopup : UIScreen
 {
@@ -25,6 +27,10 @@ public class PurchaseStaminaPopup : UIScreen
         {
             Singleton<EventBus>.Instance.Send(new RefreshPlayerBarEventArgs());
             PopMe();
+            if (response.txOutput.txInstanceOutputs.Single().result != ItemTxResponse.Result.Success)
+            {
+                GameLogicFunctions.SwitchToPurchaseScreen();
+            }
         }));
     }
 }

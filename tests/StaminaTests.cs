@@ -8,8 +8,9 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Stamina as the campaign shows and spends it: the player bar's stamina and its refill for gold,
-/// a mission refused for want of stamina, and the results offering no retry without it.
+/// Stamina as the campaign shows and spends it: the player bar's stamina and its refill for gold
+/// (without the gold, the premium store), a mission refused for want of stamina, and the results
+/// offering no retry without it.
 /// </summary>
 public class StaminaTests : IDisposable
 {
@@ -48,6 +49,21 @@ public class StaminaTests : IDisposable
         Assert.Equal(10, client.GetActiveCharacterStaminaQuantity());
         Assert.True(client.GetCurrencyCount(GameConst.Currency.Hard) < gold);
         Assert.True(StartupScenes.RunUntil(() => bar.StaminaValue.text == "10/10"));
+        Assert.True(MissionTests.Errors() == string.Empty, MissionTests.Errors());
+    }
+
+    [Fact]
+    public void ARefillRefusedForWantOfGoldLeadsToThePremiumStore()
+    {
+        InventoryTests.AtCampaign(server, 1, 0);
+        CarnageClient client = CarnageOnlineManager.Instance.Client;
+        Assert.Equal(0, client.GetCurrencyCount(GameConst.Currency.Hard));
+
+        UICamera.Notify(Object.FindObjectOfType<StaminaBarModule>().gameObject, "OnClick", null);
+        Assert.IsType<PurchaseStaminaPopup>(ScreenManager.Instance.GetTopScreen()).PurchaseButtonClicked();
+
+        Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is RealMoneyStoreScreen2));
+        Assert.Equal(8, client.GetActiveCharacterStaminaQuantity());
         Assert.True(MissionTests.Errors() == string.Empty, MissionTests.Errors());
     }
 
