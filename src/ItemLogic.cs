@@ -8,7 +8,7 @@ using Rules;
 /// found, it costs nothing); selling gives half of it back and a level-up
 /// costs a quarter of the price at the next level. Gold upgrades cost the wargear's rarity per
 /// level, a higher level cap costs blood ore by the cap, and each inventory page costs more
-/// than the last.
+/// than the last. An augmentor's next rank costs silver by its value.
 /// </summary>
 public static class ItemLogic
 {
@@ -74,6 +74,14 @@ public static class ItemLogic
     public static GameConst.Price GenerateUpgradeMaxItemLevelPrice(int level, int maxLevel)
     {
         return new GameConst.Price(GameConst.Currency.Social, MAX_LEVEL_PRICE_PER_LEVEL * Math.Max(1, maxLevel));
+    }
+
+    /// <summary>
+    /// The silver price of raising an augmentor from its rank to the next: its value by that rank.
+    /// </summary>
+    public static int GenerateAugmentorUpgradePrice(int level, Augmentor augmentor)
+    {
+        return Math.Max(1, (int)augmentor.value) * (level + 1);
     }
 
     /// <summary>

@@ -303,10 +303,15 @@ public class InventoryTests
             inventory = OpenInventory(campaign);
             Click(Item(inventory, "rifle_basic").gameObject);
             Click(inventory.GetComponentInChildren<InventoryAugmentorButton>().gameObject);
-            Assert.IsType<UpgradeAugmentorPopup>(ScreenManager.Instance.GetTopScreen()).UpgradeButtonClicked();
+            UpgradeAugmentorPopup upgrade = Assert.IsType<UpgradeAugmentorPopup>(ScreenManager.Instance.GetTopScreen());
+            int silver = Client.GetCurrencyCount(GameConst.Currency.Soft);
+            int price = ItemLogic.GenerateAugmentorUpgradePrice(rank, RulesManager.instance.GetByName<Augmentor>("scopeBasic"));
+            Assert.Equal(price.ToString(), upgrade.transform.Find("m_costLabel").GetComponent<UILabel>().text);
+            upgrade.UpgradeButtonClicked();
             Close(inventory);
             ServerTests.Answer(Client.PlayerClient.Start(null));
             Assert.Equal(rank + 1, Client.GetAugmentorItems().Single().level);
+            Assert.Equal(silver - price, Client.GetCurrencyCount(GameConst.Currency.Soft));
             Assert.Empty(StartupScenes.Errors);
         }
     }

@@ -609,7 +609,7 @@ namespace Server
                     }
                     else if (item != null && CarnTxUtil.IsTxIdAugmentor(command.itemDefId))
                     {
-                        price = Math.Max(1, (int)RulesManager.instance.GetByID<Augmentor>(CarnTxUtil.GetAugmentorId(command.itemDefId)).value) * (item.level + 1);
+                        price = ItemLogic.GenerateAugmentorUpgradePrice(item.level, RulesManager.instance.GetByID<Augmentor>(CarnTxUtil.GetAugmentorId(command.itemDefId)));
                     }
                     else
                     {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using online.common.services.itemtx;
 using Rules;
 using TalviNia;
@@ -6,9 +7,10 @@ using UnityEngine;
 namespace carnage.client.unity
 {
     /// <summary>
-    /// Shows the augmentor in a wargear's slot, its name, icon and rank; upgrading raises its rank
-    /// by one (UpgradeAugmentorEventArgs, saved with the inventory, where the server charges for
-    /// it) and closes the popup.
+    /// Shows the augmentor in a wargear's slot, its name, icon and rank, and the silver price of
+    /// the next rank; upgrading pays it and raises its rank by one (UpgradeAugmentorEventArgs,
+    /// saved with the inventory, where the server charges for it) and closes the popup. Without the
+    /// silver the upgrade is refused with the game's not-enough-currency popup.
     /// </summary>
     public class UpgradeAugmentorPopup : UIScreen
     {
@@ -18,6 +20,10 @@ namespace carnage.client.unity
         UILabel m_rankLabel = null;
         [SerializeField]
         UISprite m_icon = null;
+        [SerializeField]
+        UILabel m_costLabel = null;
+        [SerializeField]
+        UISprite m_costIcon = null;
 
         ItemInstanceDTO m_augmentorItem;
         AugmentorInstance m_augmentor;
@@ -34,14 +40,22 @@ namespace carnage.client.unity
             popup.m_nameLabel.text = LocManager.Instance.GetLocString(augmentor.desc.locName.id);
             popup.m_rankLabel.text = augmentor.level.ToString();
             popup.m_icon.SetIcon(augmentor.desc.icon);
+            popup.m_costLabel.text = RulesManager.Instance().callbacks.GetDisplayNumber(ItemLogic.GenerateAugmentorUpgradePrice(augmentorItem.level, augmentor.desc));
+            popup.m_costIcon.spriteName = "ui_shared_currencyIcon_inGame";
         }
 
         public void UpgradeButtonClicked()
         {
+            if (!CarnageOnlineManager.Instance.Client.SpendCurrency(GameConst.Currency.Soft, ItemLogic.GenerateAugmentorUpgradePrice(m_augmentorItem.level, m_augmentor.desc)))
+            {
+                GameLogicFunctions.ApplyCostFailPopups(new List<GameLogicFunctions.CostCheckResult> { GameLogicFunctions.CostCheckResult.Not_Enough_Credits });
+                return;
+            }
             m_augmentor.level++;
             m_augmentorItem.level = m_augmentor.level;
             PopMe();
             EventBus.Instance.Send(new UpgradeAugmentorEventArgs(m_augmentorItem));
+            EventBus.Instance.Send(new RefreshPlayerBarEventArgs { AnimateChange = true });
             EventBus.Instance.Send(new OnDisplayingWargearInfo() { wargear = m_wargear, item = m_wargearItem });
         }
     }
