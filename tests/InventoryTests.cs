@@ -77,6 +77,16 @@ public class InventoryTests
     }
 
     /// <summary>
+    /// Drags the item onto a cell of the slot of that name, as a finger does.
+    /// </summary>
+    static void Drag(InventoryItemModule item, string slotName, int cell)
+    {
+        UICamera.Notify(item.gameObject, "OnDragStart", null);
+        UICamera.hoveredObject = InventoryComponentHandler.GetHandle(slotName).transform.GetChild(cell).gameObject;
+        UICamera.Notify(item.gameObject, "OnDragEnd", null);
+    }
+
+    /// <summary>
     /// Closes the screen with its back button (the large one, which the store list shows) and waits for the server to take what it did.
     /// </summary>
     static void Close(InventoryScreen inventory)
@@ -86,7 +96,7 @@ public class InventoryTests
     }
 
     [Fact]
-    public void WargearDraggedOntoItsSlotIsWornAndTheServerKeepsItThere()
+    public void WargearMovedToAnotherCellAndThenOntoItsSlotIsWornAndTheServerKeepsItThere()
     {
         using (GameServer server = new GameServer(0).Start())
         {
@@ -94,9 +104,10 @@ public class InventoryTests
             Buy(inventory, "Service Rifle");
             InventoryItemModule rifle = Item(inventory, "rifle_basic");
 
-            UICamera.Notify(rifle.gameObject, "OnDragStart", null);
-            UICamera.hoveredObject = InventoryComponentHandler.GetHandle("weapon").GetComponentInChildren<UIDragDropContainer>().gameObject;
-            UICamera.Notify(rifle.gameObject, "OnDragEnd", null);
+            Drag(rifle, InventoryScreen.InventorySlotName, 5);
+            Assert.Equal(InventoryScreen.InventorySlotName, rifle.GetCurrentSlot().GetSlotName());
+            Assert.Equal(5, rifle.Item.itemSlotSequence);
+            Drag(rifle, "weapon", 0);
 
             Assert.Equal("weapon", rifle.GetCurrentSlot().GetSlotName());
             WargearManager worn = GameManager.Instance.SessionData.InventoryPlayerObject.wargearManager;
@@ -120,6 +131,7 @@ public class InventoryTests
             int silver = Client.GetCurrencyCount(GameConst.Currency.Soft);
             InfoPanel info = inventory.GetComponentInChildren<InfoPanel>();
 
+            Drag(Item(inventory, "rifle_basic"), "weapon", 0);
             Click(Item(inventory, "rifle_basic").gameObject);
             Click(info.transform.Find("upgrade_item_button").gameObject);
             Click(Item(inventory, "blade_basic").gameObject);
@@ -127,6 +139,7 @@ public class InventoryTests
             Assert.IsType<SellConfirmationPopup>(ScreenManager.Instance.GetTopScreen()).SellButtonClicked();
             Assert.True(StartupScenes.RunUntil(() => Client.GetActiveCharacterOwnedItems().All(x => x.GetWargear().name == "rifle_basic")));
             Close(inventory);
+            ServerTests.Answer(Client.PlayerClient.Start(null));
 
             Wargear rifle = RulesManager.instance.GetByName<Wargear>("rifle_basic");
             Wargear blade = RulesManager.instance.GetByName<Wargear>("blade_basic");
@@ -160,8 +173,18 @@ public class InventoryTests
         }
     }
 
+    /// <summary>
+    /// Opens the cache the inventory's store list shows and waits for its finds.
+    /// </summary>
+    static StoreRewardItemModule[] OpenCache(InventoryScreen inventory)
+    {
+        Click(inventory.GetComponentInChildren<SupplyCacheModule>().transform.Find("open_button").gameObject);
+        Assert.True(StartupScenes.RunUntil(() => !InventoryScreen.openCache && inventory.GetComponentsInChildren<StoreRewardItemModule>().Any()));
+        return inventory.GetComponentsInChildren<StoreRewardItemModule>();
+    }
+
     [Fact]
-    public void ASupplyCacheOpenedInTheInventoryOffersItsFindsForFree()
+    public void ASupplyCacheOpenedInTheInventoryOffersItsFindsForFreeAndTheNextOnlyItsOwn()
     {
         using (GameServer server = new GameServer(0).Start())
         {
@@ -169,19 +192,23 @@ public class InventoryTests
             campaign.PushStore();
             UIScreen store = ScreenManager.Instance.GetTopScreen();
             Click(store.GetComponentsInChildren<UIButton>().Single(x => x.name == "supplyCaches").gameObject);
-            Click(store.GetComponentsInChildren<UIButton>().Single(x => x.name == "crudeCache").gameObject);
-            Assert.True(StartupScenes.RunUntil(() => Client.GetActiveCharacterUnopenedSupplyCaches().Any()));
+            for (int i = 1; i <= 2; i++)
+            {
+                Click(store.GetComponentsInChildren<UIButton>().Single(x => x.name == "crudeCache").gameObject);
+                Assert.True(StartupScenes.RunUntil(() => Client.GetActiveCharacterUnopenedSupplyCaches().Count() == i));
+            }
             store.PopMe();
             InventoryScreen inventory = OpenInventory(campaign);
             int silver = Client.GetCurrencyCount(GameConst.Currency.Soft);
 
             UIPopupList categories = inventory.GetComponentInChildren<PopulateStorePopupList>().categoryPopupList;
             categories.value = categories.items.Last();
-            Click(inventory.GetComponentInChildren<SupplyCacheModule>().transform.Find("open_button").gameObject);
-            Assert.True(StartupScenes.RunUntil(() => !InventoryScreen.openCache && inventory.GetComponentsInChildren<StoreRewardItemModule>().Any()));
-            StoreRewardItemModule find = inventory.GetComponentsInChildren<StoreRewardItemModule>().First();
+            StoreRewardItemModule find = OpenCache(inventory).First();
             Assert.Equal(0, find.StoreItem.Price.Amount);
             Buy(inventory, find.name);
+            inventory.OnClearSupplyCacheButtonClicked();
+            PressOk();
+            Assert.Equal(RulesManager.instance.GetByName<Wargear>("crudeCache").lootOnDestruction.count, OpenCache(inventory).Length);
             Close(inventory);
 
             Assert.Equal(find.StoreItem.Wargear, Client.GetActiveCharacterInventoryItems().Single().GetWargear());
@@ -277,10 +304,15 @@ public class InventoryTests
             inventory = OpenInventory(campaign);
             Click(Item(inventory, "rifle_basic").gameObject);
             Click(inventory.GetComponentInChildren<InventoryAugmentorButton>().gameObject);
-            Assert.IsType<UpgradeAugmentorPopup>(ScreenManager.Instance.GetTopScreen()).UpgradeButtonClicked();
+            UpgradeAugmentorPopup upgrade = Assert.IsType<UpgradeAugmentorPopup>(ScreenManager.Instance.GetTopScreen());
+            int silver = Client.GetCurrencyCount(GameConst.Currency.Soft);
+            int price = ItemLogic.GenerateAugmentorUpgradePrice(rank, RulesManager.instance.GetByName<Augmentor>("scopeBasic"));
+            Assert.Equal(price.ToString(), upgrade.transform.Find("m_costLabel").GetComponent<UILabel>().text);
+            upgrade.UpgradeButtonClicked();
             Close(inventory);
             ServerTests.Answer(Client.PlayerClient.Start(null));
             Assert.Equal(rank + 1, Client.GetAugmentorItems().Single().level);
+            Assert.Equal(silver - price, Client.GetCurrencyCount(GameConst.Currency.Soft));
             Assert.Empty(StartupScenes.Errors);
         }
     }

@@ -112,7 +112,7 @@ namespace Server
             online.common.services.iap.StartIapSystemResponse iap = StartIap(req.startIapSystemRequest);
             user.player.itemTx = new StartItemTxSystemResponse
             {
-                itemSlots = Slots(user).Select(x => new ItemSlotDTO { id = x, itemDefTagsAllowed = new int[0] }).ToArray(),
+                itemSlots = Slots(user).Select(x => new ItemSlotDTO { id = x, itemDefTagsAllowed = SlotTags(user, x) }).ToArray(),
                 itemTxParams = user.player.characters
                     .SelectMany(c => new long[] { BuyInventoryTxId(c), CarnTxUtil.GetCharacterRefillStaminaTxId(c.characterType) })
                     .Concat(iap.purchaseItems.Select(x => (long)x.itemTx_id))
@@ -163,6 +163,18 @@ namespace Server
                 slots.Add(CarnTxUtil.GetCharacterSupplySlotId(c.characterType));
             }
             return slots;
+        }
+
+        /// <summary>
+        /// The wargear tags a slot takes, as the Jenkins96 hashes the game reads: a character's
+        /// equipment slot the tag named after it (its wargear's slot), its main inventory those of
+        /// all its equipment slots; other slots none.
+        /// </summary>
+        static int[] SlotTags(Account user, long slotId)
+        {
+            return user.player.characters.Select(c => RulesManager.instance.GetByID<Rules.Object>(c.characterType))
+                .SelectMany(desc => desc.equipmentSlotList.Where(x => slotId == CarnTxUtil.GetMainInventory(desc.id) || slotId == Jenkins96.GetHash(desc.name + "_" + x.slot)))
+                .Select(x => Jenkins96.GetHash(x.slot)).Distinct().ToArray();
         }
 
         Character NewCharacter(Account user, Tx tx, Rules.Object desc)
@@ -506,11 +518,12 @@ namespace Server
         }
 
         /// <summary>
-        /// The item the command names: its def, slot and place, not yet moved by this request.
+        /// The item the command names: its def, slot and place; of two there, the one moved there
+        /// earlier in this request (the other is the one it displaced).
         /// </summary>
         static ItemInstanceDTO Find(Account user, long itemDefId, long slotId, long sequence, HashSet<long> moved)
         {
-            return user.items.Values.FirstOrDefault(x => x.itemDef_id == itemDefId && x.itemSlot_id == slotId && x.itemSlotSequence == sequence && !moved.Contains(x.id));
+            return user.items.Values.Where(x => x.itemDef_id == itemDefId && x.itemSlot_id == slotId && x.itemSlotSequence == sequence).OrderBy(x => !moved.Contains(x.id)).FirstOrDefault();
         }
 
         /// <summary>
@@ -572,7 +585,7 @@ namespace Server
                     }
                     else if (item != null && CarnTxUtil.IsTxIdAugmentor(command.itemDefId))
                     {
-                        price = Math.Max(1, (int)RulesManager.instance.GetByID<Augmentor>(CarnTxUtil.GetAugmentorId(command.itemDefId)).value) * (item.level + 1);
+                        price = ItemLogic.GenerateAugmentorUpgradePrice(item.level, RulesManager.instance.GetByID<Augmentor>(CarnTxUtil.GetAugmentorId(command.itemDefId)));
                     }
                     else
                     {
@@ -614,7 +627,7 @@ namespace Server
                     return true;
                 case InventoryCommandDTO.CommandType.attach:
                 case InventoryCommandDTO.CommandType.unattach:
-                    ItemInstanceDTO target = Find(user, command.targetItemDefId, command.moveToSlotId, command.moveToSlotSequence, new HashSet<long>());
+                    ItemInstanceDTO target = Find(user, command.targetItemDefId, command.moveToSlotId, command.moveToSlotSequence, moved);
                     if (item == null || target == null || !CarnTxUtil.IsTxIdAugmentor(item.itemDef_id) || command.attachIndex < 0)
                     {
                         return false;
@@ -654,9 +667,9 @@ namespace Server
         }
 
         /// <summary>
-        /// Opens one of the character's supply caches: what its loot gives of wargear joins the
-        /// character's supply cache items, free to take into the inventory; anything else is given
-        /// at once.
+        /// Opens one of the character's supply caches: what its loot gives of wargear becomes the
+        /// character's supply cache items (the last cache's go), free to take into the inventory;
+        /// anything else is given at once.
         /// </summary>
         Tx OpenSupplyCache(Account user, Character c, long instanceId)
         {
@@ -669,7 +682,7 @@ namespace Server
             }
             tx.Destroy(cache);
             Wargear wargear = RulesManager.instance.GetByID<Wargear>(CarnTxUtil.GetWargearId(cache.itemDef_id));
-            List<ItemCache.Item> found = c.supplyCacheItems.ToList();
+            List<ItemCache.Item> found = new List<ItemCache.Item>();
             foreach (Reward reward in wargear.lootOnDestruction == null ? new List<Reward>() : Reward.Generate(wargear.lootOnDestruction, cache.level, null, random))
             {
                 if (reward.type == RewardType.WARGEAR)
