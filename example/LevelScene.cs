@@ -48,6 +48,11 @@ static class LevelScene
         fireteamInfo.GetComponent<ActiveFireteamInfo>().ATPForIndicator.m_progressBar = CampaignScene.AddPart<UISprite>(fireteamInfo, "ProgressBar");
         CampaignScene.DressLeaderboard(results.transform.Find("m_levelLeaderboard").GetComponent<LevelLeaderboard>());
 
+        // The death popup: its respawn button, and its quit back to the campaign.
+        YouAreDeadPopup dead = CampaignScene.Asset<YouAreDeadPopup>("Prefabs/Screens/YouAreDeadPopup");
+        CampaignScene.AddPart<RespawnButton>(dead.transform, "RespawnButton");
+        EventDelegate.Set(CampaignScene.AddPart<UIButton>(dead.transform, "QuitButton").onClick, dead.QuitButtonClicked);
+
         // The level-up popup's attribute rows are a prefab of their own too.
         LevelUpPopup levelUp = CampaignScene.Asset<LevelUpPopup>("Prefabs/Screens/LevelUpPopup");
         Object.DestroyImmediate(levelUp.transform.Find("itemAttributePrefab").gameObject);

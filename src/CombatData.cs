@@ -619,16 +619,6 @@ public class CombatData : EntityComponent
 	/// </summary>
 	public float TakeDamage(float damage, GameObject damageSource, XHashSet<string> damageTypes, GameObject origin, float specialArmorPierce = 0.0f)
 	{
-		// These two lines are temporary hard-coded solutions until balancing can give us reasonabe damage values
-		if (IsMainPlayerCharacter)
-		{
-			damage = damage * 0.0f;
-		}
-		else
-		{
-			damage = damage * 100.0f;
-		}
-
 		if (m_isAlive && LevelManager.Exists)
 		{
 			damage = SetDamageVariance(damage);

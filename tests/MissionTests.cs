@@ -189,4 +189,51 @@ public class MissionTests : IDisposable
         Assert.Equal(2, GameManager.Instance.SessionData.levelResultsData.levelKills);
         Assert.True(Errors() == string.Empty, Errors());
     }
+
+    [Fact]
+    public void AGruntStrikesAPlayerWhoStandsBesideItDead_ThenHisRespawnIsPaidInGoldTillTheGoldRunsShortAndHeQuits()
+    {
+        // A player with the gold of his star rewards plays the first mission, up to its first
+        // grunt; there he stands (his speed taken away), the grunt beside him.
+        InventoryTests.AtCampaign(server, 3, 0);
+        UICamera.Notify(Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);
+        Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen()).StartButtonClicked();
+        ComponentAccessor player = InLevel();
+        CarnageClient client = CarnageOnlineManager.Instance.Client;
+        int gold = client.GetCurrencyCount(GameConst.Currency.Hard);
+        CombatData grunt = null;
+        Assert.True(StartupScenes.RunUntil(() => (grunt = Object.FindObjectsOfType<CombatData>().FirstOrDefault(x => !x.IsPlayerTeam)) != null));
+        Status stand = new Status { name = "stand" };
+        stand.modifiers.Add(new Modifier { type = ModifierType.SpeedPercent, value = -100 });
+        player.combatData.rulesMixin.AddStatus(stand, player.go, player.go);
+        grunt.transform.position = player.go.transform.position;
+
+        float health = player.combatData.m_healthPoints;
+        Assert.True(StartupScenes.RunUntil(() => player.combatData.m_healthPoints < health));
+        Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is YouAreDeadPopup));
+        Assert.False(player.combatData.IsAlive);
+
+        // The first respawn costs 5 gold: he is back, at full health.
+        UICamera.Notify(Object.FindObjectOfType<RespawnButton>().gameObject, "OnClick", null);
+        Assert.True(StartupScenes.RunUntil(() => player.combatData.IsAlive));
+        Assert.Equal(health, player.combatData.m_healthPoints);
+        Assert.Equal(gold - 5, client.GetCurrencyCount(GameConst.Currency.Hard));
+        Assert.False(ScreenManager.Instance.GetTopScreen() is YouAreDeadPopup);
+
+        // The second costs 15, more than he has left: he stays dead, and quits.
+        Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is YouAreDeadPopup));
+        YouAreDeadPopup dead = (YouAreDeadPopup)ScreenManager.Instance.GetTopScreen();
+        UICamera.Notify(dead.GetComponentInChildren<RespawnButton>().gameObject, "OnClick", null);
+        for (int i = 0; i < 30; i++)
+        {
+            EngineLoop.Frame();
+        }
+        Assert.False(player.combatData.IsAlive);
+        Assert.Same(dead, ScreenManager.Instance.GetTopScreen());
+        Assert.Equal(gold - 5, client.GetCurrencyCount(GameConst.Currency.Hard));
+
+        UICamera.Notify(dead.transform.Find("QuitButton").gameObject, "OnClick", null);
+        Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
+        Assert.True(Errors() == string.Empty, Errors());
+    }
 }
