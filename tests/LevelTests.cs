@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Rules;
 using Server;
 using UnityEngine;
@@ -122,5 +123,17 @@ public class LevelTests : IDisposable
         Assert.Same(first.m_next, player.movementController.m_sceneNode);
         float along = player.go.transform.position.x - first.GetLastControlPoint().position.x;
         Assert.InRange(player.movementController.TotalDistanceTravelled, first.m_laneData[0].splinePath.PathLength + along - 1, first.m_laneData[0].splinePath.PathLength + along + 1);
+    }
+
+    [Fact]
+    public void TheGruntsTheLevelSpawnsCarryTheLiveEventsEnemyStatus()
+    {
+        PlayMission();
+        CombatData grunt = null;
+        Assert.True(StartupScenes.RunUntil(() => (grunt = UnityEngine.Object.FindObjectsOfType<CombatData>().FirstOrDefault(x => !x.IsPlayerTeam)) != null));
+
+        List<StatusInstance> found = new List<StatusInstance>();
+        grunt.rulesMixin.FindStatuses(RulesManager.instance.GetAllOfType<CarnageEventData>().Single().enemyStatusNames.Single(), found);
+        Assert.Single(found);
     }
 }
