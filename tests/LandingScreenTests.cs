@@ -10,8 +10,8 @@ using Object = UnityEngine.Object;
 
 /// <summary>
 /// The landing screen as start-up leaves it, and its Play button (what the scene wires it to,
-/// LocalLoginCallback): a new player is registered and sent into the onboarding mission, a
-/// returning one to the campaign.
+/// LocalLoginCallback): a new player is registered and sent into the onboarding mission (a quit
+/// from which leaves it undone), a returning one to the campaign.
 /// </summary>
 public class LandingScreenTests
 {
@@ -57,6 +57,14 @@ public class LandingScreenTests
             Assert.NotEmpty(client.MatchesClient.currentMatchId);
             Assert.True(client.GetActiveCharacterStaminaQuantity() < stamina);
             Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
+
+            // A quit from its pause menu leaves the onboarding's first step (the mission) undone.
+            MissionTests.InLevel();
+            UICamera.Notify(Object.FindObjectOfType<TopHudBar>().GetComponentInChildren<UIButton>().gameObject, "OnClick", null);
+            Assert.IsType<PauseMenuPopup>(ScreenManager.Instance.GetTopScreen()).QuitButtonClicked();
+            Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
+            Assert.DoesNotContain("onboardingFirstMission", OnboardingManager.Instance.CompletedOnboardingNames);
+            Assert.True(MissionTests.Errors() == string.Empty, MissionTests.Errors());
         }
     }
 

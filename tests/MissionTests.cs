@@ -104,6 +104,7 @@ public class MissionTests : IDisposable
         Assert.Contains("mission_one", progress.missions);
         Assert.True(client.GetCurrencyCount(GameConst.Currency.Soft) > silver);
         Assert.Equal(stamina, client.GetActiveCharacterStaminaQuantity());
+        Assert.Contains("onboardingFirstMission", OnboardingManager.Instance.CompletedOnboardingNames);
         // Play Games is never signed in: the platform achievements were never set up, and the
         // match's end reports none.
         Assert.Empty(Singleton<Achievements>.Instance.socialIDLookup);
