@@ -19,6 +19,9 @@ static class LevelScene
         CampaignScene.AddPart<BoostButtonPress>(playerHud.transform, "GrenadeButton").BoostButtonType = BoostButtonPress.BoostType.Grenade;
         TopHudBar topHud = CampaignScene.AddPart<TopHudBar>(playerHud.transform, "TopHudBar");
         EventDelegate.Set(CampaignScene.AddPart<UIButton>(topHud.transform, "PauseButton").onClick, topHud.PauseButtonClicked);
+        // The shoot panel over the right half, which touches pick on its layer (the interface
+        // data's ranged mappings name it).
+        CampaignScene.AddPart<ShootPanelTuner>(playerHud.transform, "ShootPanel").gameObject.layer = LayerMask.NameToLayer("EasyTouch");
 
         // The stretches of level: each gameplay stretch has an event node halfway along its path,
         // where its spawners put their enemies a little ahead; the last one ends the mission.

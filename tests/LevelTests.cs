@@ -136,4 +136,38 @@ public class LevelTests : IDisposable
         grunt.rulesMixin.FindStatuses(RulesManager.instance.GetAllOfType<CarnageEventData>().Single().enemyStatusNames.Single(), found);
         Assert.Single(found);
     }
+
+    [Fact]
+    public void TapsOnTheShootPanelShootAGruntAheadDeadAndATapElsewhereIsReleasedCleanly()
+    {
+        // The player wears a rifle (a new character has none), and a grunt stands ahead.
+        ComponentAccessor player = PlayMission();
+        player.go.GetComponent<WargearManager>().EquipWargear("rifle_basic", 1, 1, new AugmentorInstance[0]);
+        GameObject place = new GameObject("place");
+        place.transform.position = player.go.transform.position + new Vector3(10, 0, 0);
+        GameObject grunt = Utilities.WorldObjectHelpers.SpawnCharacter(place, RulesManager.instance.GetByName<Rules.Object>("grunt"), place, (uint)AllegianceTeam.Team2, 1, 1);
+        CombatData gruntCombat = ComponentAccessor.GetAccessor(grunt).combatData;
+        for (int i = 0; i < 10; i++)
+        {
+            EngineLoop.Frame();
+        }
+
+        // Each tap on the right half, on the shoot panel, fires the rifle once, and its release
+        // ends the shot.
+        GameObject panel = UnityEngine.Object.FindObjectOfType<ShootPanelTuner>().gameObject;
+        Vector2 right = new Vector2(Screen.width * 0.75f, Screen.height * 0.5f);
+        float health = gruntCombat.m_healthPoints;
+        EasyTouch.Touch(right, right, panel);
+        Assert.InRange(gruntCombat.m_healthPoints, 1, health - 1);
+        Assert.True(StartupScenes.RunUntil(() =>
+        {
+            EasyTouch.Touch(right, right, panel);
+            return !gruntCombat.IsAlive;
+        }));
+
+        // A tap on the left half touches nothing: a melee strike, whose release is not the shot's.
+        Vector2 left = new Vector2(Screen.width * 0.25f, Screen.height * 0.5f);
+        EasyTouch.Touch(left, left, null);
+        Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
+    }
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// The touch gesture recogniser: its settings and its gesture events. The engine stand-in
-/// reports no touches, so no gesture is ever recognised and no event is raised.
+/// reports no touches, so a gesture is raised only for a touch the host gives (Touch).
 /// </summary>
 public class EasyTouch : MonoBehaviour
 {
@@ -60,6 +60,49 @@ public class EasyTouch : MonoBehaviour
         if (instance == this)
         {
             instance = null;
+        }
+    }
+
+    /// <summary>
+    /// Not EasyTouch's API: the host's touch, as the engine stand-in reads none. One finger goes
+    /// down at a screen position over an object (null: over nothing), moves to a second position
+    /// within the frame, and lifts: the touch's start, then a simple tap where it did not move,
+    /// else a swipe and its end (up, down, left or right, by its larger move), then its release.
+    /// The object is picked only on the pickable layers; with no recogniser, nothing is raised.
+    /// </summary>
+    public static void Touch(Vector2 from, Vector2 to, GameObject over)
+    {
+        if (instance == null)
+        {
+            return;
+        }
+        Gesture gesture = new Gesture { startPosition = from, position = from, deltaTime = Time.deltaTime };
+        if (instance.autoSelect && over != null && (instance.pickableLayers & (1 << over.layer)) != 0)
+        {
+            gesture.pickObject = over;
+        }
+        Raise(On_TouchStart, gesture);
+        gesture.position = to;
+        gesture.deltaPosition = to - from;
+        Vector2 move = gesture.deltaPosition;
+        if (move == Vector2.zero)
+        {
+            Raise(On_SimpleTap, gesture);
+        }
+        else
+        {
+            gesture.swipe = Mathf.Abs(move.x) > Mathf.Abs(move.y) ? (move.x > 0 ? SwipeType.Right : SwipeType.Left) : (move.y > 0 ? SwipeType.Up : SwipeType.Down);
+            Raise(On_Swipe, gesture);
+            Raise(On_SwipeEnd, gesture);
+        }
+        Raise(On_TouchUp, gesture);
+    }
+
+    private static void Raise(TouchHandler handler, Gesture gesture)
+    {
+        if (handler != null)
+        {
+            handler(gesture);
         }
     }
 
