@@ -19,6 +19,9 @@ static class LevelScene
         CampaignScene.AddPart<BoostButtonPress>(playerHud.transform, "GrenadeButton").BoostButtonType = BoostButtonPress.BoostType.Grenade;
         TopHudBar topHud = CampaignScene.AddPart<TopHudBar>(playerHud.transform, "TopHudBar");
         EventDelegate.Set(CampaignScene.AddPart<UIButton>(topHud.transform, "PauseButton").onClick, topHud.PauseButtonClicked);
+        // The shoot panel over the right half, which touches pick on its layer (the interface
+        // data's ranged mappings name it).
+        CampaignScene.AddPart<ShootPanelTuner>(playerHud.transform, "ShootPanel").gameObject.layer = LayerMask.NameToLayer("EasyTouch");
 
         // The stretches of level: each gameplay stretch has an event node halfway along its path,
         // where its spawners put their enemies a little ahead; the last one ends the mission.
@@ -52,6 +55,11 @@ static class LevelScene
         Transform fireteamInfo = results.transform.Find("m_activeFireteamInfo");
         fireteamInfo.GetComponent<ActiveFireteamInfo>().ATPForIndicator.m_progressBar = CampaignScene.AddPart<UISprite>(fireteamInfo, "ProgressBar");
         CampaignScene.DressLeaderboard(results.transform.Find("m_levelLeaderboard").GetComponent<LevelLeaderboard>());
+
+        // The death popup: its respawn button, and its quit back to the campaign.
+        YouAreDeadPopup dead = CampaignScene.Asset<YouAreDeadPopup>("Prefabs/Screens/YouAreDeadPopup");
+        CampaignScene.AddPart<RespawnButton>(dead.transform, "RespawnButton");
+        EventDelegate.Set(CampaignScene.AddPart<UIButton>(dead.transform, "QuitButton").onClick, dead.QuitButtonClicked);
 
         // The level-up popup's attribute rows are a prefab of their own too.
         LevelUpPopup levelUp = CampaignScene.Asset<LevelUpPopup>("Prefabs/Screens/LevelUpPopup");
