@@ -82,7 +82,7 @@ static class Scenes
     /// whose wiring survives instantiation); the fields NGUI leaves empty to mean "none" or "this
     /// object" are set so. The options menu holds its buttons in a column that key navigation
     /// moves through, the audio panel with the music and sound effects volume sliders, the
-    /// graphics panel with its entries, the language list, the title, and the player id and
+    /// graphics panel with its entries and quality slider, the language list, the title, and the player id and
     /// version labels. The settings popup holds the music, sound effects and quality choices and
     /// the reset button; the reset confirmation carries the reset helper its buttons report to.
     /// </summary>
@@ -122,6 +122,7 @@ static class Scenes
         {
             CampaignScene.AddPart<GraphicsOptionsButton>(graphicsPanel, type.ToString()).optionsType = type;
         }
+        CampaignScene.AddPart<GraphicsOptionsSlider>(graphicsPanel, "QualitySlider").GetComponent<UISlider>().numberOfSteps = QualitySettings.names.Length;
 
         UIPopupList list = CampaignScene.AddPart<UIPopupList>(menu.transform, "Language");
         CampaignScene.SetField(list, "eventReceiver", list.gameObject);

@@ -73,6 +73,16 @@ public class OptionsTests
             Assert.Equal("Bloom: False", panel.Find("PostProcessing").GetComponent<GraphicsOptionsButton>().buttonLabel.text);
             Assert.Equal(!shadows, TalviNia.DeviceQualityManager.Instance.ShadowsEnabled());
             Assert.Equal(shadows ? LightShadows.None : LightShadows.Hard, GameObject.Find("Key").GetComponent<Light>().shadows);
+
+            // The quality slider names the level it is dragged to, and applies it on the release.
+            GraphicsOptionsSlider quality = panel.GetComponentInChildren<GraphicsOptionsSlider>();
+            quality.GetComponent<UISlider>().value = 0f;
+            Assert.Equal("Fastest", quality.qualityLabel.text);
+            Assert.NotEqual(0, QualitySettings.GetQualityLevel());
+            EngineLoop.HoldMouseButton(0);
+            EngineLoop.Frame();
+            EngineLoop.Frame();
+            Assert.Equal(0, QualitySettings.GetQualityLevel());
             Assert.Empty(StartupScenes.Errors);
         }
     }

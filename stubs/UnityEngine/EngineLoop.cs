@@ -125,6 +125,7 @@ namespace UnityEngine
             Application.ClearData();
             SceneManager.ClearHandlers();
             Input.Clear();
+            QualitySettings.SetQualityLevel(QualitySettings.names.Length - 1);
         }
 
         /// <summary>Runs one frame: Start, Update, Invokes, coroutines, LateUpdate, end-of-frame
