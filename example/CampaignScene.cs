@@ -32,7 +32,7 @@ static class CampaignScene
 
     /// <summary>
     /// The campaign screen: its feature buttons, map marker and floor manager (with the one floor),
-    /// the star rewards panel that works for it, and the player bar.
+    /// the button that opens PvP, the star rewards panel that works for it, and the player bar.
     /// </summary>
     private static void BuildCampaignScreen()
     {
@@ -58,6 +58,9 @@ static class CampaignScene
             button.AddComponent<FeatureButton>().m_FeatureType = type;
         }
         AddChild<CampaignFloorManager>(campaign.gameObject).m_floorPrefabs = new[] { "ImperialRuins" };
+        UIButton pvp = AddChild<UIButton>(campaign.gameObject);
+        pvp.name = "PvPButton";
+        EventDelegate.Set(pvp.onClick, campaign.GoToPvp);
         // The map's entry effect fades a panel.
         campaign.enterMapComponent.gameObject.AddComponent<UIPanel>();
         // The player bar: its currencies count up, its store button opens the store, and its
@@ -165,6 +168,8 @@ static class CampaignScene
         PvPOpponentSelectionItem row = Resources.Load<PvPOpponentSelectionItem>("Prefabs/PvPOpponentSelectionItem");
         EventDelegate.Set(AddPart<UIButton>(row.transform, "FightButton").onClick, row.FightOpponentClicked);
         opponents.pvpOpponentSelectionItemPrefab = row.gameObject;
+        // A friend's row shows their portrait.
+        AddPart<UITexture>(row.avatar.transform, "AVATAR");
     }
 
     /// <summary>

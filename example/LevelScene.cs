@@ -58,7 +58,7 @@ static class LevelScene
     /// The level scene: the UI root with the level loader, the gameplay camera, a place for each
     /// layer of stretches and the player's spawn point.
     /// </summary>
-    private static void BuildLevelScene()
+    internal static void BuildLevelScene()
     {
         CampaignScene.AddChild<LevelLoader>(CampaignScene.UIRoot().gameObject);
         new GameObject("Kickers").AddComponent<TextKickerGroup>();

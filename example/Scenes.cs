@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The scenes start-up goes through, the campaign screen the Play button leads to and the level a
-/// mission is played in, built as their scene files would hold them: each has a UI root with its
-/// screen manager and camera, and its own objects with the game's components.
+/// The scenes start-up goes through, the campaign screen the Play button leads to, the level a
+/// mission is played in and the PvP fight's, built as their scene files would hold them: each has a
+/// UI root with its screen manager and camera, and its own objects with the game's components.
 /// </summary>
 static class Scenes
 {
@@ -14,6 +14,7 @@ static class Scenes
         EngineLoop.RegisterScene("LandingScreen", BuildLandingScreen);
         CampaignScene.Register();
         LevelScene.Register();
+        PvPScene.Register();
 
         // The prefabs start-up instantiates, as their assets would carry them: the front end's
         // sounds (the landing screen's music), and the entity template, whose description adds

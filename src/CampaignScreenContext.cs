@@ -449,6 +449,7 @@ public class CampaignScreenContext :
         }
         Singleton<QuestManager>.Instance.ProcessQuestReward();
         Singleton<FireteamManager>.Instance.BadgeFireteamButtonIfRequested();
+        Singleton<PvPManager>.Instance.PushNavigationScreenIfRequested();
 	}
 
 	public TransitionManager.AsyncLoadOp OnUnloadScene(TransitionManager.TransitionParams transition)
@@ -1669,5 +1670,6 @@ public class CampaignScreenContext :
 
     public void GoToPvp()
     {
+        ScreenManager.Instance.PushScreen<PvPNavigationScreen>();
     }
 }

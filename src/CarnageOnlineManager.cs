@@ -360,6 +360,20 @@ public class CarnageOnlineManager : GameAccountManager
             AccountsClient.loginResponse.user.meta["LastActive"] = DateTime.Now.ToString();
         }
 
+        // The active character's PvP standing, which a friend's battle list reads, once the
+        // session has it.
+        if (Singleton<PvPManager>.Exists && Singleton<PvPManager>.Instance.HasStats)
+        {
+            PvPManager pvp = Singleton<PvPManager>.Instance;
+            string characterName = Client.ActiveCharacterName;
+            AccountsClient.loginResponse.user.meta["victoryPoints"] = pvp.GetVictoryPoint().ToString();
+            AccountsClient.loginResponse.user.meta["characterName"] = characterName;
+            AccountsClient.loginResponse.user.meta["characterLevel"] = Client.ActiveCharacterLevel.ToString();
+            AccountsClient.loginResponse.user.meta["characterPower"] = pvp.GetPower(characterName).ToString();
+            AccountsClient.loginResponse.user.meta["win"] = pvp.GetWin(characterName).ToString();
+            AccountsClient.loginResponse.user.meta["loss"] = pvp.GetLoss(characterName).ToString();
+        }
+
         string currentUserMeta = JsonFx.Json.JsonWriter.Serialize(AccountsClient.loginResponse.user.meta);
         UserIsDirty = previousUserMeta != currentUserMeta;
     }

@@ -174,9 +174,12 @@ public class LevelLoader : UIScreen, TransitionListener
         // This is cleared before the gameplay screen is pushed and before FinalizeLoad runs.
         Singleton<LevelManager>.Instance.SettingUpLevel = false;
         
-        // set up the GameplayScreenContents
+        // set up the GameplayScreenContents (a PvP fight has its own)
         Log("PushScreen GameplayScreenContext");
-        ScreenManager.Instance.PushScreen<GameplayScreenContext>();
+        if (Singleton<GameModeManager>.Instance.ContainGameModeTag("pvp"))
+            ScreenManager.Instance.PushScreen<PvPGameplayScreenContext>();
+        else
+            ScreenManager.Instance.PushScreen<GameplayScreenContext>();
 
         Log("SceneController Initialize");
         Singleton<SceneController>.Instance.Initialize();

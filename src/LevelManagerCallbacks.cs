@@ -216,6 +216,13 @@ public class LevelManagerCallbacks : CommonLevelManagerCallbacks
 
     private void entityEvent_OnPlayerDeath(Hashtable data)
     {	
+        // A PvP fight ends at the first death: the main player's loses it, the opponent's wins it.
+        if (GameModeManager.Instance.ContainGameModeTag("pvp"))
+        {
+            Singleton<PvPManager>.Instance.ReportMatch(data != null && (bool)data["main"] ? MatchOutcome.Lose : MatchOutcome.Win);
+            return;
+        }
+
 		GameManager GameManagerInstance = GameManager.Instance;
 		if (GameManagerInstance.Debug.debugLoopLevel)
 		{

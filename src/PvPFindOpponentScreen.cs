@@ -74,6 +74,8 @@ public class PvPFindOpponentScreen : UIScreen
 				copy.bloodOreReward = (long)1000L;
 				copy.victoryPointsReward = (long)0;
 				copy.characterName = friend.meta["characterName"];
+				// A friend's gear is not in their user data: their character is shown and fought bare.
+				copy.wargear = new Dictionary<string, string>();
 				friendsListToPvP.Add(copy);
 			}
 		}

@@ -64,6 +64,15 @@ public class PvPManager : Singleton<PvPManager>
 	{
 	}
 
+	/// <summary>
+	/// Opens the server's PvP match on the map; the match is reported under the id it answers.
+	/// </summary>
+	public void StartMatch(string map)
+	{
+		CarnageOnlineManager.Instance.Client.PvpClient.StartMatch(map)
+			.WithSuccessHandler(resp => currentPvPMatchId = resp.matchId).Execute();
+	}
+
 	public void ReportMatch(MatchOutcome outcome)
 	{
 		CarnageClient carnageClient = CarnageOnlineManager.Instance.Client;
@@ -92,6 +101,7 @@ public class PvPManager : Singleton<PvPManager>
 
             // update pvp stats
             GetCharacterStatsSuccess(resp.characterPvPStats);
+            CarnageOnlineManager.Instance.UpdateLocalUserMetaData();
 
             PvPPostGameResultsScreen postGameScreen = ScreenManager.Instance.PushScreen<PvPPostGameResultsScreen>();
             // victory / defeat result
@@ -272,6 +282,14 @@ public class PvPManager : Singleton<PvPManager>
 
 
 	// pvp query callback - end
+
+	/// <summary>
+	/// Whether the player's PvP stats have come from the server.
+	/// </summary>
+	public bool HasStats
+	{
+		get { return init; }
+	}
 
 	public long GetVictoryPoint()
 	{

@@ -75,6 +75,7 @@ public class PvPOpponentSelectionItem : MonoBehaviour
 			Singleton<GameModeManager>.Instance.RegisterAdditionalPlayer("opponent", new GameModeManager.PlayerSetting(Singleton<PvPManager>.Instance.currentOpponent.characterName, Singleton<PvPManager>.Instance.currentOpponent.characterLevel, wargear));
         }
         
+		Singleton<PvPManager>.Instance.StartMatch(Utilities.LevelHelper.GetMapNameFromNodeDefinition(node));
 		Singleton<GameModeManager>.Instance.StartGameSession(node);
 	}
 }

@@ -1,22 +1,59 @@
-using System.Linq;
 using carnage.client;
+using common.x;
 using online.client.bootstrap;
+using online.common.services.relation;
 using Server;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 /// <summary>
-/// A PvP match as far as this tree wires it: the navigation screen with the player's PvP stats,
-/// a battle type picked, opponents found for its cost, and a fight started on the battle node.
-/// Nothing in the tree opens the navigation screen from the campaign (its button's handler is
-/// empty), builds the PvP level or reports the match: the test pushes the screen as that button
-/// would.
+/// A PvP match as the program runs it: the campaign's PvP button opens the navigation screen with
+/// the player's standing, a battle type picked lists its opponents (found for its cost, or the
+/// friends who have fought), and a fight started on the battle node is played in the PvP scene
+/// until a fighter dies; the match is reported, and its results lead back to the campaign, which
+/// shows the new standing.
 /// </summary>
 public class PvPTests
 {
+    /// <summary>
+    /// Opens PvP from the campaign: the navigation screen, once it shows the player's standing.
+    /// </summary>
+    static PvPNavigationScreen OpenPvP()
+    {
+        UICamera.Notify(GameObject.Find("PvPButton"), "OnClick", null);
+        PvPNavigationScreen navigation = Assert.IsType<PvPNavigationScreen>(ScreenManager.Instance.GetTopScreen());
+        Assert.True(StartupScenes.RunUntil(() => navigation.victoryPointsLabel.text != string.Empty));
+        return navigation;
+    }
+
+    /// <summary>
+    /// Picks the battle type: its one opponent's row once listed.
+    /// </summary>
+    static PvPOpponentSelectionItem Opponent(PvPNavigationScreen navigation, string battleType)
+    {
+        UICamera.Notify(navigation.transform.Find("BattleSelection/" + battleType).gameObject, "OnClick", null);
+        PvPFindOpponentScreen opponents = Assert.IsType<PvPFindOpponentScreen>(ScreenManager.Instance.GetTopScreen());
+        Assert.True(StartupScenes.RunUntil(() => opponents.GetComponentsInChildren<PvPOpponentSelectionItem>().Length == 1), MissionTests.Errors());
+        return opponents.GetComponentInChildren<PvPOpponentSelectionItem>();
+    }
+
+    /// <summary>
+    /// Fights the row's opponent, once the fight is on, until the loser (the player or the
+    /// opponent) dies: the results.
+    /// </summary>
+    static PvPPostGameResultsScreen Fight(PvPOpponentSelectionItem row, bool playerDies)
+    {
+        UICamera.Notify(row.transform.Find("FightButton").gameObject, "OnClick", null);
+        Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "pvp_gameplay_screen" && !TransitionManager.Instance.IsTransitioning
+            && Time.timeScale > 0), MissionTests.Errors());
+        ComponentAccessor loser = LevelManager.Instance.Players[playerDies ? 0 : 1];
+        loser.combatData.Die(LevelManager.Instance.Players[playerDies ? 1 : 0], new XHashSet<string>());
+        Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is PvPPostGameResultsScreen));
+        return (PvPPostGameResultsScreen)ScreenManager.Instance.GetTopScreen();
+    }
+
     [Fact]
-    public void ABattleTypePickedFindsOpponentsForItsCostAndAFightStartsAMatchOnTheBattleNode()
+    public void AWonFightIsReportedWithTheStandingTheCampaignShowsAndAFriendWhoFindsTheWinnerLosesToThem()
     {
         using (GameServer server = new GameServer(0).Start())
         {
@@ -30,21 +67,31 @@ public class PvPTests
             CarnageClient client = CarnageOnlineManager.Instance.Client;
             int silver = client.GetCurrencyCount(GameConst.Currency.Soft);
 
-            PvPNavigationScreen navigation = ScreenManager.Instance.PushScreen<PvPNavigationScreen>();
-            Assert.True(StartupScenes.RunUntil(() => navigation.victoryPointsLabel.text == "0"));
-            Assert.Equal("1", navigation.rankLabel.text);
-
-            UICamera.Notify(navigation.transform.Find("BattleSelection/battleRandomByPower").gameObject, "OnClick", null);
-            PvPFindOpponentScreen opponents = Assert.IsType<PvPFindOpponentScreen>(ScreenManager.Instance.GetTopScreen());
-            Assert.True(StartupScenes.RunUntil(() => opponents.GetComponentsInChildren<PvPOpponentSelectionItem>().Length == 1));
-            PvPOpponentSelectionItem row = opponents.GetComponentInChildren<PvPOpponentSelectionItem>();
+            PvPNavigationScreen navigation = OpenPvP();
+            Assert.Equal("0", navigation.victoryPointsLabel.text);
+            PvPOpponentSelectionItem row = Opponent(navigation, "battleRandomByPower");
             Assert.Equal(opponent, row.playerName.text);
             Assert.Equal(silver - 20, client.GetCurrencyCount(GameConst.Currency.Soft));
 
-            UICamera.Notify(row.transform.Find("FightButton").gameObject, "OnClick", null);
-            Assert.True(StartupScenes.RunUntil(() => GameManager.Instance.GetNextSceneName() == "pvp_gameplay_screen"));
-            Assert.Equal("Node_Battle_1", GameManager.Instance.SessionData.currentNode.name);
-            Assert.NotEmpty(client.MatchesClient.currentMatchId);
+            PvPPostGameResultsScreen results = Fight(row, false);
+            Assert.Equal(new[] { "VICTORY", "10" }, new[] { results.resultLabel.text, results.victoryPointsLabel.text });
+            UICamera.Notify(results.transform.Find("ContinueButton").gameObject, "OnClick", null);
+            Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning
+                && ScreenManager.Instance.GetTopScreen() is PvPNavigationScreen));
+            navigation = (PvPNavigationScreen)ScreenManager.Instance.GetTopScreen();
+            Assert.True(StartupScenes.RunUntil(() => navigation.victoryPointsLabel.text == "10"));
+            Assert.Equal("1", navigation.rankLabel.text);
+
+            // A friend of the winner finds them in the friend battle, with their standing, and
+            // loses to them.
+            string winner = client.UserId;
+            string winnerName = client.PlayerClient.player.PlayerName;
+            CampaignTests.ReturningPlayerAtCampaign(server, 0, () =>
+                ServerTests.Answer(CarnageOnlineManager.Instance.Client.RelationClient.Add(long.Parse(winner), (long)RelationBuiltinTypes.Friend)));
+            row = Opponent(OpenPvP(), "battleFriend");
+            Assert.Equal(new[] { winnerName, "10", "WIN: 1" }, new[] { row.playerName.text, row.victoryPoints.text, row.pvpWin.text });
+            results = Fight(row, true);
+            Assert.Equal(new[] { "DEFEAT", "0" }, new[] { results.resultLabel.text, results.victoryPointsLabel.text });
             Assert.True(MissionTests.Errors() == string.Empty, MissionTests.Errors());
         }
     }

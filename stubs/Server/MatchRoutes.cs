@@ -57,8 +57,8 @@ namespace Server
             On<PvPSkillResetRequest>(ResetSkills);
             On<CreatePvPMatchRequest>((call, req) =>
             {
-                call.user.match = new MatchState { id = NextId(), map = req.map };
-                return new CreatedPvPMatchResponse { matchId = call.user.match.id.ToString() };
+                call.user.pvpMatch = new MatchState { id = NextId(), map = req.map };
+                return new CreatedPvPMatchResponse { matchId = call.user.pvpMatch.id.ToString() };
             });
             On<PvPMatchReportRequest>(ReportPvPMatch);
         }
@@ -596,6 +596,7 @@ namespace Server
 
         /// <summary>
         /// A win gives victory points, blood ore and a skill point; a loss takes victory points.
+        /// The answer carries the player's blood ore, changed or not, which the results show.
         /// </summary>
         object ReportPvPMatch(Call call, PvPMatchReportRequest req)
         {
@@ -603,16 +604,17 @@ namespace Server
             Character c = user.Active;
             pvpCharacterDTO stats = PvP(user, c);
             Tx tx = NewTx(user);
+            long social = CarnTxUtil.GetCurrencyDBID(Currency.Social);
             long earned = 0;
-            if (user.match != null && user.match.node == null && user.match.id.ToString() == call.token)
+            if (user.pvpMatch != null && user.pvpMatch.id.ToString() == call.token)
             {
-                user.match = null;
+                user.pvpMatch = null;
                 if (req.myOutcome == MatchOutcome.Win)
                 {
                     stats.win++;
                     stats.skillPoints++;
                     earned = PvPWinPoints;
-                    tx.Add(CarnTxUtil.GetCurrencyDBID(Currency.Social), PvPWinBloodOre, CarnTxUtil.GetPlayerResourceSlotId());
+                    tx.Add(social, PvPWinBloodOre, CarnTxUtil.GetPlayerResourceSlotId());
                 }
                 else if (req.myOutcome == MatchOutcome.Lose)
                 {
@@ -621,6 +623,8 @@ namespace Server
                 }
                 user.victoryPoints += earned;
             }
+            tx.Add(social, 0, CarnTxUtil.GetPlayerResourceSlotId());
+            tx.Changed(user.First(social));
             return new PvPMatchReportResponse { characterPvPStats = CharacterPvPStats(user, c), victoryPointsEarned = earned, txOutput = tx.Outputs() };
         }
 

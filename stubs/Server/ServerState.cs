@@ -35,6 +35,7 @@ namespace Server
         public readonly Dictionary<int, int> bestScores = new Dictionary<int, int>();
         public readonly List<GiftInstanceDTO> gifts = new List<GiftInstanceDTO>();
         public MatchState match;
+        public MatchState pvpMatch;
 
         public UserDTO User()
         {

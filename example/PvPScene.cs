@@ -1,0 +1,33 @@
+using UI;
+using UnityEngine;
+
+/// <summary>
+/// The scene a PvP fight is played in, built as its scene file would hold it, and the prefabs the
+/// fight pushes, dressed as their assets would be. The example and the tests both build it from
+/// here.
+/// </summary>
+static class PvPScene
+{
+    public static void Register()
+    {
+        EngineLoop.RegisterScene("pvp_gameplay_screen", BuildPvPScene);
+
+        // The fight's screen: its HUD, with a health bar for each fighter.
+        PvPGameplayScreenContext fight = CampaignScene.Asset<PvPGameplayScreenContext>("Prefabs/Screens/PvPGameplayScreenContext");
+        CampaignScene.AddPart<PlayerHUD>(fight.transform, "PlayerHUD");
+        fight.listOfHealthBar.AddRange(CampaignScene.AddParts<PlayerHUDHealthBar>(fight.transform, "HealthBar", 2));
+
+        // The results, whose continue button ends the match.
+        PvPPostGameResultsScreen results = CampaignScene.Asset<PvPPostGameResultsScreen>("Prefabs/Screens/PvPPostGameResultsScreen");
+        EventDelegate.Set(CampaignScene.AddPart<UIButton>(results.transform, "ContinueButton").onClick, results.ContinueButtonClicked);
+    }
+
+    /// <summary>
+    /// The level's scene, whose UI camera navigates by gamepad, as the fight's screen expects.
+    /// </summary>
+    private static void BuildPvPScene()
+    {
+        LevelScene.BuildLevelScene();
+        Object.FindObjectOfType<ScreenManager>().MainUICamera.gameObject.AddComponent<UIGamepadNavigation>();
+    }
+}
