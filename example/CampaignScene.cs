@@ -31,7 +31,7 @@ static class CampaignScene
     }
 
     /// <summary>
-    /// The campaign screen: its feature buttons, map marker and floor manager (with the one floor),
+    /// The campaign screen: its feature buttons, map marker and floor manager (with the two floors),
     /// the button that opens PvP, the star rewards panel that works for it, and the player bar.
     /// </summary>
     private static void BuildCampaignScreen()
@@ -57,7 +57,7 @@ static class CampaignScene
             button.name = type + "Button";
             button.AddComponent<FeatureButton>().m_FeatureType = type;
         }
-        AddChild<CampaignFloorManager>(campaign.gameObject).m_floorPrefabs = new[] { "ImperialRuins" };
+        AddChild<CampaignFloorManager>(campaign.gameObject).m_floorPrefabs = new[] { "ImperialRuins", "FrozenWastes" };
         UIButton pvp = AddChild<UIButton>(campaign.gameObject);
         pvp.name = "PvPButton";
         EventDelegate.Set(pvp.onClick, campaign.GoToPvp);
@@ -72,16 +72,12 @@ static class CampaignScene
     }
 
     /// <summary>
-    /// The campaign screen's floor with its node, and the popups it pushes with their parts.
+    /// The campaign screen's floors with their nodes, and the popups it pushes with their parts.
     /// </summary>
     private static void DressCampaignPrefabs(RarityFrameColors rarityColors)
     {
-        Transform node = AddPart<Transform>(Asset<CampaignMap>("Campaign/Maps/ImperialRuins").transform, "Node_Ruins_1");
-        CampaignNodeButton nodeButton = AddPart<CampaignNodeButton>(node, "NodeButton");
-        nodeButton.gameObject.AddComponent<BoxCollider>();
-        nodeButton.transform.Find("m_unlockedState").gameObject.AddComponent<ChapterColor>();
-        nodeButton.transform.Find("m_unlockedState").gameObject.AddComponent<ChapterIcon>();
-        DressStars(nodeButton.transform.Find("m_starsContainer").GetComponent<CampaignNodeStarsContainer>());
+        DressFloor("ImperialRuins", "Node_Ruins_1", "Node_Ruins_Transfer");
+        DressFloor("FrozenWastes", "Node_Wastes_1", "Node_Wastes_Transfer");
 
         Transform details = Asset<MissionDetailsPopup>("Prefabs/Screens/MissionDetailsPopup").transform;
         DressLeaderboard(details.Find("m_levelLeaderboard").GetComponent<LevelLeaderboard>());
@@ -107,6 +103,23 @@ static class CampaignScene
         Object.DestroyImmediate(quests.m_RewardClaimExtraPrefab);
         quests.m_RewardClaimExtraPrefab = Resources.Load<RewardClaimExtra>("Prefabs/RewardClaimExtra").gameObject;
         AddPart<RewardInstanceGUI>(quests.m_RewardClaimExtraPrefab.transform, "Reward");
+    }
+
+    /// <summary>
+    /// A floor of the campaign map, named by its text's id, with a button for each of its nodes.
+    /// </summary>
+    private static void DressFloor(string floor, params string[] nodes)
+    {
+        CampaignMap map = Asset<CampaignMap>("Campaign/Maps/" + floor);
+        map.m_mapNameLocId = floor;
+        foreach (string node in nodes)
+        {
+            CampaignNodeButton nodeButton = AddPart<CampaignNodeButton>(AddPart<Transform>(map.transform, node), "NodeButton");
+            nodeButton.gameObject.AddComponent<BoxCollider>();
+            nodeButton.transform.Find("m_unlockedState").gameObject.AddComponent<ChapterColor>();
+            nodeButton.transform.Find("m_unlockedState").gameObject.AddComponent<ChapterIcon>();
+            DressStars(nodeButton.transform.Find("m_starsContainer").GetComponent<CampaignNodeStarsContainer>());
+        }
     }
 
     /// <summary>

@@ -194,6 +194,56 @@ public class CampaignTests
     }
 
     /// <summary>
+    /// Presses the button of the node at that location on the floor shown.
+    /// </summary>
+    static void PressNode(string location)
+    {
+        UICamera.Notify(Singleton<CampaignManager>.Instance.NodeButtonsByLocation[location].gameObject, "OnClick", null);
+    }
+
+    /// <summary>
+    /// Presses the transfer node at that location: once the floor manager has moved to the other
+    /// floor and the map has faded back in, the map's name label.
+    /// </summary>
+    static string Transfer(CampaignScreenContext campaign, string location, string floor)
+    {
+        PressNode(location);
+        UILabel mapName = campaign.transform.Find("m_currentMapNameLabel").GetComponent<UILabel>();
+        Assert.True(StartupScenes.RunUntil(() => CampaignFloorManager.Instance.GetCurrentFloorName() == floor && campaign.m_MapTransitionSprite.color.a == 0));
+        return mapName.text;
+    }
+
+    [Fact]
+    public void TheTransferNodesMoveBetweenTheNamedFloorsAndTheSecondFloorsMissionOpensOnceTheFirstIsWon()
+    {
+        using (GameServer server = new GameServer(0).Start())
+        {
+            CampaignScreenContext campaign = ReturningPlayerAtCampaign(server, 0);
+            Assert.Equal(new[] { "Imperial Ruins", "IMPERIAL RUINS" }, new[] { campaign.ZoneName.text, campaign.transform.Find("m_currentMapNameLabel").GetComponent<UILabel>().text });
+            Assert.Equal("FROZEN WASTES", Transfer(campaign, "Node_Ruins_Transfer", "FrozenWastes"));
+            Node second = RulesManager.instance.GetByName<Node>("Node_Wastes_1");
+            Assert.Equal((int)CampaignScreenContext.NodeState.LOCKED, second.state);
+            PressNode("Node_Wastes_1");
+            Assert.Same(campaign, ScreenManager.Instance.GetTopScreen());
+
+            // The first mission, back on the first floor, won.
+            Assert.Equal("IMPERIAL RUINS", Transfer(campaign, "Node_Wastes_Transfer", "ImperialRuins"));
+            PressNode("Node_Ruins_1");
+            Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen()).StartButtonClicked();
+            MissionTests.RunToTheEnd(MissionTests.InLevel());
+            GameManager.Instance.TransitionScene("campaign_screen", false);
+            Assert.True(StartupScenes.RunUntil(() => campaign == null && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
+            campaign = Object.FindObjectOfType<CampaignScreenContext>();
+            Transfer(campaign, "Node_Ruins_Transfer", "FrozenWastes");
+            Assert.Equal((int)CampaignScreenContext.NodeState.UNLOCKED_NEW, second.state);
+            PressNode("Node_Wastes_1");
+            Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen());
+            Assert.Equal("mission_two", GameManager.Instance.SessionData.currentMission.name);
+            Assert.True(MissionTests.Errors() == string.Empty, MissionTests.Errors());
+        }
+    }
+
+    /// <summary>
     /// A codex node of the character's lore entry, as a screen holds one, after its first frame.
     /// </summary>
     static CodexNode LoreNode()

@@ -335,6 +335,14 @@ public class UIDragObject : MonoBehaviour
     public UIRect contentRect;
     public UIPanel panelRegion;
 
+    /// <summary>
+    /// A press starts a drag and its release ends it; a drag here moves the target at once, with
+    /// no momentum left to settle.
+    /// </summary>
+    private void OnPress(bool pressed)
+    {
+    }
+
     private void OnDrag(Vector2 delta)
     {
         if (enabled && target != null)
