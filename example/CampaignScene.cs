@@ -31,13 +31,14 @@ static class CampaignScene
     }
 
     /// <summary>
-    /// The campaign screen: its feature buttons, map marker and floor manager (with the two floors),
-    /// the button that opens PvP, the star rewards panel that works for it, and the player bar.
+    /// The campaign screen: its camera and key light, its feature buttons, map marker and floor
+    /// manager (with the two floors), the button that opens PvP, the star rewards panel that works for it, and the player bar.
     /// </summary>
     private static void BuildCampaignScreen()
     {
         CampaignScreenContext campaign = AddChild<CampaignScreenContext>(UIRoot().gameObject);
         campaign.transform.parent.gameObject.AddComponent<CarnageLeanplum>();
+        CameraAndKeyLight();
         StarRewards starRewards = campaign.m_StarRewards;
         Object.DestroyImmediate(starRewards.campaignScreenContext.gameObject);
         starRewards.campaignScreenContext = campaign;
@@ -136,6 +137,19 @@ static class CampaignScene
         Object.DestroyImmediate(quests.m_RewardClaimExtraPrefab);
         quests.m_RewardClaimExtraPrefab = Resources.Load<RewardClaimExtra>("Prefabs/RewardClaimExtra").gameObject;
         AddPart<RewardInstanceGUI>(quests.m_RewardClaimExtraPrefab.transform, "Reward");
+    }
+
+    /// <summary>
+    /// The front end's main camera, with the bloom that the options' graphics entries switch, and
+    /// the key light whose shadows they switch.
+    /// </summary>
+    internal static void CameraAndKeyLight()
+    {
+        GameObject camera = new GameObject("Main Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        camera.AddComponent<GARLETORMobileBloom>();
+        new GameObject("Key").AddComponent<Light>();
     }
 
     /// <summary>

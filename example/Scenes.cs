@@ -71,11 +71,7 @@ static class Scenes
         // entries switch.
         EventDelegate.Set(CampaignScene.Child(landing.gameObject, "OptionsButton").AddComponent<UIButton>().onClick, landing.OptionsButtonClicked);
         Message(CampaignScene.Child(landing.gameObject, "SettingsButton"), "OpenOptions", landing.gameObject);
-        GameObject camera = new GameObject("Main Camera");
-        camera.tag = "MainCamera";
-        camera.AddComponent<Camera>();
-        camera.AddComponent<GARLETORMobileBloom>();
-        new GameObject("Key").AddComponent<Light>();
+        CampaignScene.CameraAndKeyLight();
     }
 
     /// <summary>
