@@ -32,7 +32,8 @@ static class CampaignScene
 
     /// <summary>
     /// The campaign screen: its camera and key light, its feature buttons, map marker and floor
-    /// manager (with the two floors), the button that opens PvP, the star rewards panel that works for it, and the player bar.
+    /// manager (with the two floors), the button that opens PvP, the star rewards panel that works
+    /// for it, and the player bar.
     /// </summary>
     private static void BuildCampaignScreen()
     {
