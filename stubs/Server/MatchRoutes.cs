@@ -40,7 +40,6 @@ namespace Server
             On<CarnStartMatchRequest>(StartMatch);
             On<CarnReportMatchRequest>(ReportMatch);
             On<RespawnPlayerRequest>(Respawn);
-            On<CollectLevelRewardRequest>(CollectLevelReward);
             On<RefreshTimedQuestsRequest>((call, req) =>
             {
                 CarnTimedQuestDTO quest = CurrentQuest(call.user, call.user.Active);
@@ -50,8 +49,6 @@ namespace Server
             On<FireteamGetAllRequest>(GetFireteams);
             On<FireteamLeaveRequest>(LeaveFireteam);
             On<PlayerPvPStatsRequest>((call, req) => PlayerPvPStats(call.user));
-            On<CharacterPvPStatsRequest>((call, req) => CharacterPvPStats(call.user,
-                call.user.player.characters.FirstOrDefault(x => CarnTxUtil.GetCharacterName(x.characterType) == req.characterName) ?? call.user.Active));
             On<FindPvPOpponentRequest>(FindOpponent);
             On<CreatePvPMatchRequest>((call, req) =>
             {
@@ -230,21 +227,6 @@ namespace Server
                 match.respawns++;
             }
             return new RespawnPlayerResponse { success = paid, txOutput = tx.Outputs() };
-        }
-
-        /// <summary>
-        /// Marks a completed level's reward collected, once.
-        /// </summary>
-        object CollectLevelReward(Call call, CollectLevelRewardRequest req)
-        {
-            Character c = call.user.player.characters.FirstOrDefault(x => x.id == req.characterID || x.characterType == req.characterID);
-            LevelProgress progress = c == null || c.levelProgress == null ? null : c.levelProgress.FirstOrDefault(x => x.levelID == req.levelID);
-            if (progress == null || progress.missions == null || progress.missions.Count == 0 || progress.rewardCollected != 0)
-            {
-                return new CollectLevelRewardResponse { successful = false };
-            }
-            progress.rewardCollected = 1;
-            return new CollectLevelRewardResponse { successful = true };
         }
 
         /// <summary>

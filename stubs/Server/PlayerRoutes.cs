@@ -48,14 +48,12 @@ namespace Server
             On<SwitchCharacterRequest>(SwitchCharacter);
             On<CarnUpdateInventoryStateRequest>(UpdateInventory);
             On<BuyRewardRequest>(BuyReward);
-            On<ClaimRewardItemsRequest>(ClaimRewardItems);
             On<ClaimDailyRewardRequest>(ClaimDailyReward);
             On<RerollDailyRewardRequest>(RerollDailyReward);
             On<ReplenishStaminaRequest>((call, req) => new ReplenishStaminaResponse
             {
                 txOutput = RunTx(call.user, CarnTxUtil.GetCharacterRefillStaminaTxId(call.user.Active.characterType)).Outputs()
             });
-            On<RunItemTxRequest>((call, req) => new ItemTxResponse { txOutput = RunTx(call.user, req.itemTx_id).Outputs() });
             On<CarnRedeemProductKeyRequest>((call, req) => new CarnRedeemProductKeyResponse
             {
                 keyResp = RedeemProductKey(),
@@ -439,41 +437,6 @@ namespace Server
                 rewards = bought ? new[] { new Reward(RewardType.WARGEAR, req.itemDescriptionId, call.user.Active.level) } : new Reward[0],
                 errorMessage = bought ? null : "not for sale, or not enough currency"
             };
-        }
-
-        /// <summary>
-        /// Moves reward items into their character's inventory while it has room.
-        /// </summary>
-        object ClaimRewardItems(Call call, ClaimRewardItemsRequest req)
-        {
-            Account user = call.user;
-            Tx tx = NewTx(user);
-            List<ClaimRewardItemsResult> results = new List<ClaimRewardItemsResult>();
-            foreach (long id in req.itemInstanceIds ?? new long[0])
-            {
-                ItemInstanceDTO item;
-                Character c = user.items.TryGetValue(id, out item) ? user.player.characters.FirstOrDefault(x => CarnTxUtil.GetCharacterRewardSlotId(x.characterType) == item.itemSlot_id) : null;
-                if (item == null)
-                {
-                    results.Add(ClaimRewardItemsResult.Failure_InvalidId);
-                }
-                else if (c == null)
-                {
-                    results.Add(ClaimRewardItemsResult.Failure_InvalidSlot);
-                }
-                else if (!HasRoom(user, CarnTxUtil.GetMainInventory(c.characterType)))
-                {
-                    results.Add(ClaimRewardItemsResult.Failure_NotEnoughSpace);
-                }
-                else
-                {
-                    item.itemSlot_id = CarnTxUtil.GetMainInventory(c.characterType);
-                    item.itemSlotSequence = user.FreeSequence(item.itemSlot_id.Value);
-                    tx.Changed(item);
-                    results.Add(ClaimRewardItemsResult.Success);
-                }
-            }
-            return new ClaimRewardItemsResponse { results = results.ToArray(), txOutput = tx.Outputs() };
         }
 
         /// <summary>

@@ -53,14 +53,6 @@ namespace Server
             On<InvitationSetStatusRequest>((call, req) => SetInvitation(call.user, req.id, req.status));
             On<StartGiftingSystemRequest>((call, req) => Gifting(call.user));
             On<RefreshGiftingSystemRequest>((call, req) => Gifting(call.user));
-            On<IgnoreGiftRequest>((call, req) => new IgnoreGiftResponse { results = IgnoreGifts(call.user, req.giftInstanceIds) });
-            On<SendGiftRequest>((call, req) => SendGifts(call.user, req.gifts, req.giftCards));
-            On<CollectGiftRequest>((call, req) => CollectGifts(call.user, req.giftInstanceIds));
-            On<CollectAndGiftBackRequest>((call, req) => new CollectAndGiftBackResponse
-            {
-                collectionResponse = CollectGifts(call.user, req.giftInstanceIds),
-                sendResponse = SendGifts(call.user, req.giftsToSend, null)
-            });
             On<SendCollectIgnoreRequest>((call, req) => new SendCollectIgnoreResponse
             {
                 ignoreGiftResponse = new IgnoreGiftResponse { results = IgnoreGifts(call.user, req.giftInstancesToIgnore) },
@@ -74,10 +66,6 @@ namespace Server
                 consumedGiftRequests = ConsumeGiftRequests(call.user, req.giftRequestIdsToConsume, req.giftRequestReplies)
             });
             On<LeaderboardsByMapRequest>((call, req) => Leaderboard(call.user, req));
-            On<UserLeaderboardsRequest>((call, req) => new UserLeaderboardsResponse
-            {
-                leaderboards = (req.maps ?? new string[0]).Select(x => Leaderboard(call.user, new LeaderboardsByMapRequest { map = x, userIds = new[] { req.userId }, reportMetaKeys = req.reportMetaKeys })).ToArray()
-            });
             On<GetImageRequest>((call, req) => new GetImageResponse());
             On<VerifyPurchaseRequest>((call, req) => VerifyPurchases(call.user, req.requests));
             On<VerifyVCPurchaseRequest>(VerifyVCPurchases);
