@@ -38,7 +38,6 @@ namespace Server
             On<StartPlayerRequest>(StartPlayer);
             On<StartGameNewPlayerRequest>((call, req) => new StartGameNewPlayerResponse { updateMe = UpdateMe(call.user, req.updateMe) });
             On<EnterCampaignScreenRequest>(EnterCampaignScreen);
-            On<UnlockCodexEntryRequest>((call, req) => UnlockCodex(call.user, req.entries, CodexEntry.State.Unlocked));
             On<ViewedCodexEntryRequest>((call, req) =>
             {
                 UnlockCodex(call.user, req.entries, CodexEntry.State.Read);
