@@ -111,6 +111,11 @@ static class LevelScene
         CommonSceneNode.LaneData lane = new CommonSceneNode.LaneData { splinePath = spline };
         lane.eventNodes.Add(new CommonSceneNode.EventNodeData { eventNode = eventNode, splinePercentage = 50 });
         node.m_laneData.Add(lane);
+        // The ground the path runs on: a box whose top is the path.
+        UnityEngine.BoxCollider ground = CampaignScene.AddPart<UnityEngine.BoxCollider>(node.transform, "ground");
+        ground.gameObject.layer = LayerMask.NameToLayer("Ground");
+        ground.center = new Vector3((xs[0] + xs[xs.Length - 1]) / 2, -0.5f, 0);
+        ground.size = new Vector3(xs[xs.Length - 1] - xs[0], 1, 10);
         return node;
     }
 }

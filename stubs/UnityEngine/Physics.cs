@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine), written for this project: not Unity's code.
-// Physics: colliders and bodies hold their settings; there is no simulation and casts hit nothing.
+// Physics: colliders and bodies hold their settings; there is no simulation and casts hit nothing;
+// a character controller stops on the ground below it.
 namespace UnityEngine
 {
     /// <summary>
@@ -91,7 +92,10 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A character controller: Move moves its transform by the motion (nothing to collide with).
+    /// A character controller: Move moves its transform by the motion. A downward motion stops on
+    /// the top of the ground below (an enabled, solid box collider on the "Ground" layer), which
+    /// grounds the controller for that move and sends it OnControllerColliderHit; nothing else
+    /// is collided with.
     /// </summary>
     public class CharacterController : Collider
     {
@@ -99,15 +103,41 @@ namespace UnityEngine
         public float radius { get; set; }
         public float height { get; set; }
 
-        public bool isGrounded
-        {
-            get { return false; }
-        }
+        public bool isGrounded { get; private set; }
 
         public CollisionFlags Move(Vector3 motion)
         {
-            transform.position += motion;
-            return CollisionFlags.None;
+            float feet = center.y - height * 0.5f;
+            float from = transform.position.y + feet;
+            Vector3 to = transform.position + motion;
+            transform.position = to;
+            isGrounded = false;
+            if (motion.y >= 0f)
+            {
+                return CollisionFlags.None;
+            }
+            ControllerColliderHit hit = null;
+            int ground = LayerMask.NameToLayer("Ground");
+            foreach (BoxCollider box in FindObjectsOfType<BoxCollider>())
+            {
+                Vector3 size = Vector3.Scale(box.size, box.transform.lossyScale);
+                Bounds bounds = new Bounds(box.transform.TransformPoint(box.center), new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), Mathf.Abs(size.z)));
+                float top = bounds.max.y;
+                // A skin of 0.01 keeps a controller standing on the top it was put on.
+                if (box.enabled && !box.isTrigger && box.gameObject.layer == ground && from >= top - 0.01f && to.y + feet < top &&
+                    to.x >= bounds.min.x && to.x <= bounds.max.x && to.z >= bounds.min.z && to.z <= bounds.max.z && (hit == null || top > hit.point.y))
+                {
+                    hit = new ControllerColliderHit { collider = box, point = new Vector3(to.x, top, to.z), normal = Vector3.up };
+                }
+            }
+            if (hit == null)
+            {
+                return CollisionFlags.None;
+            }
+            transform.position = new Vector3(to.x, hit.point.y - feet, to.z);
+            isGrounded = true;
+            SendMessage("OnControllerColliderHit", hit, SendMessageOptions.DontRequireReceiver);
+            return CollisionFlags.Below;
         }
     }
 
