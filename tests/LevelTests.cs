@@ -170,4 +170,20 @@ public class LevelTests : IDisposable
         EasyTouch.Touch(left, left, null);
         Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
     }
+
+    [Fact]
+    public void ASwipeUpMakesThePlayerJumpOffThePathAndLandOnItAgain()
+    {
+        ComponentAccessor player = PlayMission();
+        Assert.True(StartupScenes.RunUntil(() => player.movementController.IsGrounded));
+        float path = player.go.transform.position.y;
+
+        // A quick swipe up over nothing lobs the player up its lane; it comes down on the path.
+        Vector2 from = new Vector2(Screen.width * 0.25f, Screen.height * 0.3f);
+        EasyTouch.Touch(from, from + new Vector2(0, Screen.height * 0.4f), null);
+        Assert.True(StartupScenes.RunUntil(() => player.go.transform.position.y > path + 1));
+        Assert.True(StartupScenes.RunUntil(() => player.movementController.IsGrounded));
+        Assert.Equal(path, player.go.transform.position.y, 3);
+        Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
+    }
 }
