@@ -270,15 +270,8 @@ public class CampaignTests
             // sub-quest, whose reward comes with the second match's answer.
             CampaignScreenContext campaign = InventoryTests.AtCampaign(server, 3, 0);
             CarnageClient client = CarnageOnlineManager.Instance.Client;
-            Node node = RulesManager.instance.GetByName<Node>("Node_Ruins_1");
-            CarnReportMatchResponse answer = null;
-            for (int i = 0; i < 2; i++)
-            {
-                ServerTests.Answer(client.MatchesClient.StartMatch(node.id, node.map, "campaign", 0, new Dictionary<string, string>()));
-                CarnEndOfMatchReport report = new CarnEndOfMatchReport { nodeId = node.id, missionCompleted = true, reportByCreatureAndDamageType = new Dictionary<string, Dictionary<string, DamageAndKill>>() };
-                answer = ServerTests.Answer(client.MatchesClient.ReportMatchOutcome(client.UserId, new LevelProgress { levelID = node.id }, MatchOutcome.Win, 0, report, null, null, false, null));
-            }
-            Assert.NotEmpty(answer.questResults.newRewards);
+            ServerTests.WinMatch(client, 0, 3);
+            Assert.NotEmpty(ServerTests.WinMatch(client, 0, 3).questResults.newRewards);
 
             GameManager.Instance.TransitionScene("campaign_screen", false);
 

@@ -78,6 +78,7 @@ public class ServerTests : IDisposable
         {
             nodeId = node.id,
             missionCompleted = true,
+            reportByCreatureAndDamageType = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, DamageAndKill>>(),
             levelPickups = new System.Collections.Generic.List<LevelPickup> { new LevelPickup { type = "Currency", value = pickedUpSilver, quantity = 1 } }
         };
         return Answer(client.MatchesClient.ReportMatchOutcome(client.UserId, progress, MatchOutcome.Win, 500, report, null, null, false, node.missionList[0].name));
