@@ -92,6 +92,8 @@ public class CampaignTests
             CarnageClient client = CarnageOnlineManager.Instance.Client;
             Node node = RulesManager.instance.GetByName<Node>("Node_Ruins_1");
             int stamina = client.GetActiveCharacterStaminaQuantity();
+            // The map is browsed once the hub, on top, has picked the node it focuses on.
+            Assert.True(StartupScenes.RunUntil(() => GameManager.Instance.SessionData.GetFocusMapNode(client.ActiveCharacterName, 0) == node));
 
             List<CampaignScreenContext.CampaignComponentFocus> focus = new List<CampaignScreenContext.CampaignComponentFocus>();
             Singleton<EventBus>.Instance.AddListener<OnCampaignMapFocusChanged>((sender, args) => focus.Add(args.NewCampaignFocus));
