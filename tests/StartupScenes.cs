@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Server;
 using UnityEngine;
 
@@ -70,6 +71,22 @@ public static class StartupScenes
             System.Threading.Thread.Sleep(1);
         }
         return false;
+    }
+
+    /// <summary>
+    /// Clicks the object, as a finger does.
+    /// </summary>
+    public static void Click(GameObject button)
+    {
+        UICamera.Notify(button, "OnClick", null);
+    }
+
+    /// <summary>
+    /// Clicks the active object of that name below the screen (or other object).
+    /// </summary>
+    public static void Click(Component screen, string name)
+    {
+        Click(screen.GetComponentsInChildren<Transform>().Single(x => x.name == name).gameObject);
     }
 
     /// <summary>
