@@ -63,15 +63,20 @@ static class CampaignScene
             button.AddComponent<FeatureButton>().m_FeatureType = type;
         }
         AddChild<CampaignFloorManager>(campaign.gameObject).m_floorPrefabs = new[] { "ImperialRuins", "FrozenWastes" };
-        UIButton pvp = AddChild<UIButton>(campaign.gameObject);
-        pvp.name = "PvPButton";
-        EventDelegate.Set(pvp.onClick, campaign.GoToPvp);
+        // The hub's buttons, and the map behind the floors, whose tap moves the focus onto it.
+        Button(campaign.gameObject, "PvPButton", campaign.GoToPvp);
+        Button(campaign.gameObject, "InventoryButton", campaign.InventoryButtonClicked);
+        Button(campaign.gameObject, "CharacterButton", campaign.CharacterButtonClicked);
+        Button(campaign.gameObject, "FriendsManagementButton", campaign.FriendsManagementButtonClicked);
+        Button(campaign.gameObject, "SocialButton", campaign.SocialButtonClicked);
+        Button(campaign.gameObject, "OptionsButton", campaign.OptionsButtonClicked);
+        Button(campaign.gameObject, "Map", campaign.OnMapClicked);
         // The map's entry effect fades a panel.
         campaign.enterMapComponent.gameObject.AddComponent<UIPanel>();
         // The player bar: its currencies count up, its store button opens the store, and its
         // stamina bar is the button that offers a refill.
         PlayerBarModule playerBar = AddChild<PlayerBarModule>(campaign.gameObject);
-        DressPlayerBar(playerBar);
+        DressPlayerBar(playerBar, playerBar.BackButtonClicked);
         StaminaBarModule stamina = playerBar.transform.Find("staminaBar").GetComponent<StaminaBarModule>();
         UIEventListener.Get(stamina.gameObject).onClick = stamina.StaminaButtonClickedCallback;
         AddKeyNavigation(campaign);
@@ -376,16 +381,19 @@ static class CampaignScene
         }
         EventDelegate.Set(AddPart<UIButton>(AddPart<Transform>(entry.transform, "UNLOCK_PANEL"), "UnlockButton").onClick, entry.OnUnlockButtonClicked);
         SetField(screen, "m_StoreCharacterPrefab", entry.gameObject);
-        DressPlayerBar(screen.GetComponentInChildren<PlayerBarModule>());
+        // Its player bar's back button leaves the screen.
+        DressPlayerBar(screen.GetComponentInChildren<PlayerBarModule>(), screen.HandlePlayerBarBackButtonClicked);
     }
 
     /// <summary>
     /// A player bar as its prefab carries it: a counter on each currency label, the stamina bar's
-    /// labels and fill, and its store button.
+    /// labels and fill, its store and settings buttons, and its back button, which calls the handler.
     /// </summary>
-    private static void DressPlayerBar(PlayerBarModule bar)
+    private static void DressPlayerBar(PlayerBarModule bar, EventDelegate.Callback back)
     {
         EventDelegate.Set(bar.transform.Find("m_storeButton").GetComponent<UIButton>().onClick, bar.StoreButtonClicked);
+        EventDelegate.Set(bar.transform.Find("m_backButton").GetComponent<UIButton>().onClick, back);
+        EventDelegate.Set(bar.transform.Find("m_settingsButton").GetComponent<UIButton>().onClick, bar.OptionsButtonClicked);
         foreach (string currency in new[] { "m_softCurrencyValueLabel", "m_premiumCurrencyValueLabel", "m_pvpCurrencyValueLabel" })
         {
             UILabel label = bar.transform.Find(currency).GetComponent<UILabel>();
@@ -483,6 +491,16 @@ static class CampaignScene
         screenManager.MainUICamera.gameObject.AddComponent<Camera>();
         screenManager.MainUICamera.gameObject.AddComponent<UIGamepadNavigation>();
         return screenManager;
+    }
+
+    /// <summary>
+    /// A button of the scene under the parent, whose click calls the handler.
+    /// </summary>
+    internal static UIButton Button(GameObject parent, string name, EventDelegate.Callback handler)
+    {
+        UIButton button = Child(parent, name).AddComponent<UIButton>();
+        EventDelegate.Set(button.onClick, handler);
+        return button;
     }
 
     internal static T AddChild<T>(GameObject parent) where T : Component

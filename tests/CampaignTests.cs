@@ -97,9 +97,9 @@ public class CampaignTests
 
             List<CampaignScreenContext.CampaignComponentFocus> focus = new List<CampaignScreenContext.CampaignComponentFocus>();
             Singleton<EventBus>.Instance.AddListener<OnCampaignMapFocusChanged>((sender, args) => focus.Add(args.NewCampaignFocus));
-            campaign.OnMapClicked();
-            Singleton<EventBus>.Instance.Send(new OnPlayerBarBackButtonClicked());
-            campaign.OnMapClicked();
+            StartupScenes.Click(campaign, "Map");
+            StartupScenes.Click(campaign, "m_backButton");
+            StartupScenes.Click(campaign, "Map");
             Assert.Equal(new[] { CampaignScreenContext.CampaignComponentFocus.CampaignFocusOnMap, CampaignScreenContext.CampaignComponentFocus.CampaignFocusOnHUD, CampaignScreenContext.CampaignComponentFocus.CampaignFocusOnMap }, focus);
 
             UICamera.Notify(Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);

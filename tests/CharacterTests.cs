@@ -22,7 +22,7 @@ public class CharacterTests
     /// </summary>
     static PurchaseCharacter ScoutAtCharacterScreen(CampaignScreenContext campaign, out PurchaseCharacterScreenContext screen)
     {
-        campaign.CharacterButtonClicked();
+        StartupScenes.Click(campaign, "CharacterButton");
         PurchaseCharacterScreenContext pushed = Assert.IsType<PurchaseCharacterScreenContext>(ScreenManager.Instance.GetTopScreen());
         screen = pushed;
         Assert.True(StartupScenes.RunUntil(() => pushed.m_StoreGrid.transform.childCount == 2));
@@ -54,7 +54,7 @@ public class CharacterTests
             Assert.True(StartupScenes.RunUntil(() => Client.OwnsCharacter(scout.characterDescription)));
             Assert.Equal(gold - scout.characterDescription.premiumprice, Client.GetCurrencyCount(GameConst.Currency.Hard));
             Assert.Equal("ultraMarine", Client.ActiveCharacterName);
-            screen.HandlePlayerBarBackButtonClicked();
+            StartupScenes.Click(screen.transform.Find("playerBarModule/m_backButton").gameObject);
 
             Assert.True(StartupScenes.RunUntil(() => Client.ActiveCharacterName == "scout"));
             Assert.Equal("scout", GameManager.Instance.SessionData.InventoryPlayerObject.go.GetComponent<ObjectDescription>().ObjectDefinitionReference.name);

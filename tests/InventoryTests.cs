@@ -36,7 +36,7 @@ public class InventoryTests
     /// </summary>
     static InventoryScreen OpenInventory(CampaignScreenContext campaign)
     {
-        campaign.InventoryButtonClicked();
+        StartupScenes.Click(campaign, "InventoryButton");
         return Assert.IsType<InventoryScreen>(ScreenManager.Instance.GetTopScreen());
     }
 

@@ -33,7 +33,7 @@ public class SocialTests
             // The hub's invitations ticker, at its first check, shows that an invitation is new.
             Assert.True(StartupScenes.RunUntil(() => campaign.m_InvitationsTicker.m_NewInvitationsNotificationObject.activeSelf));
 
-            campaign.FriendsManagementButtonClicked();
+            StartupScenes.Click(campaign, "FriendsManagementButton");
             FriendsListScreen screen = (FriendsListScreen)ScreenManager.Instance.GetTopScreen();
             Assert.True(StartupScenes.RunUntil(() => screen.GetComponentsInChildren<InviteListEntry>().Length == 1));
             Assert.Equal(new[] { friend.UserId }, screen.GetComponentsInChildren<FriendListEntry>().Select(x => x.GetData().id));
@@ -68,7 +68,7 @@ public class SocialTests
                 stranger = StoreTests.OtherPlayer(out factory);
                 ServerTests.Answer(stranger.InvitationClient.Send(long.Parse(CarnageOnlineManager.Instance.Client.UserId), (long)RelationBuiltinTypes.Friend));
             });
-            campaign.FriendsManagementButtonClicked();
+            StartupScenes.Click(campaign, "FriendsManagementButton");
             FriendsListScreen screen = (FriendsListScreen)ScreenManager.Instance.GetTopScreen();
             Assert.True(StartupScenes.RunUntil(() => screen.GetComponentsInChildren<InviteListEntry>().Length == 1 && screen.GetComponentsInChildren<FriendListEntry>().Length == 1));
 
@@ -115,7 +115,7 @@ public class SocialTests
             Assert.IsType<CreateAccountScreen>(ScreenManager.Instance.GetTopScreen());
             Assert.Empty(ScreenManager.Instance.GetScreenStack().OfType<FireteamInfoScreen>());
 
-            campaign.SocialButtonClicked();
+            StartupScenes.Click(campaign, "SocialButton");
             LinkWithFacebook((SocialWrapperLoginScreen)ScreenManager.Instance.GetTopScreen());
             UICamera.Notify(GameObject.Find("FireteamButton"), "OnClick", null);
 
@@ -170,7 +170,7 @@ public class SocialTests
     {
         using (GameServer server = new GameServer(0).Start())
         {
-            InventoryTests.AtCampaign(server, 1, 0).InventoryButtonClicked();
+            StartupScenes.Click(InventoryTests.AtCampaign(server, 1, 0), "InventoryButton");
             CarnageClient client = CarnageOnlineManager.Instance.Client;
             int silver = client.GetCurrencyCount(GameConst.Currency.Soft);
             Press(ScreenManager.Instance.GetTopScreen(), "RedeemButton");
@@ -195,7 +195,7 @@ public class SocialTests
             CampaignScreenContext campaign = InventoryTests.AtCampaign(server, 1, 0);
             GameManager.Instance.SavedData.PersistentPlayerData.marketingRedemptionCodes.Add("ABCDE-12345");
 
-            campaign.InventoryButtonClicked();
+            StartupScenes.Click(campaign, "InventoryButton");
             EngineLoop.Frame();
             RedeemInputDropdownPopup input = Assert.IsType<RedeemInputDropdownPopup>(ScreenManager.Instance.GetTopScreen());
             Assert.Equal("ABCDE-12345", input.GetComponentInChildren<UIInput>().value);
