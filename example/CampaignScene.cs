@@ -240,20 +240,24 @@ static class CampaignScene
     }
 
     /// <summary>
-    /// The PvP screens: the navigation screen's battle types (each its own button, named after
-    /// its battle type) and the opponent list's rows, a prefab of their own whose fight button
+    /// The PvP screens: the navigation screen's back button and battle types (each named after
+    /// its battle type, selected by a click, with its battle button that lists the opponents),
+    /// and the opponent list's close button and rows, a prefab of their own whose fight button
     /// starts the match.
     /// </summary>
     private static void DressPvPPrefabs()
     {
-        Transform navigation = Asset<PvPNavigationScreen>("Prefabs/Screens/PvPNavigationScreen").transform;
-        Transform battles = AddPart<PvPBattleSelection>(navigation, "BattleSelection").transform;
+        PvPNavigationScreen navigation = Asset<PvPNavigationScreen>("Prefabs/Screens/PvPNavigationScreen");
+        EventDelegate.Set(AddPart<UIButton>(navigation.transform, "BackButton").onClick, navigation.BackButton);
+        Transform battles = AddPart<PvPBattleSelection>(navigation.transform, "BattleSelection").transform;
         foreach (string battleType in new[] { "battleFriend", "battleRandomByPower" })
         {
             PvPBattleSelectionItem battle = AddPart<PvPBattleSelectionItem>(battles, battleType);
-            EventDelegate.Set(battle.gameObject.AddComponent<UIButton>().onClick, battle.BattleButtonClicked);
+            EventDelegate.Set(battle.gameObject.AddComponent<UIButton>().onClick, battle.BattleTypeSelected);
+            EventDelegate.Set(AddPart<UIButton>(battle.transform, "BattleButton").onClick, battle.BattleButtonClicked);
         }
         PvPFindOpponentScreen opponents = Asset<PvPFindOpponentScreen>("Prefabs/Screens/PvPFindOpponentScreen");
+        EventDelegate.Set(AddPart<UIButton>(opponents.transform, "CloseButton").onClick, opponents.PopMe);
         Object.DestroyImmediate(opponents.pvpOpponentSelectionItemPrefab);
         PvPOpponentSelectionItem row = Resources.Load<PvPOpponentSelectionItem>("Prefabs/PvPOpponentSelectionItem");
         EventDelegate.Set(AddPart<UIButton>(row.transform, "FightButton").onClick, row.FightOpponentClicked);

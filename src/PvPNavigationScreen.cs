@@ -82,6 +82,6 @@ public class PvPNavigationScreen : UIScreen
 
 	public void BackButton()
 	{
-		GameManager.Instance.TransitionToPreviousScene();
+		PopMe();
 	}
 }

@@ -8,10 +8,10 @@ using Xunit;
 
 /// <summary>
 /// A PvP match as the program runs it: the campaign's PvP button opens the navigation screen with
-/// the player's standing, a battle type picked lists its opponents (found for its cost, or the
-/// friends who have fought), and a fight started on the battle node is played in the PvP scene
-/// until a fighter dies; the match is reported, and its results lead back to the campaign, which
-/// shows the new standing.
+/// the player's standing, a battle type picked and its battle button list its opponents (found for
+/// its cost, or the friends who have fought; the list closes again), and a fight started on the
+/// battle node is played in the PvP scene until a fighter dies; the match is reported, and its
+/// results lead back to the campaign, which shows the new standing, and whose back button leaves.
 /// </summary>
 public class PvPTests
 {
@@ -27,12 +27,24 @@ public class PvPTests
     }
 
     /// <summary>
+    /// Picks the battle type, which shows it selected, and presses its battle button: the
+    /// opponent list.
+    /// </summary>
+    static PvPFindOpponentScreen Opponents(PvPNavigationScreen navigation, string battleType)
+    {
+        PvPBattleSelectionItem battle = navigation.transform.Find("BattleSelection/" + battleType).GetComponent<PvPBattleSelectionItem>();
+        StartupScenes.Click(battle.gameObject);
+        Assert.True(battle.selectedState.activeSelf);
+        StartupScenes.Click(battle, "BattleButton");
+        return Assert.IsType<PvPFindOpponentScreen>(ScreenManager.Instance.GetTopScreen());
+    }
+
+    /// <summary>
     /// Picks the battle type: its one opponent's row once listed.
     /// </summary>
     static PvPOpponentSelectionItem Opponent(PvPNavigationScreen navigation, string battleType)
     {
-        UICamera.Notify(navigation.transform.Find("BattleSelection/" + battleType).gameObject, "OnClick", null);
-        PvPFindOpponentScreen opponents = Assert.IsType<PvPFindOpponentScreen>(ScreenManager.Instance.GetTopScreen());
+        PvPFindOpponentScreen opponents = Opponents(navigation, battleType);
         Assert.True(StartupScenes.RunUntil(() => opponents.GetComponentsInChildren<PvPOpponentSelectionItem>().Length == 1), MissionTests.Errors());
         return opponents.GetComponentInChildren<PvPOpponentSelectionItem>();
     }
@@ -65,6 +77,11 @@ public class PvPTests
 
             PvPNavigationScreen navigation = OpenPvP();
             Assert.Equal("0", navigation.victoryPointsLabel.text);
+            // The friend has never fought: the friend battle lists nobody, and its list is closed.
+            PvPFindOpponentScreen friends = Opponents(navigation, "battleFriend");
+            Assert.Empty(friends.GetComponentsInChildren<PvPOpponentSelectionItem>());
+            StartupScenes.Click(friends, "CloseButton");
+            Assert.Same(navigation, ScreenManager.Instance.GetTopScreen());
             PvPOpponentSelectionItem row = Opponent(navigation, "battleRandomByPower");
             Assert.Equal(opponent, row.playerName.text);
             Assert.NotNull(row.avatar.GetElement<UITexture>("AVATAR").mainTexture);
@@ -89,6 +106,12 @@ public class PvPTests
             Assert.Equal(new[] { winnerName, "10", "WIN: 1" }, new[] { row.playerName.text, row.victoryPoints.text, row.pvpWin.text });
             results = Fight(row, true);
             Assert.Equal(new[] { "DEFEAT", "0" }, new[] { results.resultLabel.text, results.victoryPointsLabel.text });
+            // Back at the campaign's PvP, the back button leaves it for the campaign.
+            UICamera.Notify(results.transform.Find("ContinueButton").gameObject, "OnClick", null);
+            Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning
+                && ScreenManager.Instance.GetTopScreen() is PvPNavigationScreen));
+            StartupScenes.Click(ScreenManager.Instance.GetTopScreen(), "BackButton");
+            Assert.IsType<CampaignScreenContext>(ScreenManager.Instance.GetTopScreen());
             Assert.True(MissionTests.Errors() == string.Empty, MissionTests.Errors());
         }
     }
