@@ -49,8 +49,17 @@ static class LevelScene
         CampaignScene.Asset<AudioController>("Prefabs/AudioController_Game").AudioCategories =
             new[] { new AudioCategory { Name = "Music", AudioItems = new AudioItem[0] } };
 
-        // The results: their stars, and the fireteam panel's progress bar.
+        // The pause menu: resume, restart (its own button, which PvP hides) and quit.
+        PauseMenuPopup pause = CampaignScene.Asset<PauseMenuPopup>("Prefabs/Screens/PauseMenuPopup");
+        EventDelegate.Set(CampaignScene.AddPart<UIButton>(pause.transform, "ResumeButton").onClick, pause.ResumeButtonClicked);
+        EventDelegate.Set(pause.RestartButton.AddComponent<UIButton>().onClick, pause.RestartButtonClicked);
+        EventDelegate.Set(CampaignScene.AddPart<UIButton>(pause.transform, "QuitButton").onClick, pause.QuitButtonClicked);
+
+        // The results: their stars, the fireteam panel's progress bar, and the next and retry
+        // buttons.
         LevelEndPopup results = CampaignScene.Asset<LevelEndPopup>("Prefabs/Screens/LevelEndPopup");
+        EventDelegate.Set(CampaignScene.AddPart<UIButton>(results.transform, "NextButton").onClick, results.NextButtonClicked);
+        EventDelegate.Set(results.transform.Find("m_retryButton").GetComponent<UIButton>().onClick, results.RetryButtonClicked);
         CampaignScene.DressStars(results.transform.Find("m_starsContainer").GetComponent<CampaignNodeStarsContainer>());
         Transform fireteamInfo = results.transform.Find("m_activeFireteamInfo");
         fireteamInfo.GetComponent<ActiveFireteamInfo>().ATPForIndicator.m_progressBar = CampaignScene.AddPart<UISprite>(fireteamInfo, "ProgressBar");

@@ -47,7 +47,7 @@ public class FireteamTests
             // fireteam screen opens again with its missions.
             MissionTests.InLevel();
             StartupScenes.Press(KeyCode.Escape);
-            Assert.IsType<PauseMenuPopup>(ScreenManager.Instance.GetTopScreen()).QuitButtonClicked();
+            StartupScenes.Click(Assert.IsType<PauseMenuPopup>(ScreenManager.Instance.GetTopScreen()), "QuitButton");
             Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
             screen = OpenFireteams();
             Assert.NotNull(screen.GetComponentInChildren<FireteamDescription>());

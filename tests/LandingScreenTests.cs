@@ -62,8 +62,7 @@ public class LandingScreenTests
 
             // A quit from its pause menu leaves the onboarding's first step (the mission) undone.
             MissionTests.InLevel();
-            UICamera.Notify(Object.FindObjectOfType<TopHudBar>().GetComponentInChildren<UIButton>().gameObject, "OnClick", null);
-            Assert.IsType<PauseMenuPopup>(ScreenManager.Instance.GetTopScreen()).QuitButtonClicked();
+            StartupScenes.Click(MissionTests.Pause(), "QuitButton");
             Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
             Assert.DoesNotContain("onboardingFirstMission", OnboardingManager.Instance.CompletedOnboardingNames);
             Assert.True(MissionTests.Errors() == string.Empty, MissionTests.Errors());

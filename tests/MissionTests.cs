@@ -13,8 +13,8 @@ using Object = UnityEngine.Object;
 /// <summary>
 /// Playing a campaign mission as the program runs it: picked on the campaign map and started from
 /// its details, the level loads and the player runs through it, meeting the grunts its stretches
-/// spawn, to the end of the ruins or to a quit from the pause menu; the match is reported, and a
-/// won mission's results lead on.
+/// spawn, to the end of the ruins or to a quit from the pause menu (which also resumes and
+/// restarts it); the match is reported, and a won mission's results lead on.
 /// </summary>
 public class MissionTests : IDisposable
 {
@@ -74,6 +74,31 @@ public class MissionTests : IDisposable
     }
 
     /// <summary>
+    /// Presses the HUD's pause button: the pause menu, the game stopped.
+    /// </summary>
+    internal static PauseMenuPopup Pause()
+    {
+        StartupScenes.Click(Object.FindObjectOfType<TopHudBar>(), "PauseButton");
+        Assert.Equal(0, Time.timeScale);
+        return Assert.IsType<PauseMenuPopup>(ScreenManager.Instance.GetTopScreen());
+    }
+
+    /// <summary>
+    /// Takes the won mission's results on to its story as a player does: the slides come in (as
+    /// their animations report), Next brings the level-up, whose click shows the story.
+    /// </summary>
+    internal static void OnToTheStory(LevelEndPopup results)
+    {
+        results.StarsSlideCompleted();
+        results.BackgroundSlideCompleted();
+        results.LootSlideCompleted();
+        StartupScenes.Click(results, "NextButton");
+        StartupScenes.Click(Assert.IsType<LevelUpPopup>(ScreenManager.Instance.GetTopScreen()).gameObject);
+        results.StorySlideCompleted();
+        EngineLoop.Frame();
+    }
+
+    /// <summary>
     /// The errors logged since start-up, but the one each way out of a level logs: the level puts
     /// the front end's sounds back (LevelManagerCallbacks.OnLeaveGameScene) while the transition
     /// has loading turned off, and the asset manager loads them all the same.
@@ -112,17 +137,25 @@ public class MissionTests : IDisposable
     }
 
     [Fact]
-    public void QuittingFromThePauseMenuReportsADropAndGoesBackToTheCampaign()
+    public void ThePauseMenuResumesAndRestartsTheMission_AndItsQuitReportsADropAndGoesBackToTheCampaign()
     {
         ComponentAccessor player = PlayMissionFromDetails(server);
         CarnageClient client = CarnageOnlineManager.Instance.Client;
         string map = Utilities.LevelHelper.GetMapNameFromNodeDefinition(GameManager.Instance.SessionData.currentNode);
         RunUntil(player, () => player.go.GetComponent<GameplayStatTracker>().LevelKills == 1);
 
-        UICamera.Notify(Object.FindObjectOfType<TopHudBar>().GetComponentInChildren<UIButton>().gameObject, "OnClick", null);
-        PauseMenuPopup pause = Assert.IsType<PauseMenuPopup>(ScreenManager.Instance.GetTopScreen());
-        Assert.Equal(0, Time.timeScale);
-        pause.QuitButtonClicked();
+        // Resumed, the player plays on to the second grunt.
+        StartupScenes.Click(Pause(), "ResumeButton");
+        RunUntil(player, () => player.go.GetComponent<GameplayStatTracker>().LevelKills == 2);
+
+        // A restart plays the mission again on a new match.
+        string match = client.MatchesClient.currentMatchId;
+        StartupScenes.Click(Pause(), "RestartButton");
+        Assert.True(StartupScenes.RunUntil(() => TransitionManager.Instance.IsTransitioning));
+        InLevel();
+        Assert.NotEqual(match, client.MatchesClient.currentMatchId);
+
+        StartupScenes.Click(Pause(), "QuitButton");
 
         Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
         Assert.Equal(1, Time.timeScale);
@@ -157,17 +190,17 @@ public class MissionTests : IDisposable
         Assert.Equal(new[] { "Guest", "40", "2" }, new[] { rows[1].m_label_username.text, rows[1].m_label_score_value.text, rows[1].m_label_rank_value.text });
 
         // The grunts' experience took the player from level 1 to 2.
-        results.NextButtonClicked();
+        StartupScenes.Click(results, "NextButton");
         LevelUpPopup levelUp = Assert.IsType<LevelUpPopup>(ScreenManager.Instance.GetTopScreen());
         Assert.Equal("Level 2", levelUp.transform.Find("currentLevelLabel").GetComponent<UILabel>().text);
-        levelUp.OnClick();
+        StartupScenes.Click(levelUp.gameObject);
         Assert.Same(results, ScreenManager.Instance.GetTopScreen());
         Assert.Equal("Reach the end of the ruins alive.", popup.Find("m_levelStoryLabel").GetComponent<UILabel>().text);
         results.StorySlideCompleted();
         EngineLoop.Frame();
         Assert.True(popup.Find("m_retryButton").gameObject.activeSelf);
 
-        results.NextButtonClicked();
+        StartupScenes.Click(results, "NextButton");
         Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
         CampaignTests.CollectStarRewards();
         ScreenManager.Instance.PopScreen<DailyRewards_DaysPopup>();
@@ -195,7 +228,8 @@ public class MissionTests : IDisposable
         string match = client.MatchesClient.currentMatchId;
         int stamina = client.GetActiveCharacterStaminaQuantity();
 
-        results.RetryButtonClicked();
+        OnToTheStory(results);
+        StartupScenes.Click(results, "m_retryButton");
         Assert.True(StartupScenes.RunUntil(() => TransitionManager.Instance.IsTransitioning));
         ComponentAccessor player = InLevel();
 

@@ -83,15 +83,9 @@ public class StaminaTests : IDisposable
         LevelEndPopup results = MissionTests.RunToTheEnd(MissionTests.InLevel());
         Assert.Equal(0, client.GetActiveCharacterStaminaQuantity());
 
-        results.StarsSlideCompleted();
-        results.BackgroundSlideCompleted();
-        results.LootSlideCompleted();
-        results.NextButtonClicked();
-        ((LevelUpPopup)ScreenManager.Instance.GetTopScreen()).OnClick();
-        results.StorySlideCompleted();
-        EngineLoop.Frame();
+        MissionTests.OnToTheStory(results);
         Assert.False(results.transform.Find("m_retryButton").gameObject.activeSelf);
-        results.NextButtonClicked();
+        StartupScenes.Click(results, "NextButton");
         Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
         CampaignTests.CollectStarRewards();
 
