@@ -109,7 +109,8 @@ static class CampaignScene
     }
 
     /// <summary>
-    /// The campaign screen's floors with their nodes, and the popups it pushes with their parts.
+    /// The campaign screen's floors with their nodes, and the popups it pushes with their parts and
+    /// buttons.
     /// </summary>
     private static void DressCampaignPrefabs(RarityFrameColors rarityColors)
     {
@@ -117,6 +118,7 @@ static class CampaignScene
         DressFloor("FrozenWastes", "Node_Wastes_1", "Node_Wastes_Transfer");
 
         Transform details = Asset<MissionDetailsPopup>("Prefabs/Screens/MissionDetailsPopup").transform;
+        EventDelegate.Set(details.Find("m_startButton").GetComponent<UIButton>().onClick, details.GetComponent<MissionDetailsPopup>().StartButtonClicked);
         DressLeaderboard(details.Find("m_levelLeaderboard").GetComponent<LevelLeaderboard>());
         Transform select = details.Find("m_challengeDifficultySelect");
         select.Find("m_challengeDifficultiesGrid").gameObject.AddComponent<UICenterOnChild>();
@@ -126,15 +128,32 @@ static class CampaignScene
         Transform stars = tier.transform.Find("m_starsContainer");
         SetField(stars.GetComponent<CampaignNodeStarsContainer>(), "m_starScores", AddParts<UILabel>(stars, "Score", 3));
         DressCompanionPanel(details);
-        // The codex lists its entries in rows of their own.
-        SetField(Asset<CodexPopup>("Prefabs/Screens/CodexPopup"), "m_EntryPrefab", Resources.Load<UILabel>("Prefabs/CodexEntry").gameObject);
+        // The codex lists its entries in rows of their own; its close button closes it.
+        CodexPopup codex = Asset<CodexPopup>("Prefabs/Screens/CodexPopup");
+        SetField(codex, "m_EntryPrefab", Resources.Load<UILabel>("Prefabs/CodexEntry").gameObject);
+        EventDelegate.Set(AddPart<UIButton>(codex.transform, "CloseButton").onClick, codex.PopMe);
+        // The popups' buttons: a star reward's collect, the stamina refill's purchase (or close),
+        // and the fireteam invite's launch.
+        StarRewardPopup reward = Asset<StarRewardPopup>("Prefabs/Screens/StarRewardPopup");
+        EventDelegate.Set(AddPart<UIButton>(reward.transform, "CollectButton").onClick, reward.CollectButtonClicked);
+        PurchaseStaminaPopup refill = Asset<PurchaseStaminaPopup>("Prefabs/Screens/PurchaseStaminaPopup");
+        EventDelegate.Set(AddPart<UIButton>(refill.transform, "PurchaseButton").onClick, refill.PurchaseButtonClicked);
+        EventDelegate.Set(AddPart<UIButton>(refill.transform, "CloseButton").onClick, refill.PopMe);
+        FireteamOrCampaignPopup fireteam = Asset<FireteamOrCampaignPopup>("Prefabs/Screens/FireteamOrCampaignPopup");
+        EventDelegate.Set(AddPart<UIButton>(fireteam.transform, "LaunchFireteamButton").onClick, fireteam.LaunchFireteamButtonClicked);
 
         DailyRewardContainer days = Asset<DailyRewards_DaysPopup>("Prefabs/Screens/DailyRewards_DaysPopup").dailyRewardContainer;
         Object.DestroyImmediate(days.campaignScreenContext.gameObject);
         Object.DestroyImmediate(days.rarityColors.gameObject);
         days.rarityColors = rarityColors;
-        // A slot for each day of the week's rewards.
+        // A slot for each day of the week's rewards, whose button (enabled on the day to claim)
+        // claims it.
         days.dailyRewards = AddParts<DailyReward>(days.transform, "Day", 7);
+        foreach (DailyReward day in days.dailyRewards)
+        {
+            EventDelegate.Set(day.button.onClick, days.ClaimReward);
+        }
+        EventDelegate.Set(days.rerollButton.onClick, days.ReRollRewards);
 
         // The quest screen's rows are prefabs of their own, not parts of the screen.
         QuestScreen quests = Asset<QuestScreen>("Prefabs/Screens/QuestScreen");
@@ -143,6 +162,7 @@ static class CampaignScene
         Object.DestroyImmediate(quests.m_RewardClaimExtraPrefab);
         quests.m_RewardClaimExtraPrefab = Resources.Load<RewardClaimExtra>("Prefabs/RewardClaimExtra").gameObject;
         AddPart<RewardInstanceGUI>(quests.m_RewardClaimExtraPrefab.transform, "Reward");
+        EventDelegate.Set(AddPart<UIButton>(quests.transform, "BackButton").onClick, quests.BackButtonClicked);
     }
 
     /// <summary>

@@ -29,6 +29,20 @@ static class Scenes
         ((GameObject)Resources.Load("ObjectTemplate")).AddComponent<ObjectDescription>();
         DressOptionsPrefabs();
         DressMarketingPrefabs();
+        DressLandingPrefabs();
+    }
+
+    /// <summary>
+    /// The landing screen's popups: the not-purchased popup's quit button, and the exit popup's
+    /// exit button (and close button).
+    /// </summary>
+    private static void DressLandingPrefabs()
+    {
+        AppNotPurchasedPopup notPurchased = CampaignScene.Asset<AppNotPurchasedPopup>("Prefabs/Screens/AppNotPurchasedPopup");
+        EventDelegate.Set(CampaignScene.AddPart<UIButton>(notPurchased.transform, "QuitButton").onClick, notPurchased.QuitButtonClicked);
+        ExitGamePopup exit = CampaignScene.Asset<ExitGamePopup>("Prefabs/Screens/ExitGamePopup");
+        EventDelegate.Set(CampaignScene.AddPart<UIButton>(exit.transform, "ExitButton").onClick, exit.ExitButtonClicked);
+        EventDelegate.Set(CampaignScene.AddPart<UIButton>(exit.transform, "CloseButton").onClick, exit.PopMe);
     }
 
     /// <summary>
@@ -57,8 +71,9 @@ static class Scenes
     }
 
     /// <summary>
-    /// The landing screen, whose Play button logs the player in to the game; its UI root reports
-    /// the screens shown and the end of the session to analytics.
+    /// The landing screen, whose Play button logs the player in to the game, and whose social
+    /// panel (shown with the art) holds the social button; its UI root reports the screens shown
+    /// and the end of the session to analytics.
     /// </summary>
     private static void BuildLandingScreen()
     {
@@ -66,6 +81,7 @@ static class Scenes
         root.gameObject.AddComponent<CarnageLeanplum>();
         LandingScreenContext landing = root.AddScreen<LandingScreenContext>("LandingScreen");
         EventDelegate.Set(landing.PlayButton.AddComponent<UIButton>().onClick, landing.LocalLoginCallback);
+        CampaignScene.Button(landing.SocialPanel, "SocialButton", landing.SocialButtonClicked);
         // Its options button opens the options menu, its settings button the front end's settings
         // popup; the camera's bloom and the key light's shadows are what the menu's graphics
         // entries switch.
@@ -82,6 +98,8 @@ static class Scenes
     /// graphics panel with its entries and quality slider, the language list, the title, and the player id and
     /// version labels. The settings popup holds the music, sound effects and quality choices and
     /// the reset button; the reset confirmation carries the reset helper its buttons report to.
+    /// The menu, the screens it opens and the quit confirmation each have a close button, and the
+    /// quit confirmation its quit button.
     /// </summary>
     private static void DressOptionsPrefabs()
     {
@@ -146,6 +164,14 @@ static class Scenes
         confirmation.gameObject.AddComponent<ResetProgressHelper>();
         Message(confirmation.Ok.gameObject, "ResetConfirmed", confirmation.gameObject);
         Message(confirmation.Cancel.gameObject, "ResetAborted", confirmation.gameObject);
+
+        QuitGameConfirmationPopup quit = CampaignScene.Asset<QuitGameConfirmationPopup>("Prefabs/Screens/QuitGameConfirmationPopup");
+        Message(CampaignScene.AddPart<Transform>(quit.transform, "QuitGameButton").gameObject, "QuitGameButtonClicked", quit.gameObject);
+        foreach (UIScreen screen in new UIScreen[] { menu, CampaignScene.Asset<UserFeedbackPopup>("Prefabs/Screens/UserFeedbackPopup"),
+            CampaignScene.Asset<ControlsPopup>("Prefabs/Screens/ControlsPopup"), CampaignScene.Asset<ScreenSizePopup>("Prefabs/Screens/ScreenSizePopup"), quit })
+        {
+            Message(CampaignScene.AddPart<Transform>(screen.transform, "CloseButton").gameObject, "PopMe", screen.gameObject);
+        }
     }
 
     /// <summary>
