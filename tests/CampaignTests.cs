@@ -42,7 +42,7 @@ public class CampaignTests
     /// </summary>
     static CampaignScreenContext LandingToCampaign()
     {
-        Object.FindObjectOfType<LandingScreenContext>().LocalLoginCallback();
+        StartupScenes.Click(Object.FindObjectOfType<LandingScreenContext>().PlayButton);
         Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning
             && LucyRequestDispatcher.Instance.ClearOfAllRequests));
         return Object.FindObjectOfType<CampaignScreenContext>();
@@ -58,7 +58,7 @@ public class CampaignTests
         while ((popup = ScreenManager.Instance.GetTopScreen() as StarRewardPopup) != null)
         {
             shown.Add(popup.transform.Find("m_nameLabel").GetComponent<UILabel>().text);
-            popup.CollectButtonClicked();
+            StartupScenes.Click(popup, "CollectButton");
             EngineLoop.Frame();
         }
         return shown;
@@ -109,15 +109,20 @@ public class CampaignTests
             // Three stars on the first tier open the second, which is where the choice starts.
             Assert.Equal(1, GameManager.Instance.SessionData.currentChallengeIndex);
 
-            // Dragging the tiers on by one shows the third tier, still locked: the choice stays.
+            // Dragging the tiers on by one shows the third tier, still locked: the choice stays,
+            // and the start button is off until the tiers are dragged back.
             Transform select = details.transform.Find("m_challengeDifficultySelect");
             UIScrollView tiers = select.Find("m_challengeDifficultiesScrollView").GetComponent<UIScrollView>();
             tiers.onDragStarted();
             select.Find("m_challengeDifficultiesGrid").GetChild(0).position += Vector3.left;
             tiers.onDragFinished();
             Assert.Equal(1, GameManager.Instance.SessionData.currentChallengeIndex);
+            Assert.False(details.transform.Find("m_startButton").GetComponent<UIButton>().isEnabled);
+            tiers.onDragStarted();
+            select.Find("m_challengeDifficultiesGrid").GetChild(0).position += Vector3.right;
+            tiers.onDragFinished();
 
-            details.StartButtonClicked();
+            StartupScenes.Click(details, "m_startButton");
             Assert.True(StartupScenes.RunUntil(() => GameManager.Instance.GetNextSceneName() == "1. prototype_level"));
             Assert.Equal(stamina - int.Parse(node.costs.Single(x => x.key == "Stamina").value), client.GetActiveCharacterStaminaQuantity());
             Assert.NotEmpty(client.MatchesClient.currentMatchId);
@@ -166,11 +171,12 @@ public class CampaignTests
 
             // The first look at the week's rewards spins them; no re-roll until they stop.
             SpinDailyRewards(days);
-            days.ReRollRewards();
+            StartupScenes.Click(days.rerollButton.gameObject);
             Assert.True(StartupScenes.RunUntil(() => client.GetCurrencyCount(GameConst.Currency.Hard) != gold));
             Assert.Equal(gold - GameTuningData.Get().dailyRewardRerollCost, client.GetCurrencyCount(GameConst.Currency.Hard));
 
-            days.ClaimReward();
+            // The day to claim is the one whose button is enabled.
+            StartupScenes.Click(days.dailyRewards[character.dailyRewardStreak].button.gameObject);
             Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is CampaignScreenContext));
             Assert.Equal(1, character.dailyRewardStreak);
             Assert.True(character.dailyRewardLastClaimed.HasValue);
@@ -188,7 +194,7 @@ public class CampaignTests
     {
         using (GameServer server = new GameServer(0).Start())
         {
-            InventoryTests.AtCampaign(server, 3, 0);
+            CampaignScreenContext campaign = InventoryTests.AtCampaign(server, 3, 0);
             CarnageClient client = CarnageOnlineManager.Instance.Client;
 
             // With a pad connected, the hub selects its fireteam button; the left stick moves the
@@ -205,10 +211,12 @@ public class CampaignTests
             Assert.Equal(quest.quest.subQuests.Count, screen.m_QuestScrollViewModule.grid.transform.childCount);
             int silver = client.GetCurrencyCount(GameConst.Currency.Soft);
 
-            screen.RefreshQuestClicked();
+            StartupScenes.Click(screen.m_RefreshButton.gameObject);
             Assert.True(StartupScenes.RunUntil(() => QuestManager.Instance.isNew));
             Assert.Equal(silver - GameTuningData.Get().timedQuestData.reRollCost, client.GetCurrencyCount(GameConst.Currency.Soft));
             Assert.NotSame(quest, client.QuestsClient.GetQuest(client.PlayerClient.activeCharacter.id));
+            StartupScenes.Click(screen, "BackButton");
+            Assert.Same(campaign, ScreenManager.Instance.GetTopScreen());
             Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
         }
     }
@@ -249,7 +257,7 @@ public class CampaignTests
             // The first mission, back on the first floor, won.
             Assert.Equal("IMPERIAL RUINS", Transfer(campaign, "Node_Wastes_Transfer", "ImperialRuins"));
             PressNode("Node_Ruins_1");
-            Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen()).StartButtonClicked();
+            StartupScenes.Click(Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen()), "m_startButton");
             MissionTests.RunToTheEnd(MissionTests.InLevel());
             GameManager.Instance.TransitionScene("campaign_screen", false);
             Assert.True(StartupScenes.RunUntil(() => campaign == null && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
@@ -299,6 +307,8 @@ public class CampaignTests
             Assert.Equal("The ruins were a city of the Imperium before the war reached it.", entry.text);
             Assert.Same(entry.gameObject, UICamera.selectedObject);
             Assert.Equal(node.CodexName, PlayerPrefs.GetString("Carnage_Codex"));
+            StartupScenes.Click(codex, "CloseButton");
+            Assert.False(codex.IsPushed);
 
             GameManager.Instance.TransitionScene("campaign_screen", false);
             Assert.True(StartupScenes.RunUntil(() => campaign == null && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));

@@ -31,7 +31,7 @@ public class LandingScreenTests
             Assert.True(StartupScenes.StartToLanding(server, Environment.GetEnvironmentVariable("GAME_DATA_DIR")));
             Assert.IsType<AppNotPurchasedPopup>(ScreenManager.Instance.GetTopScreen());
             Assert.False(CarnageOnlineManager.Instance.Client.IsNewPlayer);
-            Object.FindObjectOfType<LandingScreenContext>().LocalLoginCallback();
+            StartupScenes.Click(Object.FindObjectOfType<LandingScreenContext>().PlayButton);
             Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen"));
             Assert.NotNull(FriendsList.Instance);
             Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
@@ -50,7 +50,7 @@ public class LandingScreenTests
             Assert.Equal(GameTuningData.Get().campaignStamina.initialStamina, stamina);
             Assert.Equal(GameTuningData.Get().inventoryTuning.inventorySlotsPerPage * GameTuningData.Get().inventoryTuning.numberOfFreePages, client.GetActiveCharacterInventorySize());
 
-            Object.FindObjectOfType<LandingScreenContext>().LocalLoginCallback();
+            StartupScenes.Click(Object.FindObjectOfType<LandingScreenContext>().PlayButton);
             Assert.True(StartupScenes.RunUntil(() => GameManager.Instance.GetNextSceneName() == "1. prototype_level"));
             Node onboarding = RulesManager.instance.GetByName<Node>(GameTuningData.Get().onboardTuningData.onboardingLevelNodes.Split(',')[0]);
             Assert.Equal(onboarding.id, GameManager.Instance.SessionData.currentNodeID);

@@ -33,7 +33,7 @@ public class MissionTests : IDisposable
     {
         CampaignTests.ReturningPlayerAtCampaign(server, 0, meanwhile);
         UICamera.Notify(Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);
-        Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen()).StartButtonClicked();
+        StartupScenes.Click(Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen()), "m_startButton");
         return InLevel();
     }
 
@@ -213,7 +213,7 @@ public class MissionTests : IDisposable
         // grunt; there he stands (his speed taken away), the grunt beside him.
         InventoryTests.AtCampaign(server, 3, 0);
         UICamera.Notify(Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);
-        Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen()).StartButtonClicked();
+        StartupScenes.Click(Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen()), "m_startButton");
         ComponentAccessor player = InLevel();
         CarnageClient client = CarnageOnlineManager.Instance.Client;
         int gold = client.GetCurrencyCount(GameConst.Currency.Hard);

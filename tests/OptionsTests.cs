@@ -102,9 +102,8 @@ public class OptionsTests
             list.value = "Deutsch";
             Assert.Equal("Optionen", title.text);
             Assert.Equal((int)LanguageCode.DE, PlayerPrefs.GetInt("languageCode"));
-            menu.PopMe();
-            Object.FindObjectOfType<LandingScreenContext>().OptionsButtonClicked();
-            EngineLoop.Frame();
+            Click("CloseButton");
+            PressOnLanding("OptionsButton");
             Assert.Equal("Deutsch", ScreenManager.Instance.GetTopScreen().GetComponentInChildren<UIPopupList>().value);
             Assert.Empty(StartupScenes.Errors);
         }
@@ -126,10 +125,10 @@ public class OptionsTests
             Assert.Equal("OpenURL: http://licensing.publisher.example/video-games/", opened);
             Click("Buttons/UserFeedbackButtonClicked");
             Assert.IsType<UserFeedbackPopup>(ScreenManager.Instance.GetTopScreen());
-            ScreenManager.Instance.PopScreen();
+            Click("CloseButton");
             Click("Buttons/ControlsLayoutButtonClicked");
             Assert.IsType<ControlsPopup>(ScreenManager.Instance.GetTopScreen());
-            ScreenManager.Instance.PopScreen();
+            Click("CloseButton");
             Click("Buttons/ScreenSizeButtonClicked");
             Assert.IsType<ScreenSizePopup>(ScreenManager.Instance.GetTopScreen());
             Assert.Empty(StartupScenes.Errors);
@@ -166,10 +165,10 @@ public class OptionsTests
         {
             OpenOptions(server);
             Click("Buttons/QuitGameButtonClicked");
-            QuitGameConfirmationPopup confirmation = Assert.IsType<QuitGameConfirmationPopup>(ScreenManager.Instance.GetTopScreen());
+            Assert.IsType<QuitGameConfirmationPopup>(ScreenManager.Instance.GetTopScreen());
             Assert.False(EngineLoop.QuitRequested);
 
-            confirmation.QuitGameButtonClicked();
+            Click("QuitGameButton");
             EngineLoop.Frame();
             Assert.True(EngineLoop.QuitRequested);
             Assert.Equal("Session Stop", LeanplumSDK.LeanplumFactory.SDK.events[LeanplumSDK.LeanplumFactory.SDK.events.Count - 1].name);

@@ -11,15 +11,15 @@ using Xunit;
 public class ScreenManagerTests
 {
     /// <summary>
-    /// A UI root as a scene builds it, with the scene's own screen under it, after its first frame.
+    /// A UI root as a scene builds it, with the scene's own screen (a copy of the example's
+    /// prefab) under it, after its first frame.
     /// </summary>
     private static ScreenManager UIRoot<T>() where T : UIScreen
     {
         EngineLoop.Reset();
+        Scenes.Register();
         ScreenManager manager = new GameObject("UI Root").AddComponent<ScreenManager>();
-        GameObject sceneScreen = new GameObject(typeof(T).Name);
-        sceneScreen.transform.parent = manager.transform;
-        sceneScreen.AddComponent<T>();
+        Object.Instantiate(Resources.Load(ScreenManager.SCREEN_PREFAB_PATH + typeof(T).Name), manager.transform);
         EngineLoop.Frame();
         return manager;
     }
@@ -35,12 +35,12 @@ public class ScreenManagerTests
         EventDelegate.Add(options.OnLeft, () => events.Add("options left"));
         EventDelegate.Add(options.OnReturned, () => events.Add("options returned"));
 
-        options.ControlsLayoutButtonClicked();
+        StartupScenes.Click(options, "ControlsLayoutButtonClicked");
         UIScreen controls = manager.GetTopScreen();
         Assert.IsType<ControlsPopup>(controls);
         Assert.Equal(new UIScreen[] { controls, options }, manager.GetScreenStack());
 
-        controls.PopMe();
+        StartupScenes.Click(controls, "CloseButton");
         EngineLoop.Frame();
         Assert.Same(options, manager.GetTopScreen());
         Assert.Equal(1, manager.ScreenCount());
@@ -53,8 +53,8 @@ public class ScreenManagerTests
     {
         ScreenManager manager = UIRoot<OptionsPopup>();
         OptionsPopup options = (OptionsPopup)manager.GetTopScreen();
-        options.ControlsLayoutButtonClicked();
-        options.ScreenSizeButtonClicked();
+        StartupScenes.Click(options, "ControlsLayoutButtonClicked");
+        StartupScenes.Click(options, "ScreenSizeButtonClicked");
         UIScreen screenSize = manager.GetTopScreen();
         bool returned = false;
         EventDelegate.Add(screenSize.OnReturned, () => returned = true);

@@ -22,9 +22,9 @@ public class SessionTests
             string landingTop = ScreenManager.Instance.GetTopScreen().name;
             Assert.Equal(landingTop, sdk.state);
 
-            UnityEngine.Object.FindObjectOfType<LandingScreenContext>().OptionsButtonClicked();
+            StartupScenes.Click(UnityEngine.Object.FindObjectOfType<LandingScreenContext>(), "OptionsButton");
             Assert.Equal("OptionsPopup", sdk.state);
-            ScreenManager.Instance.PopScreen();
+            StartupScenes.Click(ScreenManager.Instance.GetTopScreen(), "CloseButton");
             Assert.Equal(landingTop, sdk.state);
             Assert.Empty(StartupScenes.Errors);
         }
@@ -38,7 +38,7 @@ public class SessionTests
             CampaignTests.ReturningPlayerAtCampaign(server, 0);
             Assert.Equal(ScreenManager.Instance.GetTopScreen().name, LeanplumSDK.LeanplumFactory.SDK.state);
             UICamera.Notify(UnityEngine.Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);
-            Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen()).StartButtonClicked();
+            StartupScenes.Click(Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen()), "m_startButton");
             MissionTests.InLevel();
             Assert.Equal(ScreenManager.Instance.GetTopScreen().name, LeanplumSDK.LeanplumFactory.SDK.state);
 
@@ -62,7 +62,8 @@ public class SessionTests
             GameManager.Instance.SavedData.settingsData.firstSocialPrompted = true;
             GameManager.Instance.SavedData.SaveSettingsData();
             OnboardingManager.Instance.oneTimeEvents.Add("seenMap");
-            Application.Quit();
+            // The run ends by the not-purchased popup's quit button.
+            StartupScenes.Click(UnityEngine.Object.FindObjectOfType<AppNotPurchasedPopup>(), "QuitButton");
             EngineLoop.Frame();
 
             Assert.True(StartupScenes.StartToLanding(server, dataDir));

@@ -43,7 +43,7 @@ public class StaminaTests : IDisposable
         int gold = client.GetCurrencyCount(GameConst.Currency.Hard);
 
         UICamera.Notify(bar.gameObject, "OnClick", null);
-        Assert.IsType<PurchaseStaminaPopup>(ScreenManager.Instance.GetTopScreen()).PurchaseButtonClicked();
+        StartupScenes.Click(Assert.IsType<PurchaseStaminaPopup>(ScreenManager.Instance.GetTopScreen()), "PurchaseButton");
 
         Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is CampaignScreenContext));
         Assert.Equal(10, client.GetActiveCharacterStaminaQuantity());
@@ -60,7 +60,7 @@ public class StaminaTests : IDisposable
         Assert.Equal(0, client.GetCurrencyCount(GameConst.Currency.Hard));
 
         UICamera.Notify(Object.FindObjectOfType<StaminaBarModule>().gameObject, "OnClick", null);
-        Assert.IsType<PurchaseStaminaPopup>(ScreenManager.Instance.GetTopScreen()).PurchaseButtonClicked();
+        StartupScenes.Click(Assert.IsType<PurchaseStaminaPopup>(ScreenManager.Instance.GetTopScreen()), "PurchaseButton");
 
         Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is RealMoneyStoreScreen2));
         Assert.Equal(8, client.GetActiveCharacterStaminaQuantity());
@@ -79,7 +79,7 @@ public class StaminaTests : IDisposable
             ServerTests.Answer(client.MatchesClient.StartMatch(node.id, node.map, "campaign", 0, new System.Collections.Generic.Dictionary<string, string>()));
         }
         UICamera.Notify(Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);
-        Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen()).StartButtonClicked();
+        StartupScenes.Click(Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen()), "m_startButton");
         LevelEndPopup results = MissionTests.RunToTheEnd(MissionTests.InLevel());
         Assert.Equal(0, client.GetActiveCharacterStaminaQuantity());
 
@@ -99,13 +99,13 @@ public class StaminaTests : IDisposable
         // mission starts.
         UICamera.Notify(Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);
         MissionDetailsPopup details = Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen());
-        details.StartButtonClicked();
+        StartupScenes.Click(details, "m_startButton");
         Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is PurchaseStaminaPopup));
         PurchaseStaminaPopup refill = (PurchaseStaminaPopup)ScreenManager.Instance.GetTopScreen();
         Assert.Equal(TalviNia.LocManager.Instance.GetLocString("StartMissionFailed_StaminaFailure"), refill.transform.Find("m_failReasonLabel").GetComponent<UILabel>().text);
-        refill.PurchaseButtonClicked();
+        StartupScenes.Click(refill, "PurchaseButton");
         Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() == details));
-        details.StartButtonClicked();
+        StartupScenes.Click(details, "m_startButton");
         MissionTests.InLevel();
         Assert.Equal(8, client.GetActiveCharacterStaminaQuantity());
         Assert.True(MissionTests.Errors() == string.Empty, MissionTests.Errors());
