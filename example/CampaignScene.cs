@@ -190,10 +190,12 @@ static class CampaignScene
 
     /// <summary>
     /// The screens of the hub's social buttons: the fireteam screen with its slots, mission rows
-    /// and mission description; the friends screen with its friends, invites and finder; and the
-    /// social login screen, whose Facebook button hides its window for the success window when the
-    /// login links the account, or the failure window when it fails. Rows and descriptions are
-    /// prefabs of their own.
+    /// and mission description; the friends screen with its friends, invites and finder, its tabs
+    /// and its Facebook invite; the social login screen, whose Facebook button hides its window
+    /// for the success window when the login links the account, or the failure window when it
+    /// fails; the account screen, and the one that asks a guest to create an account. Rows and
+    /// descriptions are prefabs of their own (the fireteam screen's bind their own buttons), and
+    /// each screen has a close button.
     /// </summary>
     private static void DressSocialPrefabs()
     {
@@ -210,26 +212,51 @@ static class CampaignScene
         AddPart<ActiveFireteamInfo>(description.transform, "MissionInfo");
         Object.DestroyImmediate(description.transform.Find("rewardPrefab").gameObject);
         SetField(description, "rewardPrefab", Resources.Load<RewardInstanceGUI>("Prefabs/RewardInstance").gameObject);
+        Close(fireteam);
 
         Transform friends = ((GameObject)Resources.Load("Prefabs/Screens/FriendsListScreenStandalone")).AddComponent<FriendsListScreen>().transform;
         foreach (string grid in new[] { "m_friendsGrid", "m_invitesGrid", "m_finderTable" })
         {
             Object.DestroyImmediate(friends.Find(grid + "/m_DisplayedEntryPrefab").gameObject);
         }
+        // A row is selected by its click (a friend's row is navigable by keys, as the tabs' helper
+        // needs), and its buttons invite, remove, accept, decline or revoke.
         FriendListEntry friendEntry = Resources.Load<FriendListEntry>("Prefabs/FriendListEntry");
         AddPart<UITexture>(friendEntry.m_FriendAvatarModule.transform, "AVATAR");
+        EventDelegate.Set(friendEntry.gameObject.AddComponent<UIButton>().onClick, friendEntry.OnEntrySelected);
+        KeyNavigation(friendEntry.gameObject);
+        EventDelegate.Set(friendEntry.m_AddFriendButton.onClick, friendEntry.OnAddFriendButtonClicked);
+        EventDelegate.Set(friendEntry.m_RemoveFriendButton.onClick, friendEntry.OnRemoveFriendButtonClicked);
         InviteListEntry inviteEntry = Resources.Load<InviteListEntry>("Prefabs/InviteListEntry");
         AddPart<UITexture>(inviteEntry.m_FriendAvatarModule.transform, "AVATAR");
+        EventDelegate.Set(inviteEntry.gameObject.AddComponent<UIButton>().onClick, inviteEntry.OnEntrySelected);
+        EventDelegate.Set(inviteEntry.m_AcceptRequestButton.onClick, inviteEntry.OnAcceptInviteButtonClicked);
+        EventDelegate.Set(inviteEntry.m_DeclineRequestButton.onClick, inviteEntry.OnDeclineInviteButtonClicked);
+        EventDelegate.Set(inviteEntry.m_RevokeRequestButton.onClick, inviteEntry.OnRevokeInviteButtonClicked);
         friends.Find("m_friendsGrid").GetComponent<FriendListGrid>().m_DisplayedEntryPrefab = friendEntry.gameObject;
         friends.Find("m_finderTable").GetComponent<FriendSearchTable>().m_DisplayedEntryPrefab = friendEntry.gameObject;
         friends.Find("m_invitesGrid").GetComponent<InviteListGrid>().m_DisplayedEntryPrefab = inviteEntry.gameObject;
-        // The finder's search box submits its text; the finder shows the search's progress (or its
-        // lack of results) and a spacer after the rows, prefabs of their own.
+        // The finder's search box submits its text, as its search button does, and its clear
+        // button empties it; the finder shows the search's progress (or its lack of results) and a
+        // spacer after the rows, prefabs of their own.
         SearchInput search = AddPart<SearchInput>(friends, "SearchInput");
         EventDelegate.Set(search.m_InputTextField.onSubmit, search.OnSubmit);
+        EventDelegate.Set(AddPart<UIButton>(search.transform, "SearchButton").onClick, search.OnSubmit);
+        EventDelegate.Set(search.m_ClearInputButton.onClick, search.OnClearInputButtonClicked);
         FriendSearchTable finder = friends.Find("m_finderTable").GetComponent<FriendSearchTable>();
         SetField(finder, "m_SearchProgressPrefab", Asset<SearchProgressEntry>("Prefabs/SearchProgressEntry").gameObject);
         SetField(finder, "m_InertEntryPrefab", Resources.Load("Prefabs/FriendSearchSpacer"));
+        // The Facebook invite, and the tabs, whose helper links the search box to the finder's
+        // first row.
+        InviteFriendsEntry facebookInvite = AddPart<InviteFriendsEntry>(friends, "InviteFriendsEntry");
+        EventDelegate.Set(AddPart<UIButton>(facebookInvite.transform, "FacebookInviteButton").onClick, facebookInvite.OnInviteButtonClicked);
+        FriendsListScreenSelectionHelper tabs = friends.gameObject.AddComponent<FriendsListScreenSelectionHelper>();
+        SetField(tabs, "searchField", KeyNavigation(search.m_InputTextField.gameObject).gameObject);
+        SetField(tabs, "grid", finder.gameObject);
+        SetField(tabs, "friendsList", friends.Find("m_friendsGrid").gameObject);
+        EventDelegate.Set(AddPart<UIButton>(friends, "MyFriendsButton").onClick, tabs.MyFriendsClicked);
+        EventDelegate.Set(AddPart<UIButton>(friends, "InviteButton").onClick, tabs.InviteClicked);
+        Close(friends.GetComponent<FriendsListScreen>());
 
         Transform login = Asset<SocialWrapperLoginScreen>("Prefabs/Screens/SocialWrapperLoginScreen").transform;
         ButtonFacebookLogin facebook = AddPart<ButtonFacebookLogin>(AddPart<Transform>(login, "LoginWindow"), "FacebookButton");
@@ -237,6 +264,17 @@ static class CampaignScene
         facebook.OnLoginFailedWindow = "LoginFailedWindow";
         AddPart<Transform>(login, "LoginSuccessWindow");
         AddPart<Transform>(login, "LoginFailedWindow");
+        Close(login.GetComponent<SocialWrapperLoginScreen>());
+        Close(Asset<AccountScreen>("Prefabs/Screens/AccountScreen"));
+        Close(Asset<CreateAccountScreen>("Prefabs/Screens/CreateAccountScreen"));
+    }
+
+    /// <summary>
+    /// A screen's close button, which pops it.
+    /// </summary>
+    private static void Close(UIScreen screen)
+    {
+        EventDelegate.Set(AddPart<UIButton>(screen.transform, "CloseButton").onClick, screen.PopMe);
     }
 
     /// <summary>

@@ -139,10 +139,12 @@ public class FriendsListScreen : UIScreen
     }
 
     /// <summary>
-    /// Searches the players the screen knows (those suggested from the social platforms) by name.
+    /// Searches the players the screen knows (those suggested from the social platforms) by name,
+    /// and reports the search to analytics.
     /// </summary>
     void HandleSearch(object sender, OnSearchFriendsTextSubmit args)
     {
+        CarnageLeanplum.FriendSearchClicked();
         string text = args.Text.Trim().ToLowerInvariant();
         ShowFinderResults(KnownPlayers().Where(user => user.displayName != null && user.displayName.ToLowerInvariant().Contains(text)).ToList());
         m_finderTable.FriendSearchTableState = SearchTableState.ShowingSearchResults;
@@ -154,10 +156,11 @@ public class FriendsListScreen : UIScreen
 
     /// <summary>
     /// Logs in with Facebook, through which the invites go, and asks again which of the player's
-    /// platform friends play.
+    /// platform friends play; the invite is reported to analytics.
     /// </summary>
     void HandleInviteFriends(object sender, OnInviteFriendsClick args)
     {
+        CarnageLeanplum.FriendFacebookInviteClicked();
         BentoSocial.Login(BentoSocial.WrapperType.Facebook);
         SocialFriendsManager.Instance.Initialize();
     }

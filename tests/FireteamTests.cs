@@ -65,7 +65,7 @@ public class FireteamTests
             CarnageClient client = CarnageOnlineManager.Instance.Client;
             FireteamInfoScreen screen = OpenFireteams();
 
-            screen.GetComponentsInChildren<FireteamSlotButton>()[1].ButtonClicked();
+            StartupScenes.Click(screen.GetComponentsInChildren<FireteamSlotButton>()[1].Button.gameObject);
             FireteamMissionPrefab mission = screen.GetComponentsInChildren<FireteamMissionPrefab>().Single();
             UICamera.Notify(mission.gameObject, "OnClick", null);
             FireteamDescription description = screen.GetComponentInChildren<FireteamDescription>();

@@ -40,7 +40,7 @@ public class SocialTests
             InviteListEntry invite = screen.GetComponentInChildren<InviteListEntry>();
             Assert.Equal(stranger.UserId, invite.GetData().src_user.id);
 
-            invite.OnAcceptInviteButtonClicked();
+            StartupScenes.Click(invite.m_AcceptRequestButton.gameObject);
 
             Assert.True(StartupScenes.RunUntil(() => screen.GetComponentsInChildren<InviteListEntry>().Length == 0));
             Assert.Contains(ServerTests.Answer(stranger.RelationClient.GetAllType((long)RelationBuiltinTypes.Friend)).relations, x => x.dest_user.id == client.UserId);
@@ -72,8 +72,8 @@ public class SocialTests
             FriendsListScreen screen = (FriendsListScreen)ScreenManager.Instance.GetTopScreen();
             Assert.True(StartupScenes.RunUntil(() => screen.GetComponentsInChildren<InviteListEntry>().Length == 1 && screen.GetComponentsInChildren<FriendListEntry>().Length == 1));
 
-            screen.GetComponentInChildren<FriendListEntry>().OnRemoveFriendButtonClicked();
-            screen.GetComponentInChildren<InviteListEntry>().OnDeclineInviteButtonClicked();
+            StartupScenes.Click(screen.GetComponentInChildren<FriendListEntry>().m_RemoveFriendButton.gameObject);
+            StartupScenes.Click(screen.GetComponentInChildren<InviteListEntry>().m_DeclineRequestButton.gameObject);
 
             Assert.True(StartupScenes.RunUntil(() => screen.GetComponentsInChildren<InviteListEntry>().Length == 0 && screen.GetComponentsInChildren<FriendListEntry>().Length == 0));
             Assert.Empty(FriendsList.Instance.Friends);
@@ -114,13 +114,17 @@ public class SocialTests
 
             Assert.IsType<CreateAccountScreen>(ScreenManager.Instance.GetTopScreen());
             Assert.Empty(ScreenManager.Instance.GetScreenStack().OfType<FireteamInfoScreen>());
+            StartupScenes.Click(ScreenManager.Instance.GetTopScreen(), "CloseButton");
 
             StartupScenes.Click(campaign, "SocialButton");
             LinkWithFacebook((SocialWrapperLoginScreen)ScreenManager.Instance.GetTopScreen());
+            StartupScenes.Click(ScreenManager.Instance.GetTopScreen(), "CloseButton");
             UICamera.Notify(GameObject.Find("FireteamButton"), "OnClick", null);
 
-            Assert.IsType<FireteamInfoScreen>(ScreenManager.Instance.GetTopScreen());
+            FireteamInfoScreen fireteams = Assert.IsType<FireteamInfoScreen>(ScreenManager.Instance.GetTopScreen());
             Assert.True(StartupScenes.RunUntil(() => LucyRequestDispatcher.Instance.ClearOfAllRequests));
+            StartupScenes.Click(fireteams, "CloseButton");
+            Assert.DoesNotContain(ScreenManager.Instance.GetScreenStack(), x => x is CreateAccountScreen || x is SocialWrapperLoginScreen || x is FireteamInfoScreen);
             Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
         }
     }
