@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using carnage.client;
 using online.client.bootstrap;
@@ -14,43 +15,74 @@ using Xunit;
 
 /// <summary>
 /// Friends, the account and marketing codes as the program runs them against the backend
-/// stand-in. Other players are made with clients of their own; the player is the device's guest
-/// account until a social login links it with a platform identity.
+/// stand-in. Other players are made with clients of their own, or started as the player is, each
+/// with a data folder of its own; a player is the device's guest account until a social login
+/// links it with a platform identity.
 /// </summary>
 public class SocialTests
 {
     [Fact]
-    public void TheFriendsScreenListsTheFriendsAndANewInvitationWhoseAcceptanceMakesAFriendAndASearchFindingNoneSaysSo()
+    public void TwoPlayersSignedInOnThisMachineFindEachOtherByNameInTheFinderAndAnInvitationAcceptedThereMakesThemFriends()
     {
         using (GameServer server = new GameServer(0).Start())
         {
-            CarnageClient friend = null;
-            CampaignScreenContext campaign = CampaignTests.ReturningPlayerAtCampaign(server, 3, () => friend = Friend());
-            CarnageClient client = CarnageOnlineManager.Instance.Client;
-            RequestFactory factory;
-            CarnageClient stranger = StoreTests.OtherPlayer(out factory);
-            ServerTests.Answer(stranger.InvitationClient.Send(long.Parse(client.UserId), (long)RelationBuiltinTypes.Friend));
-            // The hub's invitations ticker, at its first check, shows that an invitation is new.
-            Assert.True(StartupScenes.RunUntil(() => campaign.m_InvitationsTicker.m_NewInvitationsNotificationObject.activeSelf));
+            // Ben signs in with Facebook from the hub's social button and closes the login screen;
+            // the button then opens his account screen, which closes too.
+            CampaignScreenContext campaign = CampaignTests.ReturningPlayerAtCampaign(server, 3);
+            string ben = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+            string benId = CarnageOnlineManager.Instance.Client.UserId;
+            StartupScenes.Click(campaign, "SocialButton");
+            SocialWrapperLoginScreen login = (SocialWrapperLoginScreen)ScreenManager.Instance.GetTopScreen();
+            LinkWithFacebook(login);
+            StartupScenes.Click(login, "CloseButton");
+            StartupScenes.Click(campaign, "SocialButton");
+            StartupScenes.Click(Assert.IsType<AccountScreen>(ScreenManager.Instance.GetTopScreen()), "CloseButton");
+            Assert.DoesNotContain(ScreenManager.Instance.GetScreenStack(), x => x is SocialWrapperLoginScreen || x is AccountScreen);
 
+            // Ann, a guest on the same machine, knows no players from the social platforms: her
+            // search for Ben finds none, and says so. The finder's Facebook invite signs her in,
+            // and then her search finds him by his name, and she invites him.
+            campaign = CampaignTests.ReturningPlayerAtCampaign(server, 3);
+            string ann = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+            string annId = CarnageOnlineManager.Instance.Client.UserId;
             StartupScenes.Click(campaign, "FriendsManagementButton");
             FriendsListScreen screen = (FriendsListScreen)ScreenManager.Instance.GetTopScreen();
+            StartupScenes.Click(screen, "InviteButton");
+            FriendListEntry found = Search(screen, Path.GetFileName(ben));
+            Assert.Null(found);
+            Assert.True(screen.GetComponentInChildren<SearchProgressEntry>().m_SearchNoResults.activeSelf);
+            StartupScenes.Click(screen, "FacebookInviteButton");
+            Assert.True(StartupScenes.RunUntil(() => CarnageOnlineManager.Instance.IsLinkedWithWrapper() && GameAccountManager.Instance.FriendsList.Count > 0));
+            found = Search(screen, Path.GetFileName(ben));
+            Assert.Equal(benId, found.GetData().id);
+            Assert.Equal(Path.GetFileName(ben), found.m_FriendNameLabel.text);
+            StartupScenes.Click(found.m_AddFriendButton.gameObject);
             Assert.True(StartupScenes.RunUntil(() => screen.GetComponentsInChildren<InviteListEntry>().Length == 1));
-            Assert.Equal(new[] { friend.UserId }, screen.GetComponentsInChildren<FriendListEntry>().Select(x => x.GetData().id));
+            Assert.Equal(benId, screen.GetComponentInChildren<InviteListEntry>().GetData().dest_user.id);
+            Assert.Contains(LeanplumSDK.LeanplumFactory.SDK.events, e => e.name == "Friend Search Clicked");
+            Assert.Contains(LeanplumSDK.LeanplumFactory.SDK.events, e => e.name == "Friend Facebook Invite Clicked");
+            StartupScenes.Click(screen, "CloseButton");
+            Assert.DoesNotContain(ScreenManager.Instance.GetScreenStack(), x => x is FriendsListScreen);
+            Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
+
+            // Ben comes back, still signed in: the hub's invitations ticker shows that an
+            // invitation is new, his finder finds Ann by her name, and he accepts hers.
+            Assert.True(StartupScenes.StartToLanding(server, ben));
+            StartupScenes.Click(UnityEngine.Object.FindObjectOfType<LandingScreenContext>().PlayButton);
+            Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
+            campaign = UnityEngine.Object.FindObjectOfType<CampaignScreenContext>();
+            Assert.True(StartupScenes.RunUntil(() => campaign.m_InvitationsTicker.m_NewInvitationsNotificationObject.activeSelf));
+            StartupScenes.Click(campaign, "FriendsManagementButton");
+            screen = (FriendsListScreen)ScreenManager.Instance.GetTopScreen();
+            Assert.True(StartupScenes.RunUntil(() => screen.GetComponentsInChildren<InviteListEntry>().Length == 1));
+            Assert.Equal(annId, Search(screen, Path.GetFileName(ann)).GetData().id);
             InviteListEntry invite = screen.GetComponentInChildren<InviteListEntry>();
-            Assert.Equal(stranger.UserId, invite.GetData().src_user.id);
+            Assert.Equal(annId, invite.GetData().src_user.id);
 
             StartupScenes.Click(invite.m_AcceptRequestButton.gameObject);
 
             Assert.True(StartupScenes.RunUntil(() => screen.GetComponentsInChildren<InviteListEntry>().Length == 0));
-            Assert.Contains(ServerTests.Answer(stranger.RelationClient.GetAllType((long)RelationBuiltinTypes.Friend)).relations, x => x.dest_user.id == client.UserId);
-
-            // A guest knows no players from the social platforms: a search finds none, and says so.
-            UIInput search = screen.GetComponentInChildren<SearchInput>().m_InputTextField;
-            search.value = "nobody";
-            UICamera.Notify(search.gameObject, "OnKey", KeyCode.Return);
-            Assert.True(StartupScenes.RunUntil(() => screen.GetComponentInChildren<SearchProgressEntry>() != null));
-            Assert.True(screen.GetComponentInChildren<SearchProgressEntry>().m_SearchNoResults.activeSelf);
+            Assert.Contains(ServerTests.Answer(CarnageOnlineManager.Instance.Client.RelationClient.GetAllType((long)RelationBuiltinTypes.Friend)).relations, x => x.dest_user.id == annId);
             Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
         }
     }
@@ -226,6 +258,19 @@ public class SocialTests
         InvitationDTO invitation = ServerTests.Answer(friend.InvitationClient.Send(long.Parse(client.UserId), (long)RelationBuiltinTypes.Friend)).invitation;
         ServerTests.Answer(client.InvitationClient.SetStatus(invitation.id, InvitationStatus.Accepted));
         return friend;
+    }
+
+    /// <summary>
+    /// Types the name in the finder's search box and presses its search button: the row the finder
+    /// then shows, if any.
+    /// </summary>
+    static FriendListEntry Search(FriendsListScreen screen, string name)
+    {
+        FriendSearchTable finder = screen.GetComponentInChildren<FriendSearchTable>();
+        screen.GetComponentInChildren<SearchInput>().m_InputTextField.value = name;
+        StartupScenes.Click(screen, "SearchButton");
+        Assert.True(StartupScenes.RunUntil(() => finder.GetComponentInChildren<FriendListEntry>() != null || finder.GetComponentInChildren<SearchProgressEntry>() != null));
+        return finder.GetComponentInChildren<FriendListEntry>();
     }
 
     /// <summary>

@@ -415,13 +415,14 @@ namespace Server
         }
 
         /// <summary>
-        /// Links the platform identities the player signed in with to the user, and answers the
-        /// user's identities. No platform is reachable to check an identity's auth token, so it is
-        /// taken as given.
+        /// Links the platform identities the player signed in with to the user, who takes the name
+        /// given (the player's name on the platform), and answers the user's identities. No
+        /// platform is reachable to check an identity's auth token, so it is taken as given.
         /// </summary>
         object Link(Call call, LinkExternalIdentityRequest req)
         {
             Account user = call.user;
+            user.displayName = req.displayName ?? user.displayName;
             foreach (ExternalAuthentication auth in req.externalAuthentications ?? new ExternalAuthentication[0])
             {
                 if (!user.identities.Any(x => x.provider == auth.provider && x.id == auth.externalUserId))
