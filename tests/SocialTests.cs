@@ -121,7 +121,9 @@ public class SocialTests
     {
         using (StoreTests.StartUp())
         {
-            UnityEngine.Object.FindObjectOfType<LandingScreenContext>().SocialButtonClicked();
+            LandingScreenContext landing = UnityEngine.Object.FindObjectOfType<LandingScreenContext>();
+            Assert.True(StartupScenes.RunUntil(() => landing.SocialPanel.activeInHierarchy));
+            StartupScenes.Click(landing.SocialPanel.transform, "SocialButton");
             SocialWrapperLoginScreen login = ScreenManager.Instance.GetTopScreen() as SocialWrapperLoginScreen;
             Assert.NotNull(login);
 
