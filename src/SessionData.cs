@@ -238,7 +238,7 @@ public class SessionData
 	}
 
 	/// <summary>
-	/// Makes sure the character has one entry per floor, and only fills them in if
+	/// Makes sure the character has one entry per floor, and only fills the missing ones in if
 	/// CampaignFloorManager exists. Without it the map stays empty, and the Get/Set calls below
 	/// will throw on any floor index.
 	/// </summary>
@@ -247,9 +247,9 @@ public class SessionData
 		if (!this.focusedNodeOnMap.ContainsKey (character)) {
 			this.focusedNodeOnMap [character] = new Dictionary<int, Node> ();
 		}
-		if (this.focusedNodeOnMap [character].Count == 0) {
-			if ((UnityEngine.Object)CampaignFloorManager.Instance != (UnityEngine.Object)null) {
-				for (int i = 0; i < CampaignFloorManager.Instance.m_floorPrefabs.Length; ++i) {
+		if ((UnityEngine.Object)CampaignFloorManager.Instance != (UnityEngine.Object)null) {
+			for (int i = 0; i < CampaignFloorManager.Instance.m_floorPrefabs.Length; ++i) {
+				if (!this.focusedNodeOnMap [character].ContainsKey (i)) {
 					this.focusedNodeOnMap [character].Add (i, null);
 				}
 			}

@@ -238,7 +238,15 @@ public class CampaignTests
     {
         using (GameServer server = new GameServer(0).Start())
         {
-            CampaignScreenContext campaign = ReturningPlayerAtCampaign(server, 0);
+            // A new player presses Play, quits the onboarding mission and closes the inventory.
+            Assert.True(StartupScenes.StartToLanding(server));
+            StartupScenes.Click(Object.FindObjectOfType<LandingScreenContext>().PlayButton);
+            MissionTests.InLevel();
+            StartupScenes.Click(Object.FindObjectOfType<TopHudBar>().GetComponentInChildren<UIButton>().gameObject);
+            Assert.IsType<PauseMenuPopup>(ScreenManager.Instance.GetTopScreen()).QuitButtonClicked();
+            Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is InventoryScreen));
+            StartupScenes.Click(ScreenManager.Instance.GetTopScreen(), "BackButtonLg");
+            CampaignScreenContext campaign = Object.FindObjectOfType<CampaignScreenContext>();
             Assert.Equal(new[] { "Imperial Ruins", "IMPERIAL RUINS" }, new[] { campaign.ZoneName.text, campaign.transform.Find("m_currentMapNameLabel").GetComponent<UILabel>().text });
             Assert.Equal("FROZEN WASTES", Transfer(campaign, "Node_Ruins_Transfer", "FrozenWastes"));
             Node second = RulesManager.instance.GetByName<Node>("Node_Wastes_1");
