@@ -30,7 +30,8 @@ public class EndOfLevelMarker : MonoBehaviour {
     private IEnumerator EndLevel()
     {
         yield return new WaitForSeconds(Delay);
-        RulesAffectCallbacks.DoEndMission(Singleton<LevelManager>.Instance.MainPlayer.go, Singleton<LevelManager>.Instance.MainPlayer.go, 0.0f, null, null, overrideMissionName);
+        if (Singleton<LevelManager>.Exists)
+            RulesAffectCallbacks.DoEndMission(Singleton<LevelManager>.Instance.MainPlayer.go, Singleton<LevelManager>.Instance.MainPlayer.go, 0.0f, null, null, overrideMissionName);
     }
  
 	// Update is called once per frame

@@ -72,12 +72,18 @@ public class PvPTests
 
             PvPPostGameResultsScreen results = Fight(row, false);
             Assert.Equal(new[] { "VICTORY", "10" }, new[] { results.resultLabel.text, results.victoryPointsLabel.text });
+            // The winner runs on to the end of the ruins, whose marker ends the level a second
+            // later; the player leaves the results before then.
+            Assert.True(StartupScenes.RunUntil(() => EndOfLevelMarker.delayAnimation));
+            float reached = Time.time;
+            Assert.True(StartupScenes.RunUntil(() => Time.time > reached + 0.75f));
             UICamera.Notify(results.transform.Find("ContinueButton").gameObject, "OnClick", null);
             Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning
                 && ScreenManager.Instance.GetTopScreen() is PvPNavigationScreen));
             navigation = (PvPNavigationScreen)ScreenManager.Instance.GetTopScreen();
             Assert.True(StartupScenes.RunUntil(() => navigation.victoryPointsLabel.text == "10"));
             Assert.Equal("1", navigation.rankLabel.text);
+            Assert.True(MissionTests.Errors() == string.Empty, MissionTests.Errors());
 
             // A friend of the winner finds them in the friend battle, with their standing, and
             // loses to them.
