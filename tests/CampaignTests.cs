@@ -250,8 +250,7 @@ public class CampaignTests
             Assert.True(StartupScenes.StartToLanding(server));
             StartupScenes.Click(Object.FindObjectOfType<LandingScreenContext>().PlayButton);
             MissionTests.InLevel();
-            StartupScenes.Click(Object.FindObjectOfType<TopHudBar>().GetComponentInChildren<UIButton>().gameObject);
-            Assert.IsType<PauseMenuPopup>(ScreenManager.Instance.GetTopScreen()).QuitButtonClicked();
+            StartupScenes.Click(MissionTests.Pause(), "QuitButton");
             Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is InventoryScreen));
             StartupScenes.Click(ScreenManager.Instance.GetTopScreen(), "BackButtonLg");
             CampaignScreenContext campaign = Object.FindObjectOfType<CampaignScreenContext>();
