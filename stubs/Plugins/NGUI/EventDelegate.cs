@@ -15,11 +15,21 @@ public class EventDelegate
 {
     public delegate void Callback();
 
+    /// <summary>
+    /// A value a named method is called with: the object it is bound to.
+    /// </summary>
+    [Serializable]
+    public class Parameter
+    {
+        public UnityEngine.Object obj;
+    }
+
     public bool oneShot;
 
     private Callback mCallback;
     [SerializeField] private MonoBehaviour mTarget;
     [SerializeField] private string mMethodName;
+    [SerializeField] private Parameter[] mParameters;
 
     public EventDelegate()
     {
@@ -39,8 +49,28 @@ public class EventDelegate
     }
 
     /// <summary>
+    /// The named method's parameters, to bind; each is made unbound on first use.
+    /// </summary>
+    public Parameter[] parameters
+    {
+        get
+        {
+            if (mParameters == null)
+            {
+                mParameters = new Parameter[mTarget.GetType().GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetParameters().Length];
+                for (int i = 0; i < mParameters.Length; i++)
+                {
+                    mParameters[i] = new Parameter();
+                }
+            }
+            return mParameters;
+        }
+    }
+
+    /// <summary>
     /// Runs the callback; a named method is looked up on its target, public or not. A method
-    /// that takes parameters gets each its empty value, as NGUI gives parameters left unbound.
+    /// that takes parameters gets the objects they are bound to, and an empty value for each
+    /// left unbound, as NGUI gives them.
     /// </summary>
     public bool Execute()
     {
@@ -55,8 +85,12 @@ public class EventDelegate
             else if ((method = mTarget.GetType().GetMethod(mMethodName, flags)) != null)
             {
                 MonoBehaviour target = mTarget;
-                object[] unbound = new object[method.GetParameters().Length];
-                mCallback = () => method.Invoke(target, unbound);
+                object[] values = new object[method.GetParameters().Length];
+                for (int i = 0; mParameters != null && i < mParameters.Length; i++)
+                {
+                    values[i] = mParameters[i].obj;
+                }
+                mCallback = () => method.Invoke(target, values);
             }
         }
         if (mCallback == null)
