@@ -302,13 +302,15 @@ static class CampaignScene
 
     /// <summary>
     /// The inventory screen: the grid of the "Inventory" slot a page at a time, its three pages
-    /// (the free one and two to buy), and a slot of one for each equipment slot, each slot holding
-    /// an item that drags between them; the store list's grid and its categories; the prefabs of a
-    /// store item, a supply cache (opened by its button) and an attribute row; the info panel with
-    /// its augmentor slot button, and the popup listing the augmentors to attach; the labels that
-    /// copy the first two attributes; and the equipment comparer, combat data with its wargear.
-    /// And the lighting rig that the screens showing a character light it with, and the popup of
-    /// rewards claimed, whose close button closes it.
+    /// (the free one and two to buy, each locked page's buy button offering it), and a slot of one
+    /// for each equipment slot, each slot holding an item that drags between them; the store
+    /// list's grid and its categories; the prefabs of a store item, a supply cache (opened by its
+    /// button) and an attribute row; the info panel with its augmentor slot button, and the popup
+    /// listing the augmentors to attach; the labels that copy the first two attributes, and the
+    /// button that shows the armour's description; and the equipment comparer, combat data with its
+    /// wargear. And the lighting rig that the screens showing a character light it with, the popup
+    /// of rewards claimed, whose close button closes it, and the popups the screen asks with, each
+    /// with its buttons: buying a page, the inventory over its limit, a sale, an augmentor's upgrade.
     /// </summary>
     private static void DressInventoryPrefabs()
     {
@@ -338,22 +340,57 @@ static class CampaignScene
         EventDelegate.Set(augmentorSlot.gameObject.AddComponent<UIButton>().onClick, augmentorSlot.OnButtonClicked);
         InventoryItemIcon augmentor = Resources.Load<InventoryItemIcon>("Prefabs/AugmentorIcon");
         EventDelegate.Set(augmentor.gameObject.AddComponent<UIButton>().onClick, augmentor.OnClickAction);
-        SetField(Asset<AttachAugmentorPopup>("Prefabs/Screens/AttachAugmentorPopup"), "m_augmentorPrefab", augmentor);
+        AttachAugmentorPopup attach = Asset<AttachAugmentorPopup>("Prefabs/Screens/AttachAugmentorPopup");
+        SetField(attach, "m_augmentorPrefab", augmentor);
 
         InventorySlotModule slot = Asset<InventorySlotModule>("Prefabs/InventorySlot");
         slot.gameObject.AddComponent<UIDragDropContainer>();
         SetField(slot, "inventoryItemPrefab", Asset<InventoryItemModule>("Prefabs/InventoryItem").gameObject);
-        InventoryComponentHandler grid = Slot(Tagged<UIGrid>(screen, "InventoryGrid"), InventoryScreen.InventorySlotName, slot, 20, true);
+        InventoryComponentHandler grid = Slot(Tagged<UIGrid>(screen, "InventoryGrid"), InventoryScreen.InventorySlotName, slot, 20);
         foreach (string equipment in new[] { "weapon", "melee", "armour" })
         {
-            Slot(AddPart<UIGrid>(screen, equipment), equipment, slot, 1, false);
+            Slot(AddPart<UIGrid>(screen, equipment), equipment, slot, 1);
         }
         foreach (InventoryPageActivator page in AddParts<InventoryPageActivator>(AddPart<Transform>(screen, "Pages"), "Page", 3))
         {
             SetField(page, "inventoryComponent", grid);
+            EventDelegate buy = new EventDelegate(inventory, "OnBuyInventoryButtonClicked");
+            buy.parameters[0].obj = page;
+            page.PurchaseMeButton.AddComponent<UIButton>().onClick.Add(buy);
         }
+        // The armour's description, hidden until its button shows it.
+        inventory.armorDescriptionPopup.SetActive(false);
+        UIButtonMessage armour = AddPart<UIButtonMessage>(screen, "OpenArmorDescription");
+        SetField(armour, "target", inventory.gameObject);
+        armour.functionName = "OpenArmorDescription";
         ClaimPopup claim = Asset<ClaimPopup>("Prefabs/Screens/ClaimPopup");
         EventDelegate.Set(claim.transform.Find("m_closeButton").gameObject.AddComponent<UIButton>().onClick, claim.PopMe);
+
+        InventoryFullPopup full = Asset<InventoryFullPopup>("Prefabs/Screens/InventoryFullPopup");
+        EventDelegate.Set(AddPart<UIButton>(full.transform, "PurchaseButton").onClick, full.PurchaseButtonClicked);
+        InventoryOverLimitPopup overLimit = Asset<InventoryOverLimitPopup>("Prefabs/Screens/InventoryOverLimitPopup");
+        EventDelegate.Set(overLimit.transform.Find("m_expandButton").GetComponent<UIButton>().onClick, overLimit.ExpandButtonClicked);
+        EventDelegate.Set(AddPart<UIButton>(overLimit.transform, "ContinueButton").onClick, overLimit.ContinueButtonClicked);
+        SellConfirmationPopup sell = Asset<SellConfirmationPopup>("Prefabs/Screens/SellConfirmationPopup");
+        EventDelegate.Set(AddPart<UIButton>(sell.transform, "SellButton").onClick, sell.SellButtonClicked);
+        UpgradeAugmentorPopup upgrade = Asset<UpgradeAugmentorPopup>("Prefabs/Screens/UpgradeAugmentorPopup");
+        EventDelegate.Set(AddPart<UIButton>(upgrade.transform, "UpgradeButton").onClick, upgrade.UpgradeButtonClicked);
+        // The popups that ask before a purchase, a sale or an upgrade, or offer augmentors, are
+        // closed without one by their close button.
+        foreach (UIScreen popup in new UIScreen[] { full, sell, upgrade, attach })
+        {
+            EventDelegate.Set(AddPart<UIButton>(popup.transform, "CloseButton").onClick, popup.PopMe);
+        }
+        DressStorePrefabs();
+    }
+
+    /// <summary>
+    /// The premium store, which the player bar and the inventory open: its close button closes it.
+    /// </summary>
+    private static void DressStorePrefabs()
+    {
+        RealMoneyStoreScreen2 store = Asset<RealMoneyStoreScreen2>("Prefabs/Screens/RealMoneyStoreScreen2");
+        EventDelegate.Set(AddPart<UIButton>(store.transform, "CloseButton").onClick, store.PopMe);
     }
 
     /// <summary>
@@ -410,13 +447,12 @@ static class CampaignScene
         }
     }
 
-    private static InventoryComponentHandler Slot(UIGrid grid, string slotName, InventorySlotModule slot, int size, bool dragging)
+    private static InventoryComponentHandler Slot(UIGrid grid, string slotName, InventorySlotModule slot, int size)
     {
         InventoryComponentHandler handler = grid.gameObject.AddComponent<InventoryComponentHandler>();
         SetField(handler, "_slotName", slotName);
         SetField(handler, "_itemIconPrefab", slot.gameObject);
         SetField(handler, "_upperSequenceLimit", size - 1);
-        SetField(handler, "_enableDragging", dragging);
         SetField(handler, "_itemsCountLabel", null);
         return handler;
     }

@@ -45,18 +45,13 @@ public class InventoryTests
         get { return CarnageOnlineManager.Instance.Client; }
     }
 
-    static void Click(GameObject button)
-    {
-        UICamera.Notify(button, "OnClick", null);
-    }
-
     /// <summary>
     /// Presses the OK button of the popup on top, once it has started.
     /// </summary>
     internal static void PressOk()
     {
         EngineLoop.Frame();
-        Click(Assert.IsAssignableFrom<Popup>(ScreenManager.Instance.GetTopScreen()).Ok.gameObject);
+        StartupScenes.Click(Assert.IsAssignableFrom<Popup>(ScreenManager.Instance.GetTopScreen()).Ok.gameObject);
     }
 
     /// <summary>
@@ -65,7 +60,7 @@ public class InventoryTests
     static void Buy(InventoryScreen inventory, string itemName)
     {
         StoreRewardItemModule item = inventory.GetComponentsInChildren<StoreRewardItemModule>().First(x => x.name == itemName);
-        Click(item.transform.Find("buy_button").gameObject);
+        StartupScenes.Click(item.transform.Find("buy_button").gameObject);
     }
 
     /// <summary>
@@ -91,16 +86,17 @@ public class InventoryTests
     /// </summary>
     static void Close(InventoryScreen inventory)
     {
-        Click(inventory.transform.Find("BackButtonLg").gameObject.activeSelf ? inventory.transform.Find("BackButtonLg").gameObject : inventory.transform.Find("BackButton").gameObject);
+        StartupScenes.Click(inventory.transform.Find("BackButtonLg").gameObject.activeSelf ? inventory.transform.Find("BackButtonLg").gameObject : inventory.transform.Find("BackButton").gameObject);
         Assert.True(StartupScenes.RunUntil(() => LucyRequestDispatcher.Instance.ClearOfAllRequests && Client.GetActiveCharacterOwnedItems().All(x => x.id > 0)));
     }
 
     [Fact]
-    public void WargearMovedToAnotherCellAndThenOntoItsSlotIsWornAndTheServerKeepsItThere()
+    public void WargearMovedToAnotherCellAndThenOntoItsSlotIsWornTillDraggedOffAndTheServerKeepsEach()
     {
         using (GameServer server = new GameServer(0).Start())
         {
-            InventoryScreen inventory = OpenInventory(AtCampaign(server, 1, 1000));
+            CampaignScreenContext campaign = AtCampaign(server, 1, 1000);
+            InventoryScreen inventory = OpenInventory(campaign);
             Buy(inventory, "Service Rifle");
             InventoryItemModule rifle = Item(inventory, "rifle_basic");
 
@@ -116,6 +112,16 @@ public class InventoryTests
             ItemInstanceDTO equipped = Client.GetActiveCharacterEquippedItems().Single();
             Assert.Equal(Client.GetItemSlotDTO("weapon").id, equipped.itemSlot_id);
             Assert.Empty(Client.GetActiveCharacterInventoryItems());
+
+            // Taken off again: dragged from its slot back into the inventory.
+            inventory = OpenInventory(campaign);
+            rifle = Item(inventory, "rifle_basic");
+            Drag(rifle, InventoryScreen.InventorySlotName, 0);
+            Assert.Equal(InventoryScreen.InventorySlotName, rifle.GetCurrentSlot().GetSlotName());
+            Close(inventory);
+            ServerTests.Answer(Client.PlayerClient.Start(null));
+            Assert.Empty(Client.GetActiveCharacterEquippedItems());
+            Assert.Equal(equipped.id, Client.GetActiveCharacterInventoryItems().Single().id);
             Assert.Empty(StartupScenes.Errors);
         }
     }
@@ -132,11 +138,11 @@ public class InventoryTests
             InfoPanel info = inventory.GetComponentInChildren<InfoPanel>();
 
             Drag(Item(inventory, "rifle_basic"), "weapon", 0);
-            Click(Item(inventory, "rifle_basic").gameObject);
-            Click(info.transform.Find("upgrade_item_button").gameObject);
-            Click(Item(inventory, "blade_basic").gameObject);
-            Click(info.transform.Find("sell").gameObject);
-            Assert.IsType<SellConfirmationPopup>(ScreenManager.Instance.GetTopScreen()).SellButtonClicked();
+            StartupScenes.Click(Item(inventory, "rifle_basic").gameObject);
+            StartupScenes.Click(info.transform.Find("upgrade_item_button").gameObject);
+            StartupScenes.Click(Item(inventory, "blade_basic").gameObject);
+            StartupScenes.Click(info.transform.Find("sell").gameObject);
+            StartupScenes.Click(Assert.IsType<SellConfirmationPopup>(ScreenManager.Instance.GetTopScreen()), "SellButton");
             Assert.True(StartupScenes.RunUntil(() => Client.GetActiveCharacterOwnedItems().All(x => x.GetWargear().name == "rifle_basic")));
             Close(inventory);
             ServerTests.Answer(Client.PlayerClient.Start(null));
@@ -178,7 +184,7 @@ public class InventoryTests
     /// </summary>
     static StoreRewardItemModule[] OpenCache(InventoryScreen inventory)
     {
-        Click(inventory.GetComponentInChildren<SupplyCacheModule>().transform.Find("open_button").gameObject);
+        StartupScenes.Click(inventory.GetComponentInChildren<SupplyCacheModule>().transform.Find("open_button").gameObject);
         Assert.True(StartupScenes.RunUntil(() => !InventoryScreen.openCache && inventory.GetComponentsInChildren<StoreRewardItemModule>().Any()));
         return inventory.GetComponentsInChildren<StoreRewardItemModule>();
     }
@@ -189,15 +195,15 @@ public class InventoryTests
         using (GameServer server = new GameServer(0).Start())
         {
             CampaignScreenContext campaign = AtCampaign(server, 1, 1000);
-            campaign.PushStore();
+            StartupScenes.Click(campaign, "m_storeButton");
             UIScreen store = ScreenManager.Instance.GetTopScreen();
-            Click(store.GetComponentsInChildren<UIButton>().Single(x => x.name == "supplyCaches").gameObject);
+            StartupScenes.Click(store, "supplyCaches");
             for (int i = 1; i <= 2; i++)
             {
-                Click(store.GetComponentsInChildren<UIButton>().Single(x => x.name == "crudeCache").gameObject);
+                StartupScenes.Click(store, "crudeCache");
                 Assert.True(StartupScenes.RunUntil(() => Client.GetActiveCharacterUnopenedSupplyCaches().Count() == i));
             }
-            store.PopMe();
+            StartupScenes.Click(store, "CloseButton");
             InventoryScreen inventory = OpenInventory(campaign);
             int silver = Client.GetCurrencyCount(GameConst.Currency.Soft);
 
@@ -206,7 +212,7 @@ public class InventoryTests
             StoreRewardItemModule find = OpenCache(inventory).First();
             Assert.Equal(0, find.StoreItem.Price.Amount);
             Buy(inventory, find.name);
-            inventory.OnClearSupplyCacheButtonClicked();
+            StartupScenes.Click(inventory, "Clear Supply Cache Button");
             PressOk();
             Assert.Equal(RulesManager.instance.GetByName<Wargear>("crudeCache").lootOnDestruction.count, OpenCache(inventory).Length);
             Close(inventory);
@@ -229,14 +235,14 @@ public class InventoryTests
             int gold = Client.GetCurrencyCount(GameConst.Currency.Hard);
             Assert.True(pages[1].PurchaseMeButton.activeSelf);
 
-            inventory.OnBuyInventoryButtonClicked(pages[1]);
-            Assert.IsType<InventoryFullPopup>(ScreenManager.Instance.GetTopScreen()).PurchaseButtonClicked();
+            StartupScenes.Click(pages[1].PurchaseMeButton);
+            StartupScenes.Click(Assert.IsType<InventoryFullPopup>(ScreenManager.Instance.GetTopScreen()), "PurchaseButton");
             Assert.True(StartupScenes.RunUntil(() => !pages[1].PurchaseMeButton.activeSelf));
             Assert.Equal(size + GameTuningData.Get().inventoryTuning.inventorySlotsPerPage, Client.GetActiveCharacterInventorySize());
             Assert.Equal(gold - ItemLogic.GetInventoryExpansionCost(size), Client.GetCurrencyCount(GameConst.Currency.Hard));
 
-            inventory.OnBuyInventoryButtonClicked(pages[2]);
-            Assert.IsType<InventoryFullPopup>(ScreenManager.Instance.GetTopScreen()).PurchaseButtonClicked();
+            StartupScenes.Click(pages[2].PurchaseMeButton);
+            StartupScenes.Click(Assert.IsType<InventoryFullPopup>(ScreenManager.Instance.GetTopScreen()), "PurchaseButton");
             Assert.IsType<RealMoneyStoreScreen2>(ScreenManager.Instance.GetTopScreen());
             Assert.True(pages[2].PurchaseMeButton.activeSelf);
             Assert.Empty(StartupScenes.Errors);
@@ -272,7 +278,7 @@ public class InventoryTests
             warning.ShownFrom(InventoryOverLimitPopup.InventoryOverLimitShownFrom.InventoryOverLimitCampaign);
 
             Assert.True(warning.transform.Find("m_expandButton").GetComponent<UIButton>().enabled);
-            warning.ExpandButtonClicked();
+            StartupScenes.Click(warning, "m_expandButton");
 
             Assert.IsType<InventoryScreen>(ScreenManager.Instance.GetTopScreen());
             Assert.Empty(StartupScenes.Errors);
@@ -287,10 +293,10 @@ public class InventoryTests
             CampaignScreenContext campaign = AtCampaign(server, 1, 1000, () => ServerTests.WinMatch(Client, 0, 1, 2));
             InventoryScreen inventory = OpenInventory(campaign);
             Buy(inventory, "Service Rifle");
-            Click(Item(inventory, "rifle_basic").gameObject);
+            StartupScenes.Click(Item(inventory, "rifle_basic").gameObject);
 
-            Click(inventory.GetComponentInChildren<InventoryAugmentorButton>().gameObject);
-            Click(Assert.IsType<AttachAugmentorPopup>(ScreenManager.Instance.GetTopScreen()).GetComponentInChildren<InventoryItemIcon>().gameObject);
+            StartupScenes.Click(inventory.GetComponentInChildren<InventoryAugmentorButton>().gameObject);
+            StartupScenes.Click(Assert.IsType<AttachAugmentorPopup>(ScreenManager.Instance.GetTopScreen()).GetComponentInChildren<InventoryItemIcon>().gameObject);
             Assert.Same(inventory, ScreenManager.Instance.GetTopScreen());
             Close(inventory);
 
@@ -302,13 +308,13 @@ public class InventoryTests
             int rank = scope.level;
 
             inventory = OpenInventory(campaign);
-            Click(Item(inventory, "rifle_basic").gameObject);
-            Click(inventory.GetComponentInChildren<InventoryAugmentorButton>().gameObject);
+            StartupScenes.Click(Item(inventory, "rifle_basic").gameObject);
+            StartupScenes.Click(inventory.GetComponentInChildren<InventoryAugmentorButton>().gameObject);
             UpgradeAugmentorPopup upgrade = Assert.IsType<UpgradeAugmentorPopup>(ScreenManager.Instance.GetTopScreen());
             int silver = Client.GetCurrencyCount(GameConst.Currency.Soft);
             int price = ItemLogic.GenerateAugmentorUpgradePrice(rank, RulesManager.instance.GetByName<Augmentor>("scopeBasic"));
             Assert.Equal(price.ToString(), upgrade.transform.Find("m_costLabel").GetComponent<UILabel>().text);
-            upgrade.UpgradeButtonClicked();
+            StartupScenes.Click(upgrade, "UpgradeButton");
             Close(inventory);
             ServerTests.Answer(Client.PlayerClient.Start(null));
             Assert.Equal(rank + 1, Client.GetAugmentorItems().Single().level);

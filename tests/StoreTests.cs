@@ -31,8 +31,8 @@ public class StoreTests
 
             RealMoneyStoreScreen2 store = ScreenManager.Instance.PushScreen<RealMoneyStoreScreen2>();
             store.Setup(Singleton<IAPManager>.Instance.getTabbedStoreCatalogs(), 0);
-            Click(store, "supplyCaches");
-            Click(store, cache.name);
+            StartupScenes.Click(store, "supplyCaches");
+            StartupScenes.Click(store, cache.name);
 
             Assert.True(StartupScenes.RunUntil(() => client.GetCurrencyCount(GameConst.Currency.Soft) != silver));
             Assert.Equal(silver - ItemLogic.GenerateItemPrice(client.ActiveCharacterLevel, cache, GameConst.Currency.Soft).Amount, client.GetCurrencyCount(GameConst.Currency.Soft));
@@ -48,7 +48,7 @@ public class StoreTests
         {
             CampaignScreenContext campaign = InventoryTests.AtCampaign(server, 1, 0);
 
-            Click(campaign, "m_storeButton");
+            StartupScenes.Click(campaign, "m_storeButton");
 
             RealMoneyStoreScreen2 store = Assert.IsType<RealMoneyStoreScreen2>(ScreenManager.Instance.GetTopScreen());
             Assert.Equal(Singleton<IAPManager>.Instance.getTabbedStoreCatalogs().Select(x => x.name), store.transform.Find("m_tabGrid").GetComponentsInChildren<UIButton>().Select(x => x.name));
@@ -70,7 +70,7 @@ public class StoreTests
             store.Setup(Singleton<IAPManager>.Instance.getTabbedStoreCatalogs(), 0);
 
             // The first tab is the in-app purchase catalog, sold for real money.
-            Click(store, "masterCache");
+            StartupScenes.Click(store, "masterCache");
 
             Assert.True(ended);
             Assert.Same(store, ScreenManager.Instance.GetTopScreen());
@@ -146,10 +146,5 @@ public class StoreTests
         CarnageClient other = new CarnageClient(factory);
         ServerTests.Answer(other.AccountsClient.CreateUser());
         return other;
-    }
-
-    private static void Click(Component screen, string buttonName)
-    {
-        UICamera.Notify(screen.GetComponentsInChildren<UIButton>().Single(x => x.name == buttonName).gameObject, "OnClick", null);
     }
 }
