@@ -30,8 +30,7 @@ public class EndOfLevelMarker : MonoBehaviour {
     private IEnumerator EndLevel()
     {
         yield return new WaitForSeconds(Delay);
-        if (Singleton<LevelManager>.Exists)
-            RulesAffectCallbacks.DoEndMission(Singleton<LevelManager>.Instance.MainPlayer.go, Singleton<LevelManager>.Instance.MainPlayer.go, 0.0f, null, null, overrideMissionName);
+        RulesAffectCallbacks.DoEndMission(Singleton<LevelManager>.Instance.MainPlayer.go, Singleton<LevelManager>.Instance.MainPlayer.go, 0.0f, null, null, overrideMissionName);
     }
  
 	// Update is called once per frame

@@ -216,9 +216,11 @@ public class LevelManagerCallbacks : CommonLevelManagerCallbacks
 
     private void entityEvent_OnPlayerDeath(Hashtable data)
     {	
-        // A PvP fight ends at the first death: the main player's loses it, the opponent's wins it.
+        // A PvP fight ends at the first death: the main player's loses it, the opponent's wins it,
+        // and play stops while the results show (their continue releases the pause).
         if (GameModeManager.Instance.ContainGameModeTag("pvp"))
         {
+            SceneController.Instance.PauseGame();
             Singleton<PvPManager>.Instance.ReportMatch(data != null && (bool)data["main"] ? MatchOutcome.Lose : MatchOutcome.Win);
             return;
         }

@@ -89,11 +89,14 @@ public class PvPTests
 
             PvPPostGameResultsScreen results = Fight(row, false);
             Assert.Equal(new[] { "VICTORY", "10" }, new[] { results.resultLabel.text, results.victoryPointsLabel.text });
-            // The winner runs on to the end of the ruins, whose marker ends the level a second
-            // later; the player leaves the results before then.
-            Assert.True(StartupScenes.RunUntil(() => EndOfLevelMarker.delayAnimation));
-            float reached = Time.time;
-            Assert.True(StartupScenes.RunUntil(() => Time.time > reached + 0.75f));
+            // Play stands still while the results show: the winner does not run on to the end.
+            Vector3 at = LevelManager.Instance.MainPlayer.go.transform.position;
+            for (int i = 0; i < 900; i++)
+            {
+                EngineLoop.Frame();
+            }
+            Assert.Equal(at, LevelManager.Instance.MainPlayer.go.transform.position);
+            Assert.Same(results, ScreenManager.Instance.GetTopScreen());
             UICamera.Notify(results.transform.Find("ContinueButton").gameObject, "OnClick", null);
             Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning
                 && ScreenManager.Instance.GetTopScreen() is PvPNavigationScreen));
