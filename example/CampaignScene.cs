@@ -131,16 +131,16 @@ static class CampaignScene
         // The codex lists its entries in rows of their own; its close button closes it.
         CodexPopup codex = Asset<CodexPopup>("Prefabs/Screens/CodexPopup");
         SetField(codex, "m_EntryPrefab", Resources.Load<UILabel>("Prefabs/CodexEntry").gameObject);
-        EventDelegate.Set(AddPart<UIButton>(codex.transform, "CloseButton").onClick, codex.PopMe);
+        Close(codex);
         // The popups' buttons: a star reward's collect, the stamina refill's purchase (or close),
         // and the fireteam invite's launch.
         StarRewardPopup reward = Asset<StarRewardPopup>("Prefabs/Screens/StarRewardPopup");
-        EventDelegate.Set(AddPart<UIButton>(reward.transform, "CollectButton").onClick, reward.CollectButtonClicked);
+        AddButton(reward.transform, "CollectButton", reward.CollectButtonClicked);
         PurchaseStaminaPopup refill = Asset<PurchaseStaminaPopup>("Prefabs/Screens/PurchaseStaminaPopup");
-        EventDelegate.Set(AddPart<UIButton>(refill.transform, "PurchaseButton").onClick, refill.PurchaseButtonClicked);
-        EventDelegate.Set(AddPart<UIButton>(refill.transform, "CloseButton").onClick, refill.PopMe);
+        AddButton(refill.transform, "PurchaseButton", refill.PurchaseButtonClicked);
+        Close(refill);
         FireteamOrCampaignPopup fireteam = Asset<FireteamOrCampaignPopup>("Prefabs/Screens/FireteamOrCampaignPopup");
-        EventDelegate.Set(AddPart<UIButton>(fireteam.transform, "LaunchFireteamButton").onClick, fireteam.LaunchFireteamButtonClicked);
+        AddButton(fireteam.transform, "LaunchFireteamButton", fireteam.LaunchFireteamButtonClicked);
 
         DailyRewardContainer days = Asset<DailyRewards_DaysPopup>("Prefabs/Screens/DailyRewards_DaysPopup").dailyRewardContainer;
         Object.DestroyImmediate(days.campaignScreenContext.gameObject);
@@ -162,7 +162,7 @@ static class CampaignScene
         Object.DestroyImmediate(quests.m_RewardClaimExtraPrefab);
         quests.m_RewardClaimExtraPrefab = Resources.Load<RewardClaimExtra>("Prefabs/RewardClaimExtra").gameObject;
         AddPart<RewardInstanceGUI>(quests.m_RewardClaimExtraPrefab.transform, "Reward");
-        EventDelegate.Set(AddPart<UIButton>(quests.transform, "BackButton").onClick, quests.BackButtonClicked);
+        AddButton(quests.transform, "BackButton", quests.BackButtonClicked);
     }
 
     /// <summary>
@@ -261,7 +261,7 @@ static class CampaignScene
         // spacer after the rows, prefabs of their own.
         SearchInput search = AddPart<SearchInput>(friends, "SearchInput");
         EventDelegate.Set(search.m_InputTextField.onSubmit, search.OnSubmit);
-        EventDelegate.Set(AddPart<UIButton>(search.transform, "SearchButton").onClick, search.OnSubmit);
+        AddButton(search.transform, "SearchButton", search.OnSubmit);
         EventDelegate.Set(search.m_ClearInputButton.onClick, search.OnClearInputButtonClicked);
         FriendSearchTable finder = friends.Find("m_finderTable").GetComponent<FriendSearchTable>();
         SetField(finder, "m_SearchProgressPrefab", Asset<SearchProgressEntry>("Prefabs/SearchProgressEntry").gameObject);
@@ -269,13 +269,13 @@ static class CampaignScene
         // The Facebook invite, and the tabs, whose helper links the search box to the finder's
         // first row.
         InviteFriendsEntry facebookInvite = AddPart<InviteFriendsEntry>(friends, "InviteFriendsEntry");
-        EventDelegate.Set(AddPart<UIButton>(facebookInvite.transform, "FacebookInviteButton").onClick, facebookInvite.OnInviteButtonClicked);
+        AddButton(facebookInvite.transform, "FacebookInviteButton", facebookInvite.OnInviteButtonClicked);
         FriendsListScreenSelectionHelper tabs = friends.gameObject.AddComponent<FriendsListScreenSelectionHelper>();
         SetField(tabs, "searchField", KeyNavigation(search.m_InputTextField.gameObject).gameObject);
         SetField(tabs, "grid", finder.gameObject);
         SetField(tabs, "friendsList", friends.Find("m_friendsGrid").gameObject);
-        EventDelegate.Set(AddPart<UIButton>(friends, "MyFriendsButton").onClick, tabs.MyFriendsClicked);
-        EventDelegate.Set(AddPart<UIButton>(friends, "InviteButton").onClick, tabs.InviteClicked);
+        AddButton(friends, "MyFriendsButton", tabs.MyFriendsClicked);
+        AddButton(friends, "InviteButton", tabs.InviteClicked);
         Close(friends.GetComponent<FriendsListScreen>());
 
         Transform login = Asset<SocialWrapperLoginScreen>("Prefabs/Screens/SocialWrapperLoginScreen").transform;
@@ -292,9 +292,9 @@ static class CampaignScene
     /// <summary>
     /// A screen's close button, which pops it.
     /// </summary>
-    private static void Close(UIScreen screen)
+    internal static void Close(UIScreen screen)
     {
-        EventDelegate.Set(AddPart<UIButton>(screen.transform, "CloseButton").onClick, screen.PopMe);
+        AddButton(screen.transform, "CloseButton", screen.PopMe);
     }
 
     /// <summary>
@@ -306,19 +306,19 @@ static class CampaignScene
     private static void DressPvPPrefabs()
     {
         PvPNavigationScreen navigation = Asset<PvPNavigationScreen>("Prefabs/Screens/PvPNavigationScreen");
-        EventDelegate.Set(AddPart<UIButton>(navigation.transform, "BackButton").onClick, navigation.BackButton);
+        AddButton(navigation.transform, "BackButton", navigation.BackButton);
         Transform battles = AddPart<PvPBattleSelection>(navigation.transform, "BattleSelection").transform;
         foreach (string battleType in new[] { "battleFriend", "battleRandomByPower" })
         {
             PvPBattleSelectionItem battle = AddPart<PvPBattleSelectionItem>(battles, battleType);
             EventDelegate.Set(battle.gameObject.AddComponent<UIButton>().onClick, battle.BattleTypeSelected);
-            EventDelegate.Set(AddPart<UIButton>(battle.transform, "BattleButton").onClick, battle.BattleButtonClicked);
+            AddButton(battle.transform, "BattleButton", battle.BattleButtonClicked);
         }
         PvPFindOpponentScreen opponents = Asset<PvPFindOpponentScreen>("Prefabs/Screens/PvPFindOpponentScreen");
-        EventDelegate.Set(AddPart<UIButton>(opponents.transform, "CloseButton").onClick, opponents.PopMe);
+        Close(opponents);
         Object.DestroyImmediate(opponents.pvpOpponentSelectionItemPrefab);
         PvPOpponentSelectionItem row = Resources.Load<PvPOpponentSelectionItem>("Prefabs/PvPOpponentSelectionItem");
-        EventDelegate.Set(AddPart<UIButton>(row.transform, "FightButton").onClick, row.FightOpponentClicked);
+        AddButton(row.transform, "FightButton", row.FightOpponentClicked);
         opponents.pvpOpponentSelectionItemPrefab = row.gameObject;
         // A friend's row shows their portrait.
         AddPart<UITexture>(row.avatar.transform, "AVATAR");
@@ -381,7 +381,7 @@ static class CampaignScene
         Transform screen = inventory.transform;
         SetField(inventory, "_storeItemPrefab", Asset<StoreRewardItemModule>("Prefabs/StoreRewardItem").gameObject);
         SupplyCacheModule cache = Asset<SupplyCacheModule>("Prefabs/SupplyCache");
-        EventDelegate.Set(AddPart<UIButton>(cache.transform, "open_button").onClick, cache.OpenSupplyCache);
+        AddButton(cache.transform, "open_button", cache.OpenSupplyCache);
         SetField(inventory, "_supplyCachePrefab", cache.gameObject);
         SetField(inventory, "_attributePrefab", Asset<InventoryAttribute>("Prefabs/InventoryAttribute").gameObject);
         PopulateStorePopupList categories = Tagged<PopulateStorePopupList>(screen, "Populate Store Popup List");
@@ -429,19 +429,19 @@ static class CampaignScene
         EventDelegate.Set(claim.transform.Find("m_closeButton").gameObject.AddComponent<UIButton>().onClick, claim.PopMe);
 
         InventoryFullPopup full = Asset<InventoryFullPopup>("Prefabs/Screens/InventoryFullPopup");
-        EventDelegate.Set(AddPart<UIButton>(full.transform, "PurchaseButton").onClick, full.PurchaseButtonClicked);
+        AddButton(full.transform, "PurchaseButton", full.PurchaseButtonClicked);
         InventoryOverLimitPopup overLimit = Asset<InventoryOverLimitPopup>("Prefabs/Screens/InventoryOverLimitPopup");
         EventDelegate.Set(overLimit.transform.Find("m_expandButton").GetComponent<UIButton>().onClick, overLimit.ExpandButtonClicked);
-        EventDelegate.Set(AddPart<UIButton>(overLimit.transform, "ContinueButton").onClick, overLimit.ContinueButtonClicked);
+        AddButton(overLimit.transform, "ContinueButton", overLimit.ContinueButtonClicked);
         SellConfirmationPopup sell = Asset<SellConfirmationPopup>("Prefabs/Screens/SellConfirmationPopup");
-        EventDelegate.Set(AddPart<UIButton>(sell.transform, "SellButton").onClick, sell.SellButtonClicked);
+        AddButton(sell.transform, "SellButton", sell.SellButtonClicked);
         UpgradeAugmentorPopup upgrade = Asset<UpgradeAugmentorPopup>("Prefabs/Screens/UpgradeAugmentorPopup");
-        EventDelegate.Set(AddPart<UIButton>(upgrade.transform, "UpgradeButton").onClick, upgrade.UpgradeButtonClicked);
+        AddButton(upgrade.transform, "UpgradeButton", upgrade.UpgradeButtonClicked);
         // The popups that ask before a purchase, a sale or an upgrade, or offer augmentors, are
         // closed without one by their close button.
         foreach (UIScreen popup in new UIScreen[] { full, sell, upgrade, attach })
         {
-            EventDelegate.Set(AddPart<UIButton>(popup.transform, "CloseButton").onClick, popup.PopMe);
+            Close(popup);
         }
         DressStorePrefabs();
     }
@@ -452,7 +452,7 @@ static class CampaignScene
     private static void DressStorePrefabs()
     {
         RealMoneyStoreScreen2 store = Asset<RealMoneyStoreScreen2>("Prefabs/Screens/RealMoneyStoreScreen2");
-        EventDelegate.Set(AddPart<UIButton>(store.transform, "CloseButton").onClick, store.PopMe);
+        Close(store);
     }
 
     /// <summary>
@@ -478,7 +478,7 @@ static class CampaignScene
         {
             AddPart<Transform>(entry.transform, part);
         }
-        EventDelegate.Set(AddPart<UIButton>(AddPart<Transform>(entry.transform, "UNLOCK_PANEL"), "UnlockButton").onClick, entry.OnUnlockButtonClicked);
+        AddButton(AddPart<Transform>(entry.transform, "UNLOCK_PANEL"), "UnlockButton", entry.OnUnlockButtonClicked);
         SetField(screen, "m_StoreCharacterPrefab", entry.gameObject);
         // Its player bar's back button leaves the screen.
         DressPlayerBar(screen.GetComponentInChildren<PlayerBarModule>(), screen.HandlePlayerBarBackButtonClicked);
@@ -551,6 +551,16 @@ static class CampaignScene
         T part = Resources.Load<T>(path);
         part.transform.parent = parent;
         return part;
+    }
+
+    /// <summary>
+    /// A button part added to an asset under one of its parts, whose click calls the handler.
+    /// </summary>
+    internal static UIButton AddButton(Transform parent, string name, EventDelegate.Callback handler)
+    {
+        UIButton button = AddPart<UIButton>(parent, name);
+        EventDelegate.Set(button.onClick, handler);
+        return button;
     }
 
     internal static T[] AddParts<T>(Transform parent, string name, int count) where T : Component

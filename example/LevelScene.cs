@@ -18,7 +18,7 @@ static class LevelScene
         GameObject playerHud = CampaignScene.AddPart<PlayerHUD>(CampaignScene.Asset<GameplayScreenContext>("Prefabs/Screens/GameplayScreenContext").transform, "PlayerHUD").gameObject;
         CampaignScene.AddPart<BoostButtonPress>(playerHud.transform, "GrenadeButton").BoostButtonType = BoostButtonPress.BoostType.Grenade;
         TopHudBar topHud = CampaignScene.AddPart<TopHudBar>(playerHud.transform, "TopHudBar");
-        EventDelegate.Set(CampaignScene.AddPart<UIButton>(topHud.transform, "PauseButton").onClick, topHud.PauseButtonClicked);
+        CampaignScene.AddButton(topHud.transform, "PauseButton", topHud.PauseButtonClicked);
         // The shoot panel over the right half, which touches pick on its layer (the interface
         // data's ranged mappings name it).
         CampaignScene.AddPart<ShootPanelTuner>(playerHud.transform, "ShootPanel").gameObject.layer = LayerMask.NameToLayer("EasyTouch");
@@ -51,14 +51,14 @@ static class LevelScene
 
         // The pause menu: resume, restart (its own button, which PvP hides) and quit.
         PauseMenuPopup pause = CampaignScene.Asset<PauseMenuPopup>("Prefabs/Screens/PauseMenuPopup");
-        EventDelegate.Set(CampaignScene.AddPart<UIButton>(pause.transform, "ResumeButton").onClick, pause.ResumeButtonClicked);
+        CampaignScene.AddButton(pause.transform, "ResumeButton", pause.ResumeButtonClicked);
         EventDelegate.Set(pause.RestartButton.AddComponent<UIButton>().onClick, pause.RestartButtonClicked);
-        EventDelegate.Set(CampaignScene.AddPart<UIButton>(pause.transform, "QuitButton").onClick, pause.QuitButtonClicked);
+        CampaignScene.AddButton(pause.transform, "QuitButton", pause.QuitButtonClicked);
 
         // The results: their stars, the fireteam panel's progress bar, and the next and retry
         // buttons.
         LevelEndPopup results = CampaignScene.Asset<LevelEndPopup>("Prefabs/Screens/LevelEndPopup");
-        EventDelegate.Set(CampaignScene.AddPart<UIButton>(results.transform, "NextButton").onClick, results.NextButtonClicked);
+        CampaignScene.AddButton(results.transform, "NextButton", results.NextButtonClicked);
         EventDelegate.Set(results.transform.Find("m_retryButton").GetComponent<UIButton>().onClick, results.RetryButtonClicked);
         CampaignScene.DressStars(results.transform.Find("m_starsContainer").GetComponent<CampaignNodeStarsContainer>());
         Transform fireteamInfo = results.transform.Find("m_activeFireteamInfo");
@@ -68,7 +68,7 @@ static class LevelScene
         // The death popup: its respawn button, and its quit back to the campaign.
         YouAreDeadPopup dead = CampaignScene.Asset<YouAreDeadPopup>("Prefabs/Screens/YouAreDeadPopup");
         CampaignScene.AddPart<RespawnButton>(dead.transform, "RespawnButton");
-        EventDelegate.Set(CampaignScene.AddPart<UIButton>(dead.transform, "QuitButton").onClick, dead.QuitButtonClicked);
+        CampaignScene.AddButton(dead.transform, "QuitButton", dead.QuitButtonClicked);
 
         // The level-up popup's attribute rows are a prefab of their own too.
         LevelUpPopup levelUp = CampaignScene.Asset<LevelUpPopup>("Prefabs/Screens/LevelUpPopup");

@@ -19,6 +19,6 @@ static class PvPScene
 
         // The results, whose continue button ends the match.
         PvPPostGameResultsScreen results = CampaignScene.Asset<PvPPostGameResultsScreen>("Prefabs/Screens/PvPPostGameResultsScreen");
-        EventDelegate.Set(CampaignScene.AddPart<UIButton>(results.transform, "ContinueButton").onClick, results.ContinueButtonClicked);
+        CampaignScene.AddButton(results.transform, "ContinueButton", results.ContinueButtonClicked);
     }
 }

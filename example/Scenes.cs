@@ -39,10 +39,10 @@ static class Scenes
     private static void DressLandingPrefabs()
     {
         AppNotPurchasedPopup notPurchased = CampaignScene.Asset<AppNotPurchasedPopup>("Prefabs/Screens/AppNotPurchasedPopup");
-        EventDelegate.Set(CampaignScene.AddPart<UIButton>(notPurchased.transform, "QuitButton").onClick, notPurchased.QuitButtonClicked);
+        CampaignScene.AddButton(notPurchased.transform, "QuitButton", notPurchased.QuitButtonClicked);
         ExitGamePopup exit = CampaignScene.Asset<ExitGamePopup>("Prefabs/Screens/ExitGamePopup");
-        EventDelegate.Set(CampaignScene.AddPart<UIButton>(exit.transform, "ExitButton").onClick, exit.ExitButtonClicked);
-        EventDelegate.Set(CampaignScene.AddPart<UIButton>(exit.transform, "CloseButton").onClick, exit.PopMe);
+        CampaignScene.AddButton(exit.transform, "ExitButton", exit.ExitButtonClicked);
+        CampaignScene.Close(exit);
     }
 
     /// <summary>
@@ -85,7 +85,7 @@ static class Scenes
         // Its options button opens the options menu, its settings button the front end's settings
         // popup; the camera's bloom and the key light's shadows are what the menu's graphics
         // entries switch.
-        EventDelegate.Set(CampaignScene.Child(landing.gameObject, "OptionsButton").AddComponent<UIButton>().onClick, landing.OptionsButtonClicked);
+        CampaignScene.Button(landing.gameObject, "OptionsButton", landing.OptionsButtonClicked);
         Message(CampaignScene.Child(landing.gameObject, "SettingsButton"), "OpenOptions", landing.gameObject);
         CampaignScene.CameraAndKeyLight();
     }
@@ -222,7 +222,7 @@ static class Scenes
         foreach (RedeemInputPopup input in new[] { CampaignScene.Asset<RedeemInputPopup>("Prefabs/Screens/RedeemInputPopup"),
             CampaignScene.Asset<RedeemInputDropdownPopup>("Prefabs/Screens/RedeemInputDropdownPopup") })
         {
-            EventDelegate.Set(CampaignScene.AddPart<UIButton>(input.transform, "SubmitButton").onClick, input.SubmitButtonClicked);
+            CampaignScene.AddButton(input.transform, "SubmitButton", input.SubmitButtonClicked);
         }
     }
 
