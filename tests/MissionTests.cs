@@ -95,12 +95,13 @@ public class MissionTests : IDisposable
         RunToTheEnd(player);
 
         // The two middle stretches each spawned a grunt as the player reached their event node,
-        // and the grenades killed both: 20 points each, one star's worth.
+        // and the grenades killed both: 20 points each, and a run that kills every enemy earns all
+        // three stars.
         SessionData.LevelResultsData results = GameManager.Instance.SessionData.levelResultsData;
         Assert.Equal(2, results.levelKills);
         Assert.Equal(40, results.levelScore);
         LevelProgress progress = client.ActiveCharacter.GetLevelProgressForID(node.id);
-        Assert.Equal(1, progress.GetStarsForChallengeIndex(0));
+        Assert.Equal(3, progress.GetStarsForChallengeIndex(0));
         Assert.Contains("mission_one", progress.missions);
         Assert.True(client.GetCurrencyCount(GameConst.Currency.Soft) > silver);
         Assert.Equal(stamina, client.GetActiveCharacterStaminaQuantity());
@@ -188,10 +189,15 @@ public class MissionTests : IDisposable
     }
 
     [Fact]
-    public void RetryPlaysTheMissionAgainOnANewMatch()
+    public void RetryPlaysTheMissionAgainOnANewMatch_AndTheServerKeepsWhatTheRunsEarned()
     {
-        LevelEndPopup results = RunToTheEnd(PlayMissionFromDetails(server));
+        // A run to the end that fights no one earns one star.
+        PlayMissionFromDetails(server);
+        Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is LevelEndPopup));
+        LevelEndPopup results = (LevelEndPopup)ScreenManager.Instance.GetTopScreen();
         CarnageClient client = CarnageOnlineManager.Instance.Client;
+        Node node = GameManager.Instance.SessionData.currentNode;
+        Assert.Equal(1, client.ActiveCharacter.GetLevelProgressForID(node.id).GetStarsForChallengeIndex(0));
         string match = client.MatchesClient.currentMatchId;
         int stamina = client.GetActiveCharacterStaminaQuantity();
 
@@ -203,6 +209,16 @@ public class MissionTests : IDisposable
         Assert.Equal(stamina - 2, client.GetActiveCharacterStaminaQuantity());
         RunToTheEnd(player);
         Assert.Equal(2, GameManager.Instance.SessionData.levelResultsData.levelKills);
+        Assert.True(Errors() == string.Empty, Errors());
+
+        // The game started again has the three stars, which open the second tier, where the
+        // mission's details start.
+        Assert.True(StartupScenes.StartToLanding(server, Environment.GetEnvironmentVariable("GAME_DATA_DIR")));
+        Object.FindObjectOfType<LandingScreenContext>().LocalLoginCallback();
+        Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
+        UICamera.Notify(Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);
+        Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen());
+        Assert.Equal(1, GameManager.Instance.SessionData.currentChallengeIndex);
         Assert.True(Errors() == string.Empty, Errors());
     }
 
