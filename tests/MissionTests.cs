@@ -211,9 +211,15 @@ public class MissionTests : IDisposable
         Assert.Equal(2, GameManager.Instance.SessionData.levelResultsData.levelKills);
         Assert.True(Errors() == string.Empty, Errors());
 
-        // The game started again has the three stars, which open the second tier, where the
-        // mission's details start.
+        // The game started again has the level the second win showed, and its experience, and the
+        // three stars that open the second tier, where the mission's details start.
+        int level = player.combatData.m_level;
+        float exp = player.combatData.m_exp;
         Assert.True(StartupScenes.StartToLanding(server, Environment.GetEnvironmentVariable("GAME_DATA_DIR")));
+        client = CarnageOnlineManager.Instance.Client;
+        Assert.Equal(2, level);
+        Assert.Equal(level, client.ActiveCharacterLevel);
+        Assert.Equal(exp, client.ActiveCharacterExp);
         Object.FindObjectOfType<LandingScreenContext>().LocalLoginCallback();
         Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
         UICamera.Notify(Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);

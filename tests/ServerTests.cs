@@ -64,8 +64,8 @@ public class ServerTests : IDisposable
     }
 
     /// <summary>
-    /// Plays the first node's mission on a challenge (the first unless given) and wins it with a
-    /// silver pickup.
+    /// Plays the first node's mission on a challenge (the first unless given) and wins it, killing
+    /// its two grunts, with a silver pickup.
     /// </summary>
     internal static CarnReportMatchResponse WinMatch(CarnageClient client, int pickedUpSilver, int stars, int challenge = 0)
     {
@@ -78,6 +78,7 @@ public class ServerTests : IDisposable
         {
             nodeId = node.id,
             missionCompleted = true,
+            matchKills = new System.Collections.Generic.List<MatchKillReport> { new MatchKillReport { name = "grunt", level = 1, quantity = 2 } },
             reportByCreatureAndDamageType = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, DamageAndKill>>(),
             levelPickups = new System.Collections.Generic.List<LevelPickup> { new LevelPickup { type = "Currency", value = pickedUpSilver, quantity = 1 } }
         };

@@ -132,18 +132,24 @@ namespace Server
                 {
                     float silver = (report.levelPickups ?? new List<LevelPickup>()).Where(x => x.type == "Currency" || x.type == "CurrencyBonusFromWeapon").Sum(x => x.value * x.quantity);
                     float experience = 0;
+                    // Each enemy wears the live events' enemy statuses once for each of the
+                    // challenge's gameplays (CombatData.ApplyGameModeStatus); their XPPercent adds to
+                    // the experience it gives.
+                    Mission mission = match.node.missionList[0];
+                    float xpPercent = mission.challengeList[match.challengeIndex].gameplayList.Count * RulesManager.instance.GetAllOfType<CarnageEventData>()
+                        .SelectMany(x => x.enemyStatusNames).SelectMany(x => RulesManager.instance.GetByName<Status>(x).modifiers).Where(x => x.type == ModifierType.XPPercent).Sum(x => x.value);
                     foreach (MatchKillReport kill in report.matchKills ?? new List<MatchKillReport>())
                     {
                         Rules.Object victim = RulesManager.instance.GetByName<Rules.Object>(kill.name, false);
                         if (victim != null)
                         {
                             silver += victim.CalculateValue(kill.level) * victim.currencyRewardValueRatio * kill.quantity;
-                            experience += victim.CalculateValue(kill.level) * victim.expRewardValueRatio * kill.quantity;
+                            float expEarned = victim.CalculateValue(kill.level) * victim.expRewardValueRatio;
+                            experience += (expEarned + expEarned * xpPercent * 0.01f) * kill.quantity;
                         }
                     }
                     tx.Add(CarnTxUtil.GetCurrencyDBID(Currency.Soft), (int)silver, CarnTxUtil.GetPlayerResourceSlotId());
                     AddExperience(c, experience);
-                    Mission mission = match.node.missionList[0];
                     rewards = mission.challengeList[match.challengeIndex].GenerateRewards(mission.id, match.node.GetMissionDifficultyLevel(0, match.challengeIndex), null);
                     foreach (Reward reward in rewards)
                     {

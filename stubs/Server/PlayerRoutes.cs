@@ -255,7 +255,8 @@ namespace Server
             c.experience += experience;
             while (c.level < GameTuningData.Get().characterMaxLevel)
             {
-                float needed = desc.expLevelGraph != null ? desc.expLevelGraph.Evaluate(c.level) : desc.expForLevel + desc.expForLevel * c.level * desc.valueLevel;
+                Graph progression = RulesManager.instance.GetByName<Graph>(Globals.progressionGraphName, false);
+                float needed = desc.expLevelGraph != null ? desc.expLevelGraph.Evaluate(c.level) * (progression != null ? progression.Evaluate(c.level) : 1) : desc.expForLevel + desc.expForLevel * c.level * desc.valueLevel;
                 if (needed <= 0 || c.experience < needed)
                 {
                     break;
