@@ -185,6 +185,11 @@ public class MissionTests : IDisposable
         Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is ClaimPopup && ScreenManager.Instance.GetTopScreen() != claim));
         UICamera.Notify(ScreenManager.Instance.GetTopScreen().transform.Find("m_closeButton").gameObject, "OnClick", null);
         Assert.IsType<InventoryScreen>(ScreenManager.Instance.GetTopScreen());
+
+        // The codex lists the level-up's entry with its text.
+        UICamera.Notify(Object.FindObjectOfType<CodexNode>().CodexNodeButton.gameObject, "OnClick", null);
+        Transform entry = Assert.IsType<CodexPopup>(ScreenManager.Instance.GetTopScreen()).m_EntryTable.transform.Find("ultraMarine_2_codex");
+        Assert.Equal("The Marine reached level 2.", entry.GetComponent<UILabel>().text);
         Assert.True(Errors() == string.Empty, Errors());
     }
 
