@@ -120,12 +120,13 @@ public class MissionTests : IDisposable
         RunToTheEnd(player);
 
         // The two middle stretches each spawned a grunt as the player reached their event node,
-        // and the grenades killed both: 20 points each, one star's worth.
+        // and the grenades killed both: 20 points each, and a run that kills every enemy earns all
+        // three stars.
         SessionData.LevelResultsData results = GameManager.Instance.SessionData.levelResultsData;
         Assert.Equal(2, results.levelKills);
         Assert.Equal(40, results.levelScore);
         LevelProgress progress = client.ActiveCharacter.GetLevelProgressForID(node.id);
-        Assert.Equal(1, progress.GetStarsForChallengeIndex(0));
+        Assert.Equal(3, progress.GetStarsForChallengeIndex(0));
         Assert.Contains("mission_one", progress.missions);
         Assert.True(client.GetCurrencyCount(GameConst.Currency.Soft) > silver);
         Assert.Equal(stamina, client.GetActiveCharacterStaminaQuantity());
@@ -217,14 +218,24 @@ public class MissionTests : IDisposable
         Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is ClaimPopup && ScreenManager.Instance.GetTopScreen() != claim));
         UICamera.Notify(ScreenManager.Instance.GetTopScreen().transform.Find("m_closeButton").gameObject, "OnClick", null);
         Assert.IsType<InventoryScreen>(ScreenManager.Instance.GetTopScreen());
+
+        // The codex lists the level-up's entry with its text.
+        UICamera.Notify(Object.FindObjectOfType<CodexNode>().CodexNodeButton.gameObject, "OnClick", null);
+        Transform entry = Assert.IsType<CodexPopup>(ScreenManager.Instance.GetTopScreen()).m_EntryTable.transform.Find("ultraMarine_2_codex");
+        Assert.Equal("The Marine reached level 2.", entry.GetComponent<UILabel>().text);
         Assert.True(Errors() == string.Empty, Errors());
     }
 
     [Fact]
-    public void RetryPlaysTheMissionAgainOnANewMatch()
+    public void RetryPlaysTheMissionAgainOnANewMatch_AndTheServerKeepsWhatTheRunsEarned()
     {
-        LevelEndPopup results = RunToTheEnd(PlayMissionFromDetails(server));
+        // A run to the end that fights no one earns one star.
+        PlayMissionFromDetails(server);
+        Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is LevelEndPopup));
+        LevelEndPopup results = (LevelEndPopup)ScreenManager.Instance.GetTopScreen();
         CarnageClient client = CarnageOnlineManager.Instance.Client;
+        Node node = GameManager.Instance.SessionData.currentNode;
+        Assert.Equal(1, client.ActiveCharacter.GetLevelProgressForID(node.id).GetStarsForChallengeIndex(0));
         string match = client.MatchesClient.currentMatchId;
         int stamina = client.GetActiveCharacterStaminaQuantity();
 
@@ -237,6 +248,22 @@ public class MissionTests : IDisposable
         Assert.Equal(stamina - 2, client.GetActiveCharacterStaminaQuantity());
         RunToTheEnd(player);
         Assert.Equal(2, GameManager.Instance.SessionData.levelResultsData.levelKills);
+        Assert.True(Errors() == string.Empty, Errors());
+
+        // The game started again has the level the second win showed, and its experience, and the
+        // three stars that open the second tier, where the mission's details start.
+        int level = player.combatData.m_level;
+        float exp = player.combatData.m_exp;
+        Assert.True(StartupScenes.StartToLanding(server, Environment.GetEnvironmentVariable("GAME_DATA_DIR")));
+        client = CarnageOnlineManager.Instance.Client;
+        Assert.Equal(2, level);
+        Assert.Equal(level, client.ActiveCharacterLevel);
+        Assert.Equal(exp, client.ActiveCharacterExp);
+        Object.FindObjectOfType<LandingScreenContext>().LocalLoginCallback();
+        Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
+        UICamera.Notify(Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);
+        Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen());
+        Assert.Equal(1, GameManager.Instance.SessionData.currentChallengeIndex);
         Assert.True(Errors() == string.Empty, Errors());
     }
 
