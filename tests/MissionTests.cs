@@ -85,7 +85,8 @@ public class MissionTests : IDisposable
 
     /// <summary>
     /// Takes the won mission's results on to its story as a player does: the slides come in (as
-    /// their animations report), Next brings the level-up, whose click shows the story.
+    /// their animations report), Next brings the level-up (when the run earned one), whose click
+    /// shows the story.
     /// </summary>
     internal static void OnToTheStory(LevelEndPopup results)
     {
@@ -93,7 +94,10 @@ public class MissionTests : IDisposable
         results.BackgroundSlideCompleted();
         results.LootSlideCompleted();
         StartupScenes.Click(results, "NextButton");
-        StartupScenes.Click(Assert.IsType<LevelUpPopup>(ScreenManager.Instance.GetTopScreen()).gameObject);
+        if (ScreenManager.Instance.GetTopScreen() is LevelUpPopup)
+        {
+            StartupScenes.Click(ScreenManager.Instance.GetTopScreen().gameObject);
+        }
         results.StorySlideCompleted();
         EngineLoop.Frame();
     }
@@ -259,7 +263,7 @@ public class MissionTests : IDisposable
         Assert.Equal(2, level);
         Assert.Equal(level, client.ActiveCharacterLevel);
         Assert.Equal(exp, client.ActiveCharacterExp);
-        Object.FindObjectOfType<LandingScreenContext>().LocalLoginCallback();
+        StartupScenes.Click(Object.FindObjectOfType<LandingScreenContext>().PlayButton);
         Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
         UICamera.Notify(Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);
         Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen());
