@@ -112,7 +112,8 @@ public class GameManager : Singleton<GameManager>
     }
 
     /// <summary>
-    /// Sets the game speed for duration seconds of real time, then sets it to postSpeed.
+    /// Sets the game speed for duration seconds of real time, then, once the game is not paused,
+    /// sets it to postSpeed (a pause in between keeps the slow speed to give back on resuming).
     /// </summary>
     public void ExecuteGameSpeedEvent(float speed, float duration, float postSpeed = 1f)
     {
@@ -123,7 +124,7 @@ public class GameManager : Singleton<GameManager>
     private IEnumerator RestoreGameSpeed(float duration, float postSpeed)
     {
         float end = Time.realtimeSinceStartup + duration;
-        while (Time.realtimeSinceStartup < end)
+        while (Time.realtimeSinceStartup < end || GameSpeed == 0)
         {
             yield return null;
         }

@@ -149,8 +149,14 @@ public class MissionTests : IDisposable
         string map = Utilities.LevelHelper.GetMapNameFromNodeDefinition(GameManager.Instance.SessionData.currentNode);
         RunUntil(player, () => player.go.GetComponent<GameplayStatTracker>().LevelKills == 1);
 
-        // Resumed, the player plays on to the second grunt.
-        StartupScenes.Click(Pause(), "ResumeButton");
+        // Paused in the kill's slow motion, the game stays still past its end; resumed, the slow
+        // motion ends and the player plays on to the second grunt.
+        PauseMenuPopup pause = Pause();
+        float paused = Time.realtimeSinceStartup;
+        Assert.True(StartupScenes.RunUntil(() => Time.realtimeSinceStartup > paused + GameTuningData.Get().gameplayData.killSlowDuration));
+        Assert.Equal(0, Time.timeScale);
+        StartupScenes.Click(pause, "ResumeButton");
+        Assert.True(StartupScenes.RunUntil(() => Time.timeScale == 1));
         RunUntil(player, () => player.go.GetComponent<GameplayStatTracker>().LevelKills == 2);
 
         // A restart plays the mission again on a new match.
