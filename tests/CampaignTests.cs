@@ -315,7 +315,7 @@ public class CampaignTests
             Assert.Same(entry.gameObject, UICamera.selectedObject);
             Assert.Equal(node.CodexName, PlayerPrefs.GetString("Carnage_Codex"));
             StartupScenes.Click(codex, "CloseButton");
-            Assert.False(codex.IsPushed);
+            Assert.Same(campaign, ScreenManager.Instance.GetTopScreen());
 
             GameManager.Instance.TransitionScene("campaign_screen", false);
             Assert.True(StartupScenes.RunUntil(() => campaign == null && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));

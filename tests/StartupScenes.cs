@@ -37,10 +37,12 @@ public static class StartupScenes
             }
         };
         // What a new process starts without: the rules' callbacks (a rules test may have left a
-        // rules manager of its own) and the rewards of a mission played before.
+        // rules manager of its own), the rewards of a mission played before and the star rewards
+        // collected before.
         GameLoader.Ready = false;
         RulesSystemCallbacks._instance = null;
         InventoryScreen.missionRewards.Clear();
+        StarRewards.rewardResults.Clear();
         Scenes.Register();
         Application.LoadLevel("0. gameloader");
     }
