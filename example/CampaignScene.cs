@@ -325,13 +325,18 @@ static class CampaignScene
     }
 
     /// <summary>
-    /// A stars panel's three stars, each with its sprite, its animated container, its effect and
-    /// its score threshold.
+    /// A stars panel's three stars, each with its sprite, its container (whose tween fades the
+    /// star in), its effect and its score threshold.
     /// </summary>
     internal static void DressStars(CampaignNodeStarsContainer stars)
     {
         SetField(stars, "m_starSprites", AddParts<UISprite>(stars.transform, "Star", 3));
-        SetField(stars, "m_starContainers", Objects(AddParts<Transform>(stars.transform, "StarContainer", 3)));
+        GameObject[] containers = Objects(AddParts<Transform>(stars.transform, "StarContainer", 3));
+        foreach (GameObject container in containers)
+        {
+            container.AddComponent<TweenAlpha>().from = 0f;
+        }
+        SetField(stars, "m_starContainers", containers);
         SetField(stars, "m_starVFXContainers", Objects(AddParts<Transform>(stars.transform, "StarVFX", 3)));
         SetField(stars, "m_starScores", AddParts<UILabel>(stars.transform, "Score", 3));
     }

@@ -265,10 +265,25 @@ public class CampaignTests
             Assert.Equal("IMPERIAL RUINS", Transfer(campaign, "Node_Wastes_Transfer", "ImperialRuins"));
             PressNode("Node_Ruins_1");
             StartupScenes.Click(Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen()), "m_startButton");
-            MissionTests.RunToTheEnd(MissionTests.InLevel());
+            MissionTests.InLevel();
+            Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is LevelEndPopup));
             GameManager.Instance.TransitionScene("campaign_screen", false);
             Assert.True(StartupScenes.RunUntil(() => campaign == null && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
             campaign = Object.FindObjectOfType<CampaignScreenContext>();
+
+            // Its star (a run that fights no one earns one) shows on the node once the reward it
+            // brought, the mission's loot and the inventory are closed; then the map and a pad are
+            // free again: the left stick moves the selection from the fireteam button on.
+            CollectStarRewards();
+            ScreenManager.Instance.PopScreen<DailyRewards_DaysPopup>();
+            Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is ClaimPopup));
+            StartupScenes.Click(ScreenManager.Instance.GetTopScreen(), "m_closeButton");
+            StartupScenes.Click(Assert.IsType<InventoryScreen>(ScreenManager.Instance.GetTopScreen()), "BackButtonLg");
+            EngineLoop.ConnectJoysticks("Gamepad");
+            Assert.True(StartupScenes.RunUntil(() => !campaign.MapBlocker.activeSelf && UICamera.selectedObject == GameObject.Find("FireteamButton")));
+            EngineLoop.HoldAxis("LeftStickX", 1f);
+            EngineLoop.Frame();
+            Assert.Equal("TimedQuestButton", UICamera.selectedObject.name);
             Transfer(campaign, "Node_Ruins_Transfer", "FrozenWastes");
             Assert.Equal((int)CampaignScreenContext.NodeState.UNLOCKED_NEW, second.state);
             PressNode("Node_Wastes_1");
