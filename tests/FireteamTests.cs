@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using carnage.client;
@@ -8,6 +9,7 @@ using Server;
 using TalviNia;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// Fireteams from the campaign hub as the program runs them against the backend stand-in. The
@@ -18,11 +20,20 @@ using Xunit;
 public class FireteamTests
 {
     [Fact]
-    public void TheFireteamScreenShowsTheSlotsAndThePlayersNewMissionWhichPlayingStartsAndOpensAgainAfterIt()
+    public void TheFireteamScreenShowsTheSlotsAndThePlayersNewMissionWhichPlayingStartsAndAbortingItCostsTheSkipGold()
     {
         using (GameServer server = new GameServer(0).Start())
         {
-            CampaignTests.ReturningPlayerAtCampaign(server, 3);
+            // Meanwhile the player won three more missions, which did the three sub-quests of the
+            // timed quest, whose last reward is gold.
+            CampaignTests.ReturningPlayerAtCampaign(server, 3, () =>
+            {
+                ServerTests.Answer(CarnageOnlineManager.Instance.Client.QuestsClient.RefreshTimedQuest());
+                for (int i = 0; i < 3; i++)
+                {
+                    ServerTests.WinMatch(CarnageOnlineManager.Instance.Client, 0, 3);
+                }
+            });
             CarnageClient client = CarnageOnlineManager.Instance.Client;
             FireteamInfoScreen screen = OpenFireteams();
 
@@ -44,14 +55,23 @@ public class FireteamTests
             Assert.True(started.startDate.HasValue);
 
             // Escape pauses the mission, and the pause menu quits it: back at the hub, the
-            // fireteam screen opens again with its missions.
+            // fireteam screen opens again with the mission running.
             MissionTests.InLevel();
             StartupScenes.Press(KeyCode.Escape);
             StartupScenes.Click(Assert.IsType<PauseMenuPopup>(ScreenManager.Instance.GetTopScreen()), "QuitButton");
             Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
             screen = OpenFireteams();
-            Assert.NotNull(screen.GetComponentInChildren<FireteamDescription>());
+            Assert.Equal(SlotAction.InProgress, screen.GetComponentsInChildren<FireteamSlotButton>()[0].CurrentState);
+
+            // Its abort costs the skip price in gold, as the player bar shows and the server keeps.
+            int gold = client.GetCurrencyCount(GameConst.Currency.Hard);
+            int left = gold - GameTuningData.Get().fireteamData.skipCost;
+            UILabel shown = Object.FindObjectOfType<PlayerBarModule>().transform.Find("m_premiumCurrencyValueLabel").GetComponent<UILabel>();
+            UICamera.Notify(screen.GetComponentInChildren<FireteamDescription>().abortButton.gameObject, "OnClick", null);
+            Assert.True(StartupScenes.RunUntil(() => !FireteamManager.Instance.IsValidKey(started.fireteamId) && shown.text == left.ToString()));
             Assert.True(MissionTests.Errors() == string.Empty, MissionTests.Errors());
+            Assert.True(StartupScenes.StartToLanding(server, Environment.GetEnvironmentVariable("GAME_DATA_DIR")));
+            Assert.Equal(left, CarnageOnlineManager.Instance.Client.GetCurrencyCount(GameConst.Currency.Hard));
         }
     }
 

@@ -65,7 +65,7 @@ public class ServerTests : IDisposable
 
     /// <summary>
     /// Plays the first node's mission on a challenge (the first unless given) and wins it, killing
-    /// its two grunts, with a silver pickup.
+    /// its two grunts (with the 40 damage each takes), with a silver pickup.
     /// </summary>
     internal static CarnReportMatchResponse WinMatch(CarnageClient client, int pickedUpSilver, int stars, int challenge = 0)
     {
@@ -79,7 +79,10 @@ public class ServerTests : IDisposable
             nodeId = node.id,
             missionCompleted = true,
             matchKills = new System.Collections.Generic.List<MatchKillReport> { new MatchKillReport { name = "grunt", level = 1, quantity = 2 } },
-            reportByCreatureAndDamageType = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, DamageAndKill>>(),
+            reportByCreatureAndDamageType = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, DamageAndKill>>
+            {
+                { "grunt", new System.Collections.Generic.Dictionary<string, DamageAndKill> { { "any", new DamageAndKill { kill = 2, damage = 80 } } } }
+            },
             levelPickups = new System.Collections.Generic.List<LevelPickup> { new LevelPickup { type = "Currency", value = pickedUpSilver, quantity = 1 } }
         };
         return Answer(client.MatchesClient.ReportMatchOutcome(client.UserId, progress, MatchOutcome.Win, 500, report, null, null, false, node.missionList[0].name));

@@ -23,8 +23,8 @@ namespace Server
     /// lasts a day and gives its rewards in order as its sub-quests are done. A fireteam mission
     /// (a quest with a goal) runs for the tuned time once its owner starts it; its members add
     /// their progress, and when it ends each gets the completion rewards if the team reached the
-    /// goal, and the minimum rewards if they did their part; leaving during the cooldown costs
-    /// the tuned skip price. PvP opponents are the other players nearest in victory points.
+    /// goal, and the minimum rewards if they did their part; leaving it costs the tuned skip price.
+    /// PvP opponents are the other players nearest in victory points.
     /// </summary>
     public partial class GameServer
     {
@@ -463,8 +463,7 @@ namespace Server
             FireteamMemberDTO member = fireteam == null ? null : Member(fireteam, user);
             FireteamData tuning = GameTuningData.Get().fireteamData;
             Tx tx = NewTx(user);
-            bool cooldown = member != null && fireteam.startDate.HasValue && FireteamEnd(fireteam) <= DateTime.UtcNow;
-            if (member == null || (cooldown && !tx.Add(CarnTxUtil.GetCurrencyDBID((Currency)Enum.Parse(typeof(Currency), tuning.skipCurrency)), -tuning.skipCost, CarnTxUtil.GetPlayerResourceSlotId())))
+            if (member == null || !tx.Add(CarnTxUtil.GetCurrencyDBID((Currency)Enum.Parse(typeof(Currency), tuning.skipCurrency)), -tuning.skipCost, CarnTxUtil.GetPlayerResourceSlotId()))
             {
                 return new FireteamLeaveResponse { responseStatus = FTResponseStatus.Failure, activeFireteams = Viewed(user, fireteams.Where(x => Member(x, user) != null)), txOuput = tx.Outputs() };
             }
