@@ -210,7 +210,8 @@ static class Scenes
 
     /// <summary>
     /// The inventory screen's marketing rewards (its campaign screen field left empty there),
-    /// whose redeem button asks for a code, and the code inputs' submit buttons.
+    /// whose redeem button asks for a code, the code inputs' submit buttons, and the inputs' and
+    /// the problem popup's close buttons.
     /// </summary>
     private static void DressMarketingPrefabs()
     {
@@ -223,7 +224,9 @@ static class Scenes
             CampaignScene.Asset<RedeemInputDropdownPopup>("Prefabs/Screens/RedeemInputDropdownPopup") })
         {
             CampaignScene.AddButton(input.transform, "SubmitButton", input.SubmitButtonClicked);
+            CampaignScene.Close(input);
         }
+        CampaignScene.Close(CampaignScene.Asset<MarketingProblemPopup>("Prefabs/Screens/MarketingProblemPopup"));
     }
 
     private static T AddScreen<T>(this ScreenManager screenManager, string name) where T : UIScreen

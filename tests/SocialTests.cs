@@ -221,6 +221,12 @@ public class SocialTests
             Assert.DoesNotContain(ScreenManager.Instance.GetScreenStack(), x => x is RedeemInputPopup || x is WaitingScreen);
             Assert.Equal(silver, client.GetCurrencyCount(GameConst.Currency.Soft));
             Assert.Empty(StarRewards.rewardResults);
+
+            // The problem and the input (opened again) are left by their close buttons.
+            StartupScenes.Click(problem, "CloseButton");
+            Press(ScreenManager.Instance.GetTopScreen(), "RedeemButton");
+            StartupScenes.Click(Assert.IsType<RedeemInputPopup>(ScreenManager.Instance.GetTopScreen()), "CloseButton");
+            Assert.IsType<InventoryScreen>(ScreenManager.Instance.GetTopScreen());
             Assert.Empty(StartupScenes.Errors);
         }
     }
@@ -235,6 +241,8 @@ public class SocialTests
 
             StartupScenes.Click(campaign, "InventoryButton");
             EngineLoop.Frame();
+            StartupScenes.Click(Assert.IsType<RedeemInputDropdownPopup>(ScreenManager.Instance.GetTopScreen()), "CloseButton");
+            Press(Assert.IsType<InventoryScreen>(ScreenManager.Instance.GetTopScreen()), "RedeemButton");
             RedeemInputDropdownPopup input = Assert.IsType<RedeemInputDropdownPopup>(ScreenManager.Instance.GetTopScreen());
             Assert.Equal("ABCDE-12345", input.GetComponentInChildren<UIInput>().value);
             Press(input, "SubmitButton");
@@ -242,6 +250,8 @@ public class SocialTests
             MarketingProblemPopup problem = Assert.IsType<MarketingProblemPopup>(ScreenManager.Instance.GetTopScreen());
             Assert.Equal(LocManager.Instance.GetLocString("invalidCodeFormat"), problem.m_errorDescription.text);
             Assert.DoesNotContain(ScreenManager.Instance.GetScreenStack(), x => x is RedeemInputPopup);
+            StartupScenes.Click(problem, "CloseButton");
+            Assert.IsType<InventoryScreen>(ScreenManager.Instance.GetTopScreen());
             Assert.Empty(StartupScenes.Errors);
         }
     }
