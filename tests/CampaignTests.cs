@@ -40,7 +40,7 @@ public class CampaignTests
     /// <summary>
     /// The landing screen's Play button, and the hub once it has been entered.
     /// </summary>
-    static CampaignScreenContext LandingToCampaign()
+    internal static CampaignScreenContext LandingToCampaign()
     {
         StartupScenes.Click(Object.FindObjectOfType<LandingScreenContext>().PlayButton);
         Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning

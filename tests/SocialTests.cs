@@ -160,6 +160,11 @@ public class SocialTests
             StartupScenes.Click(fireteams, "CloseButton");
             Assert.DoesNotContain(ScreenManager.Instance.GetScreenStack(), x => x is CreateAccountScreen || x is SocialWrapperLoginScreen || x is FireteamInfoScreen);
             Assert.True(StartupScenes.Errors.Count == 0, string.Join("\n", StartupScenes.Errors));
+
+            // Started again, the player is still linked: the hub's social button opens the account.
+            Assert.True(StartupScenes.StartToLanding(server, Environment.GetEnvironmentVariable("GAME_DATA_DIR")));
+            StartupScenes.Click(CampaignTests.LandingToCampaign(), "SocialButton");
+            Assert.IsType<AccountScreen>(ScreenManager.Instance.GetTopScreen());
         }
     }
 

@@ -388,7 +388,8 @@ namespace Server
                 relativeSessionTokenExpiry = SessionLifetime,
                 sessionTokenExpiry = DateTime.UtcNow + SessionLifetime,
                 user = user.User(),
-                userId = user.id.ToString()
+                userId = user.id.ToString(),
+                discovery = new UserDiscovery { externalIdentities = user.Identities() }
             };
         }
 

@@ -174,8 +174,8 @@ namespace online.client.services.accounts
         }
 
         /// <summary>
-        /// A login that succeeded becomes the current one, with its session token; the secret it
-        /// used becomes accountSecret.
+        /// A login that succeeded becomes the current one, with its session token and the external
+        /// identities its account has linked; the secret it used becomes accountSecret.
         /// </summary>
         IServiceRequest<LoginResponse> LoginRequest<TReq>(TReq body, string secret)
         {
@@ -187,6 +187,7 @@ namespace online.client.services.accounts
                     {
                         loginResponse = resp;
                         accountSecret = secret;
+                        externalIdentities = resp.discovery.externalIdentities ?? new ExternalIdentityDTO[0];
                         requestFactory.SessionToken = resp.sessionToken;
                     }
                 });

@@ -15,8 +15,12 @@ namespace online.common.services.accounts
         public Dictionary<string, string> meta { get; set; }
     }
 
+    /// <summary>
+    /// How the user is found by others: the external identities linked to the account.
+    /// </summary>
     public class UserDiscovery
     {
+        public ExternalIdentityDTO[] externalIdentities { get; set; }
     }
 
     public class SaveGameDescription
