@@ -213,7 +213,8 @@ static class CampaignScene
     /// and mission description; the friends screen with its friends, invites and finder, its tabs
     /// and its Facebook invite; the social login screen, whose Facebook button hides its window
     /// for the success window when the login links the account, or the failure window when it
-    /// fails; the account screen, and the one that asks a guest to create an account. Rows and
+    /// fails; the account screen, whose edit-name button opens the profile screen, where a save
+    /// button links the name typed; and the one that asks a guest to create an account. Rows and
     /// descriptions are prefabs of their own (the fireteam screen's bind their own buttons), and
     /// each screen has a close button.
     /// </summary>
@@ -285,7 +286,13 @@ static class CampaignScene
         AddPart<Transform>(login, "LoginSuccessWindow");
         AddPart<Transform>(login, "LoginFailedWindow");
         Close(login.GetComponent<SocialWrapperLoginScreen>());
-        Close(Asset<AccountScreen>("Prefabs/Screens/AccountScreen"));
+        AccountScreen account = Asset<AccountScreen>("Prefabs/Screens/AccountScreen");
+        EditNameButton editName = AddPart<EditNameButton>(account.transform, "EditNameButton");
+        EventDelegate.Set(editName.gameObject.AddComponent<UIButton>().onClick, editName.EditName);
+        Close(account);
+        AddInfoAfterLoginScreen profile = Asset<AddInfoAfterLoginScreen>("Prefabs/Screens/AddInfoAfterLoginScreen");
+        AddButton(profile.transform, "SaveButton", profile.SaveButtonClicked);
+        Close(profile);
         Close(Asset<CreateAccountScreen>("Prefabs/Screens/CreateAccountScreen"));
     }
 

@@ -27,9 +27,9 @@ public static class BentoSocial
         return s_wrappers[wrapperType].IsLoggedIn;
     }
 
-    public static void Login(WrapperType wrapperType)
+    public static void Login(WrapperType wrapperType, string displayName = null)
     {
-        s_wrappers[wrapperType].Login();
+        s_wrappers[wrapperType].Login(displayName);
     }
 
     /// <summary>

@@ -27,7 +27,8 @@ public class SocialTests
         using (GameServer server = new GameServer(0).Start())
         {
             // Ben signs in with Facebook from the hub's social button and closes the login screen;
-            // the button then opens his account screen, which closes too.
+            // the button then opens his account screen, whose edit-name button opens the screen
+            // where he saves the name others see, Benedict, and closes it.
             CampaignScreenContext campaign = CampaignTests.ReturningPlayerAtCampaign(server, 3);
             string ben = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
             string benId = CarnageOnlineManager.Instance.Client.UserId;
@@ -36,26 +37,31 @@ public class SocialTests
             LinkWithFacebook(login);
             StartupScenes.Click(login, "CloseButton");
             StartupScenes.Click(campaign, "SocialButton");
-            StartupScenes.Click(Assert.IsType<AccountScreen>(ScreenManager.Instance.GetTopScreen()), "CloseButton");
-            Assert.DoesNotContain(ScreenManager.Instance.GetScreenStack(), x => x is SocialWrapperLoginScreen || x is AccountScreen);
+            StartupScenes.Click(Assert.IsType<AccountScreen>(ScreenManager.Instance.GetTopScreen()), "EditNameButton");
+            AddInfoAfterLoginScreen profile = Assert.IsType<AddInfoAfterLoginScreen>(ScreenManager.Instance.GetTopScreen());
+            profile.GetComponentInChildren<UIInput>().value = "Benedict";
+            StartupScenes.Click(profile, "SaveButton");
+            Assert.True(StartupScenes.RunUntil(() => LucyRequestDispatcher.Instance.ClearOfAllRequests));
+            StartupScenes.Click(profile, "CloseButton");
+            Assert.DoesNotContain(ScreenManager.Instance.GetScreenStack(), x => x is SocialWrapperLoginScreen || x is AccountScreen || x is AddInfoAfterLoginScreen);
 
             // Ann, a guest on the same machine, knows no players from the social platforms: her
-            // search for Ben finds none, and says so. The finder's Facebook invite signs her in,
-            // and then her search finds him by his name, and she invites him.
+            // search for Benedict finds none, and says so. The finder's Facebook invite signs her
+            // in, and then her search finds him by the name he saved, and she invites him.
             campaign = CampaignTests.ReturningPlayerAtCampaign(server, 3);
             string ann = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
             string annId = CarnageOnlineManager.Instance.Client.UserId;
             StartupScenes.Click(campaign, "FriendsManagementButton");
             FriendsListScreen screen = (FriendsListScreen)ScreenManager.Instance.GetTopScreen();
             StartupScenes.Click(screen, "InviteButton");
-            FriendListEntry found = Search(screen, Path.GetFileName(ben));
+            FriendListEntry found = Search(screen, "Benedict");
             Assert.Null(found);
             Assert.True(screen.GetComponentInChildren<SearchProgressEntry>().m_SearchNoResults.activeSelf);
             StartupScenes.Click(screen, "FacebookInviteButton");
             Assert.True(StartupScenes.RunUntil(() => CarnageOnlineManager.Instance.IsLinkedWithWrapper() && GameAccountManager.Instance.FriendsList.Count > 0));
-            found = Search(screen, Path.GetFileName(ben));
+            found = Search(screen, "Benedict");
             Assert.Equal(benId, found.GetData().id);
-            Assert.Equal(Path.GetFileName(ben), found.m_FriendNameLabel.text);
+            Assert.Equal("Benedict", found.m_FriendNameLabel.text);
             StartupScenes.Click(found.m_AddFriendButton.gameObject);
             Assert.True(StartupScenes.RunUntil(() => screen.GetComponentsInChildren<InviteListEntry>().Length == 1));
             Assert.Equal(benId, screen.GetComponentInChildren<InviteListEntry>().GetData().dest_user.id);

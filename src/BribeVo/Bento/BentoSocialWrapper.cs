@@ -8,9 +8,9 @@ namespace BribeVo.Bento
 {
     /// <summary>
     /// One social platform the player can log in with. Login signs the player in on the platform
-    /// and links that identity, with the player's name there, to the game account on the server;
-    /// onLoggedIn then tells its listeners, with the wrapper and the platform's account id, and
-    /// onLoginFailed tells them of a refused sign-in.
+    /// and links that identity, with the player's name there (or the name given), to the game
+    /// account on the server; onLoggedIn then tells its listeners, with the wrapper and the
+    /// platform's account id, and onLoginFailed tells them of a refused sign-in.
     /// </summary>
     public class BentoSocialWrapper
     {
@@ -41,9 +41,9 @@ namespace BribeVo.Bento
             return SignInService.GetFriendIds(m_provider.ToString()).Select(id => new ExternalIdentityLookup { provider = m_provider, id = id }).ToArray();
         }
 
-        public void Login()
+        public void Login(string displayName = null)
         {
-            SignInService.SignIn(m_provider.ToString(), (signedIn, accountId, displayName, authToken) =>
+            SignInService.SignIn(m_provider.ToString(), (signedIn, accountId, platformName, authToken) =>
             {
                 if (!signedIn)
                 {
@@ -54,7 +54,7 @@ namespace BribeVo.Bento
                     return;
                 }
                 ExternalAuthentication[] externalAuthentications = { new ExternalAuthentication { provider = m_provider, externalUserId = accountId, authToken = authToken } };
-                GameAccountManager.Instance.AccountsClient.LinkExternalIdentity(displayName, externalAuthentications)
+                GameAccountManager.Instance.AccountsClient.LinkExternalIdentity(displayName ?? platformName, externalAuthentications)
                     .WithSuccessHandler(resp =>
                     {
                         if (onLoggedIn != null)
