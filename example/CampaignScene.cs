@@ -447,12 +447,16 @@ static class CampaignScene
     }
 
     /// <summary>
-    /// The premium store, which the player bar and the inventory open: its close button closes it.
+    /// The premium store, which the player bar and the inventory open: its close button closes it,
+    /// and an item's tile shows the item's name and price and plays a purchase's result sound.
     /// </summary>
     private static void DressStorePrefabs()
     {
         RealMoneyStoreScreen2 store = Asset<RealMoneyStoreScreen2>("Prefabs/Screens/RealMoneyStoreScreen2");
         Close(store);
+        GameObject tile = store.transform.Find("m_itemPrefab").gameObject;
+        tile.AddComponent<TalviNia.Store.PurchaseItemLabelDecorator>();
+        tile.AddComponent<CarnagePurchaseResultSFXDecorator>();
     }
 
     /// <summary>

@@ -19,13 +19,14 @@ static class Scenes
         PvPScene.Register();
 
         // The prefabs start-up instantiates, as their assets would carry them: the front end's
-        // sounds (the landing screen's music, and the sound effects' category), and the entity
-        // template, whose description adds the rest of an entity's components from its definition;
-        // and the prefabs of the front end's options and marketing codes.
+        // sounds (the landing screen's music, and the sound effects' category with the store's buy
+        // sound), and the entity template, whose description adds the rest of an entity's
+        // components from its definition; and the prefabs of the front end's options and marketing
+        // codes.
         AudioItem landingMusic = new AudioItem { Name = "music_landing" };
         ((GameObject)Resources.Load("Prefabs/AudioController_FE")).AddComponent<AudioController>().AudioCategories =
             new[] { new AudioCategory { Name = "Music", AudioItems = new[] { landingMusic } },
-                new AudioCategory { Name = "SFX", AudioItems = new AudioItem[0] } };
+                new AudioCategory { Name = "SFX", AudioItems = new[] { new AudioItem { Name = "sfx_buy" } } } };
         ((GameObject)Resources.Load("ObjectTemplate")).AddComponent<ObjectDescription>();
         DressOptionsPrefabs();
         DressMarketingPrefabs();

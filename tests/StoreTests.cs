@@ -34,7 +34,8 @@ public class StoreTests
             StartupScenes.Click(store, "supplyCaches");
             StartupScenes.Click(store, cache.name);
 
-            Assert.True(StartupScenes.RunUntil(() => client.GetCurrencyCount(GameConst.Currency.Soft) != silver));
+            // The tile hears the purchase went through, and plays the buy sound.
+            Assert.True(StartupScenes.RunUntil(() => UnityEngine.Object.FindObjectsOfType<AudioObject>().Any(x => x.audioID == "sfx_buy")));
             Assert.Equal(silver - ItemLogic.GenerateItemPrice(client.ActiveCharacterLevel, cache, GameConst.Currency.Soft).Amount, client.GetCurrencyCount(GameConst.Currency.Soft));
             Assert.Equal(1, client.ItemTxClient.userItemInstanceCache.Values.Count(x => x.itemDef_id == cacheDef));
             Assert.Same(store, ScreenManager.Instance.GetTopScreen());
@@ -52,6 +53,9 @@ public class StoreTests
 
             RealMoneyStoreScreen2 store = Assert.IsType<RealMoneyStoreScreen2>(ScreenManager.Instance.GetTopScreen());
             Assert.Equal(Singleton<IAPManager>.Instance.getTabbedStoreCatalogs().Select(x => x.name), store.transform.Find("m_tabGrid").GetComponentsInChildren<UIButton>().Select(x => x.name));
+            // Each tile of the first tab shows its item's name and its price at the player's level.
+            Assert.Equal(new[] { "masterCache", ItemLogic.GenerateItemPrice(CarnageOnlineManager.Instance.Client.ActiveCharacterLevel, RulesManager.instance.GetByName<Wargear>("masterCache"), GameConst.Currency.Hard).Amount + " Hard" },
+                store.transform.Find("m_itemGrid/masterCache").GetComponentsInChildren<UILabel>().Select(x => x.text));
             Assert.Empty(StartupScenes.Errors);
         }
     }

@@ -106,7 +106,7 @@ namespace Server
             {
                 CollectStamina(user, NewTx(user), c);
             }
-            online.common.services.iap.StartIapSystemResponse iap = StartIap(req.startIapSystemRequest);
+            online.common.services.iap.StartIapSystemResponse iap = StartIap(req.startIapSystemRequest, user.Active.level);
             user.player.itemTx = new StartItemTxSystemResponse
             {
                 itemSlots = Slots(user).Select(x => new ItemSlotDTO { id = x, itemDefTagsAllowed = SlotTags(user, x) }).ToArray(),

@@ -328,21 +328,27 @@ namespace Server
 
         /// <summary>
         /// The asked catalogs: the wargear with a price tagged with each catalog's name, each given
-        /// by the item transaction of its id. An item of the in-app purchase catalog is sold for
-        /// real money through the platform's store, by its sku (its name; the platform's store
-        /// holds its price, so none is given here); the others have no sku and are bought for the
-        /// game's currency.
+        /// by the item transaction of its id, at its price for the player's level. An item of the
+        /// in-app purchase catalog is sold for real money through the platform's store, by its sku
+        /// (its name; the data holds no real-money price, so it carries its game price too); the
+        /// others have no sku and are bought for the game's currency.
         /// </summary>
-        static StartIapSystemResponse StartIap(StartIapSystemRequest req)
+        static StartIapSystemResponse StartIap(StartIapSystemRequest req, int level)
         {
             List<Wargear> wargear = RulesManager.instance.GetAllOfType<Wargear>();
             PurchaseCatalog[] catalogs = (req == null || req.catalogNames == null ? new string[0] : req.catalogNames).Select(name => new PurchaseCatalog
             {
                 name = name,
                 purchaseItems = wargear.Where(x => x.tags.Contains(name) && StorePrice(x, 1).HasValue)
-                    .Select(x => new PurchaseItem { name = x.name, sku = name == RealMoneyCatalog ? x.name : null, catalogName = name, itemTx_id = x.id, quantity = 1, cmsImageName = x.icon.path }).ToList()
+                    .Select(x => new PurchaseItem { name = x.name, sku = name == RealMoneyCatalog ? x.name : null, catalogName = name, itemTx_id = x.id, quantity = 1, cmsImageName = x.icon.path, PurchasePrice = ListPrice(x, level) }).ToList()
             }).ToArray();
             return new StartIapSystemResponse { catalogs = catalogs, purchaseItems = catalogs.SelectMany(x => x.purchaseItems).ToArray() };
+        }
+
+        static PurchasePriceDTO ListPrice(Wargear wargear, int level)
+        {
+            Price price = StorePrice(wargear, level).Value;
+            return new PurchasePriceDTO { Sku = wargear.name, Price = price.Amount, Currency = price.Currency.ToString() };
         }
 
         /// <summary>
@@ -365,7 +371,7 @@ namespace Server
             foreach (VCPurchaseRequest request in req.requests ?? new VCPurchaseRequest[0])
             {
                 Wargear wargear = RulesManager.instance.GetByName<Wargear>(request.productId, false);
-                PurchaseItem item = wargear == null ? null : StartIap(new StartIapSystemRequest { catalogNames = wargear.tags.ToArray() }).purchaseItems.FirstOrDefault(x => x.name == wargear.name);
+                PurchaseItem item = wargear == null ? null : StartIap(new StartIapSystemRequest { catalogNames = wargear.tags.ToArray() }, call.user.Active.level).purchaseItems.FirstOrDefault(x => x.name == wargear.name);
                 Tx tx = item == null ? NewTx(call.user) : RunTx(call.user, item.itemTx_id);
                 tx.refused |= item == null;
                 results.Add(new VCVerifyPurchaseResult { result = tx.refused ? "ITEMTX_FAILED" : "SUCCESS", itemTxOutput = tx.Outputs(), PurchaseItemTxDTO = item });
