@@ -12,9 +12,11 @@ static class PvPScene
     {
         EngineLoop.RegisterScene("pvp_gameplay_screen", LevelScene.BuildLevelScene);
 
-        // The fight's screen: its HUD, with a health bar for each fighter.
+        // The fight's screen: its HUD, with the shoot panel that ranged taps pick (on the layer the
+        // screen makes pickable), and a health bar for each fighter.
         PvPGameplayScreenContext fight = CampaignScene.Asset<PvPGameplayScreenContext>("Prefabs/Screens/PvPGameplayScreenContext");
-        CampaignScene.AddPart<PlayerHUD>(fight.transform, "PlayerHUD");
+        GameObject hud = CampaignScene.AddPart<PlayerHUD>(fight.transform, "PlayerHUD").gameObject;
+        CampaignScene.AddPart<ShootPanelTuner>(hud.transform, "ShootPanel").gameObject.layer = LayerMask.NameToLayer("ScreenManager");
         fight.listOfHealthBar.AddRange(CampaignScene.AddParts<PlayerHUDHealthBar>(fight.transform, "HealthBar", 2));
 
         // The results, whose continue button ends the match.

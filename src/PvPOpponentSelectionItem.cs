@@ -67,9 +67,9 @@ public class PvPOpponentSelectionItem : MonoBehaviour
 			var wargear = new System.Collections.Generic.List<WargearManager.WargearData>();
 			System.Collections.Generic.Dictionary<string, string> theirGearDictionary = Singleton<PvPManager>.Instance.currentOpponent.wargear;
 
-			// This loop does nothing, so the opponent is registered with an empty gear list.
 			foreach (var pair in theirGearDictionary)
 			{
+				wargear.Add(new WargearManager.WargearData(pair.Value, opponentDTO.characterLevel, opponentDTO.characterLevel, new Rules.AugmentorInstance[0]));
 			}
             
 			Singleton<GameModeManager>.Instance.RegisterAdditionalPlayer("opponent", new GameModeManager.PlayerSetting(Singleton<PvPManager>.Instance.currentOpponent.characterName, Singleton<PvPManager>.Instance.currentOpponent.characterLevel, wargear));

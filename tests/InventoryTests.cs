@@ -34,7 +34,7 @@ public class InventoryTests
     /// <summary>
     /// The hub's inventory button pressed.
     /// </summary>
-    static InventoryScreen OpenInventory(CampaignScreenContext campaign)
+    internal static InventoryScreen OpenInventory(CampaignScreenContext campaign)
     {
         StartupScenes.Click(campaign, "InventoryButton");
         return Assert.IsType<InventoryScreen>(ScreenManager.Instance.GetTopScreen());
@@ -57,7 +57,7 @@ public class InventoryTests
     /// <summary>
     /// Presses the buy button of the store list's item of that name.
     /// </summary>
-    static void Buy(InventoryScreen inventory, string itemName)
+    internal static void Buy(InventoryScreen inventory, string itemName)
     {
         StoreRewardItemModule item = inventory.GetComponentsInChildren<StoreRewardItemModule>().First(x => x.name == itemName);
         StartupScenes.Click(item.transform.Find("buy_button").gameObject);
@@ -66,7 +66,7 @@ public class InventoryTests
     /// <summary>
     /// The inventory's item of that wargear, as the grid shows it.
     /// </summary>
-    static InventoryItemModule Item(InventoryScreen inventory, string wargearName)
+    internal static InventoryItemModule Item(InventoryScreen inventory, string wargearName)
     {
         return inventory.GetComponentsInChildren<InventoryItemModule>().Single(x => x.Item != null && x.name == wargearName);
     }
@@ -74,7 +74,7 @@ public class InventoryTests
     /// <summary>
     /// Drags the item onto a cell of the slot of that name, as a finger does.
     /// </summary>
-    static void Drag(InventoryItemModule item, string slotName, int cell)
+    internal static void Drag(InventoryItemModule item, string slotName, int cell)
     {
         UICamera.Notify(item.gameObject, "OnDragStart", null);
         UICamera.hoveredObject = InventoryComponentHandler.GetHandle(slotName).transform.GetChild(cell).gameObject;
@@ -84,7 +84,7 @@ public class InventoryTests
     /// <summary>
     /// Closes the screen with its back button (the large one, which the store list shows) and waits for the server to take what it did.
     /// </summary>
-    static void Close(InventoryScreen inventory)
+    internal static void Close(InventoryScreen inventory)
     {
         StartupScenes.Click(inventory.transform.Find("BackButtonLg").gameObject.activeSelf ? inventory.transform.Find("BackButtonLg").gameObject : inventory.transform.Find("BackButton").gameObject);
         Assert.True(StartupScenes.RunUntil(() => LucyRequestDispatcher.Instance.ClearOfAllRequests && Client.GetActiveCharacterOwnedItems().All(x => x.id > 0)));

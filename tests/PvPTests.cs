@@ -1,5 +1,5 @@
+using System.Linq;
 using carnage.client;
-using common.x;
 using online.client.bootstrap;
 using online.common.services.relation;
 using Server;
@@ -10,8 +10,9 @@ using Xunit;
 /// A PvP match as the program runs it: the campaign's PvP button opens the navigation screen with
 /// the player's standing, a battle type picked and its battle button list its opponents (found for
 /// its cost, or the friends who have fought; the list closes again), and a fight started on the
-/// battle node is played in the PvP scene until a fighter dies; the match is reported, and its
-/// results lead back to the campaign, which shows the new standing, and whose back button leaves.
+/// battle node is played in the PvP scene until a fighter dies (shot by the player's taps, or by
+/// the opponent's own gear); the match is reported, and its results lead back to the campaign,
+/// which shows the new standing, and whose back button leaves.
 /// </summary>
 public class PvPTests
 {
@@ -40,27 +41,35 @@ public class PvPTests
     }
 
     /// <summary>
-    /// Picks the battle type: its one opponent's row once listed.
+    /// Picks the battle type: the row of the user's opponent once listed.
     /// </summary>
-    static PvPOpponentSelectionItem Opponent(PvPNavigationScreen navigation, string battleType)
+    static PvPOpponentSelectionItem Opponent(PvPNavigationScreen navigation, string battleType, string userId)
     {
         PvPFindOpponentScreen opponents = Opponents(navigation, battleType);
-        Assert.True(StartupScenes.RunUntil(() => opponents.GetComponentsInChildren<PvPOpponentSelectionItem>().Length == 1), MissionTests.Errors());
-        return opponents.GetComponentInChildren<PvPOpponentSelectionItem>();
+        PvPOpponentSelectionItem row = null;
+        Assert.True(StartupScenes.RunUntil(() => (row = opponents.GetComponentsInChildren<PvPOpponentSelectionItem>().FirstOrDefault(x => x.opponentDTO.userid.ToString() == userId)) != null), MissionTests.Errors());
+        return row;
     }
 
     /// <summary>
-    /// Fights the row's opponent, once the fight is on, until the loser (the player or the
-    /// opponent) dies: the results.
+    /// Fights the row's opponent, once the fight is on, until the loser dies: the player taps the
+    /// fight's shoot panel until she falls, or stands in her fire. The results.
     /// </summary>
     static PvPPostGameResultsScreen Fight(PvPOpponentSelectionItem row, bool playerDies)
     {
         UICamera.Notify(row.transform.Find("FightButton").gameObject, "OnClick", null);
         Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "pvp_gameplay_screen" && !TransitionManager.Instance.IsTransitioning
             && Time.timeScale > 0), MissionTests.Errors());
-        ComponentAccessor loser = LevelManager.Instance.Players[playerDies ? 0 : 1];
-        loser.combatData.Die(LevelManager.Instance.Players[playerDies ? 1 : 0], new XHashSet<string>());
-        Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is PvPPostGameResultsScreen));
+        GameObject panel = ScreenManager.Instance.GetTopScreen().transform.Find("PlayerHUD/ShootPanel").gameObject;
+        Vector2 right = new Vector2(Screen.width * 0.75f, Screen.height * 0.5f);
+        Assert.True(StartupScenes.RunUntil(() =>
+        {
+            if (!playerDies)
+            {
+                EasyTouch.Touch(right, right, panel);
+            }
+            return ScreenManager.Instance.GetTopScreen() is PvPPostGameResultsScreen;
+        }), MissionTests.Errors());
         return (PvPPostGameResultsScreen)ScreenManager.Instance.GetTopScreen();
     }
 
@@ -69,9 +78,14 @@ public class PvPTests
     {
         using (GameServer server = new GameServer(0).Start())
         {
-            string opponent = null;
-            // The opponent is a friend, whose row shows their portrait.
-            CampaignTests.ReturningPlayerAtCampaign(server, 0, () => opponent = SocialTests.Friend().PlayerClient.player.PlayerName);
+            CarnageClient opponent = null;
+            // The opponent is a friend, whose row shows their portrait. The player wears the
+            // Service Rifle, bought in the inventory.
+            CampaignScreenContext campaign = CampaignTests.ReturningPlayerAtCampaign(server, 0, () => opponent = SocialTests.Friend(), 57);
+            InventoryScreen inventory = InventoryTests.OpenInventory(campaign);
+            InventoryTests.Buy(inventory, "Service Rifle");
+            InventoryTests.Drag(InventoryTests.Item(inventory, "rifle_basic"), "weapon", 0);
+            InventoryTests.Close(inventory);
             CarnageClient client = CarnageOnlineManager.Instance.Client;
             int silver = client.GetCurrencyCount(GameConst.Currency.Soft);
 
@@ -82,8 +96,8 @@ public class PvPTests
             Assert.Empty(friends.GetComponentsInChildren<PvPOpponentSelectionItem>());
             StartupScenes.Click(friends, "CloseButton");
             Assert.Same(navigation, ScreenManager.Instance.GetTopScreen());
-            PvPOpponentSelectionItem row = Opponent(navigation, "battleRandomByPower");
-            Assert.Equal(opponent, row.playerName.text);
+            PvPOpponentSelectionItem row = Opponent(navigation, "battleRandomByPower", opponent.UserId);
+            Assert.Equal(opponent.PlayerClient.player.PlayerName, row.playerName.text);
             Assert.NotNull(row.avatar.GetElement<UITexture>("AVATAR").mainTexture);
             Assert.Equal(silver - 20, client.GetCurrencyCount(GameConst.Currency.Soft));
 
@@ -105,20 +119,22 @@ public class PvPTests
             Assert.Equal("1", navigation.rankLabel.text);
             Assert.True(MissionTests.Errors() == string.Empty, MissionTests.Errors());
 
-            // A friend of the winner finds them in the friend battle, with their standing, and
-            // loses to them.
+            // A friend of the winner finds them in a search, armed, and loses to them; back at the
+            // campaign's PvP, the friend battle lists them with their standing.
             string winner = client.UserId;
             string winnerName = client.PlayerClient.player.PlayerName;
             CampaignTests.ReturningPlayerAtCampaign(server, 0, () =>
                 ServerTests.Answer(CarnageOnlineManager.Instance.Client.RelationClient.Add(long.Parse(winner), (long)RelationBuiltinTypes.Friend)));
-            row = Opponent(OpenPvP(), "battleFriend");
-            Assert.Equal(new[] { winnerName, "10", "WIN: 1" }, new[] { row.playerName.text, row.victoryPoints.text, row.pvpWin.text });
-            results = Fight(row, true);
+            results = Fight(Opponent(OpenPvP(), "battleRandomByPower", winner), true);
             Assert.Equal(new[] { "DEFEAT", "0" }, new[] { results.resultLabel.text, results.victoryPointsLabel.text });
-            // Back at the campaign's PvP, the back button leaves it for the campaign.
             UICamera.Notify(results.transform.Find("ContinueButton").gameObject, "OnClick", null);
             Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning
                 && ScreenManager.Instance.GetTopScreen() is PvPNavigationScreen));
+            navigation = (PvPNavigationScreen)ScreenManager.Instance.GetTopScreen();
+            row = Opponent(navigation, "battleFriend", winner);
+            Assert.Equal(new[] { winnerName, "10", "WIN: 1" }, new[] { row.playerName.text, row.victoryPoints.text, row.pvpWin.text });
+            // The list closed, the back button leaves the campaign's PvP for the campaign.
+            StartupScenes.Click(ScreenManager.Instance.GetTopScreen(), "CloseButton");
             StartupScenes.Click(ScreenManager.Instance.GetTopScreen(), "BackButton");
             Assert.IsType<CampaignScreenContext>(ScreenManager.Instance.GetTopScreen());
             Assert.True(MissionTests.Errors() == string.Empty, MissionTests.Errors());
