@@ -9,10 +9,10 @@ using Xunit;
 /// <summary>
 /// A PvP match as the program runs it: the campaign's PvP button opens the navigation screen with
 /// the player's standing, a battle type picked and its battle button list its opponents (found for
-/// its cost, or the friends who have fought; the list closes again), and a fight started on the
-/// battle node is played in the PvP scene until a fighter dies (shot by the player's taps, or by
-/// the opponent's own gear); the match is reported, and its results lead back to the campaign,
-/// which shows the new standing, and whose back button leaves.
+/// its cost, refused when it can't be paid, or the friends who have fought; the list closes again),
+/// and a fight started on the battle node is played in the PvP scene until a fighter dies (shot by
+/// the player's taps, or by the opponent's own gear); the match is reported, and its results lead
+/// back to the campaign, which shows the new standing, and whose back button leaves.
 /// </summary>
 public class PvPTests
 {
@@ -79,8 +79,8 @@ public class PvPTests
         using (GameServer server = new GameServer(0).Start())
         {
             CarnageClient opponent = null;
-            // The opponent is a friend, whose row shows their portrait. The player wears the
-            // Service Rifle, bought in the inventory.
+            // The opponent is a friend, whose row shows their portrait. The player has the silver
+            // for the Service Rifle and one search, and wears the rifle, bought in the inventory.
             CampaignScreenContext campaign = CampaignTests.ReturningPlayerAtCampaign(server, 0, () => opponent = SocialTests.Friend(), 57);
             InventoryScreen inventory = InventoryTests.OpenInventory(campaign);
             InventoryTests.Buy(inventory, "Service Rifle");
@@ -117,6 +117,12 @@ public class PvPTests
             navigation = (PvPNavigationScreen)ScreenManager.Instance.GetTopScreen();
             Assert.True(StartupScenes.RunUntil(() => navigation.victoryPointsLabel.text == "10"));
             Assert.Equal("1", navigation.rankLabel.text);
+            // Another search, which the player can't pay, is refused: a dialog says so.
+            Opponents(navigation, "battleRandomByPower");
+            Assert.True(StartupScenes.RunUntil(() => ScreenManager.Instance.GetTopScreen() is UIDialogScreen));
+            Assert.Equal("Not enough currency", ((UIDialogScreen)ScreenManager.Instance.GetTopScreen()).m_titleLabel.text);
+            StartupScenes.Click(ScreenManager.Instance.GetTopScreen().GetComponentInChildren<UIButton>().gameObject);
+            Assert.Same(navigation, ScreenManager.Instance.GetTopScreen());
             Assert.True(MissionTests.Errors() == string.Empty, MissionTests.Errors());
 
             // A friend of the winner finds them in a search, armed, and loses to them; back at the
