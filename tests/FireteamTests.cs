@@ -67,7 +67,7 @@ public class FireteamTests
             int gold = client.GetCurrencyCount(GameConst.Currency.Hard);
             int left = gold - GameTuningData.Get().fireteamData.skipCost;
             UILabel shown = Object.FindObjectOfType<PlayerBarModule>().transform.Find("m_premiumCurrencyValueLabel").GetComponent<UILabel>();
-            UICamera.Notify(screen.GetComponentInChildren<FireteamDescription>().abortButton.gameObject, "OnClick", null);
+            StartupScenes.Click(screen.GetComponentInChildren<FireteamDescription>().abortButton.gameObject);
             Assert.True(StartupScenes.RunUntil(() => !FireteamManager.Instance.IsValidKey(started.fireteamId) && shown.text == left.ToString()));
             Assert.True(MissionTests.Errors() == string.Empty, MissionTests.Errors());
             Assert.True(StartupScenes.StartToLanding(server, Environment.GetEnvironmentVariable("GAME_DATA_DIR")));

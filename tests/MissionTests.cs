@@ -269,8 +269,7 @@ public class MissionTests : IDisposable
         Assert.Equal(2, level);
         Assert.Equal(level, client.ActiveCharacterLevel);
         Assert.Equal(exp, client.ActiveCharacterExp);
-        StartupScenes.Click(Object.FindObjectOfType<LandingScreenContext>().PlayButton);
-        Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
+        CampaignTests.LandingToCampaign();
         UICamera.Notify(Object.FindObjectOfType<CampaignNodeButton>().gameObject, "OnClick", null);
         Assert.IsType<MissionDetailsPopup>(ScreenManager.Instance.GetTopScreen());
         Assert.Equal(1, GameManager.Instance.SessionData.currentChallengeIndex);

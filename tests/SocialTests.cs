@@ -74,9 +74,7 @@ public class SocialTests
             // Ben comes back, still signed in: the hub's invitations ticker shows that an
             // invitation is new, his finder finds Ann by her name, and he accepts hers.
             Assert.True(StartupScenes.StartToLanding(server, ben));
-            StartupScenes.Click(UnityEngine.Object.FindObjectOfType<LandingScreenContext>().PlayButton);
-            Assert.True(StartupScenes.RunUntil(() => Application.loadedLevelName == "campaign_screen" && !TransitionManager.Instance.IsTransitioning && LucyRequestDispatcher.Instance.ClearOfAllRequests));
-            campaign = UnityEngine.Object.FindObjectOfType<CampaignScreenContext>();
+            campaign = CampaignTests.LandingToCampaign();
             Assert.True(StartupScenes.RunUntil(() => campaign.m_InvitationsTicker.m_NewInvitationsNotificationObject.activeSelf));
             StartupScenes.Click(campaign, "FriendsManagementButton");
             screen = (FriendsListScreen)ScreenManager.Instance.GetTopScreen();

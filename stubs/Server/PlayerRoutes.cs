@@ -252,10 +252,10 @@ namespace Server
         void AddExperience(Character c, float experience)
         {
             Rules.Object desc = RulesManager.instance.GetByID<Rules.Object>(c.characterType);
+            Graph progression = RulesManager.instance.GetByName<Graph>(Globals.progressionGraphName, false);
             c.experience += experience;
             while (c.level < GameTuningData.Get().characterMaxLevel)
             {
-                Graph progression = RulesManager.instance.GetByName<Graph>(Globals.progressionGraphName, false);
                 float needed = desc.expLevelGraph != null ? desc.expLevelGraph.Evaluate(c.level) * (progression != null ? progression.Evaluate(c.level) : 1) : desc.expForLevel + desc.expForLevel * c.level * desc.valueLevel;
                 if (needed <= 0 || c.experience < needed)
                 {
