@@ -280,8 +280,11 @@ public class CameraController : MonoBehaviour
 				// Restore previous camera policy
 				m_currentCameraPolicy = PreviousCameraStack_POP( );
 				// A fresh manager is built so the restored policy starts over instead of resuming
-				// stale state. This needs the previous stack to be non-empty.
-				m_currentCameraPolicy = new SingleCameraPolicyManager( m_currentCameraPolicy.CameraPolicy, camera, m_currentCameraPolicy.Target );
+				// stale state. With an empty previous stack the camera waits for a policy as at start.
+				if( m_currentCameraPolicy != null )
+					m_currentCameraPolicy = new SingleCameraPolicyManager( m_currentCameraPolicy.CameraPolicy, camera, m_currentCameraPolicy.Target );
+				else if( m_eCameraState != CameraState.DEBUG_TUNE_CAMERA )
+					m_eCameraState = CameraState.INITIALIZING;
 				m_statusCameraEventPlaying = false;
 			}
 
