@@ -685,7 +685,10 @@ public class CampaignManager : Singleton<CampaignManager>
                 if (prevNodeButton != null)
                 {
                     //First try the button in the node hierarchy
-                    campaignCallbacks.SetVisualLink(nodeButton.gameObject, node);
+                    if (nodeButton != null)
+                    {
+                        campaignCallbacks.SetVisualLink(nodeButton.gameObject, node);
+                    }
                 }
                 else
                 {
