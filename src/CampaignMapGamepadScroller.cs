@@ -25,8 +25,8 @@ public class CampaignMapGamepadScroller : MonoBehaviour
     private bool m_mapInFocus;
     private Vector3 m_snappingDirectionVector;
     /// <summary>
-    /// Only FocusChanged sets the state here; Update reads it and moves the map for the input,
-    /// snapping and overscroll states.
+    /// FocusChanged sets the state here; Update reads it, moves the map for the input, snapping
+    /// and overscroll states, and switches between the input and overscroll states.
     /// </summary>
     private CampaignMapScrollerState m_campaignMapScrollerState;
 
@@ -103,6 +103,9 @@ public class CampaignMapGamepadScroller : MonoBehaviour
             mapPosition += motionAmount;
 
             m_currentMap.m_mapContentToMove.transform.position = mapPosition;
+
+            if (!ContainsXY(mapClampingBounds, posOfCamTop) || !ContainsXY(mapClampingBounds, posOfCamBottom))
+                m_campaignMapScrollerState = CampaignMapScrollerState.CampaignMapReturningFromOverscroll;
         }
         else if (m_campaignMapScrollerState == CampaignMapScrollerState.CampaignMapReturningFromOverscroll)
         {
@@ -121,6 +124,9 @@ public class CampaignMapGamepadScroller : MonoBehaviour
             // now move the map in the direction we want
             Vector3 mapPosition = m_currentMap.m_mapContentToMove.transform.position + motionAmount;
             m_currentMap.m_mapContentToMove.transform.position = mapPosition;
+
+            if (ContainsXY(mapClampingBounds, mapBounds.max + motionAmount) && ContainsXY(mapClampingBounds, mapBounds.min + motionAmount))
+                m_campaignMapScrollerState = m_mapInFocus ? CampaignMapScrollerState.CampaignMapReceivingControllerInput : CampaignMapScrollerState.CampaignMapNoScrollAction;
         }
         else if (m_campaignMapScrollerState == CampaignMapScrollerState.CampaignMapSnappingToNode)
         {
@@ -146,6 +152,11 @@ public class CampaignMapGamepadScroller : MonoBehaviour
 
     public void LateUpdate()
     {
+    }
+
+    private static bool ContainsXY(Bounds outer, Vector3 point)
+    {
+        return point.x >= outer.min.x && point.x <= outer.max.x && point.y >= outer.min.y && point.y <= outer.max.y;
     }
 
     private void UpdateMissionNodesList()
