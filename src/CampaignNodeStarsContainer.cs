@@ -103,7 +103,10 @@ public class CampaignNodeStarsContainer : UnityEngine.MonoBehaviour {
             for (int i = totalStarsCount - numStarsToAnimate; i <= totalStarsCount - 1; i++)
             {
                 m_starContainers[i].SetActive(false);
-                m_starIndicesToAnimate.Add(i);
+                if (!m_starIndicesToAnimate.Contains(i))
+                {
+                    m_starIndicesToAnimate.Add(i);
+                }
             }
         }
     }
