@@ -171,6 +171,10 @@ public class CampaignScreenContext :
         Singleton<CampaignManager>.Create();
         // The campaign manager is created and initialized before the screen-stack check and the
         // server request below, which may call back into it.
+        if (Singleton<GameManager>.Instance.SessionData.InventoryPlayerObject == null)
+        {
+            Singleton<GameManager>.Instance.SessionData.Initialize();
+        }
         Singleton<CampaignManager>.Instance.Initialize(this, campaignName, progress, Singleton<GameManager>.Instance.SessionData.InventoryPlayerObject.go);
 
         if(ScreenManager.Instance.GetTopScreen() is MissionDetailsPopup)
@@ -451,6 +455,16 @@ public class CampaignScreenContext :
         Singleton<FireteamManager>.Instance.BadgeFireteamButtonIfRequested();
         Singleton<PvPManager>.Instance.PushNavigationScreenIfRequested();
 	}
+
+    // The portrait's render texture was made in Start and goes with the screen.
+    void OnDestroy()
+    {
+        UITexture portraitTexture = m_characterPortrait != null ? m_characterPortrait.GetComponent<UITexture>() : null;
+        if (portraitTexture != null && portraitTexture.mainTexture is RenderTexture)
+        {
+            Destroy(portraitTexture.mainTexture);
+        }
+    }
 
 	public TransitionManager.AsyncLoadOp OnUnloadScene(TransitionManager.TransitionParams transition)
 	{
@@ -921,7 +935,7 @@ public class CampaignScreenContext :
     private void RecordHUDSelection()
     {
         // Selection is recorded and restored only when a gamepad is connected.
-        if (GamepadManager.Instance.PadCount() < 1)
+        if (GamepadManager.Instance == null || GamepadManager.Instance.PadCount() < 1)
         {
             return;
         }
@@ -939,7 +953,7 @@ public class CampaignScreenContext :
 
     private void RestoreHUDSelection()
     {
-        if (GamepadManager.Instance.PadCount() < 1)
+        if (GamepadManager.Instance == null || GamepadManager.Instance.PadCount() < 1)
         {
             return;
         }
@@ -1184,7 +1198,7 @@ public class CampaignScreenContext :
         if (Singleton<CampaignManager>.Instance.IsNodeAvailable(campaignNode))
         {
             var baseNode = node.GetComponent<NodeButton>();
-            if (baseNode.GetType() == typeof(CampaignNodeButton))
+            if (baseNode != null && baseNode.GetType() == typeof(CampaignNodeButton))
             {
                 (baseNode as CampaignNodeButton).EnableNodeLink(true);
             }
@@ -1246,9 +1260,9 @@ public class CampaignScreenContext :
                     int stars = CarnageOnlineManager.Instance.Client.PlayerClient.activeCharacter.GetLevelProgressForID(node.id).totalLevelStars();
                     // Only the node just played, and only when its stars changed, gets the old
                     // star count, so the node can animate from old to new.
-                    if (Singleton<GameManager>.Instance.SessionData.currentNodeID == node.id && Singleton<GameManager>.Instance.SessionData.CompletedLevelStarsChanged)
+                    if (nodeButton is CampaignNodeButton && Singleton<GameManager>.Instance.SessionData.currentNodeID == node.id && Singleton<GameManager>.Instance.SessionData.CompletedLevelStarsChanged)
                         ((CampaignNodeButton)nodeButton).SetStarsEarned(stars, Singleton<GameManager>.Instance.SessionData.LastCompletedLevelPreviousStars);
-                    else
+                    else if (nodeButton is CampaignNodeButton)
                         ((CampaignNodeButton)nodeButton).SetStarsEarned(stars, stars);
                     state = NodeState.FINISHED;
 
