@@ -758,7 +758,9 @@ public class CarnageAssetBundleManager : Singleton<CarnageAssetBundleManager>
             }
             else
             {
-                throw new System.Exception("Attempt to download bundle suceeded but the version is mismatched, or invalid data is in the bundle. Aborting. \n Data \n'" + Singleton<CarnageAssetBundleManager>.Instance.mCurrentProgress.error + "'");
+                string bundleError = Singleton<CarnageAssetBundleManager>.Instance.mCurrentProgress.error;
+                Singleton<CarnageAssetBundleManager>.Instance.mCurrentProgress = null;
+                throw new System.Exception("Attempt to download bundle suceeded but the version is mismatched, or invalid data is in the bundle. Aborting. \n Data \n'" + bundleError + "'");
             }
         }
         
