@@ -1055,7 +1055,7 @@ public class CarnageLeanplum : MonoBehaviour
         {
 
             carnage.common.services.players.Character ch = CarnageOnlineManager.Instance.Client.ActiveCharacter;
-            foreach (LevelProgress lp in ch.levelProgress)
+            foreach (LevelProgress lp in ch.levelProgress ?? new List<LevelProgress>())
             {
                 // A mission counts as played before if the active character has any levelProgress
                 // entry for the current node.
