@@ -68,6 +68,7 @@ public class CarnageLoginFlow : Singleton<CarnageLoginFlow>{
 	private void HandleOnLoginFailed(online.common.ApplicationCode appCode)
 	{
 		CarnageOnlineManager.Instance.onLoginFailed -= HandleOnLoginFailed;
+		CarnageOnlineManager.Instance.onLogin -= HandleOnLoginSucceeded;
 
 		// Application codes above 1000 clear the stored account secret before offering a retry.
 		if((int)appCode > 1000)
