@@ -369,6 +369,7 @@ public class CharacterManager : EntityComponent, TransitionListener
                     // Each model is paired with the first atlas layout whose slot equals the
                     // wargear's first slot; models that match no layout add nothing here, which
                     // shows up in the count check below.
+                    int layoutsBefore = textureLayouts.Count;
                     for (int i = 0; i < m_objectDefinition.EquipmentAtlasLayouts.Count; i++)
                     {
                         if (m_objectDefinition.EquipmentAtlasLayouts[i].equipmentSlot.Equals(wargear.slots[0].slot))
@@ -384,12 +385,21 @@ public class CharacterManager : EntityComponent, TransitionListener
 
                     SkinnedMeshRenderer smr = go.GetComponentInChildren<SkinnedMeshRenderer>();
 
-                    // A model with no SkinnedMeshRenderer is not merged and its instance is not
-                    // added to the cleanup list.
+                    // A model with no SkinnedMeshRenderer is not merged; its layout is dropped and
+                    // its instance destroyed.
                     if (smr != null)
                     {
                         CombineList.Add(smr);
                         ToCleanup.Add(go);
+                    }
+                    else
+                    {
+                        if (textureLayouts.Count > layoutsBefore)
+                        {
+                            textureLayouts.RemoveAt(layoutsBefore);
+                        }
+                        Destroy(go);
+                        continue;
                     }
 
                     if (String.IsNullOrEmpty(modelData.texture))
@@ -474,6 +484,16 @@ public class CharacterManager : EntityComponent, TransitionListener
         catch (Exception e)
         {
             GARLETORDebug.LogError("BuildCombinedModels failed due to: " + e);
+        }
+        finally
+        {
+            foreach (GameObject goTemp in ToCleanup)
+            {
+                if (goTemp != null)
+                {
+                    Destroy(goTemp);
+                }
+            }
         }
     }
 
@@ -601,8 +621,8 @@ public class CharacterManager : EntityComponent, TransitionListener
             CheckAndFixBrokenTextureOnCombinedAtlas();
         }
 
-        // Runs on every load, so m_skinnedMeshRenderer must already be set here or this throws.
-        if (m_skinnedMeshRenderer.material == null)
+        // Runs on every load; skipped while m_skinnedMeshRenderer is not set.
+        if (m_skinnedMeshRenderer != null && m_skinnedMeshRenderer.material == null)
         {
             SkinnedMeshRenderer body = FindChildComponent<SkinnedMeshRenderer>(transform);
             if (body != null)
