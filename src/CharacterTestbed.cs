@@ -103,10 +103,13 @@ public class CharacterTestbed : ScreenContext
     /// </summary>
     public void SwapGear(ref string oldgear, string newgear)
     {
+        if(String.IsNullOrEmpty(oldgear))
+            return;
+
         Wargear currentWargear = RulesManager.Instance().GetByName(oldgear, typeof(Wargear)) as Wargear;
         Wargear newWargear = RulesManager.Instance().GetByName(newgear, typeof(Wargear)) as Wargear;
 
-        if(newWargear == null)
+        if(newWargear == null || currentWargear == null)
             return;
 
         if(newWargear.slots[0].slot == currentWargear.slots[0].slot)
