@@ -18,6 +18,7 @@ public class CollisionMessenger : MonoBehaviour
 
     private EntityController m_entityController;
     private GameObject m_creator;
+    private bool m_creatorOverridden;
     
     public void Start()
     {
@@ -25,7 +26,7 @@ public class CollisionMessenger : MonoBehaviour
         m_entityController = GetComponent<EntityController>();
 
         ObjectDescription objectDescription = GetComponent<ObjectDescription>();
-        if(objectDescription != null)
+        if(objectDescription != null && !m_creatorOverridden)
 		{
 			m_creator = objectDescription.Creator;
 		}
@@ -37,6 +38,7 @@ public class CollisionMessenger : MonoBehaviour
     public void OverrideCreator(GameObject newCreator)
     {
         m_creator = newCreator;
+        m_creatorOverridden = true;
     }
 
     public void OnTriggerEnter(Collider collider)
