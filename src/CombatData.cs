@@ -916,12 +916,6 @@ public class CombatData : EntityComponent
 				Color textColor = Color.red;
 				UpdatePerformanceValue(PerformanceEvent.TookDamage, damage / m_maxHealthPoints);
 									
-				m_healthPoints -= damage;
-				if (m_healthPoints < 0.0f)
-				{
-					m_healthPoints = 0.0f;
-				}
-				
 				kickerData.Clear();
 				kickerData.Add(TextKickerGroup.Key.OFFSET_POSITION, kickerOffsetDirectDamage);					
 				RulesMixin damageSourceRules = RulesSystemCallbacks.Instance.GetRulesMixin(damageSource);
@@ -950,6 +944,12 @@ public class CombatData : EntityComponent
 						damageSourceRules.OnEvent("damage_dealt_critical", damageSource, this.gameObject);
 						rulesMixin.OnEvent("damage_taken_critical", this.gameObject, damageSource);
 					}
+				}
+				
+				m_healthPoints -= damage;
+				if (m_healthPoints < 0.0f)
+				{
+					m_healthPoints = 0.0f;
 				}
 				
 				// The shown number is at least 1.
@@ -1280,6 +1280,10 @@ public class CombatData : EntityComponent
 			expToLevel = m_objectDefinition.expLevelGraph.Evaluate(m_level, this);
 			expToLevel = GameManager.Instance.ProgressionScale(expToLevel, m_level, this.gameObject);											
 		}
+		else
+		{
+			expToLevel = -1;
+		}
 	}
 	
 	public void LevelUp(int levelChange)
@@ -1398,7 +1402,7 @@ public class CombatData : EntityComponent
 			if(victimCD.objectDescription != null && victimCD.objectDescription.ObjectDefinitionReference != null)
 			{
 				float perfValue = victimCD.objectDescription.ObjectDefinitionReference.power;
-				perfValue += perfValue * rulesMixin.GetModifier(ModifierType.PerformanceBarKillPointsPercent);
+				perfValue += perfValue * rulesMixin.GetModifier(ModifierType.PerformanceBarKillPointsPercent) * 0.01f;
 				UpdatePerformanceValue(PerformanceEvent.Kill, perfValue);
 			}
 			
