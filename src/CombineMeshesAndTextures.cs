@@ -199,6 +199,11 @@ public class CombineMeshesAndTextures
             packingResults = PackTexturesRenderTexture(textures, textureLayouts, padding, maximumAtlasSize, out rt);
         }
 
+        if (packingResults == null)
+        {
+            return null;
+        }
+
         //Create a new material to assign the new atlas to 
         var n = combinedRenderer.material;
         Shader shader = null;
@@ -253,6 +258,8 @@ public class CombineMeshesAndTextures
         for (int i = 0; i < originalTextureCount; i++)
         {
             SkinnedMeshRenderer mesh = (SkinnedMeshRenderer)allsmr[i];
+            if (mesh == null || !mesh.enabled || mesh.sharedMesh == null)
+                continue;
             int vertexCount = mesh.sharedMesh.vertexCount;
 
             for (int j = 0; j < vertexCount; j++)
@@ -341,20 +348,27 @@ public class CombineMeshesAndTextures
         int bonecount = 0;
         int vertcount = 0;
         string sourceBonesName = string.Empty; //debugging
+        HashSet<string> boneNames = new HashSet<string>();
 
         foreach (SkinnedMeshRenderer smr in allsmr)
         {
+            if (smr == null || !smr.enabled || smr.sharedMesh == null)
+                continue;
+
             vertcount += smr.sharedMesh.vertexCount;
 
-            // The combined bone array is sized from the first renderer's bone count. Every
-            // distinct bone name across all pieces must fit in it; the error logged below reports
-            // when they do not.
+            foreach (Transform bone in smr.bones)
+                boneNames.Add(UnityObjectNameCache.GetName(bone));
+
+            // The combined bone array is sized from the count of distinct bone names across all
+            // pieces. sourceBonesName records the first piece for the error logged below.
             if (bonecount == 0)
             {
                 bonecount = smr.bones.Length;
                 sourceBonesName = UnityObjectNameCache.GetName(smr);
             }
         }
+        bonecount = boneNames.Count;
 
         Transform[] totalBones = new Transform[bonecount];
         Matrix4x4[] bindposes = new Matrix4x4[bonecount];
@@ -437,10 +451,12 @@ public class CombineMeshesAndTextures
                     }
                 }
 
-                // Weights are appended in allsmr order with their bone indexes as stored in each
-                // piece.
-                mesh.sharedMesh.boneWeights.CopyTo(boneWeights, oldBw);
-                oldBw += mesh.sharedMesh.boneWeights.Length;
+                // Weights are appended in allsmr order with their bone indexes converted to
+                // combined indexes.
+                BoneWeight[] pieceWeights = mesh.sharedMesh.boneWeights;
+                for (int w = 0; w < pieceWeights.Length; w++)
+                    boneWeights[oldBw + w] = recalculateIndexes(pieceWeights[w], boneHash, bones);
+                oldBw += pieceWeights.Length;
             }
         }
 
