@@ -257,6 +257,7 @@ public class CommonMovementController : EntityComponent {
 			{
 				// A blocked switch for a dead entity returns quietly and leaves the current
 				// behaviour in place.
+				if (GetMovementBehaviour<T>() == null) return;
 				if (GetMovementBehaviour<T>().Equals(GetMovementBehaviour<MovementForce>()) ||
 					GetMovementBehaviour<T>().Equals(GetMovementBehaviour<MovementDying>()) ||
 					GetMovementBehaviour<T>().Equals(GetMovementBehaviour<MovementFlyForce>()))
