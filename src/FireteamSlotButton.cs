@@ -37,8 +37,8 @@ public class FireteamSlotButton : MonoBehaviour
     {
         if (Singleton<EventBus>.Exists)
         {
-            // Only the update listener is removed here. The highlight listener added in OnEnable
-            // stays subscribed.
+            // Both listeners added in OnEnable are removed here.
+            Singleton<EventBus>.Instance.RemoveListener<OnFireteamUIRefresh>(SetHighlight);
             Singleton<EventBus>.Instance.RemoveListener<OnUpdateFireteam>(UpdateSlot);
         }
     }
