@@ -172,9 +172,9 @@ public class FriendsList : Singleton<FriendsList>
         {
             foreach (ExternalIdentityDTO externalIdentity in response.externalIdentities)
             {
-                // Add throws on a duplicate id, for example when the same player is saved under
-                // two missions.
-                m_CachedGARLETORPlayers.Add(long.Parse(externalIdentity.userInfo.id), externalIdentity.userInfo);
+                // A repeated id, for example when the same player is saved under two missions,
+                // overwrites the earlier record.
+                m_CachedGARLETORPlayers[long.Parse(externalIdentity.userInfo.id)] = externalIdentity.userInfo;
             }
         });
 
@@ -375,7 +375,7 @@ public class FriendsList : Singleton<FriendsList>
         {
             onSelectionComplete(new Pair<List<UserInfo>>()
             {
-                First = m_CompanionFriendsSelection.LevelCompanionFriendsSelections[missionName].CompanionFriends.Select(i => (m_Friends[i.Key.ToString()])).ToList(),
+                First = m_CompanionFriendsSelection.LevelCompanionFriendsSelections[missionName].CompanionFriends.Where(i => m_Friends.ContainsKey(i.Key.ToString())).Select(i => (m_Friends[i.Key.ToString()])).ToList(),
                 Second = m_CompanionFriendsSelection.LevelCompanionFriendsSelections[missionName].CompanionGARLETORPlayers.Select(i => (m_CachedGARLETORPlayers[i.Key])).ToList()
             });
         }
@@ -416,7 +416,7 @@ public class FriendsList : Singleton<FriendsList>
 
                     onSelectionComplete(new Pair<List<UserInfo>>()
                     {
-                        First = m_CompanionFriendsSelection.LevelCompanionFriendsSelections[missionName].CompanionFriends.Select(i => (m_Friends[i.Key.ToString()])).ToList(),
+                        First = m_CompanionFriendsSelection.LevelCompanionFriendsSelections[missionName].CompanionFriends.Where(i => m_Friends.ContainsKey(i.Key.ToString())).Select(i => (m_Friends[i.Key.ToString()])).ToList(),
                         Second = m_CompanionFriendsSelection.LevelCompanionFriendsSelections[missionName].CompanionGARLETORPlayers.Select(i => (m_CachedGARLETORPlayers[i.Key])).ToList()
                     });
                 }
@@ -426,7 +426,7 @@ public class FriendsList : Singleton<FriendsList>
 
                     onSelectionComplete(new Pair<List<UserInfo>>()
                     {
-                        First = m_CompanionFriendsSelection.LevelCompanionFriendsSelections[missionName].CompanionFriends.Select(i => (m_Friends[i.Key.ToString()])).ToList(),
+                        First = m_CompanionFriendsSelection.LevelCompanionFriendsSelections[missionName].CompanionFriends.Where(i => m_Friends.ContainsKey(i.Key.ToString())).Select(i => (m_Friends[i.Key.ToString()])).ToList(),
                         Second = new List<UserInfo>()
                     });
                 }
@@ -435,7 +435,16 @@ public class FriendsList : Singleton<FriendsList>
             // Asks for friends count plus 5 entries, so the request still holds 5 candidates even
             // if every friend ranks on it. With 12 friends, that is 17 entries.
             var request = CarnageOnlineManager.Instance.Client.LeaderboardsClient.GetLeaderboardsByMap(m_GARLETORPlayersLeaderboardMatchType, m_GARLETORPlayersLeaderboardMapName, null, null, null, 0, m_Friends.Count + m_CompanionGARLETORPlayersCount);
-            request.WithFailureHandler(HandleServerCallGenericFailure);
+            request.WithFailureHandler((info, reason, description) =>
+            {
+                onSelectionComplete(new Pair<List<UserInfo>>()
+                {
+                    First = m_CompanionFriendsSelection.LevelCompanionFriendsSelections[missionName].CompanionFriends.Where(i => m_Friends.ContainsKey(i.Key.ToString())).Select(i => (m_Friends[i.Key.ToString()])).ToList(),
+                    Second = new List<UserInfo>()
+                });
+
+                return true;
+            });
             request.WithSuccessHandler((LeaderboardsByMapResponse response) =>
             {
                 successHandler(response);
