@@ -365,8 +365,6 @@ public class GameplayInputHandler : MonoBehaviour
                 ExecuteAction02();
                 StartAction02ChargeDelay();
             }
-            chargeAction02 = true;
-            m_playerCombatData.IsMeleeAttackCharge = true;
         }
         if (IsVirtualKeyUpEvent(VirtualKeys.Action_02))
         {
