@@ -58,6 +58,8 @@ public class InventoryAugmentorButton : MonoBehaviour
                 actionLabel.text = LocManager.Instance.GetLocString(slotId);
                 rankLabel.gameObject.SetActive(false); 
                 rankValueLabel.gameObject.SetActive(false);
+                WargearIconHelper.SetIcon(iconSprite, wargearInstance.desc.augmentorSlots[index].icon);
+                WargearIconHelper.SetBackground(backgroundSprite, wargearInstance.desc.augmentorSlots[index].icon);
             }
             else if (augmentor != null) 
             {
