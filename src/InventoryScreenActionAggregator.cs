@@ -90,6 +90,8 @@ public class InventoryScreenActionAggregator
     {
         if (request.commands.Count > 0 || request.SupplyCacheToOpen != 0 || request.ExpandInventory || supplyCacheItems > 0)
         {
+            var sent = commands;
+            commands = new List<InventoryCommandDTO>();
             Singleton<LucyRequestDispatcher>.Instance.Call(
                 CarnageOnlineManager.Instance.Client.PlayerClient.UpdateInventoryState(request)
                     .WithFailureHandler((req, reason, desc) =>
@@ -97,14 +99,20 @@ public class InventoryScreenActionAggregator
                         GARLETORDebug.LogError(string.Format("Failed to save inventory state. Reason: {0}, description: {1}", reason, desc));
                         // Returning false from the failure handler is the only handling here;
                         // pending commands stay queued and go out with the next save.
+                        commands.InsertRange(0, sent);
                         return false;
                     })
                     .WithSuccessHandler(x =>
                     {
                         Log("Call to server succeeded");
                         // Important so that the next time we load the state up we use the latest inventory info
+                        var pending = commands;
+                        // A retried request's commands were queued again by its failure; they have now gone out.
+                        pending.RemoveAll(c => sent.Contains(c));
+                        commands = sent;
                         ReportAnalytics();
                         RebuildItemStatesTable();
+                        commands = pending;
                         EventBus.Instance.Send(new InventoryScreenServerCallSuccessEvent());
                         EventBus.Instance.Send(new RefreshPlayerBarEventArgs { AnimateChange = true });
 
