@@ -261,21 +261,29 @@ public class LevelManager : Singleton<LevelManager>
 		{
 			currentSceneNode.prefabGroupDef.Execute(prefabList, m_sceneDef.Rand, null, null);
 
-			for(int index = 0, count = prefabList.Count; index < count; ++index)
+			for(int index = 0; index < prefabList.Count; )
 			{
-				sceneNodeList.Add(ReuseSceneNode(prefabList[index].prefabName));
+				CommonSceneNode reusedNode = ReuseSceneNode(prefabList[index].prefabName);
+				if(reusedNode == null)
+				{
+					prefabList.RemoveAt(index);
+					continue;
+				}
+				sceneNodeList.Add(reusedNode);
+				++index;
 			}
 		}
 		else
 		{
 			while(prefabNamesList.Count > 0)
 			{
-				prefabList.Add(prefabNamesList[0]);
+				Rules.SceneNodeDescription nextPrefab = prefabNamesList[0];
 				prefabNamesList.RemoveAt(0);
 
-				CommonSceneNode newSceneNode = ReuseSceneNode(prefabList[0].prefabName);
+				CommonSceneNode newSceneNode = ReuseSceneNode(nextPrefab.prefabName);
 				if(newSceneNode != null)
 				{
+					prefabList.Add(nextPrefab);
 					sceneNodeList.Add(newSceneNode);
 					break;
 				}
@@ -467,9 +475,9 @@ public class LevelManager : Singleton<LevelManager>
 			float fogStart, fogEnd;
 			GetFogStartAndEnd(out fogStart, out fogEnd);
 			// fogColor must hold at least four comma-separated numbers (r, g, b, a).
-			// Convert.ToSingle parses them with the current culture.
+			// Convert.ToSingle parses them with the invariant culture.
 			string[] fogColorStrings = m_sceneDef.fogColor.Split (',');
-			Color fogColor = new Color (System.Convert.ToSingle (fogColorStrings [0]), System.Convert.ToSingle (fogColorStrings [1]), System.Convert.ToSingle (fogColorStrings [2]), System.Convert.ToSingle (fogColorStrings [3]));
+			Color fogColor = new Color (System.Convert.ToSingle (fogColorStrings [0], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle (fogColorStrings [1], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle (fogColorStrings [2], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle (fogColorStrings [3], System.Globalization.CultureInfo.InvariantCulture));
 
 			Renderer[] renderers = obj.GetComponentsInChildren<Renderer>();
 			foreach(Renderer rend in renderers)
@@ -1102,6 +1110,10 @@ public class LevelManager : Singleton<LevelManager>
 			// later activations reuse it instead of instantiating. A name listed twice yields two
 			// pooled instances.
 			var levelNode = CreateSceneNode(prefabList[p]);
+			if(levelNode == null)
+			{
+				continue;
+			}
 			m_levelNodesNeedingPostProcess.Add(levelNode);
 			RecycleSceneNode(levelNode);
 		}
@@ -1152,7 +1164,10 @@ public class LevelManager : Singleton<LevelManager>
 
 	public void FinalizeLoad()
 	{
-		LightingRig.GetComponent<ShaderManager>().OnLightingInitializationComplete();
+		if(LightingRig != null)
+		{
+			LightingRig.GetComponent<ShaderManager>().OnLightingInitializationComplete();
+		}
 		
 		GetCallbacks<CommonLevelManagerCallbacks>().OnEnterGameScene();
 		
