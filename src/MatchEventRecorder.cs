@@ -15,8 +15,7 @@ public class MatchEventRecorder : Singleton<MatchEventRecorder>
     /// </summary>
     private List<MatchEvent> m_listOfEvents; 
     /// <summary>
-    /// Rarity kills are never cleared by Initialize, so they carry over from one match to the next
-    /// on this singleton.
+    /// Rarity kills are cleared by Initialize, so each match reports only its own.
     /// </summary>
     private List<RarityKill> m_rarityKills = new List<RarityKill>();
     private List<WargearManager> listOfWargearManagers;
@@ -64,6 +63,7 @@ public class MatchEventRecorder : Singleton<MatchEventRecorder>
         m_boostsUsed = new Dictionary<long, int>();
         m_matchKillReport = new List<MatchKillReport>();
         levelPickups = new List<LevelPickup>();
+        m_rarityKills = new List<RarityKill>();
 
         EventBus.Instance.SetListener<OnDamageEvent>(AnalyseDamageEvent);
         EventBus.Instance.SetListener<OnKillEvent>(AnalyseKillEvent);
