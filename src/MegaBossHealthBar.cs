@@ -16,7 +16,10 @@ public class MegaBossHealthBar : MonoBehaviour
 
         // Only the children are hidden, which keeps this object active so Update and later
         // targeting still work.
-        enableChildren(false);
+        if (TargetCombatData == null)
+        {
+            enableChildren(false);
+        }
 
     }
 
