@@ -10,5 +10,6 @@ public class MovementDying : MovementGravity
 		velocity = Vector3.zero;
 		heading = m_controller.transform.forward;
 		base.CalculateVelocityAndHeading(ref velocity, ref heading);
+		heading = m_controller.transform.forward;
 	}
 }
