@@ -124,7 +124,7 @@ public class MovementLob : MovementBehaviour
 					else
 					{
 						float factor = 1.0f - (deltaHeight - movementLobSettings.jumpPackMaxHeightCutoff) / (movementLobSettings.jumpPackMaxHeight - movementLobSettings.jumpPackMaxHeightCutoff);
-						jumpPackBoost *= factor;
+						jumpPackBoost = Mathf.Min(jumpPackBoost, movementLobSettings.jumpPackMaxVelocity * factor);
 					}
 				}
 			}
