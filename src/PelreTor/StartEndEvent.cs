@@ -16,6 +16,8 @@ namespace PelreTor
 		object[] _root;
 		Dictionary<string, object> _sharedPayload;
 		MonoBehaviour _timer;
+
+		private class TimerBehaviour : MonoBehaviour {}
 		
 		public StartEndEvent(object[] root) : this(root, new Dictionary<string, object>()) {}
 		
@@ -53,7 +55,7 @@ namespace PelreTor
 
 			// The added component marks the event as started. End only stops its coroutine, so the
 			// component stays and a later Start still throws.
-			_timer = Analytics.Instance.Context.AddComponent<MonoBehaviour> ();
+			_timer = Analytics.Instance.Context.AddComponent<TimerBehaviour> ();
 			_timer.StartCoroutine (Coroutine ());
 
 			return this;
