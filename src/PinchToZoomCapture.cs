@@ -17,6 +17,10 @@ public class PinchToZoomCapture : UnityEngine.MonoBehaviour
     {
         if (!UnityEngine.Input.touchSupported || UnityEngine.Input.touchCount < 2)
         {
+            if (UnityEngine.Input.touchCount == 0)
+            {
+                m_needsTouchToEnd = false;
+            }
             return;
         }
 
@@ -58,8 +62,8 @@ public class PinchToZoomCapture : UnityEngine.MonoBehaviour
 	        }
         }
 
-        // The latch clears only when both of the first two touches end or cancel in the same
-        // frame.
+        // The latch clears when both of the first two touches end or cancel in the same
+        // frame, or once no touches remain.
         if (t1.phase == UnityEngine.TouchPhase.Ended ||
             t1.phase == UnityEngine.TouchPhase.Canceled)
         {
