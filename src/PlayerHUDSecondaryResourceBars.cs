@@ -39,6 +39,11 @@ public class PlayerHUDSecondaryResourceBars : MonoBehaviour
     /// </summary>
     private int m_secondaryResourceUseMin = 20;         // read in from tuning data
 
+    /// <summary>
+    /// Whether the cost label has been set from the main player's level.
+    /// </summary>
+    private bool m_costLabelSet;
+
 #endregion
 
     /// <summary>
@@ -65,9 +70,6 @@ public class PlayerHUDSecondaryResourceBars : MonoBehaviour
         Rules.GameTuningData gameTuningData = Rules.GameTuningData.Get();
         
         m_secondaryResourceUseMin = gameTuningData.secondaryResourceUseMin;
-        // Example: a tuning cost of 5 at player level 3 shows "15". Reads MainPlayer directly, so
-        // Start needs the main player to exist.
-        SecondaryCostLabel.text = (gameTuningData.gameplayData.secondaryResourceCost * LevelManager.Instance.MainPlayer.combatData.m_level).ToString();
         
     }
 
@@ -81,6 +83,19 @@ public class PlayerHUDSecondaryResourceBars : MonoBehaviour
     /// </summary>
     private void DisplayResourcesRemaining()
     {
+        if (m_PlayerCombatData == null)
+        {
+            return;
+        }
+
+        // Set once, when the player is first found. Example: a tuning cost of 5 at player level 3
+        // shows "15".
+        if (!m_costLabelSet)
+        {
+            SecondaryCostLabel.text = (Rules.GameTuningData.Get().gameplayData.secondaryResourceCost * m_PlayerCombatData.m_level).ToString();
+            m_costLabelSet = true;
+        }
+
         // Only rewrites fillAmount when the amount changed, avoiding a widget update every frame.
         if (m_PlayerCombatData.secondaryResourceRemaining != m_lastSecondaryResourceRemaining)
         {
