@@ -45,7 +45,7 @@ public class ProjectileMovement : MonoBehaviour{
 			}
 			
 			Vector3 forceVec = transform.forward * speed;
-			m_rb.AddForce(forceVec);
+			m_rb.AddForce(forceVec, ForceMode.VelocityChange);
 		}
 
 		Collider col = GetComponent<Collider>();

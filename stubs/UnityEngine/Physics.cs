@@ -169,9 +169,14 @@ namespace UnityEngine
         public RigidbodyConstraints constraints { get; set; }
         public RigidbodyInterpolation interpolation { get; set; }
 
-        public void AddForce(Vector3 force)
+        public void AddForce(Vector3 force, ForceMode mode)
         {
         }
+    }
+
+    public enum ForceMode
+    {
+        VelocityChange = 2
     }
 
     public enum RigidbodyConstraints
