@@ -39,6 +39,16 @@ public class PvPFindOpponentScreen : UIScreen
 		for(int i = listOfModels.Count - 1; i >= 0; --i)
 		{
 			Destroy(listOfModels[i]);
+			if (listOfCameras[i] != null)
+			{
+				Camera cam = listOfCameras[i].GetComponent<Camera>();
+				RenderTexture rt = cam.targetTexture;
+				cam.targetTexture = null;
+				if (rt != null)
+				{
+					Destroy(rt);
+				}
+			}
 			Destroy(listOfCameras[i]);
 		}
 
