@@ -180,6 +180,7 @@ public class PvPManager : Singleton<PvPManager>
 	
 	private bool GetAllStatsFailed(IRequestInfo failedRequest, int reason, string description)
 	{
+		gettingAllStats = false;
 		return true;
 	}
 
@@ -277,6 +278,7 @@ public class PvPManager : Singleton<PvPManager>
 	
 	private bool FindOpponentFailed(IRequestInfo failedRequest, int reason, string description)
 	{
+		findingOpponent = false;
 		return true;
 	}
 
