@@ -103,13 +103,14 @@ namespace Rules
                         ed.elementType = ed.addMethod.parameterInfo[0].ParameterType;
                     }
 
-                    rd.elementByName[elementAttribute.ElementName] = ed;
+                    string elementName = string.IsNullOrEmpty(elementAttribute.ElementName) ? member.name : elementAttribute.ElementName;
+                    rd.elementByName[elementName] = ed;
 
 
                     if (parentElement.childElementsByName == null)
                         parentElement.childElementsByName = new XDictionary<string, ElementDesc>(16);
 
-                    parentElement.childElementsByName[elementAttribute.ElementName] = ed;
+                    parentElement.childElementsByName[elementName] = ed;
                 }
 
                 // With XmlArrayItem, the item type comes from the attribute. The name is
