@@ -127,6 +127,10 @@ namespace Rules
                 }
 
                 bool result = ReadControlToken(fs.text, out previousOffset, ref fs.offset, sb);
+                // Only whitespace was left: nothing was read, and the file ends on the next pass.
+                if (result && sb.Length == 0 && fs.offset >= fs.size)
+                    continue;
+
                 if (result == false)
                 {
                     ReportFileError(fs, previousOffset, string.Format("got {0}, illegal sequence of characters", sb.Intern()));

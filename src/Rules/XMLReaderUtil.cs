@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 
 namespace Rules
@@ -15,8 +16,8 @@ namespace Rules
             {
                 case ReflectionCache.PrimitiveType.INT: return FastParse.parseInt(s);
                 case ReflectionCache.PrimitiveType.BOOL: return bool.Parse(s);
-                case ReflectionCache.PrimitiveType.FLOAT: return float.Parse(s);
-                case ReflectionCache.PrimitiveType.DOUBLE: return double.Parse(s);
+                case ReflectionCache.PrimitiveType.FLOAT: return float.Parse(s, CultureInfo.InvariantCulture);
+                case ReflectionCache.PrimitiveType.DOUBLE: return double.Parse(s, CultureInfo.InvariantCulture);
                 case ReflectionCache.PrimitiveType.STRING: return s;
                 case ReflectionCache.PrimitiveType.ENUM: return ReflectionCache.Instance.StringToEnum(t, s);
                 case ReflectionCache.PrimitiveType.UINT32: return uint.Parse(s);
@@ -51,10 +52,16 @@ namespace Rules
                 offset++;
             }
 
+            if (offset >= len)
+                return true;
+
             if (stream[offset] == '<')
             {
                 sb.Append(stream[offset]);
                 offset++;
+                if (offset >= len)
+                    return false; // a lone '<' at the end of the text; sb holds it as the error text
+
                 if (stream[offset] == '/')
                 {
                     // Dropping the '<' and falling through lets the '/' branch below read the
@@ -83,7 +90,7 @@ namespace Rules
 
                         // comment failure - didnt find terminator
                         sb.Length = 0;
-                        for (int i = previousOffset; i <= offset; i++)
+                        for (int i = previousOffset; i < offset; i++)
                             sb.Append(stream[i]);
                         return false;
                     }
@@ -140,7 +147,7 @@ namespace Rules
                 }
 
                 sb.Length = 0;
-                for (int i = previousOffset; i <= offset; i++)
+                for (int i = previousOffset; i <= offset && i < len; i++)
                     sb.Append(stream[i]);
                 return false;
             }
@@ -212,6 +219,9 @@ namespace Rules
 
                 offset++;
             }
+
+            if (offset >= len)
+                return true;
 
             char ch = ' ';
             if (stream[offset] == '\"' || stream[offset] == '\'')
