@@ -148,11 +148,12 @@ public class RulesAbility : MonoBehaviour
 
     void OnDisable()
     {
+        Singleton<EventBus>.Instance.RemoveListener<OnTriggerAbility>(TriggerButton);
         UnRegister();
     }
 
     /// <summary>
-    /// The event listener is removed only on destroy, not on disable.
+    /// The event listener added in OnEnable is removed on disable and again on destroy.
     /// </summary>
     void OnDestroy()
     {
@@ -161,7 +162,7 @@ public class RulesAbility : MonoBehaviour
     }
 
     /// <summary>
-    /// Every remaining button of this type that has no status takes this button's status. This
+    /// The first remaining button of this type that has no status takes this button's status. This
     /// button then ends up with neither a status nor a rules link.
     /// </summary>
     void UnRegister()
@@ -176,7 +177,8 @@ public class RulesAbility : MonoBehaviour
                     // Rebind new button to old buttons sattus.
                     if (rulesAbility.status == null)
                     {
-                        rulesAbility.status = status;
+                        rulesAbility.RegisterAbility(status);
+                        break;
                     }
                 }
             }
