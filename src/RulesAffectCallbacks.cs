@@ -468,7 +468,7 @@ public class RulesAffectCallbacks
             force.direction.z = 0;
 			// The backward boost is skipped when it would push leftward off the left edge of the
 			// screen.
-			if( (int)force.direction.x == -1 && WorldObjectHelpers.IsOnLeftEdgeOfScreen( goTarget.transform.position ) )
+			if( Mathf.RoundToInt( force.direction.x ) == -1 && WorldObjectHelpers.IsOnLeftEdgeOfScreen( goTarget.transform.position ) )
 			{
 				return;
 			}
