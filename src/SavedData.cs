@@ -71,36 +71,30 @@ public class SavedData
 
     void InitializePersistenceObjects()
     {
+        // Each file loads on its own, so a file that fails to load leaves its own object as the
+        // load left it, and the files after it still load.
+        settingsData = new SettingsData();
+        LoadPersistenceObject("SettingsData.dat", settingsData);
 
-        // The step name tracks which file was being loaded, but the catch below does not read it.
-        string step = string.Empty;
-        // Each object is created before its load, so a file that fails still leaves a fresh
-        // default object. Objects after the failing file stay as they were, or null on a first
-        // run.
+        CampaignData = new CampaignData();
+        LoadPersistenceObject("CampaignProgress.dat", CampaignData);
+
+        fireteamLocalData = new FireteamLocalData();
+        LoadPersistenceObject("FireteamLocalData.dat", fireteamLocalData);
+
+        StoredTransactionData = new TransactionData();
+        LoadPersistenceObject("Transactions.dat", StoredTransactionData);
+    }
+
+    void LoadPersistenceObject(string fileName, TalviNia.PersistenceManager.IPersistentDataObject obj)
+    {
         try
         {
-            // SettingsData object
-            step = "SettingsData.dat";
-            settingsData = new SettingsData();
-            m_persistenceManager.LoadObject(TalviNia.PersistenceManager.Instance.GetPath() + "SettingsData.dat", settingsData);
-
-            // CampaignProgress
-            step = "CampaignProgress.dat";
-            CampaignData = new CampaignData();
-            m_persistenceManager.LoadObject(TalviNia.PersistenceManager.Instance.GetPath() + "CampaignProgress.dat", CampaignData);
-
-            // FireteamLocalSettings
-            step = "FireteamLocalData.dat";
-            fireteamLocalData = new FireteamLocalData();
-            m_persistenceManager.LoadObject(TalviNia.PersistenceManager.Instance.GetPath() + "FireteamLocalData.dat", fireteamLocalData);
-
-            // TransactionData
-            step = "Transactions.dat";
-            StoredTransactionData = new TransactionData();
-            m_persistenceManager.LoadObject(TalviNia.PersistenceManager.Instance.GetPath() + "Transactions.dat", StoredTransactionData);
+            m_persistenceManager.LoadObject(TalviNia.PersistenceManager.Instance.GetPath() + fileName, obj);
         }
-        catch
+        catch (Exception e)
         {
+            UnityEngine.Debug.LogError("Failed to load " + fileName + ": " + e);
         }
     }
 
@@ -162,7 +156,7 @@ public class SavedData
     public int LevelProgress()
     {
         int ret = 0;
-        foreach (LevelProgress lp in CarnageOnlineManager.Instance.Client.PlayerClient.activeCharacter.levelProgress)
+        foreach (LevelProgress lp in CarnageOnlineManager.Instance.Client.PlayerClient.activeCharacter.levelProgress ?? new System.Collections.Generic.List<LevelProgress>())
         {
             if (lp.missions != null)
             {
