@@ -51,7 +51,12 @@ public class SearchInput : MonoBehaviour {
 
     public void OnSubmit()
     {
-        Singleton<EventBus>.Instance.Send<OnSearchFriendsTextSubmit>(new OnSearchFriendsTextSubmit() { Text = m_InputTextField.label.text });
+        string text = m_InputTextField.label.text;
+        if (text == m_DefaultText)
+        {
+            text = string.Empty;
+        }
+        Singleton<EventBus>.Instance.Send<OnSearchFriendsTextSubmit>(new OnSearchFriendsTextSubmit() { Text = text });
     }
 
     /// <summary>
