@@ -19,7 +19,7 @@ public class SetActiveByDevice : MonoBehaviour
 	/// </summary>
 	private void OnEnable()
 	{
-		if (deviceType == DeviceType.NotStandalone)
+		if (deviceType == DeviceType.NotStandalone || deviceType == DeviceType.All)
 		{
 			return;
 		}
