@@ -72,6 +72,9 @@ public class SpawnManager : LevelObject
 
     public virtual void Update()
 	{
+		if (!active)
+			return;
+
 		// test to see if the player is off camera and needs to be teleported back in
 		var viewPos = Camera.main.WorldToViewportPoint(LevelManager.Instance.MainPlayer.go.transform.position);
 
