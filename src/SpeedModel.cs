@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 
 /// <summary>
@@ -310,6 +311,10 @@ public class SpeedModel : EntityComponent
 		m_lastCurveTime = m_currentCurveTime; // Just save your current curve time.
 		m_totalPenaltyBlendTime = blendTime;
 		m_currentPenaltyBlendTime = blendTime;
+		if ( blendTime <= 0 )
+		{
+			m_currentCurveTime = m_desiredCurveTime;
+		}
 	}
 	
 	/// <summary>
@@ -479,9 +484,9 @@ public class SpeedModel : EntityComponent
 			float slowSpeedValue;
 			float fastSpeedValue;
 			
-			if ( float.TryParse(fields[0], out timeValue) &&
-				float.TryParse(fields[1], out slowSpeedValue) &&
-				float.TryParse(fields[2], out fastSpeedValue ) &&
+			if ( float.TryParse(fields[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out timeValue) &&
+				float.TryParse(fields[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out slowSpeedValue) &&
+				float.TryParse(fields[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out fastSpeedValue ) &&
 				timeValue > lastTimeSample ) // all time values are monotonically increasing. 
 			{
 				m_speedDataTable.Add(new SpeedData(timeValue, slowSpeedValue, fastSpeedValue));
