@@ -478,8 +478,7 @@ public sealed class LeanplumManager : Singleton<LeanplumManager>, IAnalyticsProv
 		{
 			if( !registered )
 			{
-				// Only int, float and string are defined. For any other T, varValue stays null and
-				// the subscription below throws.
+				// int, float and string are parsed into their own types. Any other T is defined as is.
 				if (typeof(T) == typeof(int))
 				{
 					varValue = LeanplumSDK.Var.Define(name, int.Parse(defaultValue.ToString())) as LeanplumSDK.Var<T>;
@@ -491,6 +490,10 @@ public sealed class LeanplumManager : Singleton<LeanplumManager>, IAnalyticsProv
 				else if (typeof(T) == typeof(string))
 				{
 					varValue = LeanplumSDK.Var.Define(name, defaultValue.ToString()) as LeanplumSDK.Var<T>;
+				}
+				else
+				{
+					varValue = LeanplumSDK.Var.Define(name, defaultValue);
 				}
 
                 varValue.ValueChanged += ValueChangedEvent;
