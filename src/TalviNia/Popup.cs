@@ -178,7 +178,7 @@ namespace TalviNia
 
             RunRuleEvent("popup_activated");
             
-            if ( Header != null && !string.IsNullOrEmpty( popupInfo.title ) )
+            if ( Header != null && !string.IsNullOrEmpty( popupInfo.header ) )
             {
                 Header.text = popupInfo.header.Substitute();
             }
@@ -1002,6 +1002,7 @@ namespace TalviNia
                     {
                         RunRuleEvent("popup_life_expire");
                         ClosePopup();
+                        this.time = 0.0f;
                     }
                     this.time += deltaTime;
                 }
