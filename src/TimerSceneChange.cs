@@ -23,10 +23,10 @@ public class TimerSceneChange : MonoBehaviour {
 	{
 		yield return new WaitForSeconds(TimerDuration);
 
-		// Both branches make the same call, so DestroyCurrentSceneOnLoad has no effect on the
+		// DestroyCurrentSceneOnLoad decides whether the previous scene layer is destroyed in the
 		// transition.
 		if(DestroyCurrentSceneOnLoad) 
-		Singleton<GameManager>.Instance.TransitionScene(SceneChangeTarget, false);
+		Singleton<GameManager>.Instance.TransitionScene(SceneChangeTarget, true);
 		else
 		Singleton<GameManager>.Instance.TransitionScene(SceneChangeTarget, false);
 	}
