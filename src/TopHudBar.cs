@@ -61,6 +61,7 @@ public class TopHudBar : MonoBehaviour
         {
             m_levelScoreValueLabel.text = zeroCount;
             m_softCurrencyValueLabel.text = zeroCount;
+            m_currentXPValue = (int)CarnageOnlineManager.Instance.Client.ActiveCharacterExp;
             init = true;
         }
 	}
@@ -118,7 +119,7 @@ public class TopHudBar : MonoBehaviour
             m_currentCurrencyValue = soft;
 		}
 		
-		// The first frame kicks the full XP total, since m_currentXPValue starts at 0.
+		// m_currentXPValue is seeded on the first enable, so only XP gained since then is kicked.
 		int currentXPPickedUp = xp - m_currentXPValue;
 		if (xp != m_currentXPValue)
 		{
