@@ -62,7 +62,8 @@ public class TransitionMonitor : MonoBehaviour
         m_transitionWipeAnimation = gameObject.GetComponentInChildren<Animation>();
         // The wipe camera stays off until a transition starts and is turned off again in the Off
         // state.
-        m_transitionWipeCamera.enabled = false;
+        if (null != m_transitionWipeCamera)
+            m_transitionWipeCamera.enabled = false;
         RestoreAutomaticWipeTriggers();
 
         if (null != m_tweenTransitionEnterController && null != m_tweenTransitionExitController)
@@ -121,7 +122,8 @@ public class TransitionMonitor : MonoBehaviour
 
     public TransitionManager.AsyncLoadOp StartExit()
     {
-		m_transitionWipeAnimation.gameObject.SetActive (true);
+		if (null != m_transitionWipeAnimation)
+			m_transitionWipeAnimation.gameObject.SetActive (true);
         // With transitions disabled, or on the transition scene, the state stays as is and Update
         // settles the operation.
         if (!Application.loadedLevelName.Equals("transition_screen") && TransitionsEnabled)
@@ -175,7 +177,8 @@ public class TransitionMonitor : MonoBehaviour
             Singleton<Audio.AudioManager>.Instance.PlayMusicPlaylist();			
         }
 		
-		m_transitionWipeAnimation.gameObject.SetActive (false);
+		if (null != m_transitionWipeAnimation)
+			m_transitionWipeAnimation.gameObject.SetActive (false);
     }
 
     void Update()
@@ -314,6 +317,7 @@ public class TransitionMonitor : MonoBehaviour
                 {
                     m_tweenTransitionEnterController.SetActive(true);
                 }}
+                else
                 animatingOperation.isDone = true;
                 break;
 
