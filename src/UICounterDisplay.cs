@@ -52,6 +52,8 @@ public class UICounterDisplay : MonoBehaviour
         // Equal values are shown directly, with no ticking or events.
         if (from == to)
         {
+            m_ticking = false;
+            m_timer   = 0;
             m_label.text = Rules.RulesManager.Instance().callbacks.GetDisplayNumber(from);
             return;
         }
