@@ -123,6 +123,12 @@ public class UIGamepadCycleListItems : MonoBehaviour
                   m_nextSelectedItem = firstNotSkipped;
                   m_state = UIGamepadCycleListItemsState.ScrollingToItem;
                 }
+                else
+                {
+                  SelectItem(firstNotSkipped);
+                  m_state = UIGamepadCycleListItemsState.IgnoringInputForTime;
+                  m_timeIgnoringInput = 0f;
+                }
               }
             }
           }
