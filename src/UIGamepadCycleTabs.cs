@@ -74,8 +74,8 @@ public class UIGamepadCycleTabs : MonoBehaviour
 
   private void CycleForward()
   {
-    // With no toggle on, selected is -1, so forward picks the first tab and backward indexes -1
-    // and throws.
+    // With no toggle on, selected is -1, so forward picks the first tab and backward picks
+    // the last tab.
     int selected = toggles.FindIndex(delegate(UIToggle t) { return t.value; });
     int toFocus = selected+1;
     
@@ -92,7 +92,7 @@ public class UIGamepadCycleTabs : MonoBehaviour
   private void CycleBackward()
   {
     int selected = toggles.FindIndex(delegate(UIToggle t) { return t.value; });
-    int toFocus = selected-1;
+    int toFocus = selected < 0 ? toggles.Count - 1 : selected-1;
     
     // at the end of the tab menu, don't do anything if it doesn't wrap around
     if (selected == 0)
