@@ -159,6 +159,10 @@ public class VFXManager : Singleton<VFXManager>, TransitionListener {
         result.m_resetOnStart = vfxTrigger.resetOnStart;
         result.m_playType = vfxTrigger.playType;
         result.SetOccupied();
+        // A reused handle no longer belongs to the status it was played for before.
+        foreach (var statusHandles in m_vfxByStatuses.Values) {
+          statusHandles.Remove(result);
+        }
         if (status != null) {
           if (!m_vfxByStatuses.ContainsKey(status)) {
             m_vfxByStatuses.Add(status, new List<VFXHandle>());
