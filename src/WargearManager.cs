@@ -70,7 +70,7 @@ public class WargearManager : EntityComponent
 	{
 		m_equipment.Equip(wargear, level, maxLevel, augmentors);
 		// Equipping one item notifies the controller only when one exists; the list overload below
-		// calls it without a null check.
+		// does the same.
 		if(m_entityController != null)
 		{
 			m_entityController.OnEquipmentLoad(null);
@@ -102,7 +102,10 @@ public class WargearManager : EntityComponent
         }
       
 		
-        m_entityController.OnEquipmentLoad(null);
+        if(m_entityController != null)
+        {
+            m_entityController.OnEquipmentLoad(null);
+        }
 	}
 
 	public void UnequipWargear(string wargearName)
