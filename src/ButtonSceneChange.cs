@@ -16,7 +16,7 @@ public class ButtonSceneChange : MonoBehaviour
 		// Pressing while already in the target scene does nothing.
 		if(!Application.loadedLevelName.Equals(SceneChangeTarget))
 		{
-			Singleton<GameManager>.Instance.TransitionScene(SceneChangeTarget, false);
+			Singleton<GameManager>.Instance.TransitionScene(SceneChangeTarget, DestroyCurrentSceneOnLoad);
 		}
 		
 	}
