@@ -31,6 +31,15 @@ public class PvPNavigationScreen : UIScreen
 		}
 		m_playerPortraitCamera.enabled = true;
 	}
+
+	// The portrait's render texture was made in Start and goes with the screen.
+	void OnDestroy()
+	{
+		if (characterPortrait != null && characterPortrait.mainTexture is RenderTexture)
+		{
+			Destroy(characterPortrait.mainTexture);
+		}
+	}
 	
 	// Update is called once per frame
 	void Update()
