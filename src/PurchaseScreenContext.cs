@@ -103,6 +103,16 @@ public partial class PurchaseScreenContext : RagTagScreen, TransitionListener
 		TransitionManager.Instance.Register(this);
 	}
 
+	// The portrait's render texture was made in Start and goes with the screen.
+	void OnDestroy()
+	{
+		UITexture tex = m_characterPortrait != null ? m_characterPortrait.GetComponent<UITexture>() : null;
+		if (tex != null && tex.mainTexture is RenderTexture)
+		{
+			Destroy(tex.mainTexture);
+		}
+	}
+
 	private void PositionInventoryPlayer()
 	{
 		m_InventoryPlayer.go.transform.position = m_playerModelPosition.transform.position;
