@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class MovementSpline : MovementBehaviour
 {
@@ -23,8 +24,8 @@ public class MovementSpline : MovementBehaviour
 		}
 		sortedArray.Sort(delegate (Transform t1, Transform t2)
 		{
-			float numWithoutText1 = System.Convert.ToSingle(UnityObjectNameCache.GetName(t1));
-			float numWithoutText2 = System.Convert.ToSingle(UnityObjectNameCache.GetName(t2));
+			float numWithoutText1 = System.Convert.ToSingle(UnityObjectNameCache.GetName(t1), CultureInfo.InvariantCulture);
+			float numWithoutText2 = System.Convert.ToSingle(UnityObjectNameCache.GetName(t2), CultureInfo.InvariantCulture);
 			if (numWithoutText1 < numWithoutText2) return -1;
 			if (numWithoutText1 > numWithoutText2) return 1;
 			return 0;

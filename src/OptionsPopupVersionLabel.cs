@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class OptionsPopupVersionLabel : MonoBehaviour
@@ -13,7 +14,7 @@ public class OptionsPopupVersionLabel : MonoBehaviour
         string versionFromFile = PlatformInfo.GetVersionFromFile();
         if (!string.IsNullOrEmpty(versionFromFile) && !versionFromFile.Contains(PlatformInfo.DEVELOPER_BUILD))
         {
-            num = (int) Convert.ToDouble(versionFromFile);
+            num = (int) Convert.ToDouble(versionFromFile, CultureInfo.InvariantCulture);
         }
         m_versionLabel.text = num.ToString() + " - " + CarnageOnlineManager.Instance.ServerLoginTimeVersion.ToString() + "_" + online.client.bootstrap.EnvironmentTypes.ForThisBuild.ToString();
     }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Rules;
 
@@ -139,7 +140,7 @@ public class RandomBoostAwardMarker : MonoBehaviour
                 float currency_amount = 0.0f;
                 // A missing or unparsable Currency value leaves the amount at 0, so no currency
                 // boost is shown.
-                float.TryParse(results[j].rewards.GetMaybe("Currency"), out currency_amount);
+                float.TryParse(results[j].rewards.GetMaybe("Currency"), NumberStyles.Float, CultureInfo.InvariantCulture, out currency_amount);
                 if (currency_amount > 0.0f)
                 {
                     if (CurrencyBoost != null)

@@ -3,6 +3,7 @@ using online.common;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Utilities;
@@ -407,11 +408,11 @@ public class RulesAffectCallbacks
 				string[] split = rule.valueStr.Split( ',' );
 				if( split.Length > 0 )
 				{
-					force.speed = (float)Convert.ToDouble( split[0] );
+					force.speed = (float)Convert.ToDouble( split[0], CultureInfo.InvariantCulture );
 				}
 				if( split.Length > 1 )
 				{
-					force.duration = (float)Convert.ToDouble( split[1] );
+					force.duration = (float)Convert.ToDouble( split[1], CultureInfo.InvariantCulture );
 				}
 				movementController.SetMovementBehaviour<MovementForce>();
 			}
@@ -430,11 +431,11 @@ public class RulesAffectCallbacks
 			string[] split = rule.valueStr.Split( ',' );
 			if( split.Length > 0 )
 			{
-				force.speed = (float)Convert.ToDouble( split[0] );
+				force.speed = (float)Convert.ToDouble( split[0], CultureInfo.InvariantCulture );
 			}
 			if( split.Length > 1 )
 			{
-				force.duration = (float)Convert.ToDouble( split[1] );
+				force.duration = (float)Convert.ToDouble( split[1], CultureInfo.InvariantCulture );
 			}
             movementController.SetMovementBehaviour<MovementForce>();
         }
@@ -475,11 +476,11 @@ public class RulesAffectCallbacks
 			string[] split = rule.valueStr.Split( ',' );
 			if( split.Length > 0 )
 			{
-				force.speed = (float)Convert.ToDouble( split[0] );
+				force.speed = (float)Convert.ToDouble( split[0], CultureInfo.InvariantCulture );
 			}
 			if( split.Length > 1 )
 			{
-				force.duration = (float)Convert.ToDouble( split[1] );
+				force.duration = (float)Convert.ToDouble( split[1], CultureInfo.InvariantCulture );
 			}
             movementController.SetMovementBehaviour<MovementForce>();
         }
@@ -902,10 +903,10 @@ public class RulesAffectCallbacks
             // A random angle in whole degrees from 0 to 358 is used unless the rule data gives
             // "angle"; TryParse sets it to 0 if that text does not parse.
             float temp = UnityEngine.Random.Range(0, 359);
-			float.TryParse( rule.data.GetMaybe( "angle", temp.ToString() ), out temp );
+			float.TryParse( rule.data.GetMaybe( "angle", temp.ToString( CultureInfo.InvariantCulture ) ), NumberStyles.Float, CultureInfo.InvariantCulture, out temp );
 			flyForce.direction = Quaternion.AngleAxis( temp, -goSource.transform.right ) * goSource.transform.forward;
 
-			float.TryParse( rule.data.GetMaybe( "speed", flyForce.speed.ToString() ), out flyForce.speed );
+			float.TryParse( rule.data.GetMaybe( "speed", flyForce.speed.ToString( CultureInfo.InvariantCulture ) ), NumberStyles.Float, CultureInfo.InvariantCulture, out flyForce.speed );
 			sourceMC.SetMovementBehaviour<MovementFlyForce>();
 		}
     }
@@ -1026,11 +1027,11 @@ public class RulesAffectCallbacks
 			float heightNoise = 0.0f;
 			float innacuracyAngle = 0.0f;
 
-			shootUpAngle = (float)Convert.ToDouble(rule.data.GetMaybe("shootUpAngle", shootUpAngle.ToString()));
-			shootDownAngle = (float)Convert.ToDouble(rule.data.GetMaybe("shootDownAngle", shootDownAngle.ToString()));
+			shootUpAngle = (float)Convert.ToDouble(rule.data.GetMaybe("shootUpAngle", shootUpAngle.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
+			shootDownAngle = (float)Convert.ToDouble(rule.data.GetMaybe("shootDownAngle", shootDownAngle.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
 			
-			heightNoise = (float)Convert.ToDouble(rule.data.GetMaybe("heightNoise", heightNoise.ToString()));
-			innacuracyAngle = (float)Convert.ToDouble(rule.data.GetMaybe("innacuracyAngle", innacuracyAngle.ToString()));
+			heightNoise = (float)Convert.ToDouble(rule.data.GetMaybe("heightNoise", heightNoise.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
+			innacuracyAngle = (float)Convert.ToDouble(rule.data.GetMaybe("innacuracyAngle", innacuracyAngle.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
 
 			string projectile = rule.data.Get( "projectile" );
 			Rules.Object objectDefinition = RulesManager.Instance().GetByName<Rules.Object>( projectile );
@@ -1094,8 +1095,8 @@ public class RulesAffectCallbacks
 			float shootUpAngle = 35.0f;
 			float shootDownAngle = -35.0f;
 
-			shootUpAngle = (float)Convert.ToDouble( rule.data.GetMaybe( "shootUpAngle", shootUpAngle.ToString() ) );
-			shootDownAngle = (float)Convert.ToDouble( rule.data.GetMaybe( "shootDownAngle", shootDownAngle.ToString() ) );
+			shootUpAngle = (float)Convert.ToDouble( rule.data.GetMaybe( "shootUpAngle", shootUpAngle.ToString( CultureInfo.InvariantCulture ) ), CultureInfo.InvariantCulture );
+			shootDownAngle = (float)Convert.ToDouble( rule.data.GetMaybe( "shootDownAngle", shootDownAngle.ToString( CultureInfo.InvariantCulture ) ), CultureInfo.InvariantCulture );
 
 			Direction dir = Direction.CENTER;
 			if( Singleton<LevelManager>.Exists && Singleton<SearchManager>.Exists )
@@ -1137,10 +1138,10 @@ public class RulesAffectCallbacks
 			float heightNoise = 0.0f;
 			float innacuracyAngle = 0.0f;
 
-			shootAngle = (float)Convert.ToDouble( rule.data.GetMaybe( "angle", shootAngle.ToString() ) );
+			shootAngle = (float)Convert.ToDouble( rule.data.GetMaybe( "angle", shootAngle.ToString( CultureInfo.InvariantCulture ) ), CultureInfo.InvariantCulture );
 
-			heightNoise = (float)Convert.ToDouble( rule.data.GetMaybe( "heightNoise", heightNoise.ToString() ) );
-			innacuracyAngle = (float)Convert.ToDouble( rule.data.GetMaybe( "innacuracyAngle", innacuracyAngle.ToString() ) );
+			heightNoise = (float)Convert.ToDouble( rule.data.GetMaybe( "heightNoise", heightNoise.ToString( CultureInfo.InvariantCulture ) ), CultureInfo.InvariantCulture );
+			innacuracyAngle = (float)Convert.ToDouble( rule.data.GetMaybe( "innacuracyAngle", innacuracyAngle.ToString( CultureInfo.InvariantCulture ) ), CultureInfo.InvariantCulture );
 
 			string projectile = rule.data.Get( "projectile" );
 			Rules.Object objectDefinition = RulesManager.Instance().GetByName<Rules.Object>( projectile );
@@ -1177,10 +1178,10 @@ public class RulesAffectCallbacks
 	{
 		public void Execute( object source, object target, float value, RuleContext context, Rule rule )
 		{
-			float offsetAheadMin = (float)Convert.ToDouble( rule.data.Get( "aheadOffsetMin" ) );
-			float offsetAboveMin = (float)Convert.ToDouble( rule.data.Get( "aboveOffsetMin" ) );
-			float offsetAheadMax = (float)Convert.ToDouble( rule.data.Get( "aheadOffsetMax" ) );
-			float offsetAboveMax = (float)Convert.ToDouble( rule.data.Get( "aboveOffsetMax" ) );
+			float offsetAheadMin = (float)Convert.ToDouble( rule.data.Get( "aheadOffsetMin" ), CultureInfo.InvariantCulture );
+			float offsetAboveMin = (float)Convert.ToDouble( rule.data.Get( "aboveOffsetMin" ), CultureInfo.InvariantCulture );
+			float offsetAheadMax = (float)Convert.ToDouble( rule.data.Get( "aheadOffsetMax" ), CultureInfo.InvariantCulture );
+			float offsetAboveMax = (float)Convert.ToDouble( rule.data.Get( "aboveOffsetMax" ), CultureInfo.InvariantCulture );
 
 			float offsetAhead = UnityEngine.Random.Range( offsetAheadMin, offsetAheadMax );
 			float offsetAbove = UnityEngine.Random.Range( offsetAboveMin, offsetAboveMax );
@@ -1205,7 +1206,7 @@ public class RulesAffectCallbacks
 	{
 		public void Execute( object source, object target, float value, RuleContext context, Rule rule )
 		{
-			float offsetAbove = (float)Convert.ToDouble( rule.data.Get( "aboveOffset" ) );
+			float offsetAbove = (float)Convert.ToDouble( rule.data.Get( "aboveOffset" ), CultureInfo.InvariantCulture );
 
 
 			Rules.Object projectileDefinition = RulesManager.Instance().GetByName<Rules.Object>( rule.valueStr );
@@ -1236,9 +1237,9 @@ public class RulesAffectCallbacks
 			float speed = 1.0f;
 			float postSpeed = -1.0f;
 			float duration = 0.0f;
-			speed = (float)Convert.ToDouble( rule.data.GetMaybe( "speed", speed.ToString() ) );
-			postSpeed = (float)Convert.ToDouble( rule.data.GetMaybe( "postSpeed", postSpeed.ToString() ) );
-			duration = (float)Convert.ToDouble( rule.data.GetMaybe( "duration", duration.ToString() ) );
+			speed = (float)Convert.ToDouble( rule.data.GetMaybe( "speed", speed.ToString( CultureInfo.InvariantCulture ) ), CultureInfo.InvariantCulture );
+			postSpeed = (float)Convert.ToDouble( rule.data.GetMaybe( "postSpeed", postSpeed.ToString( CultureInfo.InvariantCulture ) ), CultureInfo.InvariantCulture );
+			duration = (float)Convert.ToDouble( rule.data.GetMaybe( "duration", duration.ToString( CultureInfo.InvariantCulture ) ), CultureInfo.InvariantCulture );
 
 
 			if( Singleton<GameManager>.Exists )
@@ -1252,7 +1253,7 @@ public class RulesAffectCallbacks
 		public void Execute( object source, object target, float value, RuleContext context, Rule rule )
 		{
 			float speed = 1.0f;
-			speed = (float)Convert.ToDouble( rule.data.GetMaybe( "speed", speed.ToString() ) );
+			speed = (float)Convert.ToDouble( rule.data.GetMaybe( "speed", speed.ToString( CultureInfo.InvariantCulture ) ), CultureInfo.InvariantCulture );
 
 			if( Singleton<GameManager>.Exists )
 			{
@@ -1314,9 +1315,9 @@ public class RulesAffectCallbacks
 	{
 		public void Execute( object source, object target, float value, RuleContext context, Rule rule )
 		{
-			float offsetAhead = (float)Convert.ToDouble( rule.data.Get( "aheadOffset" ) );
-			float offsetAbove = (float)Convert.ToDouble( rule.data.Get( "aboveOffset" ) );
-			float duration = (float)Convert.ToDouble( rule.data.Get( "duration" ) );
+			float offsetAhead = (float)Convert.ToDouble( rule.data.Get( "aheadOffset" ), CultureInfo.InvariantCulture );
+			float offsetAbove = (float)Convert.ToDouble( rule.data.Get( "aboveOffset" ), CultureInfo.InvariantCulture );
+			float duration = (float)Convert.ToDouble( rule.data.Get( "duration" ), CultureInfo.InvariantCulture );
 
 			GameObject goTarget = target as GameObject;
 			MovementController movementController = goTarget.GetComponent<MovementController>();
@@ -1336,7 +1337,7 @@ public class RulesAffectCallbacks
 			GameObject goSource = source as GameObject;
 				
 			float fShootAngle = 0f;
-			fShootAngle = (float)Convert.ToDouble( rule.data.GetMaybe( "angle", fShootAngle.ToString() ) );
+			fShootAngle = (float)Convert.ToDouble( rule.data.GetMaybe( "angle", fShootAngle.ToString( CultureInfo.InvariantCulture ) ), CultureInfo.InvariantCulture );
 			
 			string boneName = "RightMuzzle_joint";
 			boneName = rule.data.GetMaybe("bone", boneName);

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System;
 using System.Linq;
 using Rules;
@@ -125,7 +126,7 @@ public partial class RulesSystemCallbacks : IGameCallbacks
                 float levelScale = 0.0f;
                 // If LevelScale is missing or does not parse, levelScale stays 0 and the division
                 // returns infinity or NaN rather than throwing.
-                float.TryParse(condition.datas.GetMaybe("LevelScale"), out levelScale);
+                float.TryParse(condition.datas.GetMaybe("LevelScale"), NumberStyles.Float, CultureInfo.InvariantCulture, out levelScale);
 
                 //get final value - we scale by your mission level as well to make tougher enemies offset your score
                 return levelScore / levelScale / (Singleton<GameManager>.Instance.SessionData.levelResultsData.missionLevel + 1.0f);
@@ -156,7 +157,7 @@ public partial class RulesSystemCallbacks : IGameCallbacks
                 // LevelScale that is missing or fails to parse leaves a divisor of 0.
                 float levelScore = Singleton<GameManager>.Instance.SessionData.levelResultsData.levelDamageDone;
                 float levelScale = 0.0f;
-                float.TryParse(condition.datas.GetMaybe("LevelScale"), out levelScale);
+                float.TryParse(condition.datas.GetMaybe("LevelScale"), NumberStyles.Float, CultureInfo.InvariantCulture, out levelScale);
 
                 //get final value - we scale by your mission level as well to make tougher enemies offset your score
                 return levelScore / levelScale / (Singleton<GameManager>.Instance.SessionData.levelResultsData.missionLevel + 1.0f);
@@ -171,7 +172,7 @@ public partial class RulesSystemCallbacks : IGameCallbacks
                 // missing or fails to parse leaves a divisor of 0.
                 float levelScore = Singleton<GameManager>.Instance.SessionData.levelResultsData.levelDamageTaken;
                 float levelScale = 0.0f;
-                float.TryParse(condition.datas.GetMaybe("LevelScale"), out levelScale);
+                float.TryParse(condition.datas.GetMaybe("LevelScale"), NumberStyles.Float, CultureInfo.InvariantCulture, out levelScale);
 
                 //get final value - we scale by your mission level as well to make tougher enemies offset your score
                 return levelScore / levelScale / (Singleton<GameManager>.Instance.SessionData.levelResultsData.missionLevel + 1.0f);
@@ -186,7 +187,7 @@ public partial class RulesSystemCallbacks : IGameCallbacks
                 // missing or fails to parse leaves a divisor of 0.
                 float levelScore = Singleton<GameManager>.Instance.SessionData.levelResultsData.levelMeleeDamage;
                 float levelScale = 0.0f;
-                float.TryParse(condition.datas.GetMaybe("LevelScale"), out levelScale);
+                float.TryParse(condition.datas.GetMaybe("LevelScale"), NumberStyles.Float, CultureInfo.InvariantCulture, out levelScale);
 
                 //get final value - we scale by your mission level as well to make tougher enemies offset your score
                 return levelScore / levelScale / (Singleton<GameManager>.Instance.SessionData.levelResultsData.missionLevel + 1.0f);
@@ -201,7 +202,7 @@ public partial class RulesSystemCallbacks : IGameCallbacks
                 // missing or fails to parse leaves a divisor of 0.
                 float levelScore = Singleton<GameManager>.Instance.SessionData.levelResultsData.levelRangeDamage;
                 float levelScale = 0.0f;
-                float.TryParse(condition.datas.GetMaybe("LevelScale"), out levelScale);
+                float.TryParse(condition.datas.GetMaybe("LevelScale"), NumberStyles.Float, CultureInfo.InvariantCulture, out levelScale);
 
                 //get final value - we scale by your mission level as well to make tougher enemies offset your score
                 return levelScore / levelScale / (Singleton<GameManager>.Instance.SessionData.levelResultsData.missionLevel + 1.0f);
@@ -1148,7 +1149,7 @@ public partial class RulesSystemCallbacks : IGameCallbacks
                     // Produces a random value in the range [0, condition.value / obj.value). For
                     // example, condition 10 with an object value of 4 gives a range of 0 to 2.5.
                     // The float.Parse call throws if the value is not numeric.
-                    float multiplier = float.Parse(condition.value) / obj.value;
+                    float multiplier = float.Parse(condition.value, CultureInfo.InvariantCulture) / obj.value;
 
                     return RulesManager.random.Range(0.0f, multiplier);
                 }

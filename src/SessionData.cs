@@ -7,6 +7,7 @@ using TalviNia.Tags;
 using Rules;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Utilities;
@@ -228,7 +229,7 @@ public class SessionData
 		else
 		{
 			float result = 0.0f;
-			float.TryParse(this.currentMission.data.GetMaybe("scoreTime"), out result);
+			float.TryParse(this.currentMission.data.GetMaybe("scoreTime"), NumberStyles.Float, CultureInfo.InvariantCulture, out result);
 			num1 += result;
 		}
 		// Add is safe from duplicates because of the ContainsKey check above, but currentMission
@@ -334,9 +335,9 @@ public class SessionData
 		else
 		{
 			float result1 = 0.0f;
-			float.TryParse(this.currentMission.data.GetMaybe("enemyScoreValue"), out result1);
+			float.TryParse(this.currentMission.data.GetMaybe("enemyScoreValue"), NumberStyles.Float, CultureInfo.InvariantCulture, out result1);
 			float result2 = 0.0f;
-			float.TryParse(this.currentMission.data.GetMaybe("enemyScoreHealthValue"), out result2);
+			float.TryParse(this.currentMission.data.GetMaybe("enemyScoreHealthValue"), NumberStyles.Float, CultureInfo.InvariantCulture, out result2);
 			float num3 = result1 + Singleton<GameManager>.Instance.ProgressionScale(result1, missionLevel, null) * gameTuningData.scoreData.killMultiplier;
 			num1 += num3;
 			num2 += Singleton<GameManager>.Instance.ProgressionScale(result2, missionLevel, null);
