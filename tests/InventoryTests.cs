@@ -143,9 +143,12 @@ public class InventoryTests
             StartupScenes.Click(Item(inventory, "blade_basic").gameObject);
             StartupScenes.Click(info.transform.Find("sell").gameObject);
             StartupScenes.Click(Assert.IsType<SellConfirmationPopup>(ScreenManager.Instance.GetTopScreen()), "SellButton");
+            // Taken off while the sale is on its way: the move goes with the next save.
+            Drag(Item(inventory, "rifle_basic"), InventoryScreen.InventorySlotName, 0);
             Assert.True(StartupScenes.RunUntil(() => Client.GetActiveCharacterOwnedItems().All(x => x.GetWargear().name == "rifle_basic")));
             Close(inventory);
             ServerTests.Answer(Client.PlayerClient.Start(null));
+            Assert.Empty(Client.GetActiveCharacterEquippedItems());
 
             Wargear rifle = RulesManager.instance.GetByName<Wargear>("rifle_basic");
             Wargear blade = RulesManager.instance.GetByName<Wargear>("blade_basic");

@@ -107,6 +107,15 @@ public class LevelTests : IDisposable
         EngineLoop.Frame();
         Assert.Equal(max, gruntCombat.MaxHitpoints, 3);
         Assert.Equal(50f, gruntCombat.CurrentHealthPercent, 3);
+
+        // A rules hit by a striker with a 50% damage bonus takes the health it shows.
+        Status rage = new Status { name = "rage", duration = 5f };
+        rage.modifiers.Add(new Modifier { type = ModifierType.DamagePercent, value = 50.0f });
+        player.combatData.rulesMixin.AddStatus(rage, player.go, player.go);
+        EngineLoop.Frame();
+        float health = gruntCombat.m_healthPoints;
+        Assert.Equal(15f, gruntCombat.DirectDamage(10, player.go, new common.x.XHashSet<string>(), true), 3);
+        Assert.Equal(health - 15f, gruntCombat.m_healthPoints, 3);
     }
 
     [Fact]

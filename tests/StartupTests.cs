@@ -1,3 +1,4 @@
+using System.Globalization;
 using Rules;
 using Server;
 using UnityEngine;
@@ -24,6 +25,25 @@ public class StartupTests
         Assert.Equal("ultraMarine", GameManager.Instance.SessionData.InventoryPlayerObject.go.GetComponent<ObjectDescription>().ObjectDefinitionReference.name);
         Assert.Contains("PrefabBundle01", Singleton<CarnageAssetBundleManager>.Instance.GetBundleNamesByType(BundleInfo.Type.PREFAB));
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<LandingScreenContext>());
+    }
+
+    [Fact]
+    public void OnADeviceThatWritesDecimalsWithACommaTheDataReadsAsWritten()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            using (GameServer server = new GameServer(0).Start())
+            {
+                Assert.True(StartupScenes.StartToLanding(server));
+            }
+            Assert.Equal(0.2f, GameTuningData.Get().secondaryChargeDelay);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
