@@ -21,7 +21,7 @@ namespace PlatformSignIn
     {
         public static bool IsSignedIn(string platform)
         {
-            return File.Exists(Path.Combine(SignedIn(platform), AccountId(platform)));
+            return File.Exists(Path.Combine(SignedInFolder(platform), AccountId(platform)));
         }
 
         /// <summary>
@@ -30,8 +30,8 @@ namespace PlatformSignIn
         /// </summary>
         public static void SignIn(string platform, Action<bool, string, string, string> onComplete)
         {
-            Directory.CreateDirectory(SignedIn(platform));
-            File.WriteAllText(Path.Combine(SignedIn(platform), AccountId(platform)), string.Empty);
+            Directory.CreateDirectory(SignedInFolder(platform));
+            File.WriteAllText(Path.Combine(SignedInFolder(platform), AccountId(platform)), string.Empty);
             onComplete(true, AccountId(platform), DataFolder.Name, Guid.NewGuid().ToString("N"));
         }
 
@@ -40,7 +40,7 @@ namespace PlatformSignIn
         /// </summary>
         public static string[] GetFriendIds(string platform)
         {
-            return Directory.GetFiles(SignedIn(platform)).Select(Path.GetFileName).Where(id => id != AccountId(platform)).ToArray();
+            return Directory.GetFiles(SignedInFolder(platform)).Select(Path.GetFileName).Where(id => id != AccountId(platform)).ToArray();
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace PlatformSignIn
         /// The folder of the identities signed in on the platform, an empty file each named by its
         /// account id, in the folder that holds the data folder.
         /// </summary>
-        static string SignedIn(string platform)
+        static string SignedInFolder(string platform)
         {
             return Path.Combine(DataFolder.Parent.FullName, "platform-sign-in", platform);
         }
