@@ -317,9 +317,9 @@ namespace UnityEngine
             {
                 return;
             }
-            bool was = activeInHierarchy;
+            bool wasActive = activeInHierarchy;
             m_activeSelf = value;
-            EngineLoop.ActiveChanged(this, was);
+            EngineLoop.ActiveChanged(this, wasActive);
         }
 
         public bool CompareTag(string tag)
