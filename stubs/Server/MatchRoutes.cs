@@ -598,7 +598,7 @@ namespace Server
             Character c = user.Active;
             pvpCharacterDTO stats = PvP(user, c);
             Tx tx = NewTx(user);
-            long social = CarnTxUtil.GetCurrencyDBID(Currency.Social);
+            long bloodOreId = CarnTxUtil.GetCurrencyDBID(Currency.Social);
             long earned = 0;
             if (user.pvpMatch != null && user.pvpMatch.id.ToString() == call.token)
             {
@@ -608,7 +608,7 @@ namespace Server
                     stats.win++;
                     stats.skillPoints++;
                     earned = PvPWinPoints;
-                    tx.Add(social, PvPWinBloodOre, CarnTxUtil.GetPlayerResourceSlotId());
+                    tx.Add(bloodOreId, PvPWinBloodOre, CarnTxUtil.GetPlayerResourceSlotId());
                 }
                 else if (req.myOutcome == MatchOutcome.Lose)
                 {
@@ -617,8 +617,8 @@ namespace Server
                 }
                 user.victoryPoints += earned;
             }
-            tx.Add(social, 0, CarnTxUtil.GetPlayerResourceSlotId());
-            tx.Changed(user.First(social));
+            tx.Add(bloodOreId, 0, CarnTxUtil.GetPlayerResourceSlotId());
+            tx.Changed(user.First(bloodOreId));
             return new PvPMatchReportResponse { characterPvPStats = CharacterPvPStats(user, c), victoryPointsEarned = earned, txOutput = tx.Outputs() };
         }
 
