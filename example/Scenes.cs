@@ -23,9 +23,8 @@ static class Scenes
         // sound), and the entity template, whose description adds the rest of an entity's
         // components from its definition; and the prefabs of the front end's options and marketing
         // codes.
-        AudioItem landingMusic = new AudioItem { Name = "music_landing" };
         ((GameObject)Resources.Load("Prefabs/AudioController_FE")).AddComponent<AudioController>().AudioCategories =
-            new[] { new AudioCategory { Name = "Music", AudioItems = new[] { landingMusic } },
+            new[] { new AudioCategory { Name = "Music", AudioItems = new[] { new AudioItem { Name = "music_landing" } } },
                 new AudioCategory { Name = "SFX", AudioItems = new[] { new AudioItem { Name = "sfx_buy" } } } };
         ((GameObject)Resources.Load("ObjectTemplate")).AddComponent<ObjectDescription>();
         DressOptionsPrefabs();
