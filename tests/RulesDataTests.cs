@@ -38,13 +38,13 @@ public class RulesDataTests
     }
 
     /// <summary>
-    /// What the jobs look up in the data by the names the code and the tuning give: the PvP
+    /// What the game looks up in the data by the names the code and the tuning give: the PvP
     /// screens' battle types, the supply caches' loot, the characters on sale with their starting
     /// gear, the achievements' quests, the timed quest's sub-quests with a reward each, and the
     /// star rewards' loot.
     /// </summary>
     [Fact]
-    public void TheJobsFindTheRecordsTheyLookUpByName()
+    public void TheGameFindsTheRecordsItLooksUpByName()
     {
         RulesTestCallbacks callbacks = Load();
         GameTuningData tuning = GameTuningData.Get();
