@@ -138,8 +138,7 @@ public class CampaignTests
         {
             CampaignScreenContext campaign = ReturningPlayerAtCampaign(server, 3);
             CarnageClient client = CarnageOnlineManager.Instance.Client;
-            List<Rules.StarRewards.StarReward> rewards = GameTuningData.Get().starRewards.rewardList;
-            Assert.Equal(rewards.Where(x => x.stars <= 3).Select(x => x.id), client.PlayerClient.activeCharacter.starRewardsClaimed);
+            Assert.Equal(GameTuningData.Get().starRewards.rewardList.Where(x => x.stars <= 3).Select(x => x.id), client.PlayerClient.activeCharacter.starRewardsClaimed);
             FeatureButton quests = GameObject.Find("TimedQuestButton").GetComponent<FeatureButton>();
             Assert.False(quests.m_UnlockState.activeSelf);
 
