@@ -30,7 +30,7 @@ public class SocialTests
             // the button then opens his account screen, whose edit-name button opens the screen
             // where he saves the name others see, Benedict, and closes it.
             CampaignScreenContext campaign = CampaignTests.ReturningPlayerAtCampaign(server, 3);
-            string ben = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+            string benDataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
             string benId = CarnageOnlineManager.Instance.Client.UserId;
             StartupScenes.Click(campaign, "SocialButton");
             SocialWrapperLoginScreen login = (SocialWrapperLoginScreen)ScreenManager.Instance.GetTopScreen();
@@ -49,7 +49,7 @@ public class SocialTests
             // search for Benedict finds none, and says so. The finder's Facebook invite signs her
             // in, and then her search finds him by the name he saved, and she invites him.
             campaign = CampaignTests.ReturningPlayerAtCampaign(server, 3);
-            string ann = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+            string annDataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
             string annId = CarnageOnlineManager.Instance.Client.UserId;
             StartupScenes.Click(campaign, "FriendsManagementButton");
             FriendsListScreen screen = (FriendsListScreen)ScreenManager.Instance.GetTopScreen();
@@ -73,13 +73,13 @@ public class SocialTests
 
             // Ben comes back, still signed in: the hub's invitations ticker shows that an
             // invitation is new, his finder finds Ann by her name, and he accepts hers.
-            Assert.True(StartupScenes.StartToLanding(server, ben));
+            Assert.True(StartupScenes.StartToLanding(server, benDataDir));
             campaign = CampaignTests.LandingToCampaign();
             Assert.True(StartupScenes.RunUntil(() => campaign.m_InvitationsTicker.m_NewInvitationsNotificationObject.activeSelf));
             StartupScenes.Click(campaign, "FriendsManagementButton");
             screen = (FriendsListScreen)ScreenManager.Instance.GetTopScreen();
             Assert.True(StartupScenes.RunUntil(() => screen.GetComponentsInChildren<InviteListEntry>().Length == 1));
-            Assert.Equal(annId, Search(screen, Path.GetFileName(ann)).GetData().id);
+            Assert.Equal(annId, Search(screen, Path.GetFileName(annDataDir)).GetData().id);
             InviteListEntry invite = screen.GetComponentInChildren<InviteListEntry>();
             Assert.Equal(annId, invite.GetData().src_user.id);
 
