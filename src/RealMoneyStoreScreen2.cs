@@ -46,11 +46,10 @@ public class RealMoneyStoreScreen2 : UIScreen
         }
         foreach (PurchaseItem item in m_catalogs[tabIndex].purchaseItems)
         {
-            PurchaseItem tileItem = item;
             UIButton tile = NGUITools.AddChild(m_itemGrid.gameObject, m_itemPrefab.gameObject).GetComponent<UIButton>();
             tile.name = item.name;
             Decorate(tile, "purchaseItem", item);
-            EventDelegate.Set(tile.onClick, () => Buy(tileItem, tile));
+            EventDelegate.Set(tile.onClick, () => Buy(item, tile));
         }
         m_itemGrid.Reposition();
     }
