@@ -8,7 +8,7 @@ using online.common.services;
 /// </summary>
 public class CompanionLeaderboardEntry : DataListEntry<LeaderboardEntry, CompanionLeaderboardEntryState>, ISelectableObjectEntry
 {
-    const CompanionLeaderboardEntryState m_NoPick = CompanionLeaderboardEntryState.PlaceholderEntry | CompanionLeaderboardEntryState.MeEntry | CompanionLeaderboardEntryState.CompanionCooldownEntry;
+    const CompanionLeaderboardEntryState NO_PICK_STATES = CompanionLeaderboardEntryState.PlaceholderEntry | CompanionLeaderboardEntryState.MeEntry | CompanionLeaderboardEntryState.CompanionCooldownEntry;
 
     public UILabel m_NameLabel;
     public UnityEngine.GameObject m_SelectedState;
@@ -27,7 +27,7 @@ public class CompanionLeaderboardEntry : DataListEntry<LeaderboardEntry, Compani
 
     public void OnEntrySelected()
     {
-        if ((m_EntryDisplayType & m_NoPick) == 0)
+        if ((m_EntryDisplayType & NO_PICK_STATES) == 0)
         {
             m_SelectionEvent(gameObject);
             Singleton<EventBus>.Instance.Send(new OnCompanionWargearChoice() { CustomCompanionInfo = new CompanionChoiceInfo() });
