@@ -15,10 +15,10 @@ namespace Utilities
         public static void GetTimeFormat(double seconds, out int secs, out int days, out int hours, out int mins, out string text, StringBuilder sb)
         {
             long total = seconds > 0 ? (long)seconds : 0;
-            days = (int)(total / 86400);
-            hours = (int)(total / 3600 % 24);
-            mins = (int)(total / 60 % 60);
-            secs = (int)(total % 60);
+            days = (int)(total / ActorConstants.SECONDS_PER_DAY);
+            hours = (int)(total / ActorConstants.SECONDS_PER_HOUR % 24);
+            mins = (int)(total / ActorConstants.SECONDS_PER_MINUTE % 60);
+            secs = (int)(total % ActorConstants.SECONDS_PER_MINUTE);
 
             sb.Length = 0;
             if (days > 0)
