@@ -27,10 +27,9 @@ namespace carnage.client.unity
             popup.m_wargear = wargear;
             popup.m_index = index;
             string slotType = wargear.desc.augmentorSlots[index].type;
-            foreach (ItemInstanceDTO item in CarnageOnlineManager.Instance.Client.GetUnattachedAugmentorsOfType(slotType))
+            foreach (ItemInstanceDTO augmentorItem in CarnageOnlineManager.Instance.Client.GetUnattachedAugmentorsOfType(slotType))
             {
-                ItemInstanceDTO augmentorItem = item;
-                AugmentorInstance augmentor = item.CreateAugmentorInstance();
+                AugmentorInstance augmentor = augmentorItem.CreateAugmentorInstance();
                 InventoryItemIcon entry = NGUITools.AddChild(popup.m_augmentorGrid.gameObject, popup.m_augmentorPrefab.gameObject).GetComponent<InventoryItemIcon>();
                 entry.Setup(augmentor.desc.icon, () => popup.Attach(augmentorItem, augmentor));
             }
