@@ -54,9 +54,7 @@ namespace TalviNia.Tags
                         {
                             foreach (RagTagButtonAttribute button in method.GetCustomAttributes(typeof(RagTagButtonAttribute), false))
                             {
-                                MethodInfo handler = method;
-                                MonoBehaviour target = component;
-                                UIEventListener.Get((GameObject)GetPart(button.tagID, typeof(GameObject))).onClick += delegate(GameObject clicked) { handler.Invoke(target, null); };
+                                UIEventListener.Get((GameObject)GetPart(button.tagID, typeof(GameObject))).onClick += delegate(GameObject clicked) { method.Invoke(component, null); };
                             }
                         }
                     }
