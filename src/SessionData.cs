@@ -80,7 +80,7 @@ public class SessionData
 	{
 		string activeCharacterName = CarnageOnlineManager.Instance.Client.ActiveCharacterName;
 		GameObject gameObject = (GameObject)Resources.Load("Prefabs/RarityFrameColors");
-		if (gameObject != (UnityEngine.Object)null)
+		if (gameObject != null)
 			this.rarityColors = gameObject.GetComponent<RarityFrameColors>();
 		this.SetInventoryPlayer(activeCharacterName);
 	}
@@ -92,7 +92,7 @@ public class SessionData
 	public ComponentAccessor SwitchInventoryPlayer (string objectName)
 	{
 		if (this.InventoryPlayerObject != null)
-			UnityEngine.Object.DestroyImmediate((UnityEngine.Object)this.InventoryPlayerObject.go);
+			UnityEngine.Object.DestroyImmediate(this.InventoryPlayerObject.go);
 		return this.SetInventoryPlayer (objectName);
 	}
 
@@ -102,12 +102,12 @@ public class SessionData
 	/// </summary>
 	private ComponentAccessor SetInventoryPlayer (string objectName)
 	{
-		Rules.Object byName = Rules.RulesManager.Instance().GetByName<Rules.Object>(objectName, true);
-		if (this.InventoryPlayerObject == null || this.InventoryPlayerObject.go == (UnityEngine.Object)null)
+		Rules.Object definition = Rules.RulesManager.Instance().GetByName<Rules.Object>(objectName, true);
+		if (this.InventoryPlayerObject == null || this.InventoryPlayerObject.go == null)
 		{
 			// Spawned away from the origin at (100, 100, 0) so the model stays apart from scene
 			// content near the origin.
-			this.InventoryPlayerObject = ComponentAccessor.GetAccessor (WorldObjectHelpers.SpawnObject (null, "InventoryPlayer", byName, this.defaultInventoryPlayerPosition, Quaternion.identity));
+			this.InventoryPlayerObject = ComponentAccessor.GetAccessor (WorldObjectHelpers.SpawnObject (null, "InventoryPlayer", definition, this.defaultInventoryPlayerPosition, Quaternion.identity));
 			this.InventoryPlayerObject.DontDestroyOnLoad = true;
 			// The model is only for display, so its rules events are turned off.
 			this.InventoryPlayerObject.go.GetComponent<RulesGameEvents>().IsActive = false;
@@ -117,7 +117,7 @@ public class SessionData
 		}
 		// Tagged as Team1 on every call, including when the model is reused.
 		this.InventoryPlayerObject.go.tag = Rules.AllegianceTeam.Team1.ToString();
-		UnityEngine.Object.DontDestroyOnLoad((UnityEngine.Object)this.InventoryPlayerObject.go);
+		UnityEngine.Object.DontDestroyOnLoad(this.InventoryPlayerObject.go);
 		CombatData combatData = this.InventoryPlayerObject.combatData;
 		// Records the level before the server value is applied, so a later level-up can be
 		// compared against it.
@@ -125,7 +125,7 @@ public class SessionData
 		// A server level or experience of zero or less leaves the local value unchanged.
 		if (CarnageOnlineManager.Instance.Client.ActiveCharacterLevel > 0)
 			combatData.LevelSet(CarnageOnlineManager.Instance.Client.ActiveCharacterLevel);
-		if ((double)CarnageOnlineManager.Instance.Client.ActiveCharacterExp > 0.0)
+		if (CarnageOnlineManager.Instance.Client.ActiveCharacterExp > 0.0)
 			combatData.m_exp = CarnageOnlineManager.Instance.Client.ActiveCharacterExp;
 		List<WargearManager.WargearData> wargearDataList = new List<WargearManager.WargearData>();
 		ComponentAccessor playerAccessor = ComponentAccessor.GetAccessor(this.InventoryPlayerObject.go);
@@ -133,7 +133,7 @@ public class SessionData
 		{
 			Rules.Wargear wargear = equippedItem.GetWargear();
 			wargearDataList.Add(new WargearManager.WargearData(wargear.name, equippedItem.level, equippedItem.GetMaxLevel(), UtilityExtensions.GetAugmentors(equippedItem)));
-			Debug.Log((object)("Wearing " + wargear.name));
+			Debug.Log("Wearing " + wargear.name);
 		}
 		WargearManager component = playerAccessor.go.GetComponent<WargearManager>();
 		// Clears before equipping so gear from an earlier character or loadout does not stay on
@@ -151,8 +151,8 @@ public class SessionData
 	/// </summary>
 	public List<SceneInfoDesc> GetCurrentSceneInfoList ()
 	{
-		Scene byName = RulesManager.Instance().GetByName<Scene>(this.currentMission.content, true);
-		List<string> stringListOfAllAssets = byName.GetStringListOfAllAssets();
+		Scene scene = RulesManager.Instance().GetByName<Scene>(this.currentMission.content, true);
+		List<string> stringListOfAllAssets = scene.GetStringListOfAllAssets();
 		List<SceneInfoDesc> sceneInfoDescList = new List<SceneInfoDesc>();
 		int index = 0;
 		for (int count = stringListOfAllAssets.Count; index < count; ++index)
@@ -171,18 +171,18 @@ public class SessionData
 	/// </summary>
 	public float GetCurrentMissionTotalDistance ()
 	{
-		Scene byName = RulesManager.Instance().GetByName<Scene>(this.currentMission.content, true);
+		Scene scene = RulesManager.Instance().GetByName<Scene>(this.currentMission.content, true);
 		List<SceneInfoDesc> currentSceneInfoList = this.GetCurrentSceneInfoList();
 		if (currentSceneInfoList.Count > 0)
 		{
-			float num = 0.0f;
+			float distance = 0.0f;
 			int index = 0;
 			for (int count = currentSceneInfoList.Count; index < count; ++index)
 			{
 				SceneInfoDesc sceneInfoDesc = currentSceneInfoList[index];
-				num += sceneInfoDesc.totalDistance;
+				distance += sceneInfoDesc.totalDistance;
 			}
-			return num;
+			return distance;
 		}
 		return 0.1f;
 	}
@@ -194,11 +194,11 @@ public class SessionData
 	/// </summary>
 	public float BestPossibleMissionTime ()
 	{
-		Scene byName = RulesManager.Instance().GetByName<Scene>(this.currentMission.content, true);
-		if (this.cachedBestPossibleTimes.ContainsKey(byName.id))
-			return this.cachedBestPossibleTimes[byName.id];
+		Scene scene = RulesManager.Instance().GetByName<Scene>(this.currentMission.content, true);
+		if (this.cachedBestPossibleTimes.ContainsKey(scene.id))
+			return this.cachedBestPossibleTimes[scene.id];
 		List<SceneInfoDesc> currentSceneInfoList = this.GetCurrentSceneInfoList();
-		float num1 = 0.0f;
+		float bestTime = 0.0f;
 		GameTuningData gameTuningData = GameTuningData.Get();
 		if (currentSceneInfoList.Count > 0)
 		{
@@ -206,9 +206,9 @@ public class SessionData
 			for (int count1 = currentSceneInfoList.Count; index1 < count1; ++index1)
 			{
 				SceneInfoDesc sceneInfoDesc = currentSceneInfoList[index1];
-				num1 += sceneInfoDesc.totalDistance * gameTuningData.scoreData.secondsPerDistance;
+				bestTime += sceneInfoDesc.totalDistance * gameTuningData.scoreData.secondsPerDistance;
 				int index2 = 0;
-				for (int count2 = ((IEnumerable<CharacterStats>) sceneInfoDesc.characterList.characterList).Count<CharacterStats>(); index2 < count2; ++index2)
+				for (int count2 = sceneInfoDesc.characterList.characterList.Count; index2 < count2; ++index2)
 				{
 					CharacterStats characterStats = sceneInfoDesc.characterList.characterList[index2];
 					int index3 = 0;
@@ -217,25 +217,25 @@ public class SessionData
 						CharacterScore characterScore = gameTuningData.scoreData.characterScores[index3];
 						if (characterStats.name == characterScore.character)
 						{
-							num1 += characterScore.extraTime;
+							bestTime += characterScore.extraTime;
 							// Only the first matching tuning entry counts for each character.
 							break;
 						}
 					}
 				}
-				num1 += sceneInfoDesc.characterValue * gameTuningData.scoreData.timeFromValue;
+				bestTime += sceneInfoDesc.characterValue * gameTuningData.scoreData.timeFromValue;
 			}
 		}
 		else
 		{
 			float result = 0.0f;
 			float.TryParse(this.currentMission.data.GetMaybe("scoreTime"), NumberStyles.Float, CultureInfo.InvariantCulture, out result);
-			num1 += result;
+			bestTime += result;
 		}
 		// Add is safe from duplicates because of the ContainsKey check above, but currentMission
 		// must be set before this is called.
-		this.cachedBestPossibleTimes.Add(byName.id, num1);
-		return num1;
+		this.cachedBestPossibleTimes.Add(scene.id, bestTime);
+		return bestTime;
 	}
 
 	/// <summary>
@@ -248,7 +248,7 @@ public class SessionData
 		if (!this.focusedNodeOnMap.ContainsKey (character)) {
 			this.focusedNodeOnMap [character] = new Dictionary<int, Node> ();
 		}
-		if ((UnityEngine.Object)CampaignFloorManager.Instance != (UnityEngine.Object)null) {
+		if (CampaignFloorManager.Instance != null) {
 			for (int i = 0; i < CampaignFloorManager.Instance.m_floorPrefabs.Length; ++i) {
 				if (!this.focusedNodeOnMap [character].ContainsKey (i)) {
 					this.focusedNodeOnMap [character].Add (i, null);
@@ -278,20 +278,20 @@ public class SessionData
 	{
 		if (this.currentMission == null || string.IsNullOrEmpty(this.currentMission.content))
 			return -1f;
-		Scene byName = RulesManager.Instance().GetByName<Scene>(this.currentMission.content, true);
+		Scene scene = RulesManager.Instance().GetByName<Scene>(this.currentMission.content, true);
 		if (challenge == null)
 			challenge = Singleton<GameManager>.Instance.SessionData.currentChallenge;
-		string key = byName.name + challenge.missionLevelModifier.ToString();
+		string key = scene.name + challenge.missionLevelModifier.ToString();
 		if (this.cachedBestPossibleScores.ContainsKey(key))
 			return this.cachedBestPossibleScores[key];
-		int missionLevel = byName.level + challenge.missionLevelModifier;
+		int missionLevel = scene.level + challenge.missionLevelModifier;
 		List<SceneInfoDesc> currentSceneInfoList = this.GetCurrentSceneInfoList();
 		RulesManager rulesManager = RulesManager.Instance();
 		// The inventory model must already exist, because the spawn conditions are checked against
 		// it at the mission level.
 		SessionData.LevelDataObject levelDataObject = new SessionData.LevelDataObject(this.InventoryPlayerObject.go, missionLevel);
-		float num1 = 0.0f;
-		float num2 = 0.0f;
+		float bestScore = 0.0f;
+		float healthBonus = 0.0f;
 		GameTuningData gameTuningData = GameTuningData.Get();
 		if (currentSceneInfoList.Count > 0)
 		{
@@ -299,54 +299,54 @@ public class SessionData
 			for (int count1 = currentSceneInfoList.Count; index1 < count1; ++index1)
 			{
 				SceneInfoDesc sceneInfoDesc = currentSceneInfoList[index1];
-				num1 += Singleton<GameManager>.Instance.ProgressionScale(sceneInfoDesc.characterValue, missionLevel, null);
+				bestScore += Singleton<GameManager>.Instance.ProgressionScale(sceneInfoDesc.characterValue, missionLevel, null);
 				// The health bonus starts at the base value times (level + 1); for example, a
 				// value of 10 at level 3 gives 40.
-				num2 += sceneInfoDesc.characterValue + sceneInfoDesc.characterValue * (float)missionLevel;
+				healthBonus += sceneInfoDesc.characterValue + sceneInfoDesc.characterValue * missionLevel;
 				int index2 = 0;
-				for (int count2 = ((IEnumerable<CharacterStats>) sceneInfoDesc.characterList.characterList).Count<CharacterStats>(); index2 < count2; ++index2)
+				for (int count2 = sceneInfoDesc.characterList.characterList.Count; index2 < count2; ++index2)
 				{
 					CharacterStats characterStats = sceneInfoDesc.characterList.characterList[index2];
 					if (!string.IsNullOrEmpty(characterStats.condition))
 					{
-						ConditionList byName1 = rulesManager.GetByName<ConditionList>(characterStats.condition, true);
-						if (!byName1.Evaluate("BestPossibleMissionScore", (object)levelDataObject, (object)levelDataObject))
+						ConditionList conditionList = rulesManager.GetByName<ConditionList>(characterStats.condition, true);
+						if (!conditionList.Evaluate("BestPossibleMissionScore", levelDataObject, levelDataObject))
 							continue;
 					}
-					Rules.Object byName2 = rulesManager.GetByName<Rules.Object>(characterStats.name, true);
-					float num3 = byName2.CalculateValue(missionLevel);
-					if (byName2.lootOnCreation != null)
+					Rules.Object character = rulesManager.GetByName<Rules.Object>(characterStats.name, true);
+					float killValue = character.CalculateValue(missionLevel);
+					if (character.lootOnCreation != null)
 					{
-						List<string> stringList = byName2.lootOnCreation.Execute(missionLevel, (object)levelDataObject, null, 0);
+						List<string> stringList = character.lootOnCreation.Execute(missionLevel, levelDataObject, null, 0);
 						int index3 = 0;
-						for (int count3 = ((IEnumerable<string>) stringList).Count<string>(); index3 < count3; ++index3)
+						for (int count3 = stringList.Count; index3 < count3; ++index3)
 						{
-							Wargear byName1 = rulesManager.GetByName<Wargear>(stringList[index3], true);
-							num3 += byName1.CalculateValue(missionLevel);
+							Wargear loot = rulesManager.GetByName<Wargear>(stringList[index3], true);
+							killValue += loot.CalculateValue(missionLevel);
 						}
 					}
 					// Kill score is count × (the character's value plus its loot value) ×
 					// killMultiplier.
-					num1 += (float)characterStats.numberInLevel * num3 * gameTuningData.scoreData.killMultiplier;
-					num2 += Singleton<GameManager>.Instance.ProgressionScale(byName2.health, missionLevel, null);
+					bestScore += characterStats.numberInLevel * killValue * gameTuningData.scoreData.killMultiplier;
+					healthBonus += Singleton<GameManager>.Instance.ProgressionScale(character.health, missionLevel, null);
 				}
 			}
 		}
 		else
 		{
-			float result1 = 0.0f;
-			float.TryParse(this.currentMission.data.GetMaybe("enemyScoreValue"), NumberStyles.Float, CultureInfo.InvariantCulture, out result1);
-			float result2 = 0.0f;
-			float.TryParse(this.currentMission.data.GetMaybe("enemyScoreHealthValue"), NumberStyles.Float, CultureInfo.InvariantCulture, out result2);
-			float num3 = result1 + Singleton<GameManager>.Instance.ProgressionScale(result1, missionLevel, null) * gameTuningData.scoreData.killMultiplier;
-			num1 += num3;
-			num2 += Singleton<GameManager>.Instance.ProgressionScale(result2, missionLevel, null);
+			float enemyScoreValue = 0.0f;
+			float.TryParse(this.currentMission.data.GetMaybe("enemyScoreValue"), NumberStyles.Float, CultureInfo.InvariantCulture, out enemyScoreValue);
+			float enemyScoreHealthValue = 0.0f;
+			float.TryParse(this.currentMission.data.GetMaybe("enemyScoreHealthValue"), NumberStyles.Float, CultureInfo.InvariantCulture, out enemyScoreHealthValue);
+			float enemyScore = enemyScoreValue + Singleton<GameManager>.Instance.ProgressionScale(enemyScoreValue, missionLevel, null) * gameTuningData.scoreData.killMultiplier;
+			bestScore += enemyScore;
+			healthBonus += Singleton<GameManager>.Instance.ProgressionScale(enemyScoreHealthValue, missionLevel, null);
 		}
 		// The health bonus is added only when it is positive.
-		if ((double)num2 > 0.0)
-			num1 += num2;
-		this.cachedBestPossibleScores.Add(key, num1);
-		return num1;
+		if (healthBonus > 0.0)
+			bestScore += healthBonus;
+		this.cachedBestPossibleScores.Add(key, bestScore);
+		return bestScore;
 	}
 
 	public float GetPercentDifficultyToContent (int contentLevel)
