@@ -49,22 +49,22 @@ public class SettingsData : PersistenceManager.IPersistentDataObject
 	public void OnLoadPersistentData(object data, int version)
 	{
 		Dictionary<string, object> dictionary = data as Dictionary<string, object>;
-		object obj1;
-		if (dictionary.TryGetValue("audioSettings", out obj1))
+		object audioSettings;
+		if (dictionary.TryGetValue("audioSettings", out audioSettings))
 		{
-			Dictionary<string, object> dictionary2 = obj1 as Dictionary<string, object>;
-			foreach (KeyValuePair<string, object> keyValuePair in dictionary2)
+			Dictionary<string, object> categories = audioSettings as Dictionary<string, object>;
+			foreach (KeyValuePair<string, object> category in categories)
 			{
-				Dictionary<string, object> dictionary3 = keyValuePair.Value as Dictionary<string, object>;
-				object obj2;
+				Dictionary<string, object> setting = category.Value as Dictionary<string, object>;
+				object value;
 				bool enabled = true;
 				float volume = 1f;
-				if (dictionary3.TryGetValue("enabled", out obj2))
-					enabled = (bool)obj2;
-				if (dictionary3.TryGetValue("volumePercent", out obj2))
-					volume = Convert.ToSingle(obj2);
-				this.SetAudioSetting(keyValuePair.Key, enabled, volume);
-				SettingsData.AudioSettingData audioSetting = this.GetAudioSetting(keyValuePair.Key, 1f);
+				if (setting.TryGetValue("enabled", out value))
+					enabled = (bool)value;
+				if (setting.TryGetValue("volumePercent", out value))
+					volume = Convert.ToSingle(value);
+				this.SetAudioSetting(category.Key, enabled, volume);
+				this.GetAudioSetting(category.Key, 1f);
 			}
 		}
 		if (!dictionary.ContainsKey("firstSocialPrompted"))
