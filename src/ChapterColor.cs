@@ -35,10 +35,10 @@ public class ChapterColor : MonoBehaviour
         string cleanString = chapter.icon.color.Replace("0x", String.Empty).TrimStart('0');
         
         UInt32 hex = UInt32.Parse(cleanString, System.Globalization.NumberStyles.HexNumber);
-        int num0 = Math.Min(2, 8 - cleanString.Length);
+        int padDigits = Math.Min(2, 8 - cleanString.Length);
         
-        int fill = num0 == 0 ? 0 : ((2 << (4 * num0 - 1)) - 1);
-        hex = (UInt32)((hex << (4 * num0)) | (UInt32)fill);
+        int fill = padDigits == 0 ? 0 : ((2 << (4 * padDigits - 1)) - 1);
+        hex = (UInt32)((hex << (4 * padDigits)) | (UInt32)fill);
         Color color = NGUIMath.HexToColor(hex);
 
         foreach( UISprite sprite in m_sprites )

@@ -61,9 +61,9 @@ public class ScrollToChild : MonoBehaviour
 	/// </summary>
 	private Vector3 ComputeScrollingOffset(ScrolledToOnSelect from, ScrolledToOnSelect to)
 	{
-		Vector3 vector = m_panel.cachedTransform.InverseTransformPoint(from.gameObject.transform.position);
-		Vector3 vector2 = m_panel.cachedTransform.InverseTransformPoint(to.gameObject.transform.position);
-		Vector3 vector3 = vector2 - vector;
-		return m_panel.cachedTransform.localPosition - vector3;
+		Vector3 fromPosition = m_panel.cachedTransform.InverseTransformPoint(from.gameObject.transform.position);
+		Vector3 toPosition = m_panel.cachedTransform.InverseTransformPoint(to.gameObject.transform.position);
+		Vector3 distance = toPosition - fromPosition;
+		return m_panel.cachedTransform.localPosition - distance;
 	}
 }

@@ -61,20 +61,20 @@ public class ScrollViewModule : ModuleContext
 	{
 		if (grid != null)
 		{
-			for (int num = grid.transform.childCount - 1; num >= 0; num--)
+			for (int i = grid.transform.childCount - 1; i >= 0; i--)
 			{
-				GameObject gameObject = grid.transform.GetChild(num).gameObject;
-				gameObject.transform.parent = null;
-				Object.Destroy(gameObject);
+				GameObject child = grid.transform.GetChild(i).gameObject;
+				child.transform.parent = null;
+				Object.Destroy(child);
 			}
 		}
 		else if (table != null)
 		{
-			for (int num2 = table.transform.childCount - 1; num2 >= 0; num2--)
+			for (int i = table.transform.childCount - 1; i >= 0; i--)
 			{
-				GameObject gameObject2 = table.transform.GetChild(num2).gameObject;
-				gameObject2.transform.parent = null;
-				Object.Destroy(gameObject2);
+				GameObject child = table.transform.GetChild(i).gameObject;
+				child.transform.parent = null;
+				Object.Destroy(child);
 			}
 		}
 		items.Clear();
