@@ -956,27 +956,27 @@ public class CampaignManager : Singleton<CampaignManager>
         uint minuteSeconds;
 
         //We need to count the dates first
-        if (diff >= 86400) //86400 == number of seconds in a day = (24-hours * 60-minutes * 60-seconds)
+        if (diff >= ActorConstants.SECONDS_PER_DAY)
         {
-            dayCount = diff / 86400; //How many days have passed
+            dayCount = diff / ActorConstants.SECONDS_PER_DAY; //How many days have passed
             dayString = "d"; //We are going to display days
             // Remainder after whole days, counted in whole hours.
-            minuteSeconds = (diff - (dayCount * 86400)) / 3600; //60 minutes * 60 seconds
+            minuteSeconds = (diff - (dayCount * ActorConstants.SECONDS_PER_DAY)) / ActorConstants.SECONDS_PER_HOUR;
             hourString = "h"; //We are going to display hours
         }
-        else if (diff >= 3600)
+        else if (diff >= ActorConstants.SECONDS_PER_HOUR)
         {
             //If there is more then 1 hour worth of seconds show up to hours
-            dayCount = diff / 3600; //How many hours have passed
+            dayCount = diff / ActorConstants.SECONDS_PER_HOUR; //How many hours have passed
             dayString = "h";
-            minuteSeconds = (diff - dayCount * 3600) / 60;
+            minuteSeconds = (diff - dayCount * ActorConstants.SECONDS_PER_HOUR) / ActorConstants.SECONDS_PER_MINUTE;
             hourString = "m";
         }
-        else if (diff >= 60)
+        else if (diff >= ActorConstants.SECONDS_PER_MINUTE)
         {
             dayString = "m";
-            dayCount = diff / 60;
-            minuteSeconds = diff - dayCount * 60;
+            dayCount = diff / ActorConstants.SECONDS_PER_MINUTE;
+            minuteSeconds = diff - dayCount * ActorConstants.SECONDS_PER_MINUTE;
         }
         else //Show any less then 59 seconds we should only be down to seconds here since we start at the server time which has seconds on it
         {
