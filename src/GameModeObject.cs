@@ -10,18 +10,17 @@ public class GameModeObject : MonoBehaviour
 
 	private void Start()
 	{
-		bool flag = false;
-		string[] array = modeTags;
-		foreach (string tag in array)
+		bool hasModeTag = false;
+		foreach (string tag in modeTags)
 		{
 			if (Singleton<GameModeManager>.Instance.ContainGameModeTag(tag))
 			{
-				flag = true;
+				hasModeTag = true;
 				break;
 			}
 		}
 		// Runs once in Start, so later mode changes do not re-evaluate visibility.
-		base.gameObject.SetActive(value: flag);
+		base.gameObject.SetActive(value: hasModeTag);
 	}
 
 	private void OnDestroy()

@@ -6,10 +6,10 @@ public class ResetSiblingTweensOnEnable : MonoBehaviour
 	{
 		// Only tweens on this object are reset and restarted, not those on children.
 		UITweener[] components = base.gameObject.GetComponents<UITweener>();
-		for (int num = components.Length - 1; num > -1; num--)
+		for (int i = components.Length - 1; i > -1; i--)
 		{
-			components[num].ResetToBeginning();
-			components[num].enabled = true;
+			components[i].ResetToBeginning();
+			components[i].enabled = true;
 		}
 	}
 }

@@ -7,10 +7,10 @@ public class ResetTweensOnEnable : MonoBehaviour
 		// Passing true also includes tweens on inactive children, so they start from the beginning
 		// once shown.
 		UITweener[] componentsInChildren = base.gameObject.GetComponentsInChildren<UITweener>(true);
-		for (int num = componentsInChildren.Length - 1; num > -1; num--)
+		for (int i = componentsInChildren.Length - 1; i > -1; i--)
 		{
-			componentsInChildren[num].ResetToBeginning();
-			componentsInChildren[num].enabled = true;
+			componentsInChildren[i].ResetToBeginning();
+			componentsInChildren[i].enabled = true;
 		}
 	}
 }

@@ -12,12 +12,12 @@ public class SetActiveByNetworkState : MonoBehaviour
 	{
 		if (GameAccountManager.Exists)
 		{
-			bool flag = CarnageOnlineManager.Instance.IsLoggedIn();
+			bool show = CarnageOnlineManager.Instance.IsLoggedIn();
 			if (!showWhenConnected)
 			{
-				flag = !flag;
+				show = !show;
 			}
-			base.gameObject.SetActive(flag);
+			base.gameObject.SetActive(show);
 		}
 	}
 }
