@@ -28,10 +28,10 @@ public class ButtonSetWindowsVisibility : MonoBehaviour
 			// objects. A name not found then is dropped and never looked up again.
 			foreach (string windowName in HiddenWindows)
 			{
-				GameObject obj = GameObject.Find(windowName);
-				if (obj != null)
+				GameObject window = GameObject.Find(windowName);
+				if (window != null)
 				{
-					go_Hidden.Add(obj);
+					go_Hidden.Add(window);
 				}
 			}
 		}			
@@ -40,10 +40,10 @@ public class ButtonSetWindowsVisibility : MonoBehaviour
 		{
 			foreach (string windowName in VisibleWindows)
 			{
-				GameObject obj = GameObject.Find(windowName);
-				if (obj != null)
+				GameObject window = GameObject.Find(windowName);
+				if (window != null)
 				{
-					go_Visible.Add(obj);
+					go_Visible.Add(window);
 				}					
 			}
 		}
@@ -52,11 +52,11 @@ public class ButtonSetWindowsVisibility : MonoBehaviour
 		// only repeats the same SetActive call.
 		if (HiddenWindowsObjs != null && HiddenWindowsObjs.Count > 0)
 		{
-			foreach (GameObject windowName in HiddenWindowsObjs)
+			foreach (GameObject window in HiddenWindowsObjs)
 			{
-				if (windowName != null)
+				if (window != null)
 				{
-					go_Hidden.Add(windowName);
+					go_Hidden.Add(window);
 				}
 			}
 		}

@@ -130,8 +130,8 @@ public class DebugOptionsPopup : UIScreen
 
 	public void OpenConsole()
 	{
-		GameObject obj = GameObject.Find("RuntimeLogWatcher");
-		if( !obj )
+		GameObject logWatcher = GameObject.Find("RuntimeLogWatcher");
+		if( !logWatcher )
 		{
 			return ;
 		}
