@@ -61,16 +61,16 @@ public class GraphicsOptionsButton : MonoBehaviour
 		}
 		else if (optionsType == OptionsType.PostProcessing)
 		{
-			GARLETORMobileBloom component = Camera.main.GetComponent<GARLETORMobileBloom>();
-			if (component != null)
+			GARLETORMobileBloom bloom = Camera.main.GetComponent<GARLETORMobileBloom>();
+			if (bloom != null)
 			{
-				buttonLabel.text = "Bloom: " + component.enabled;
+				buttonLabel.text = "Bloom: " + bloom.enabled;
 			}
 		}
 		else if (optionsType == OptionsType.Shadows)
 		{
-			bool flag = Singleton<TalviNia.DeviceQualityManager>.Instance.ShadowsEnabled();
-			buttonLabel.text = "Shadows: " + flag;
+			bool shadowsEnabled = Singleton<TalviNia.DeviceQualityManager>.Instance.ShadowsEnabled();
+			buttonLabel.text = "Shadows: " + shadowsEnabled;
 		}
 	}
 
@@ -101,10 +101,10 @@ public class GraphicsOptionsButton : MonoBehaviour
 		{
 			UIEventListener.Get(base.gameObject).onClick += ToggleObject_ButtonPress;
 			targetObject = GameObject.Find("host");
-			Projector[] componentsInChildren = targetObject.GetComponentsInChildren<Projector>(true);
-			if (componentsInChildren.Length > 0)
+			Projector[] projectors = targetObject.GetComponentsInChildren<Projector>(true);
+			if (projectors.Length > 0)
 			{
-				targetObject = componentsInChildren[0].gameObject;
+				targetObject = projectors[0].gameObject;
 			}
 			else
 			{
@@ -127,41 +127,41 @@ public class GraphicsOptionsButton : MonoBehaviour
 
 	public void AA_ButtonPress(GameObject go)
 	{
-		int num = QualitySettings.antiAliasing;
+		int antiAliasing = QualitySettings.antiAliasing;
 		// Cycles 0, 2, 4, 8, then back to 0; other values double.
-		switch (num)
+		switch (antiAliasing)
 		{
 		case 8:
-			num = 0;
+			antiAliasing = 0;
 			break;
 		case 0:
-			num = 2;
+			antiAliasing = 2;
 			break;
 		default:
-			num *= 2;
+			antiAliasing *= 2;
 			break;
 		}
-		QualitySettings.antiAliasing = num;
+		QualitySettings.antiAliasing = antiAliasing;
 		UpdateButtonText();
 	}
 
 	public void ShaderLOD_ButtonPress(GameObject go)
 	{
-		int num = 0;
+		int nextLOD = 0;
 		for (int i = 0; i < LODs.Length; i++)
 		{
 			if (Shader.globalMaximumLOD <= LODs[i])
 			{
-				num = i + 1;
+				nextLOD = i + 1;
 				break;
 			}
 		}
 		// At or above the highest value it wraps to the first.
-		if (num >= LODs.Length)
+		if (nextLOD >= LODs.Length)
 		{
-			num = 0;
+			nextLOD = 0;
 		}
-		Shader.globalMaximumLOD = LODs[num];
+		Shader.globalMaximumLOD = LODs[nextLOD];
 		UpdateButtonText();
 	}
 
@@ -208,20 +208,20 @@ public class GraphicsOptionsButton : MonoBehaviour
 
 	public void PP_ButtonPress(GameObject go)
 	{
-		GARLETORMobileBloom component = Camera.main.GetComponent<GARLETORMobileBloom>();
-		if (component != null)
+		GARLETORMobileBloom bloom = Camera.main.GetComponent<GARLETORMobileBloom>();
+		if (bloom != null)
 		{
-			component.enabled = !component.enabled;
+			bloom.enabled = !bloom.enabled;
 			UpdateButtonText();
 		}
 	}
 
 	public void Shadows_ButtonPress(GameObject go)
 	{
-		bool flag = !Singleton<TalviNia.DeviceQualityManager>.Instance.currentDeviceStats.shadowsEnabled;
-		Singleton<TalviNia.DeviceQualityManager>.Instance.currentDeviceStats.shadowsEnabled = flag;
-		Light component = GameObject.Find("Key").GetComponent<Light>();
-		component.shadows = (flag ? LightShadows.Hard : LightShadows.None);
+		bool shadowsEnabled = !Singleton<TalviNia.DeviceQualityManager>.Instance.currentDeviceStats.shadowsEnabled;
+		Singleton<TalviNia.DeviceQualityManager>.Instance.currentDeviceStats.shadowsEnabled = shadowsEnabled;
+		Light keyLight = GameObject.Find("Key").GetComponent<Light>();
+		keyLight.shadows = (shadowsEnabled ? LightShadows.Hard : LightShadows.None);
 		UpdateButtonText();
 	}
 }
