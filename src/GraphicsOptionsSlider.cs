@@ -16,9 +16,8 @@ public class GraphicsOptionsSlider : MonoBehaviour
 	private int PercentToQualityLevel(float percent)
 	{
 		// Maps 0..1 onto step indices, e.g. 5 steps and 0.6 gives 2.4, rounded to 2.
-		float f = percent * (float)(slider.numberOfSteps - 1);
-		int result = Mathf.RoundToInt(f);
-		return result;
+		float step = percent * (float)(slider.numberOfSteps - 1);
+		return Mathf.RoundToInt(step);
 	}
 
 	private void Start()
@@ -28,8 +27,8 @@ public class GraphicsOptionsSlider : MonoBehaviour
 		slider.sliderValue = sliderValue;
 		if (qualityLabel != null)
 		{
-			int num = PercentToQualityLevel(slider.sliderValue);
-			qualityLabel.text = QualitySettings.names[num];
+			int qualityLevel = PercentToQualityLevel(slider.sliderValue);
+			qualityLabel.text = QualitySettings.names[qualityLevel];
 		}
 		EventDelegate.Add(slider.onChange, OnSliderChange);
 	}
@@ -57,11 +56,11 @@ public class GraphicsOptionsSlider : MonoBehaviour
 	private void OnSliderChange()
 	{
 		float value = UIProgressBar.current.value;
-		int num = PercentToQualityLevel(value);
-		if (qualityLabel != null && num < QualitySettings.names.Length)
+		int qualityLevel = PercentToQualityLevel(value);
+		if (qualityLabel != null && qualityLevel < QualitySettings.names.Length)
 		{
-			qualityLabel.text = QualitySettings.names[num];
-			newQualitySetting = num;
+			qualityLabel.text = QualitySettings.names[qualityLevel];
+			newQualitySetting = qualityLevel;
 			doChangeQuality = true;
 		}
 		if (!string.IsNullOrEmpty(soundOnRelease))
@@ -77,7 +76,7 @@ public class GraphicsOptionsSlider : MonoBehaviour
 
 	private void PlayReleaseSound()
 	{
-		if ((bool)SingletonMonoBehaviour<AudioController>.DoesInstanceExist() && !string.IsNullOrEmpty(soundOnRelease))
+		if (SingletonMonoBehaviour<AudioController>.DoesInstanceExist() && !string.IsNullOrEmpty(soundOnRelease))
 		{
 			AudioController.Play(soundOnRelease);
 		}

@@ -10,12 +10,12 @@ public class OptionsPopupVersionLabel : MonoBehaviour
     {
         // The build's own client version is the fallback. A version file that is present and not a
         // developer build overrides it.
-        int num = (int) DataObjectVersions.MasterLocalClientVersion;
+        int clientVersion = (int) DataObjectVersions.MasterLocalClientVersion;
         string versionFromFile = PlatformInfo.GetVersionFromFile();
         if (!string.IsNullOrEmpty(versionFromFile) && !versionFromFile.Contains(PlatformInfo.DEVELOPER_BUILD))
         {
-            num = (int) Convert.ToDouble(versionFromFile, CultureInfo.InvariantCulture);
+            clientVersion = (int) Convert.ToDouble(versionFromFile, CultureInfo.InvariantCulture);
         }
-        m_versionLabel.text = num.ToString() + " - " + CarnageOnlineManager.Instance.ServerLoginTimeVersion.ToString() + "_" + online.client.bootstrap.EnvironmentTypes.ForThisBuild.ToString();
+        m_versionLabel.text = clientVersion.ToString() + " - " + CarnageOnlineManager.Instance.ServerLoginTimeVersion.ToString() + "_" + online.client.bootstrap.EnvironmentTypes.ForThisBuild.ToString();
     }
 }
