@@ -27,8 +27,8 @@ public class RarityFrameColors : MonoBehaviour
 			if (instance == null)
 			{
 				UnityEngine.Object asset = Singleton<AssetManager>.Instance.GetAsset("RarityFrameColors", "Prefabs/");
-				GameObject gameObject = UnityEngine.Object.Instantiate(asset) as GameObject;
-				instance = gameObject.GetComponent<RarityFrameColors>();
+				GameObject colorsObject = UnityEngine.Object.Instantiate(asset) as GameObject;
+				instance = colorsObject.GetComponent<RarityFrameColors>();
 			}
 			return instance;
 		}
@@ -40,27 +40,27 @@ public class RarityFrameColors : MonoBehaviour
 	/// </summary>
 	public Color GetNameColor(int rarity)
 	{
-		int num = Math.Max(0, rarity - 1);
+		int index = Math.Max(0, rarity - 1);
 		if (rarity == 7)
 		{
 			return nameColorEntries[4].color;
 		}
 		// An out-of-range rarity is logged, then still indexed, which throws.
-		if (num >= nameColorEntries.Length)
+		if (index >= nameColorEntries.Length)
 		{
 			GARLETORDebug.LogError("RarityFrameColors was requested a rarity that doesn't exist/can't be mapped. Rarity submitted: " + rarity);
 		}
-		return nameColorEntries[num].color;
+		return nameColorEntries[index].color;
 	}
 
 	public Color GetFrameColor(int rarity)
 	{
 		// Rarity 3 gives entry 2; a rarity past the array is logged before the index throws.
-		int num = Math.Max(0, rarity - 1);
-		if (num >= frameColorEntries.Length)
+		int index = Math.Max(0, rarity - 1);
+		if (index >= frameColorEntries.Length)
 		{
-			GARLETORDebug.LogError("RarityFrameColors was asked for a bad rarity value of: " + num);
+			GARLETORDebug.LogError("RarityFrameColors was asked for a bad rarity value of: " + index);
 		}
-		return frameColorEntries[num].color;
+		return frameColorEntries[index].color;
 	}
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class VFXLightController : MonoBehaviour {
 
-	private const float FrameRate = 0.033333335f;
+	private const float SecondsPerFrame = 0.033333335f;
 
 	public int StartFrame;
 
@@ -52,9 +52,9 @@ public class VFXLightController : MonoBehaviour {
 	{
 		// Frames convert to seconds at 1/30 s each; StartFrame 15 with DurationFrame 30 fades from
 		// 0.5 s to 1.5 s.
-		this.StartTime = (float)this.StartFrame * 0.033333335f;
-		this.DurationTime = (float)this.DurationFrame * 0.033333335f;
-		this.EndTime = (float)(this.StartFrame + this.DurationFrame) * 0.033333335f;
+		this.StartTime = (float)this.StartFrame * SecondsPerFrame;
+		this.DurationTime = (float)this.DurationFrame * SecondsPerFrame;
+		this.EndTime = (float)(this.StartFrame + this.DurationFrame) * SecondsPerFrame;
 		if(this.SetLightIntensityAtStart && this.MyLight != null)
 		{
 			this.MyLight.intensity = this.StartValue;
@@ -76,12 +76,12 @@ public class VFXLightController : MonoBehaviour {
 			this.CurrentTime += Time.deltaTime;
 			if(this.CurrentTime >= this.StartTime)
 			{
-				float num = this.EndValue - this.StartValue;
+				float intensityRange = this.EndValue - this.StartValue;
 				// Progress is not clamped: the last frame's delta can push CurrentTime past
 				// EndTime, so intensity may overshooting EndValue slightly before updates stop.
-				float num2 = (this.CurrentTime - this.StartTime) / this.DurationTime;
-				float num3 = num * num2;
-				this.MyLight.intensity = this.StartValue + num3;
+				float progress = (this.CurrentTime - this.StartTime) / this.DurationTime;
+				float intensityChange = intensityRange * progress;
+				this.MyLight.intensity = this.StartValue + intensityChange;
 			}
 		}
 		else if(this.AutoKill)
