@@ -58,11 +58,11 @@ public class RulesStatusCollider : UnityEngine.MonoBehaviour
 		// transform.
 		if (!string.IsNullOrEmpty(colliderData.bone))
 		{
-			UnityEngine.GameObject gameObject = ComponentAccessor.GetAccessor(bonedGameObject).characterManager.FindBoneGameObject(colliderData.bone);
+			UnityEngine.GameObject boneGameObject = ComponentAccessor.GetAccessor(bonedGameObject).characterManager.FindBoneGameObject(colliderData.bone);
 
-			if (gameObject != null)
+			if (boneGameObject != null)
 			{
-				bonedGameObject = gameObject;
+				bonedGameObject = boneGameObject;
 			}
 		}
 		// cachedTransform is set only by PoolManager, so Attach works only on pooled instances.
@@ -121,18 +121,18 @@ public class RulesStatusCollider : UnityEngine.MonoBehaviour
 			pool = new RulesStatusCollider.Pooled[numToPool];
 			poolLookup = new System.Collections.Generic.Dictionary<int, int>(numToPool);
 			freeContainer = transform;
-			UnityEngine.GameObject gameObject = Singleton<AssetManager>.Instance.GetAsset(templateAsset, templatePath) as UnityEngine.GameObject;
+			UnityEngine.GameObject template = Singleton<AssetManager>.Instance.GetAsset(templateAsset, templatePath) as UnityEngine.GameObject;
 			for (int i = 0; i < numToPool; i++)
 			{
-				UnityEngine.GameObject obj = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(gameObject);
-				RulesStatusCollider component = obj.GetComponent<RulesStatusCollider>();
-				component.Clear();
-				pool[i] = new RulesStatusCollider.Pooled(component);
+				UnityEngine.GameObject instance = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(template);
+				RulesStatusCollider statusCollider = instance.GetComponent<RulesStatusCollider>();
+				statusCollider.Clear();
+				pool[i] = new RulesStatusCollider.Pooled(statusCollider);
 				// The transform must be cached before the first SetParent, since Attach and
 				// Release rely on it.
-				component.cachedTransform = obj.transform;
-				component.cachedTransform.SetParent(freeContainer, false);
-				obj.SetActive(false);
+				statusCollider.cachedTransform = instance.transform;
+				statusCollider.cachedTransform.SetParent(freeContainer, false);
+				instance.SetActive(false);
 			}
 		}
 
@@ -156,7 +156,7 @@ public class RulesStatusCollider : UnityEngine.MonoBehaviour
 					return pooled.script;
 				}
 			}
-			GARLETORDebug.LogError((object)"RulesStatusCollider Pool ran out of pooled objects! Too many in use! Investigate why so many are in use and/or raise pool size");
+			GARLETORDebug.LogError("RulesStatusCollider Pool ran out of pooled objects! Too many in use! Investigate why so many are in use and/or raise pool size");
 			return null;
 		}
 
