@@ -105,10 +105,10 @@ public class FireteamInfoScreen : UIScreen
         // when OnUpdateFireteam fires more than once.
         m_missionsScrollViewModule.RemoveAll();
         // description
-        GameObject obj = m_missionsScrollViewModule.AddItem(m_descriptionPrefab);
+        GameObject description = m_missionsScrollViewModule.AddItem(m_descriptionPrefab);
         // HACK since dynamic instantiation does not work properly
-        UIPanel[] panels1 = obj.GetComponentsInChildren<UIPanel>(true);
-        foreach (UIPanel panel in panels1)
+        UIPanel[] descriptionPanels = description.GetComponentsInChildren<UIPanel>(true);
+        foreach (UIPanel panel in descriptionPanels)
         {
             // Unlike in CreateSlots, m_panel is not null-checked here, so this path needs it
             // assigned.
@@ -118,14 +118,14 @@ public class FireteamInfoScreen : UIScreen
 
         for (int i = 0; i < FireteamManager.Instance.GetNumberOfFireteamMissionAvailable(); ++i)
         {
-            GameObject mobj = m_missionsScrollViewModule.AddItem(m_missionPrefab);
-            FireteamMissionPrefab missionInfo = mobj.GetComponent<FireteamMissionPrefab>();
+            GameObject mission = m_missionsScrollViewModule.AddItem(m_missionPrefab);
+            FireteamMissionPrefab missionInfo = mission.GetComponent<FireteamMissionPrefab>();
 
             // Only the list index is passed; the entry resolves its own key from the manager.
             missionInfo.SetMission(i);
 
             // HACK since dynamic instantiation does not work properly
-            UIPanel[] panels = mobj.GetComponentsInChildren<UIPanel>(true);
+            UIPanel[] panels = mission.GetComponentsInChildren<UIPanel>(true);
             foreach (UIPanel panel in panels)
 			{
 				panel.depth += m_panel.depth + 1;
@@ -192,9 +192,9 @@ public class FireteamInfoScreen : UIScreen
         if (args != null && args.rewards != null && args.rewards.Length>0)
         {
             string text = TalviNia.LocManager.Instance.GetLocString("claim_popup_num_fireteam_ojectives_met_id"); 
-            System.Collections.Generic.List<Reward> rewers = new System.Collections.Generic.List<Reward>(args.rewards);
+            System.Collections.Generic.List<Reward> rewards = new System.Collections.Generic.List<Reward>(args.rewards);
             ClaimPopup popup = ScreenManager.Instance.PushScreen<ClaimPopup>(null);
-            popup.SetupPopup(text, rewers, true);
+            popup.SetupPopup(text, rewards, true);
         }
         
     }

@@ -91,8 +91,8 @@ public class QuestScreen : UIScreen
 		UIPanel parentPanel = GetComponent<UIPanel>();
 		for (int i = 0; i < quest.subQuests.Count; ++i)
 		{
-			GameObject obj = m_QuestScrollViewModule.AddItem(m_QuestContentPrefab, parentPanel);
-			QuestContent qCont = obj.GetComponent<QuestContent>();
+			GameObject questObj = m_QuestScrollViewModule.AddItem(m_QuestContentPrefab, parentPanel);
+			QuestContent qCont = questObj.GetComponent<QuestContent>();
 			qCont.SetQuest(quest.subQuests[i]);
 
 			// Rewards are paired with sub-quests by index; a sub-quest with no matching reward
