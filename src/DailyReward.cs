@@ -133,10 +133,10 @@ public class DailyReward : UnityEngine.MonoBehaviour
 		{
 			return;
 		}
-		int num = flips % numFlipPreview;
-		WargearIconHelper.SetIcon(rewardSprite, previewRewards[num].GetIcon());
-		WargearIconHelper.SetFrameBorder(rewardFrame, previewRewards[num].GetRarity());
-		rewardSpriteBackground.color = Singleton<GameManager>.Instance.SessionData.rarityColors.GetFrameColor(previewRewards[num].GetRarity());
+		int previewIndex = flips % numFlipPreview;
+		WargearIconHelper.SetIcon(rewardSprite, previewRewards[previewIndex].GetIcon());
+		WargearIconHelper.SetFrameBorder(rewardFrame, previewRewards[previewIndex].GetRarity());
+		rewardSpriteBackground.color = Singleton<GameManager>.Instance.SessionData.rarityColors.GetFrameColor(previewRewards[previewIndex].GetRarity());
 		
 		if (flips <= numTimesToFlip / 2)
 		{
@@ -166,10 +166,10 @@ public class DailyReward : UnityEngine.MonoBehaviour
 		}
 		if (flips < numTimesToFlip || !heardBackFromServer)
 		{
-			int num = flips % numFlipPreview;
-			WargearIconHelper.SetIcon(rewardSprite, previewRewards[num].GetIcon());
-			WargearIconHelper.SetFrameBorder(rewardFrame, previewRewards[num].GetRarity());
-			rewardSpriteBackground.color = Singleton<GameManager>.Instance.SessionData.rarityColors.GetFrameColor(previewRewards[num].GetRarity());
+			int previewIndex = flips % numFlipPreview;
+			WargearIconHelper.SetIcon(rewardSprite, previewRewards[previewIndex].GetIcon());
+			WargearIconHelper.SetFrameBorder(rewardFrame, previewRewards[previewIndex].GetRarity());
+			rewardSpriteBackground.color = Singleton<GameManager>.Instance.SessionData.rarityColors.GetFrameColor(previewRewards[previewIndex].GetRarity());
 			if (flips >= numTimesToFlip)
 			{
 				return;

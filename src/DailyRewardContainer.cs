@@ -82,15 +82,15 @@ public class DailyRewardContainer : StarRewards
 	public void PrepareDailyRewards()
 	{
 		// Shifts local UTC by the server offset so countdowns match server time.
-		System.DateTime dateTime = System.DateTime.UtcNow.AddSeconds(0f - CarnageOnlineManager.Instance.Client.ItemTxClient.serverTimeDiff);
-		currentSeconds = new System.TimeSpan(dateTime.Ticks).TotalSeconds;
-		double num = 0.0;
+		System.DateTime serverNow = System.DateTime.UtcNow.AddSeconds(-CarnageOnlineManager.Instance.Client.ItemTxClient.serverTimeDiff);
+		currentSeconds = new System.TimeSpan(serverNow.Ticks).TotalSeconds;
+		double lastClaimedSeconds = 0.0;
 		if (CarnageOnlineManager.Instance.Client.PlayerClient.activeCharacter.dailyRewardLastClaimed.HasValue)
 		{
-			num = new System.TimeSpan(CarnageOnlineManager.Instance.Client.PlayerClient.activeCharacter.dailyRewardLastClaimed.Value.Ticks).TotalSeconds;
+			lastClaimedSeconds = new System.TimeSpan(CarnageOnlineManager.Instance.Client.PlayerClient.activeCharacter.dailyRewardLastClaimed.Value.Ticks).TotalSeconds;
 		}
 		// With no previous claim, the base is zero and the reward counts as available at once.
-		targetSeconds = num + (double)Rules.GameTuningData.Get().dailyRewardSecondsBetweenClaims;
+		targetSeconds = lastClaimedSeconds + Rules.GameTuningData.Get().dailyRewardSecondsBetweenClaims;
 		rawEligible = TalviNia.LocManager.Instance.GetLocString(eligibleLoginsID);
 		rawTimeRemaining = TalviNia.LocManager.Instance.GetLocString(remainingTimeID);
 		rawRerollConfirmation = TalviNia.LocManager.Instance.GetLocString(rerollConfirmationID);
@@ -107,21 +107,21 @@ public class DailyRewardContainer : StarRewards
 			eligibleLogins.text = rawEligible.Replace("$", CarnageOnlineManager.Instance.Client.PlayerClient.activeCharacter.dailyRewardStreak.ToString());
 			remainingTime.text = rawTimeRemaining.Replace("$", RulesSystemCallbacks.GetTimeBetween(currentSeconds, targetSeconds));
 		}
-		string locString = TalviNia.LocManager.Instance.GetLocString(titleID);
+		string titleFormat = TalviNia.LocManager.Instance.GetLocString(titleID);
 		Rules.Object objectAsset = Rules.RulesManager.Instance().GetByName<Rules.Object>(CarnageOnlineManager.Instance.Client.ActiveCharacterName, true);
-		string locString2 = TalviNia.LocManager.Instance.GetLocString(objectAsset.locName.id);
-		title.text = locString.Replace("$", locString2);
+		string characterName = TalviNia.LocManager.Instance.GetLocString(objectAsset.locName.id);
+		title.text = titleFormat.Replace("$", characterName);
 	}
 
 	private void UpdateRewardsUI()
 	{
 		Rules.GameTuningData gameTuningData = Rules.GameTuningData.Get();
-		string locString = TalviNia.LocManager.Instance.GetLocString("dailyDay");
+		string dayFormat = TalviNia.LocManager.Instance.GetLocString("dailyDay");
 
 		for (int i = 0; i < dailyRewards.Length; i++)
 		{
 			DailyReward dailyReward = dailyRewards[i];
-			dailyReward.dayLabel.text = locString.Replace("$", (i + 1).ToString());
+			dailyReward.dayLabel.text = dayFormat.Replace("$", (i + 1).ToString());
 
 			// Days below the streak are collected; the day at the streak is current only when the
 			// wait has passed.
@@ -176,8 +176,8 @@ public class DailyRewardContainer : StarRewards
 
 	private void Update()
 	{
-		System.DateTime dateTime = System.DateTime.UtcNow.AddSeconds(0f - CarnageOnlineManager.Instance.Client.ItemTxClient.serverTimeDiff);
-		currentSeconds = new System.TimeSpan(dateTime.Ticks).TotalSeconds;
+		System.DateTime serverNow = System.DateTime.UtcNow.AddSeconds(-CarnageOnlineManager.Instance.Client.ItemTxClient.serverTimeDiff);
+		currentSeconds = new System.TimeSpan(serverNow.Ticks).TotalSeconds;
 		// A one-second throttle keeps the countdown label from being rebuilt every frame.
 		if (targetSeconds >= currentSeconds)
 		{
@@ -298,14 +298,14 @@ public class DailyRewardContainer : StarRewards
 	private System.Collections.IEnumerator RollRewardsGUI()
 	{
 		rollingRewards = true;
-		var list = Rules.GameTuningData.Get().dailyRewardLoots;
+		var loots = Rules.GameTuningData.Get().dailyRewardLoots;
 		rerollButton.enabled = false;
 		rerollButton.SetState(UIButtonColor.State.Disabled, immediate: true);
 
 		for (int i = CarnageOnlineManager.Instance.Client.PlayerClient.activeCharacter.dailyRewardStreak;
 			i < CarnageOnlineManager.Instance.Client.PlayerClient.activeCharacter.dailyRewardItems.Length; i++)
 		{
-			dailyRewards[i].Roll(list[i]);
+			dailyRewards[i].Roll(loots[i]);
 			yield return new UnityEngine.WaitForSeconds(spinDelay);
 		}
 		// Waits on the last slot because it starts last.
@@ -333,17 +333,17 @@ public class DailyRewardContainer : StarRewards
 			{
 				rerollPriceLabel.text = Rules.GameTuningData.Get().dailyRewardRerollCost.ToString();
 			}
-			long currencyDBID = carnage.common.services.players.CarnTxUtil.GetCurrencyDBID(GameConst.Currency.DailyReroll);
-			long currencyDBID2 = carnage.common.services.players.CarnTxUtil.GetCurrencyDBID(GameConst.Currency.Hard);
+			long rerollTokenDBID = carnage.common.services.players.CarnTxUtil.GetCurrencyDBID(GameConst.Currency.DailyReroll);
+			long hardCurrencyDBID = carnage.common.services.players.CarnTxUtil.GetCurrencyDBID(GameConst.Currency.Hard);
 
 			// Reports to analytics whichever currency the server transaction actually changed.
 			foreach (online.common.services.itemtx.ItemInstanceDTO itemInstanceDTO in resp.txOutput.txInstanceOutputs.Single().itemsChanged)
 			{
-				if (itemInstanceDTO.itemDef_id == currencyDBID)
+				if (itemInstanceDTO.itemDef_id == rerollTokenDBID)
 				{
 					CarnageLeanplum.VirtualCurrencyEvent(GameConst.Currency.DailyReroll, 1f, "Daily Reward Re-Roll");
 				}
-				else if (itemInstanceDTO.itemDef_id == currencyDBID2)
+				else if (itemInstanceDTO.itemDef_id == hardCurrencyDBID)
 				{
 					CarnageLeanplum.VirtualCurrencyEvent(GameConst.Currency.Hard, Rules.GameTuningData.Get().dailyRewardRerollCost, "Daily Reward Re-Roll");
 				}
@@ -355,7 +355,7 @@ public class DailyRewardContainer : StarRewards
 		}
 		else
 		{
-			GARLETORDebug.LogError((object)("Daily Rewards HandleRerollDailyReward got a non-success response, response was: " + resp.result.ToString()));
+			GARLETORDebug.LogError("Daily Rewards HandleRerollDailyReward got a non-success response, response was: " + resp.result.ToString());
 		}
 
 		// Final rewards are set even on failure so spinning slots can stop showing the current
