@@ -83,8 +83,8 @@ public class FireteamManager : Singleton<FireteamManager>
 				float percentDifficultyToContent = Singleton<GameManager>.Instance.SessionData.GetPercentDifficultyToContent(CarnageOnlineManager.Instance.Client.ActiveCharacterLevel);
 				// The graph maps content progress to a level offset added to the character level,
 				// e.g. offset -3 at level 2 gives -1, clamped to 1.
-				int num = (int)difficultyGraph.Evaluate(percentDifficultyToContent) + CarnageOnlineManager.Instance.Client.ActiveCharacterLevel;
-				return Math.Max(num, 1);
+				int missionLevel = (int)difficultyGraph.Evaluate(percentDifficultyToContent) + CarnageOnlineManager.Instance.Client.ActiveCharacterLevel;
+				return Math.Max(missionLevel, 1);
 			}
 			return CarnageOnlineManager.Instance.Client.ActiveCharacterLevel;
 		}
@@ -152,8 +152,8 @@ public class FireteamManager : Singleton<FireteamManager>
 		m_currentMission = fireteamMissionDTO;
 		// Every mission starts from the first challenge of its map.
 		Singleton<GameManager>.Instance.SessionData.currentChallengeIndex = 0;
-		Node byID = RulesManager.Instance().GetByID<Node>(fireteamMissionDTO.mapId);
-		Singleton<GameModeManager>.Instance.StartGameSession(byID);
+		Node mapNode = RulesManager.Instance().GetByID<Node>(fireteamMissionDTO.mapId);
+		Singleton<GameModeManager>.Instance.StartGameSession(mapNode);
 	}
 
 	/// <summary>
@@ -175,17 +175,17 @@ public class FireteamManager : Singleton<FireteamManager>
 			// Without a server end date the end is start plus missionDuration, e.g. a 3600 s
 			// mission started at 10:00 ends at 11:00 and, with a 600 s cooldown, is in cooldown
 			// until 11:10.
-			DateTime? dateTime = (!fireteamMissionDTO.endDate.HasValue) ? new DateTime?(fireteamMissionDTO.startDate.Value + new TimeSpan(0, 0, m_missionDuration)) : fireteamMissionDTO.endDate;
-			if (dateTime.Value > GARLETOR.Time.GetTime())
+			DateTime? endTime = (!fireteamMissionDTO.endDate.HasValue) ? new DateTime?(fireteamMissionDTO.startDate.Value + new TimeSpan(0, 0, m_missionDuration)) : fireteamMissionDTO.endDate;
+			if (endTime.Value > GARLETOR.Time.GetTime())
 			{
 				state = SlotAction.InProgress;
-				return dateTime;
+				return endTime;
 			}
-			DateTime dateTime2 = dateTime.Value + new TimeSpan(0, 0, m_cooldownDuration);
-			if (dateTime2 > GARLETOR.Time.GetTime())
+			DateTime cooldownEndTime = endTime.Value + new TimeSpan(0, 0, m_cooldownDuration);
+			if (cooldownEndTime > GARLETOR.Time.GetTime())
 			{
 				state = SlotAction.Cooldown;
-				return dateTime2;
+				return cooldownEndTime;
 			}
 			if (fireteamMissionDTO.IsOwner())
 			{
@@ -235,10 +235,10 @@ public class FireteamManager : Singleton<FireteamManager>
 	{
 		// Requirements are indexed from the first locked slot, e.g. with 6 unlocked slots, slot 7
 		// reads requirement 1; unlocked slots give a negative index.
-		int num = slotIndex - m_unlockedSlot;
-		if (num < m_starRequirement.Count)
+		int requirementIndex = slotIndex - m_unlockedSlot;
+		if (requirementIndex < m_starRequirement.Count)
 		{
-			return m_starRequirement[num];
+			return m_starRequirement[requirementIndex];
 		}
 		return -1;
 	}
@@ -328,11 +328,11 @@ public class FireteamManager : Singleton<FireteamManager>
 		}
 		// A mission in both lists ends up stored as its available entry, since later writes
 		// replace earlier ones.
-		foreach (carnage.common.services.fireteam.FireteamMissionDTO fireteamMissionDTO2 in availableFireteams)
+		foreach (carnage.common.services.fireteam.FireteamMissionDTO fireteamMissionDTO in availableFireteams)
 		{
-			long fireteamId2 = fireteamMissionDTO2.fireteamId;
-			m_fireteamDtoById[fireteamId2] = fireteamMissionDTO2;
-			m_keyForMissionAvailable.Add(fireteamId2);
+			long fireteamId = fireteamMissionDTO.fireteamId;
+			m_fireteamDtoById[fireteamId] = fireteamMissionDTO;
+			m_keyForMissionAvailable.Add(fireteamId);
 		}
 		Singleton<EventBus>.Instance.Send(new OnUpdateFireteam());
 		Singleton<EventBus>.Instance.Send(new OnFireteamScreenReset
@@ -343,17 +343,17 @@ public class FireteamManager : Singleton<FireteamManager>
 
 	public List<long> GetFriendIds(bool includeSelf = true)
 	{
-		List<long> list = new List<long>();
+		List<long> friendIds = new List<long>();
 		// Friend and login ids must be numeric strings; long.Parse throws otherwise.
-		foreach (UserInfo value in Singleton<FriendsList>.Instance.Friends.Values)
+		foreach (UserInfo friend in Singleton<FriendsList>.Instance.Friends.Values)
 		{
-			list.Add(long.Parse(value.id));
+			friendIds.Add(long.Parse(friend.id));
 		}
 		if (includeSelf)
 		{
-			list.Add(long.Parse(CarnageOnlineManager.Instance.LoginUserId));
+			friendIds.Add(long.Parse(CarnageOnlineManager.Instance.LoginUserId));
 		}
-		return list;
+		return friendIds;
 	}
 
 	public void Initialize()
