@@ -205,11 +205,11 @@ public class CombineMeshesAndTextures
         }
 
         //Create a new material to assign the new atlas to 
-        var n = combinedRenderer.material;
+        var currentMaterial = combinedRenderer.material;
         Shader shader = null;
-        if(n != null)
+        if(currentMaterial != null)
         {
-            shader = n.shader;
+            shader = currentMaterial.shader;
         }
         else
         {
@@ -257,10 +257,10 @@ public class CombineMeshesAndTextures
         //we remap our uvs to its new location in the atlased texture
         for (int i = 0; i < originalTextureCount; i++)
         {
-            SkinnedMeshRenderer mesh = (SkinnedMeshRenderer)allsmr[i];
-            if (mesh == null || !mesh.enabled || mesh.sharedMesh == null)
+            SkinnedMeshRenderer smr = (SkinnedMeshRenderer)allsmr[i];
+            if (smr == null || !smr.enabled || smr.sharedMesh == null)
                 continue;
-            int vertexCount = mesh.sharedMesh.vertexCount;
+            int vertexCount = smr.sharedMesh.vertexCount;
 
             for (int j = 0; j < vertexCount; j++)
             {
@@ -333,13 +333,13 @@ public class CombineMeshesAndTextures
 
     public static void DoCombineSkinnedMeshes(Component[] allsmr, Transform myTransform, Transform skeletonTransform, GameObject target, SkinMeshCombineUtility.MergeMode mode = SkinMeshCombineUtility.MergeMode.SubmeshPerMaterial)
     {
-        bool cloth = true;
-        bool shadows = false;
+        bool castShadows = true;
+        bool receiveShadows = false;
 
         // Shadows are received only off iOS and Android. Casting is always on.
         if (Application.platform != RuntimePlatform.IPhonePlayer && Application.platform != RuntimePlatform.Android)
         {
-            shadows = true;
+            receiveShadows = true;
         }
 
         Dictionary<string, int> boneHash = new Dictionary<string, int>();
@@ -383,28 +383,28 @@ public class CombineMeshesAndTextures
 
         for (int i = 0; i < allsmr.Length; i++)
         {
-            SkinnedMeshRenderer mesh = (SkinnedMeshRenderer)allsmr[i];
+            SkinnedMeshRenderer smr = (SkinnedMeshRenderer)allsmr[i];
 
             SkinMeshCombineUtility.MeshInstance instance = new SkinMeshCombineUtility.MeshInstance();
-            instance.mesh = mesh.sharedMesh;
+            instance.mesh = smr.sharedMesh;
             instance.material = allsmr[i].GetComponent<Renderer>().material;
 
             // A disabled renderer, or one without a mesh, contributes no geometry, bones or
             // weights.
-            if (mesh != null && mesh.enabled && instance.mesh != null)
+            if (smr != null && smr.enabled && instance.mesh != null)
             {
-                instance.transform = myTransform.worldToLocalMatrix * mesh.transform.localToWorldMatrix;
+                instance.transform = myTransform.worldToLocalMatrix * smr.transform.localToWorldMatrix;
 
-                Transform[] bones = mesh.bones;
+                Transform[] bones = smr.bones;
 
-                for (int b = 0; b < mesh.sharedMesh.subMeshCount; b++)
+                for (int b = 0; b < smr.sharedMesh.subMeshCount; b++)
                 {
                     instance.subMeshIndex = b;
                     combineInstances.Add(instance);
                 }
 
 
-                for (int ii = 0; ii < mesh.bones.Length; ii++)
+                for (int ii = 0; ii < smr.bones.Length; ii++)
                 {
                     //do hash check
                     bool foundMatch = false;
@@ -435,10 +435,10 @@ public class CombineMeshesAndTextures
                         }
 
                         if (boneoffset >= totalBones.Length)
-                            RHIDebug.LogError("DoCombineSkinnedMeshes: " + UnityObjectNameCache.GetName(mesh) + " (" + boneoffset + ") out of bounds : totalBones[] length " + totalBones.Length + " - Length set by: " + sourceBonesName);
+                            RHIDebug.LogError("DoCombineSkinnedMeshes: " + UnityObjectNameCache.GetName(smr) + " (" + boneoffset + ") out of bounds : totalBones[] length " + totalBones.Length + " - Length set by: " + sourceBonesName);
 
-                        if (ii >= mesh.bones.Length)
-                            RHIDebug.LogError("DoCombineSkinnedMeshes: " + UnityObjectNameCache.GetName(mesh) + " bones[] length " + mesh.bones.Length);
+                        if (ii >= smr.bones.Length)
+                            RHIDebug.LogError("DoCombineSkinnedMeshes: " + UnityObjectNameCache.GetName(smr) + " bones[] length " + smr.bones.Length);
 
                         // The bone the renderer follows is the same-named one under
                         // skeletonTransform. The bind pose is taken from the piece's own bone,
@@ -453,7 +453,7 @@ public class CombineMeshesAndTextures
 
                 // Weights are appended in allsmr order with their bone indexes converted to
                 // combined indexes.
-                BoneWeight[] pieceWeights = mesh.sharedMesh.boneWeights;
+                BoneWeight[] pieceWeights = smr.sharedMesh.boneWeights;
                 for (int w = 0; w < pieceWeights.Length; w++)
                     boneWeights[oldBw + w] = recalculateIndexes(pieceWeights[w], boneHash, bones);
                 oldBw += pieceWeights.Length;
@@ -475,8 +475,8 @@ public class CombineMeshesAndTextures
             targetRenderer.sharedMaterials = combinedMaterials;
         }
 
-        targetRenderer.castShadows = cloth;
-        targetRenderer.receiveShadows = shadows;
+        targetRenderer.castShadows = castShadows;
+        targetRenderer.receiveShadows = receiveShadows;
 
         // Bind poses, weights and bones are set after Combine replaces sharedMesh, because they
         // apply to the new mesh.
@@ -497,14 +497,14 @@ public class CombineMeshesAndTextures
     /// </summary>
     private static BoneWeight recalculateIndexes(BoneWeight bw, Dictionary<string, int> boneHash, Transform[] meshBones)
     {
-        BoneWeight oldW = bw;
+        BoneWeight combinedWeight = bw;
 
-        oldW.boneIndex0 = boneHash[(UnityObjectNameCache.GetName(meshBones[bw.boneIndex0]))];
-        oldW.boneIndex1 = boneHash[(UnityObjectNameCache.GetName(meshBones[bw.boneIndex1]))];
-        oldW.boneIndex2 = boneHash[(UnityObjectNameCache.GetName(meshBones[bw.boneIndex2]))];
-        oldW.boneIndex3 = boneHash[(UnityObjectNameCache.GetName(meshBones[bw.boneIndex3]))];
+        combinedWeight.boneIndex0 = boneHash[(UnityObjectNameCache.GetName(meshBones[bw.boneIndex0]))];
+        combinedWeight.boneIndex1 = boneHash[(UnityObjectNameCache.GetName(meshBones[bw.boneIndex1]))];
+        combinedWeight.boneIndex2 = boneHash[(UnityObjectNameCache.GetName(meshBones[bw.boneIndex2]))];
+        combinedWeight.boneIndex3 = boneHash[(UnityObjectNameCache.GetName(meshBones[bw.boneIndex3]))];
 
-        return oldW;
+        return combinedWeight;
     }
         /**
          * Calculates the tangents if they are not provided.
