@@ -618,7 +618,7 @@ public class GameplayInputHandler : MonoBehaviour
         // the cast throws, or the check logs an error and returns without ending the ranged
         // attack.
         ShootPanelTuner easyTouchPanelTuner = (ShootPanelTuner)pickedObject.GetComponent<EasyTouchPanelTuner>();
-        if ((UnityEngine.Object)easyTouchPanelTuner == (UnityEngine.Object)null)
+        if (easyTouchPanelTuner == null)
         {
             GARLETORDebug.LogError("There is supposed to be a tuner script on this picked object: " + pickedObject);
             return;
