@@ -155,9 +155,9 @@ public sealed class LeanplumManager : Singleton<LeanplumManager>, IAnalyticsProv
         }
 
         // Variables are defined before Start. RegisterVar does nothing on a second call.
-        foreach (var var in variables.Values)
+        foreach (var variable in variables.Values)
         {
-            var.RegisterVar();
+            variable.RegisterVar();
         }
 
         // Handlers are attached before Start so the start result and the first variable sync are
@@ -246,16 +246,16 @@ public sealed class LeanplumManager : Singleton<LeanplumManager>, IAnalyticsProv
             string eventName = type == LogType.Exception ? "App Exception" : "Log Error";
 
             string scene = Application.loadedLevelName;
-            string filteredStrackTrace = FilterStackTrace(stackTrace);
+            string filteredStackTrace = FilterStackTrace(stackTrace);
             // Message plus filtered trace identify an error, so each pair is reported once per
             // manager lifetime. The hash is recorded even when TrackEvent drops the event before
             // initialization, so such an error is never sent later either.
-            string exceptionHash = GetMd5Hash(logString + filteredStrackTrace);
+            string exceptionHash = GetMd5Hash(logString + filteredStackTrace);
             if (!exceptions.Contains(exceptionHash))
             {
                 Dictionary<string, object> parameters = new Dictionary<string, object>();
                 parameters.Add("Message", logString);
-                parameters.Add("Stack Trace", filteredStrackTrace);
+                parameters.Add("Stack Trace", filteredStackTrace);
                 TrackEvent(eventName, 0, scene, parameters);
 
                 exceptions.Add(exceptionHash);
