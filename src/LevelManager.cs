@@ -447,16 +447,16 @@ public class LevelManager : Singleton<LevelManager>
 			if (asset == null)
 				return null;
 
-			GameObject obj = Instantiate (asset) as GameObject;
-			obj.SetActive (true);
+			GameObject nodeObject = Instantiate (asset) as GameObject;
+			nodeObject.SetActive (true);
 
-			levelNode = obj.GetComponent<CommonSceneNode> () as CommonSceneNode;
+			levelNode = nodeObject.GetComponent<CommonSceneNode> ();
 
             // Automatically destroy objects that dont have prefabs
             if (levelNode == null)
             {
 				GARLETORDebug.LogError("<!> Why does asset ... " + UnityObjectNameCache.GetName(asset) + " not have a SceneNode.cs component?");
-                Destroy(obj);
+                Destroy(nodeObject);
                 return null;
             }
 
@@ -479,7 +479,7 @@ public class LevelManager : Singleton<LevelManager>
 			string[] fogColorStrings = m_sceneDef.fogColor.Split (',');
 			Color fogColor = new Color (System.Convert.ToSingle (fogColorStrings [0], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle (fogColorStrings [1], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle (fogColorStrings [2], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle (fogColorStrings [3], System.Globalization.CultureInfo.InvariantCulture));
 
-			Renderer[] renderers = obj.GetComponentsInChildren<Renderer>();
+			Renderer[] renderers = nodeObject.GetComponentsInChildren<Renderer>();
 			foreach(Renderer rend in renderers)
 			{
 				if(QualitySettings.GetQualityLevel() == 0)
@@ -514,11 +514,11 @@ public class LevelManager : Singleton<LevelManager>
 			}
 			
 			// Make sure we don't have any environmental animators delaying the scene preload.
-			var Animators = obj.GetComponentsInChildren<Animator>();
+			var Animators = nodeObject.GetComponentsInChildren<Animator>();
 			foreach(var a in Animators)
 			{
 				// World objects don't need animators. Skinned mesh renderer does
-				var Renderers = obj.GetComponentsInChildren<SkinnedMeshRenderer>();
+				var Renderers = nodeObject.GetComponentsInChildren<SkinnedMeshRenderer>();
 				
 				if(Renderers.Length == 0)
 				{
@@ -750,7 +750,7 @@ public class LevelManager : Singleton<LevelManager>
 
 		for(int i=0;i<m_eventNodeByDistance.Count;++i)
 		{
-			EventNode eventNode = m_eventNodeByDistance[i] as EventNode;
+			EventNode eventNode = m_eventNodeByDistance[i];
 			if(eventNode.dist > distMin && eventNode.dist < distMax)
             {
 				eventNode.ClearTriggeredEventsByName(affected, eventTrigger);
@@ -1056,9 +1056,9 @@ public class LevelManager : Singleton<LevelManager>
 
 			if (asset != null)
 			{
-				GameObject newScene = Instantiate (asset) as GameObject;
+				GameObject lightingRig = Instantiate (asset) as GameObject;
 
-				m_lightingRig = newScene;
+				m_lightingRig = lightingRig;
 			}
 		}
 
@@ -1130,8 +1130,8 @@ public class LevelManager : Singleton<LevelManager>
 		
 		m_eventNodeByDistance.Sort(eventNodeComparer);
 
-		float m_fogStart, m_fogEnd;
-		GetFogStartAndEnd(out m_fogEnd, out m_fogStart);
+		float fogStart, fogEnd;
+		GetFogStartAndEnd(out fogStart, out fogEnd);
 
 		// A farClipPlane of -1 means the scene gives no value, so one is derived from the fog
 		// values.
@@ -1141,7 +1141,7 @@ public class LevelManager : Singleton<LevelManager>
 		} 
 		else 
 		{
-			Singleton<LevelManager>.Instance.GameplayCamera.camera.farClipPlane = m_fogStart + 10.0f;
+			Singleton<LevelManager>.Instance.GameplayCamera.camera.farClipPlane = fogEnd + 10.0f;
 		}
 
 		// Each call adds another subscription to these events.
