@@ -188,24 +188,24 @@ public class CampaignScreenContext :
             companyButton.isEnabled = false;
         }
 
-        var resp = new EnterCampaignScreenRequest();
+        var request = new EnterCampaignScreenRequest();
         // Local account metadata marked dirty is sent along with the same request, and the flag is
         // cleared right away, whether or not the call later succeeds.
         if (CarnageOnlineManager.Instance.UserIsDirty)
         {
-            resp.updateMe = new UpdateMeRequest{ meta = GameAccountManager.Instance.AccountsClient.loginResponse.user.meta };
+            request.updateMe = new UpdateMeRequest{ meta = GameAccountManager.Instance.AccountsClient.loginResponse.user.meta };
             CarnageOnlineManager.Instance.UserIsDirty = false;
         }
         if (PlayerPrefs.HasKey("Carnage_Codex"))
         {
             // Codex entries saved as one comma-separated string are sent in a single request, and
             // the stored key is deleted straight after reading, so each entry is sent once.
-            resp.unlockCodex = new UnlockCodexEntryRequest { entries = PlayerPrefs.GetString("Carnage_Codex").Split(','), };
+            request.unlockCodex = new UnlockCodexEntryRequest { entries = PlayerPrefs.GetString("Carnage_Codex").Split(','), };
             PlayerPrefs.DeleteKey("Carnage_Codex");
         }
 
         Singleton<LucyRequestDispatcher>.Instance.Call<EnterCampaignScreenResponse> (
-            CarnageOnlineManager.Instance.Client.PlayerClient.EnterCampaignScreen(resp).WithSuccessHandler(OnEnterCampaignScreenSuccess),
+            CarnageOnlineManager.Instance.Client.PlayerClient.EnterCampaignScreen(request).WithSuccessHandler(OnEnterCampaignScreenSuccess),
             "lucyDiedInAFireMessage",
             "lucyDiedInAFireTitle", false);
 
@@ -312,7 +312,7 @@ public class CampaignScreenContext :
                         {
 
                             var gt = GameTuningData.Get();
-                            double AnalyticsGenerateCharacterAssetsSecondBetweenClaims = gt.dailyRewardSecondsBetweenClaims;
+                            double secondsBetweenClaims = gt.dailyRewardSecondsBetweenClaims;
                             //get GetServerDateTime
                             DateTime CheckUtcNowDateTime = DateTime.UtcNow.AddSeconds(CarnageOnlineManager.Instance.Client.ItemTxClient.serverTimeDiff * -1);
                             // Both times are turned into seconds since DateTime.MinValue so they
@@ -328,11 +328,9 @@ public class CampaignScreenContext :
                             {
                                 lastSeconds = new TimeSpan(CarnageOnlineManager.Instance.Client.PlayerClient.activeCharacter.dailyRewardLastClaimed.Value.Ticks).TotalSeconds;
                             }
-                            // Despite its name, diff is the earliest second at which the next
-                            // claim is allowed.
-                            double diff = lastSeconds + AnalyticsGenerateCharacterAssetsSecondBetweenClaims;
+                            double nextClaimSeconds = lastSeconds + secondsBetweenClaims;
 
-                            if (diff <= utcSeconds)
+                            if (nextClaimSeconds <= utcSeconds)
                             {
                                 ScreenManager.Instance.PushScreen<DailyRewards_DaysPopup>();
                             }
@@ -539,11 +537,11 @@ public class CampaignScreenContext :
                     {
                         // Without a game session, new nodes are shown in their final state at
                         // once, without playing any animation.
-                        foreach (GameObject obj in newNodes)
+                        foreach (GameObject newNode in newNodes)
                         {
-                            if (obj == null)
+                            if (newNode == null)
                                 continue;
-                            var nodeButton = obj.GetComponent<NodeButton>();
+                            var nodeButton = newNode.GetComponent<NodeButton>();
                             nodeButton.SetComplete(null);
                         }
                     }
@@ -1041,8 +1039,8 @@ public class CampaignScreenContext :
             int lastLevelNodeShown;
             if (Singleton<GameManager>.Instance.SavedData.PersistentPlayerData.lastLevelShownID.TryGetValue(CampaignFloorManager.Instance.GetCurrentFloor(), out lastLevelNodeShown) && lastLevelNodeShown == node.id)
             {
-                GameObject obj = Singleton<CampaignManager>.Instance.GetGameObjectFromNode(node, out nb);
-                if (obj != null && obj.activeSelf)
+                GameObject nodeObject = Singleton<CampaignManager>.Instance.GetGameObjectFromNode(node, out nb);
+                if (nodeObject != null && nodeObject.activeSelf)
                 {
                     return node;
                 }
@@ -1056,8 +1054,8 @@ public class CampaignScreenContext :
 
             if (Singleton<CampaignManager>.Instance.IsNodeAvailable(node) && !Singleton<CampaignManager>.Instance.IsNodeComplete(node))
             {
-                GameObject obj = Singleton<CampaignManager>.Instance.GetGameObjectFromNode(node, out nb);
-                if (obj != null && obj.activeSelf)
+                GameObject nodeObject = Singleton<CampaignManager>.Instance.GetGameObjectFromNode(node, out nb);
+                if (nodeObject != null && nodeObject.activeSelf)
                 {
                     return node;
                 }
@@ -1071,8 +1069,8 @@ public class CampaignScreenContext :
 
             if (Singleton<CampaignManager>.Instance.IsNodeAvailable(node))
             {
-                GameObject obj = Singleton<CampaignManager>.Instance.GetGameObjectFromNode(node, out nb);
-                if (obj != null && obj.activeSelf)
+                GameObject nodeObject = Singleton<CampaignManager>.Instance.GetGameObjectFromNode(node, out nb);
+                if (nodeObject != null && nodeObject.activeSelf)
                 {
                     return node;
                 }
