@@ -398,22 +398,22 @@ public partial class RulesSystemCallbacks : IGameCallbacks
 				// the searcher itself.
 				string tag = SearchCallbacks.GetTagSearchString(conditionTargetGObject, "ALLY");
 
-				using (var list = SearchCallbacks.GetAllegianceObjects(tag))
+				using (var allies = SearchCallbacks.GetAllegianceObjects(tag))
                 {
                     float returnValue = 0.0f;
-                    List<object> list2 = list.list;
-                    foreach (object obj in list2)
+                    List<object> allyObjects = allies.list;
+                    foreach (object ally in allyObjects)
                     {
-                        CombatData combatData = ComponentAccessor.GetAccessor(obj as GameObject).combatData;
+                        CombatData combatData = ComponentAccessor.GetAccessor(ally as GameObject).combatData;
                         returnValue += combatData.CurrentHealthPercent;
                     }
                     // This guard prevents a division by zero when no living ally is found, in
                     // which case the result is 0.
-                    if (list2.Count > 0)
+                    if (allyObjects.Count > 0)
                     {
                         // The result is the mean health percent. For example, allies at 0.2 and
                         // 0.6 give (0.2 + 0.6) / 2 = 0.4.
-                        returnValue /= list2.Count;
+                        returnValue /= allyObjects.Count;
                     }
                     return returnValue;
                 }
@@ -428,16 +428,16 @@ public partial class RulesSystemCallbacks : IGameCallbacks
 				GameObject conditionTargetGObject = conditionTarget as GameObject;
 				string tag = SearchCallbacks.GetTagSearchString(conditionTargetGObject, "ENEMY");
 
-				using (var list = SearchCallbacks.GetAllegianceObjects(tag))
+				using (var enemies = SearchCallbacks.GetAllegianceObjects(tag))
                 {
-                    List<object> list2 = list.list;
+                    List<object> enemyObjects = enemies.list;
                     Vector3 position = conditionTargetGObject.transform.position;
                     // Returns 1 as soon as any single enemy's center lies to the left of the
                     // target on the x axis. With no enemies the result is 0.
-                    foreach (object obj in list2)
+                    foreach (object enemy in enemyObjects)
                     {
-                        GameObject gameObject = obj as GameObject;
-                        CharacterManager manager = ComponentAccessor.GetAccessor(gameObject).characterManager;
+                        GameObject enemyObject = enemy as GameObject;
+                        CharacterManager manager = ComponentAccessor.GetAccessor(enemyObject).characterManager;
                         Vector3 centerPoint = manager.GetCenterPoint();
                         if (position.x > centerPoint.x)
                         {
@@ -457,18 +457,18 @@ public partial class RulesSystemCallbacks : IGameCallbacks
 			GameObject conditionTargetGObject = conditionTarget as GameObject;
 				string tag = SearchCallbacks.GetTagSearchString(conditionTargetGObject, "ENEMY");
 
-				using (var list = SearchCallbacks.GetAllegianceObjects(tag))
+				using (var enemies = SearchCallbacks.GetAllegianceObjects(tag))
                 {
-                    List<object> list2 = list.list;
+                    List<object> enemyObjects = enemies.list;
                     CharacterManager manager = ComponentAccessor.GetAccessor(conditionTargetGObject).characterManager;
                     Vector3 centerPointA = manager.GetCenterPoint();
                     // The loop returns on its first iteration, so this measures the distance to
                     // whichever enemy the tag lookup lists first, not the nearest one.
-                    foreach (object obj in list2)
+                    foreach (object enemy in enemyObjects)
                     {
-                        GameObject gameObject = obj as GameObject;
-                        CharacterManager manager2 = ComponentAccessor.GetAccessor(gameObject).characterManager;
-                        Vector3 centerPointB = manager2.GetCenterPoint();
+                        GameObject enemyObject = enemy as GameObject;
+                        CharacterManager enemyManager = ComponentAccessor.GetAccessor(enemyObject).characterManager;
+                        Vector3 centerPointB = enemyManager.GetCenterPoint();
                         Vector3 delta = centerPointA - centerPointB;
                         return delta.magnitude;
                     }
@@ -487,16 +487,16 @@ public partial class RulesSystemCallbacks : IGameCallbacks
 				GameObject conditionTargetGObject = conditionTarget as GameObject;
 				string tag = SearchCallbacks.GetTagSearchString(conditionTargetGObject, "ENEMY");
 
-				using (var list = SearchCallbacks.GetAllegianceObjects(tag))
+				using (var enemies = SearchCallbacks.GetAllegianceObjects(tag))
                 {
-                    List<object> list2 = list.list;
+                    List<object> enemyObjects = enemies.list;
                     CharacterManager manager = ComponentAccessor.GetAccessor(conditionTargetGObject).characterManager;
                     Vector3 centerPointA = manager.GetCenterPoint();
-                    foreach (object obj in list2)
+                    foreach (object enemy in enemyObjects)
                     {
-                        GameObject gameObject = obj as GameObject;
-                        CharacterManager manager2 = ComponentAccessor.GetAccessor(gameObject).characterManager;
-                        Vector3 centerPointB = manager2.GetCenterPoint();
+                        GameObject enemyObject = enemy as GameObject;
+                        CharacterManager enemyManager = ComponentAccessor.GetAccessor(enemyObject).characterManager;
+                        Vector3 centerPointB = enemyManager.GetCenterPoint();
                         // This is a signed difference measured to the first enemy listed. It is
                         // positive when the enemy is at a smaller x than the target.
                         return centerPointA.x - centerPointB.x;
@@ -954,7 +954,7 @@ public partial class RulesSystemCallbacks : IGameCallbacks
                         CommonSceneNode node = Singleton<LevelManager>.Instance.m_currentSceneNode[PrefabGroupLayer.GAMEPLAY];
                         if (node != null)
                         {
-                            PrefabGroup group = node.prefabGroupDef as PrefabGroup;
+                            PrefabGroup group = node.prefabGroupDef;
                             if (group != null && group.tags.Contains(condition.value))
                             {
                                 result = 1.0f;
@@ -1143,13 +1143,13 @@ public partial class RulesSystemCallbacks : IGameCallbacks
         {
             public float Evaluate(Condition condition, object conditionTarget, object self, ref List<StatusInstance> foundStatus, RuleContext context)
             {
-                Rules.Object obj = RulesSystemCallbacks.GetObject((GameObject)conditionTarget);
-                if (obj.value > 0)
+                Rules.Object rulesObject = RulesSystemCallbacks.GetObject((GameObject)conditionTarget);
+                if (rulesObject.value > 0)
                 {
-                    // Produces a random value in the range [0, condition.value / obj.value). For
-                    // example, condition 10 with an object value of 4 gives a range of 0 to 2.5.
-                    // The float.Parse call throws if the value is not numeric.
-                    float multiplier = float.Parse(condition.value, CultureInfo.InvariantCulture) / obj.value;
+                    // Produces a random value in the range [0, condition.value / rulesObject.value).
+                    // For example, condition 10 with an object value of 4 gives a range of 0 to
+                    // 2.5. The float.Parse call throws if the value is not numeric.
+                    float multiplier = float.Parse(condition.value, CultureInfo.InvariantCulture) / rulesObject.value;
 
                     return RulesManager.random.Range(0.0f, multiplier);
                 }
@@ -1247,7 +1247,7 @@ public partial class RulesSystemCallbacks : IGameCallbacks
                 }
                 else
                 {
-                    return (int)CarnageOnlineManager.Instance.Client.GetActiveCharacterBoostQuantity(desc.name);
+                    return CarnageOnlineManager.Instance.Client.GetActiveCharacterBoostQuantity(desc.name);
                 }
 			}
 		}
@@ -1595,20 +1595,20 @@ public partial class RulesSystemCallbacks : IGameCallbacks
         public static Vector3 GetDirection(Direction eDirection, object searchTarget)
         {
             Vector3 direction = Vector3.zero;
-            GameObject obj = searchTarget as GameObject;
-            CharacterManager manager = ComponentAccessor.GetAccessor(obj).characterManager;
-            Vector3 position = manager == null ? obj.transform.position : manager.GetCenterPoint();
+            GameObject targetObject = searchTarget as GameObject;
+            CharacterManager manager = ComponentAccessor.GetAccessor(targetObject).characterManager;
+            Vector3 position = manager == null ? targetObject.transform.position : manager.GetCenterPoint();
 
             switch (eDirection)
             {
                 case Direction.FRONT:
-                    direction += obj.transform.forward; break;
+                    direction += targetObject.transform.forward; break;
                 case Direction.BACK:
-                    direction += -obj.transform.forward; break;
+                    direction += -targetObject.transform.forward; break;
                 case Direction.ABOVE:
-                    direction += obj.transform.up; break;
+                    direction += targetObject.transform.up; break;
                 case Direction.BELOW:
-                    direction += -obj.transform.up; break;
+                    direction += -targetObject.transform.up; break;
             }
 
             // An unhandled Direction leaves the vector at zero, and normalising zero still gives
@@ -2031,14 +2031,14 @@ public partial class RulesSystemCallbacks : IGameCallbacks
         {
             public void Evaluate(Search search, object searchTarget, ObjectList found, bool first)
             {
-                object[] arr1 = GameObject.FindGameObjectsWithTag("Team1");
-                object[] arr2 = GameObject.FindGameObjectsWithTag("Team2");
+                object[] team1 = GameObject.FindGameObjectsWithTag("Team1");
+                object[] team2 = GameObject.FindGameObjectsWithTag("Team2");
 
                 using (ObjectList objs = ObjectList.pool.Create())
                 {
                     List<object> list = objs.list;
-                    list.AddRange(arr1);
-                    list.AddRange(arr2);
+                    list.AddRange(team1);
+                    list.AddRange(team2);
 
                     if (first)
                     {
@@ -2294,7 +2294,7 @@ public partial class RulesSystemCallbacks : IGameCallbacks
     {
         //Note: This is slow because it will search every every wargear and boosts streaming from the server.
         //But, it doesn't seem to matter at the moment because "give" is kind of a one-time thing (if we even need it).
-		int num = 0;
+		int acquiredCount = 0;
 
         //give gear from missions and store boxes
 		Wargear wargear= RulesManager.Instance().GetByName<Wargear>(name.ToString(), false);
@@ -2303,12 +2303,12 @@ public partial class RulesSystemCallbacks : IGameCallbacks
         {
 			// The count adds up matching reward, store, supply-cache and owned items. The same
 			// item could appear in more than one of these sources.
-			num += CarnageOnlineManager.Instance.Client.GetActiveCharacterRewardItems().Where(x=>x.ItemName==name).Count();
-			num += CarnageOnlineManager.Instance.Client.GetActiveCharacterStoreItems().Where(x=>x.ItemName==name).Count();
-			num += CarnageOnlineManager.Instance.Client.GetActiveCharacterSupplyCacheItems().Where(x=>x.ItemName==name).Count();
+			acquiredCount += CarnageOnlineManager.Instance.Client.GetActiveCharacterRewardItems().Where(x=>x.ItemName==name).Count();
+			acquiredCount += CarnageOnlineManager.Instance.Client.GetActiveCharacterStoreItems().Where(x=>x.ItemName==name).Count();
+			acquiredCount += CarnageOnlineManager.Instance.Client.GetActiveCharacterSupplyCacheItems().Where(x=>x.ItemName==name).Count();
             // daily rewards not parsed as store items. also need to filter by current streakday
             long wargearTxDefId = CarnTxUtil.GetWargearTxId(wargear.id);
-            num += CarnageOnlineManager.Instance.Client.GetActiveCharacterOwnedItems().Where(x => x.itemDef_id == wargearTxDefId).Count();
+            acquiredCount += CarnageOnlineManager.Instance.Client.GetActiveCharacterOwnedItems().Where(x => x.itemDef_id == wargearTxDefId).Count();
 
 	        carnage.common.services.players.Character activeCharacter = CarnageOnlineManager.Instance.Client.PlayerClient.activeCharacter;
 	        // Only daily rewards from the current streak day onward are counted, meaning those not
@@ -2318,12 +2318,12 @@ public partial class RulesSystemCallbacks : IGameCallbacks
 	            Reward r = activeCharacter.dailyRewardItems[i];
 	            if (r.type == RewardType.WARGEAR && r.id == wargear.id)
 	            {
-		            ++num;
+		            ++acquiredCount;
 	            }
 	        }
 		}
 		
-		return num;
+		return acquiredCount;
     }
 	
     public Rules.Object GetObjectDefinition(object target)
@@ -2416,7 +2416,7 @@ public partial class RulesSystemCallbacks : IGameCallbacks
 
             object dummyResult;
             GameObject spawnChildObject=null;
-            Vector3 vector3shotDirection=Vector3.right;
+            Vector3 shotDirection=Vector3.right;
             Vector3 spawnPosition=sourceObject.transform.position;
 
 
@@ -2496,11 +2496,11 @@ public partial class RulesSystemCallbacks : IGameCallbacks
                         {
                             if(!string.IsNullOrEmpty(rule.valueStr) && rule.valueStr.Equals("BACKWARDS"))
                             {
-                                vector3shotDirection=-sourceObject.transform.forward;
+                                shotDirection=-sourceObject.transform.forward;
                             }
                             else
                             {
-                                vector3shotDirection=sourceObject.transform.forward;
+                                shotDirection=sourceObject.transform.forward;
                             }
                         }
                         else
@@ -2510,11 +2510,11 @@ public partial class RulesSystemCallbacks : IGameCallbacks
                             {
                                 if(!string.IsNullOrEmpty(rule.valueStr) && rule.valueStr.Equals("BACKWARDS"))
                                 {
-                                    vector3shotDirection=-sourceObject.transform.forward;
+                                    shotDirection=-sourceObject.transform.forward;
                                 }
                                 else
                                 {
-                                    vector3shotDirection=sourceObject.transform.forward;
+                                    shotDirection=sourceObject.transform.forward;
                                 }
 
                             }
@@ -2528,8 +2528,8 @@ public partial class RulesSystemCallbacks : IGameCallbacks
                         dummyResult = context.GetVariable("SHOT_ANGLE");
                         angle += dummyResult != null ? Convert.ToSingle(dummyResult) : 0f;
                         angle += spawnObject.angleOffset;
-                        vector3shotDirection = (Quaternion.AngleAxis(angle, -sourceObject.transform.right) * vector3shotDirection);
-                        gameObj.transform.LookAt(gameObj.transform.position + vector3shotDirection);
+                        shotDirection = (Quaternion.AngleAxis(angle, -sourceObject.transform.right) * shotDirection);
+                        gameObj.transform.LookAt(gameObj.transform.position + shotDirection);
                         // A non-zero angle is passed to the source's animator so that the pose
                         // matches the tilted shot.
                         if (angle != 0f)
@@ -2872,8 +2872,7 @@ public partial class RulesSystemCallbacks : IGameCallbacks
     {
 
 
-        Rules.Object gobject = gameObject.GetComponent<ObjectDescription>().ObjectDefinitionReference;
-        return gobject;
+        return gameObject.GetComponent<ObjectDescription>().ObjectDefinitionReference;
     }
 
     public object GetCreator(object target)
@@ -2882,12 +2881,12 @@ public partial class RulesSystemCallbacks : IGameCallbacks
         ObjectDescription description = go.GetComponent<ObjectDescription>();
         if (description != null)
         {
-            GameObject obj = description.Creator;
-            if (obj == null)
+            GameObject creator = description.Creator;
+            if (creator == null)
             {
                 return null;
             }
-            return obj;
+            return creator;
         }
         return null;
 
