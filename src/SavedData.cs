@@ -94,7 +94,7 @@ public class SavedData
         }
         catch (Exception e)
         {
-            UnityEngine.Debug.LogError("Failed to load " + fileName + ": " + e);
+            GARLETORDebug.LogError("Failed to load " + fileName + ": " + e);
         }
     }
 
