@@ -1258,10 +1258,13 @@ public class CampaignScreenContext :
                     int stars = CarnageOnlineManager.Instance.Client.PlayerClient.activeCharacter.GetLevelProgressForID(node.id).totalLevelStars();
                     // Only the node just played, and only when its stars changed, gets the old
                     // star count, so the node can animate from old to new.
-                    if (nodeButton is CampaignNodeButton && Singleton<GameManager>.Instance.SessionData.currentNodeID == node.id && Singleton<GameManager>.Instance.SessionData.CompletedLevelStarsChanged)
-                        ((CampaignNodeButton)nodeButton).SetStarsEarned(stars, Singleton<GameManager>.Instance.SessionData.LastCompletedLevelPreviousStars);
-                    else if (nodeButton is CampaignNodeButton)
-                        ((CampaignNodeButton)nodeButton).SetStarsEarned(stars, stars);
+                    if (nodeButton is CampaignNodeButton)
+                    {
+                        if (Singleton<GameManager>.Instance.SessionData.currentNodeID == node.id && Singleton<GameManager>.Instance.SessionData.CompletedLevelStarsChanged)
+                            ((CampaignNodeButton)nodeButton).SetStarsEarned(stars, Singleton<GameManager>.Instance.SessionData.LastCompletedLevelPreviousStars);
+                        else
+                            ((CampaignNodeButton)nodeButton).SetStarsEarned(stars, stars);
+                    }
                     state = NodeState.FINISHED;
 
                     //check if it's completed everything
