@@ -103,13 +103,11 @@ public class CarnageLeanplum : MonoBehaviour
         {
             foreach (Quest q in lucyQuest.quest.subQuests)
             {
-                if (q.progress > 0)
+                // Started counts those in progress; a complete one is counted once, below.
+                if (q.progress > 0 && q.progress != q.GetProgressTarget())
                 {
                     numSubQuestsStarted++;
                 }
-                // A subquest with progress at its target also passed the check above, so it counts
-                // as both started and complete. One with a target of 0 and no progress counts as
-                // complete only.
                 if (q.progress == q.GetProgressTarget())
                 {
                     numSubQuestsComplete++;

@@ -226,9 +226,9 @@ public class MovementController : CommonMovementController
                 // step when decelerating.
                 rate = (Time.deltaTime / rate);
                 mc.m_accelerationFactor += rate;
-                // The clamp caps the factor at the current target. When the target drops to 0, the
-                // decelerating step still moves toward it, and the clamp stops it exactly at 0.
-                mc.m_accelerationFactor = Mathf.Clamp(mc.m_accelerationFactor, 0.0f, finalAccelerationFactor);
+                // The factor stops exactly at the target, from above when decelerating and from
+                // below when accelerating.
+                mc.m_accelerationFactor = rate < 0 ? Mathf.Max(mc.m_accelerationFactor, finalAccelerationFactor) : Mathf.Clamp(mc.m_accelerationFactor, 0.0f, finalAccelerationFactor);
             }
         }
     }

@@ -2167,11 +2167,10 @@ public partial class RulesSystemCallbacks : IGameCallbacks
 
 	    public static bool HasReceivedStarReward(string reward)
 	    {
-            // The lookup passes true as its last argument. A null result would throw on
-            // rewardContent.id.
+            // A name that is no star reward, such as a node's, has not been received.
             StarReward rewardContent = RulesManager.Instance().GetByName<StarReward>(reward, true);
             List<int> rewards = CarnageOnlineManager.Instance.Client.PlayerClient.activeCharacter.starRewardsClaimed;
-            if (rewards != null && rewards.Contains(rewardContent.id))
+            if (rewards != null && rewardContent != null && rewards.Contains(rewardContent.id))
 			{
 				return true;
 			}

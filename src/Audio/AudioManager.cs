@@ -243,9 +243,8 @@ namespace Audio
                     return null;
                 
                 obj.audio.spatialBlend = sfxTrigger.spatialBlend;
-                // Re-parents to this manager, which replaces the parentTransform given to
-                // AudioController.Play just above.
-                obj.transform.parent = transform;
+                // Sounds that don't follow their target are kept under this manager.
+                obj.transform.parent = parentTransform != null ? parentTransform : transform;
                 AudioLowPassFilter lowPassFilter = obj.GetComponent<AudioLowPassFilter>();
 
                 if (lowPassFilter == null)
@@ -287,8 +286,8 @@ namespace Audio
                         sai.AddTarget(obj);
                         sais.Add(sai);
                     }
-                    // Add throws if this object's instance id already has an entry, for example a
-                    // pooled object reused before StopSoundEffect removed it.
+                    // StopSoundEffect removes this entry when the sound completes or is stopped,
+                    // before a pooled object is reused.
                     m_localAltersByAudioObjectID.Add(obj.GetInstanceID(), sais);
                 }
 
@@ -298,6 +297,8 @@ namespace Audio
                         m_audioObjectsByStatusID.Add(si.id, new List<AudioObject>());
 
                     m_audioObjectsByStatusID[si.id].Add(obj);
+                    // One that completes before its status expires releases its local alters then.
+                    obj.completelyPlayedDelegate += StopSoundEffect;
                 }
                 else
                 {
@@ -433,10 +434,13 @@ namespace Audio
 
         /// <summary>
         /// Stops, resets and returns the instance to the pool, and keeps the active count in step
-        /// with the list.
+        /// with the list. An instance already stopped is left as it is.
         /// </summary>
         public void StopSoundAlter(SoundAlterInstance alterInstance)
         {
+            if (!m_activeSoundAlters.Contains(alterInstance))
+                return;
+
             alterInstance.Stop();
             alterInstance.ResetInstance();
             m_activeSoundAltersCount--;
@@ -686,8 +690,9 @@ namespace Audio
                     }
                 }
 
+                // A trigger already lower in the stack moves to the top rather than being held twice.
                 if (isDifferent)
-                    m_musicTriggerStack.RemoveAt(0);
+                    m_musicTriggerStack.Remove(musicTrigger);
             }
 
             if (isDifferent)
@@ -764,6 +769,7 @@ namespace Audio
                     if (m_musicTriggerStack.Count > 0)
                     {
                         SetMusicPlaylist(m_musicTriggerStack[0].playList);
+                        m_currentMusicTrigger = m_musicTriggerStack[0];
                         PlayMusicPlaylist();
                     }
                     else

@@ -46,9 +46,8 @@ namespace PelreTor
 			if(_timer != null)
 				throw new Exception("This event has already been started.");
 			
-			// Union removes only identical key/value pairs. A key present in both payloads with
-			// different values makes ToDictionary throw.
-			var finalPayload = _sharedPayload.Union(payload).ToDictionary(k=>k.Key, v=>v.Value );
+			// A key in both payloads takes the per-call value.
+			var finalPayload = _sharedPayload.Union(payload).GroupBy(k=>k.Key).ToDictionary(g=>g.Key, g=>g.Last().Value );
 			
 			var path = _root.Concat(new []{"Start"}).ToArray();	
 			Analytics.Instance.DesignEvent(path, finalPayload);
@@ -73,7 +72,7 @@ namespace PelreTor
 			if(_timer == null)
 				throw new Exception("This event has not been started yet.");
 
-			var finalPayload = _sharedPayload.Union(payload).ToDictionary(k=>k.Key, v=>v.Value );
+			var finalPayload = _sharedPayload.Union(payload).GroupBy(k=>k.Key).ToDictionary(g=>g.Key, g=>g.Last().Value );
 
 			var path = _root.Concat(new []{"End"}).ToArray();	
 			_timer.StopAllCoroutines();

@@ -448,10 +448,8 @@ namespace Rules
                     }
                     else
                     {
+                        // The member keeps its value, and reading goes on with the next attribute.
                         ReportFileError(fs, previousOffset, string.Format("got {0}, expected a primitive type, type was {1}", sb.Intern(), ReflectionCache.GetFriendlyTypeName(me.type)));
-                        // A value that does not convert leaves the main loop. The remaining text
-                        // and OnLoadComplete for unfinished files are skipped.
-                        break;
                     }
 
                     token = null;

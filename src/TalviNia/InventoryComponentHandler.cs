@@ -97,9 +97,8 @@ namespace TalviNia
 		
 		public void AddNew(ItemInstanceDTO itemInstance)
 		{
-			// The child index is the raw item sequence with no page offset, so it only matches on
-			// page 0.
-			var child = transform.GetChild((int)(itemInstance.itemSlotSequence)).GetComponent<InventorySlotModule>();
+			// The child index is the item's place within its page.
+			var child = transform.GetChild((int)(itemInstance.itemSlotSequence % (_upperSequenceLimit + 1))).GetComponent<InventorySlotModule>();
 			child.Initialize(this, itemInstance);
 		}
 		
@@ -201,8 +200,9 @@ namespace TalviNia
 		
 		public int GetPage(int upperLimit)
 		{
-			// Example: with upper limit 9, an upperLimit argument of 27 gives 27/9-1 = 2.
-			return (upperLimit / _upperSequenceLimit) - 1;
+			// Example: with upper limit 9, ten slots a page, an upperLimit argument of 30 gives
+			// 30/10-1 = 2.
+			return (upperLimit / (_upperSequenceLimit + 1)) - 1;
 		}
 		
 		public bool CanDrag()

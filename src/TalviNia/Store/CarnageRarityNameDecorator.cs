@@ -13,10 +13,10 @@ public class CarnageRarityNameDecorator : UIDecorator {
 		{
 			var item = metaData["purchaseItem"] as PurchaseItem;
 			string name;
-			// Third dot-separated part, cut at the first underscore, so "A.B.C_D" gives "C". Fewer
-			// than two dots throws.
+			// Last dot-separated part, cut at the first underscore, so "WG.C_D" and "A.B.C_D" give
+			// "C".
 			if(item.name.Contains('.')) //Remove any prefix like 'WG.'
-				name = item.name.Split('.')[2].Split('_')[0];
+				name = item.name.Split('.').Last().Split('_')[0];
 			else
 				name = item.name.Split('_')[0];
 			var wargear = RulesManager.Instance().GetByName<Wargear>(name, true);
