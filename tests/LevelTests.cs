@@ -132,6 +132,13 @@ public class LevelTests : IDisposable
         Assert.Same(first.m_next, player.movementController.m_sceneNode);
         float along = player.go.transform.position.x - first.GetLastControlPoint().position.x;
         Assert.InRange(player.movementController.TotalDistanceTravelled, first.m_laneData[0].splinePath.PathLength + along - 1, first.m_laneData[0].splinePath.PathLength + along + 1);
+
+        // At the end of the level the player slows to a stop over the tuning's deceleration time,
+        // a tenth of a second, not at once.
+        MissionTests.RunUntil(player, () => player.movementController.m_endOfLevel);
+        EngineLoop.Frame();
+        Assert.InRange(player.movementController.m_accelerationFactor, 0.3f, 0.95f);
+        Assert.True(StartupScenes.RunUntil(() => player.movementController.m_accelerationFactor == 0));
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Rules;
 using UnityEngine;
@@ -58,5 +59,32 @@ public class RulesDataTests
         Assert.Equal(timed.subQuests.Count, timed.rewards.Count);
         Assert.All(tuning.starRewards.rewardList, star => Assert.NotEmpty(Reward.Generate(RulesManager.instance.GetByName<Loot>(star.loot), 1, null)));
         Assert.Empty(callbacks.errors);
+    }
+
+    /// <summary>
+    /// A data file updated on the device (under persistentDataPath, which comes before the
+    /// packaged file) with one value that names no choice of its field: that one is reported, and
+    /// the rest of the file and the files after it are read all the same.
+    /// </summary>
+    [Fact]
+    public void AValueThatDoesNotReadIsReportedAndTheDataAfterItStillLoads()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "rules-data-" + Guid.NewGuid().ToString("N")));
+        EngineLoop.Reset();
+        string tuning = Path.Combine(Application.persistentDataPath, "Data", "tuning.xml");
+        Directory.CreateDirectory(Path.GetDirectoryName(tuning));
+        File.WriteAllText(tuning, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Data", "tuning.xml")).Replace("actionPositive=\"HORIZONTAL_RIGHT\"", "actionPositive=\"RIGHT\""));
+        try
+        {
+            RulesTestCallbacks callbacks = Load();
+
+            Assert.Contains("got RIGHT", Assert.Single(callbacks.errors, e => e.StartsWith("XMLRead Error: ") && e.Contains(" - ")));
+            Assert.Equal(InputButton.InputAction.HORIZONTAL_LEFT, GameTuningData.Get().inputData.axis[0].actionNegative);
+            Assert.NotNull(RulesManager.instance.GetByName<Campaign>("ForgeWorld"));
+        }
+        finally
+        {
+            File.Delete(tuning);
+        }
     }
 }
