@@ -274,7 +274,7 @@ public class SpawnGenerator : SpawnManager
 					// first wave keeps the base level.
 					if (waveNumber > 0 && characterLevelPercentIncreasePerWave > 0)
 					{
-						characterLevelValue += (characterLevelValue * RulesManager.random.Range(characterLevelPercentIncreasePerWave * -1.0f, characterLevelPercentIncreasePerWave) / 100.0f);
+						characterLevelValue += (characterLevelValue * RulesManager.random.Range(characterLevelPercentIncreasePerWave * -1.0f, characterLevelPercentIncreasePerWave) * 0.01f);
 					}
 
 					waveNumber++;
